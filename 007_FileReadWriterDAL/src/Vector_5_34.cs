@@ -1,0 +1,244 @@
+using System;
+using System.Linq;
+using System.Configuration;
+using IDAL;
+using Model;
+using DALFactory;
+using System.IO;
+
+namespace FileReadWriterDAL
+{
+    /// <summary>
+    /// Reads and writes one VectorInfo_5_34 record set as a text file. FILE_PATH changes on each
+    /// call and persists to the next.
+    /// </summary>
+    public class Vector_5_34:IVector_5_34
+    {
+        private string FILE_PATH;
+        private string WD;
+        public int INDEX_POSITION { get; set; }
+
+        public Vector_5_34()
+        {
+            INDEX_POSITION = -1;
+            try
+            {
+                // An empty or absent "Vector34" setting falls back to "1334.txt", and so does a
+                // settings failure.
+                FILE_PATH = String.IsNullOrEmpty(ConfigurationManager.AppSettings["Vector34"]) ? "1334.txt" : ConfigurationManager.AppSettings["Vector34"];
+            }
+            catch
+            {
+                FILE_PATH = "1334.txt";
+            }
+
+            try
+            {
+                // WD is null when "WorkingDirectory" is unset.
+                WD = ConfigurationManager.AppSettings["WorkingDirectory"];
+            }
+            catch
+            {
+                WD = null;
+            }
+        }
+
+        /// <summary>
+        /// Returns a Vector_5_34 object read from the FILE_PATH
+        /// </summary>
+        /// <param name="FP">Optional. File path. Must be a full path, including filename</param>
+        public VectorInfo_5_34 GetVector_5_34(out string Err, string FP = null)
+        {
+            Err = "";
+            // FP replaces the stored path. Without it, the stored path is resolved against WD.
+            if (FP != null)
+            {
+                try
+                {
+                    GetFilePath(FP, out Err);
+                }
+                catch (Exception ex)
+                {
+                    Err =  ex.Message;
+                    // A cleared path makes the check below return the "not found" error.
+                    FILE_PATH = null;
+                }
+            }
+            else
+            {
+                FILE_PATH = PRUtility.Helper.GetfullPath(FILE_PATH, WD);
+            }
+            if (String.IsNullOrEmpty(FILE_PATH))
+            {
+                Err = "ERROR: Path to File not found...";
+                return null;
+            }
+            var header = new HeaderInfo();
+            var getData = new GenericData();
+            System.Type sType = null;
+            var assembly = DataAccess.GetAssemblyTypeVector34(ref sType);
+            // A missing record type returns null with empty Err, which the writer treats as
+            // "nothing stored".
+            if (String.IsNullOrEmpty(FILE_PATH) || sType == null)
+                return null;
+
+            var v34 = getData.GET_OBJECT<VectorInfo_5_34>(sType, FILE_PATH, out Err);
+            // A fresh HeaderInfo is attached each time, not one read from the file.
+            if (v34 != null && header != null)
+            {
+                v34.header = header;
+                return v34;
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// gets filepath from fp , if fp is directory returns fp + file name of the current FILE_PATH
+        /// </summary>
+        private void GetFilePath(string FP, out string Err)
+        {
+            Err = "";
+            if (!string.IsNullOrEmpty(FP))
+            {
+                // Stays null for a missing or unreadable path, which is then taken as a file name.
+                FileAttributes? attr = null;
+                try
+                {
+                    attr = File.GetAttributes(FP);
+                }
+                catch { attr = null; }
+                // check if the path is just a folder or if there is a filename portion as well
+                if (attr == null || (attr & FileAttributes.Directory) != FileAttributes.Directory && !String.IsNullOrEmpty(Path.GetFileName(FP)))
+                {
+                    this.FILE_PATH = FP;
+                }
+                else // it's a folder so add the file from the current FILE_PATH name
+                    if ((attr & FileAttributes.Directory) == FileAttributes.Directory && (!String.IsNullOrEmpty(this.FILE_PATH) && !String.IsNullOrEmpty(Path.GetFileName(this.FILE_PATH))))
+                    {
+                        this.FILE_PATH = Path.Combine(FP, Path.GetFileName(this.FILE_PATH));
+                    }
+                    else
+                    {
+                        // Used for a folder when no current file name remains.
+                        this.FILE_PATH = Path.Combine(FP, "Data.txt");
+                    }
+            }
+        }
+
+        /// <summary>
+        /// Writes an instance of VectorInfo_5_34 to the 1334.txt file
+        /// </summary>
+        /// <param name="V34">an instance of VectorInfo_5_34</param>
+        /// <param name="FP">Optional. File path. Must be a full path, including filename</param>
+        public bool WriteToVectorInfo_5_34(VectorInfo_5_34 V34, string FP = null)
+        {
+            string Err = "";
+            try
+            {
+                if (FP != null)
+                    try
+                    {
+                        GetFilePath(FP, out Err);
+                    }
+                    catch
+                    {
+                        // Rethrows to the outer catch, which logs and returns false.
+                        throw;
+                    }
+                else
+                {
+                    FILE_PATH = PRUtility.Helper.GetfullPath(FILE_PATH, WD);
+                }
+
+                // An empty path is raised as an error so the caller gets false.
+                if (String.IsNullOrEmpty(FILE_PATH))
+                {
+                    throw new ApplicationException("ERROR: Path to File not found...");
+                }
+
+                // The read passes the chosen path through GetfullPath again before comparing.
+                var v34 = GetVector_5_34(out Err);
+                // Writes when no stored copy exists or CompareTo reports a difference. A null read
+                // from another error skips the write and still returns true.
+                if (((v34 == null && PRUtility.Helper.IsFileNotExist(Err)) || (v34 == null && String.IsNullOrWhiteSpace(Err))) || v34.CompareTo(V34) > 0)
+                {
+                    System.Type oType = null;
+                    var assembly = DataAccess.GetAssemblyTypeVector34(ref oType);
+                    var getData = new GenericData();
+                    if (oType != null && !String.IsNullOrEmpty(FILE_PATH))
+                    {
+
+                        return getData.WriteToGenericObject<VectorInfo_5_34>(V34, oType, FILE_PATH, "N");
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                PRUtility.Helper.WriteLog(ex.Message);
+                return false;
+            }
+            // true also means no write was required.
+            return true;
+        }
+
+        /// <summary>
+        /// Gets a Vector34 object from a string
+        /// </summary>
+        public VectorInfo_5_34 GetObject(String DATA, bool IS_TANDEM = false)
+        {
+            if (String.IsNullOrWhiteSpace(DATA))
+            {
+                return null;
+            }
+            var header = new HeaderInfo();
+            var getData = new GenericData();
+            System.Type sType = null; VectorInfo_5_34 obj = null;
+            var assembly = DataAccess.GetAssemblyTypeVector34(ref sType);
+            if (sType == null)
+                return null;
+
+            try
+            {
+                // IS_TANDEM is forwarded to the parser unchanged.
+                obj = getData.GET_OBJECT_DATA<VectorInfo_5_34>(sType, DATA.ToCharArray(), IS_TANDEM);
+                if (obj != null && header != null)
+                {
+                    obj.header = header;
+                    return obj;
+                }
+                return null;
+            }
+            catch (Exception ex)
+            {
+                PRUtility.Helper.WriteLog(ex.Message);
+                // obj is unassigned when the parse throws, so this returns null.
+                return obj;
+            }
+        }
+
+        /// <summary>
+        /// Converts an instance of a VectorInfo object into string
+        /// </summary>
+        public string GetDataFromObject(VectorInfo_5_34 d)
+        {
+            try
+            {
+                System.Type oType = null;
+                var assembly = DataAccess.GetAssemblyTypeVector34(ref oType);
+                var getData = new GenericData();
+                if (oType != null)
+                {
+                    // "N" matches the write path's flag, so the string agrees with the stored file
+                    // layout.
+                    return getData.GetFromoGenericObject<VectorInfo_5_34>(d, oType, "N");
+                }
+                return null;
+            }
+            catch (Exception ex)
+            {
+                PRUtility.Helper.WriteLog(ex.Message);
+                return null;
+            }
+        }
+    }
+}

@@ -104,11 +104,11 @@ namespace FileReadWriterDAL
             if (StI == null) return false;
             try
             {
-                StartInfo MyStI = GetStartInfo(out Err);
-                // Writes only when nothing was read and no error was reported, or when the stored
-                // settings compare greater than the new ones. Otherwise the file is left untouched
-                // and true is still returned.
-                if (MyStI == null && String.IsNullOrWhiteSpace(Err) || MyStI.CompareTo(StI) > 0)
+                StartInfo MyStI = GetStartInfo(out Err, FP);
+                // Writes only when nothing was read and no error was reported or there is no file,
+                // or when the stored settings compare greater than the new ones. Otherwise the file
+                // is left untouched and true is still returned.
+                if (MyStI == null && (String.IsNullOrWhiteSpace(Err) || !File.Exists(FILE_PATH)) || MyStI.CompareTo(StI) > 0)
                 {
                     if (!String.IsNullOrEmpty(FP))
                         GetFilePath(FP, out Err);

@@ -202,9 +202,8 @@ namespace FileReadWriterDAL
 
 
         /// <summary>
-        /// When an FP is passed, the file it names is written, but the check against existing data
-        /// still reads the N_MESER file under WD. That read also resets FILE_PATH to that file
-        /// before writing.
+        /// When an FP is passed, the file it names is checked and written; otherwise the N_MESER
+        /// file under WD.
         /// </summary>
         public bool WriteTkefimFuture(Model.TkefimFutureInfo_6_3 TFI, string FP = null, int N_MESER = 0)
         {
@@ -233,9 +232,8 @@ namespace FileReadWriterDAL
                     throw new ApplicationException(@"ERROR: Path to File not found...");
                 }
 
-                // Because FP is null here, this call resets FILE_PATH to the N_MESER file under
-                // WD, and that is the path written below.
-                Model.TkefimFutureInfo_6_3 TFIToCompare = GetTkefimFuture(out Err, null, N_MESER);
+                // The resolved path is passed on, so the check reads the file that is written below.
+                Model.TkefimFutureInfo_6_3 TFIToCompare = GetTkefimFuture(out Err, FILE_PATH, N_MESER);
                 // A read error other than a missing file leaves TFIToCompare null, so CompareTo
                 // throws, and the catch then returns false.
                 if (((TFIToCompare == null && PRUtility.Helper.IsFileNotExist(Err)) || (TFIToCompare == null && String.IsNullOrWhiteSpace(Err))) || TFIToCompare.CompareTo(TFI) > 0)

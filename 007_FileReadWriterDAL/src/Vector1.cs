@@ -187,10 +187,8 @@ namespace FileReadWriterDAL
                     throw new ApplicationException("ERROR: Path to File not found...");
                 }
 
-                // The comparison record is always read from the configured path, not from FP. If
-                // FP points elsewhere, the check is made against a different file than the one
-                // being written.
-                VectorInfo1 V = GetVector1(vector, out Err);
+                // The comparison record is read from the file being written.
+                VectorInfo1 V = GetVector1(vector, out Err, FILE_PATH);
 
                 // Writing goes ahead if the file does not exist, or if nothing was read but no
                 // error was reported. If V is null and Err holds some other error, the third

@@ -23,12 +23,12 @@ namespace Model
         public HeaderInfo header = new HeaderInfo();
         [StructElement(Size = 2)] public int No_entries;
         [StructElement(Size = 6)] public DateTime parm_upd_date;
-        [StructElement(Size = 1, FieldSise = "No_entries")] public ParmData[] parmData = new ParmData[0];
+        [StructElement(Size = 179, FieldSise = "No_entries")] public ParmData[] parmData = new ParmData[0];
     }
 
     public class ParmData
     {
-        [StructElement(Size = 1)] public int manpik;
+        [StructElement(Size = 2)] public int manpik;
         [StructElement(Size = 1)] public int brand;
         [StructElement(Size = 2)] public int solek;
         [StructElement(Size = 1)] public int cash_auth;
@@ -97,7 +97,7 @@ namespace Model
         public HeaderInfo header = new HeaderInfo();
         [StructElement(Size = 6)] public DateTime parm_tourist_date;
         [StructElement(Size = 2)] public int num_entries;
-        [StructElement(Size = 1, FieldSise = "num_entries")] public TouristParams[] touristParams = new TouristParams[0];
+        [StructElement(Size = 86, FieldSise = "num_entries")] public TouristParams[] touristParams = new TouristParams[0];
     }
 
     public class TouristParams
@@ -251,13 +251,13 @@ namespace Model
     {
         public HeaderInfo header = new HeaderInfo();
         [StructElement(Size = 2)] public int no_entries;
-        [StructElement(Size = 83)] public Floor_Defs[] floor_defs = new Floor_Defs[0];
+        [StructElement(Size = 84)] public Floor_Defs[] floor_defs = new Floor_Defs[0];
     }
 
     public class Floor_Defs
     {
         [StructElement(Size = 2)] public int floor_no;
-        [StructElement(Size = 1)] public int manpik;
+        [StructElement(Size = 2)] public int manpik;
         [StructElement(Size = 80, Occurs = 1)] public Shekel_Floor[] shekel_floor = { new Shekel_Floor() };
     }
 

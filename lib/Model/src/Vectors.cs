@@ -47,7 +47,7 @@ namespace Model
 
     public class Vector12Repeat
     {
-        [StructElement(Size = 1)] public int manpik;
+        [StructElement(Size = 2)] public int manpik;
         [StructElement(Size = 1, Occurs = 30)] public CodeAndOperation[] code_and_operation = RecordInfo.New<CodeAndOperation>(30);
     }
 
@@ -56,7 +56,7 @@ namespace Model
     {
         public HeaderInfo header = new HeaderInfo();
         [StructElement(Size = 1)] public int no_entries;
-        [StructElement(Size = 31)] public Vector12Repeat[] repeat = new Vector12Repeat[0];
+        [StructElement(Size = 32)] public Vector12Repeat[] repeat = new Vector12Repeat[0];
     }
 
     public class ServiceCodeEntry
@@ -75,7 +75,7 @@ namespace Model
     /// <summary>Card type of a brand or issuer in the 5.15/5.31/5.41 vectors.</summary>
     public class CardTypeEntry
     {
-        [StructElement(Size = 1)] public int code;
+        [StructElement(Size = 2)] public int code;
         [StructElement(Size = 3)] public int card_type;
         [StructElement(Size = 1)] public int sp_type;
     }
@@ -85,7 +85,7 @@ namespace Model
     {
         public HeaderInfo header = new HeaderInfo();
         [StructElement(Size = 3)] public int no_entries;
-        [StructElement(Size = 5)] public CardTypeEntry[] repeat = new CardTypeEntry[0];
+        [StructElement(Size = 6)] public CardTypeEntry[] repeat = new CardTypeEntry[0];
     }
 
     /// <summary>Vector 5.31 (1331): Leumi Card card types by brand.</summary>
@@ -93,7 +93,7 @@ namespace Model
     {
         public HeaderInfo header = new HeaderInfo();
         [StructElement(Size = 3)] public int no_entries;
-        [StructElement(Size = 5)] public CardTypeEntry[] repeat = new CardTypeEntry[0];
+        [StructElement(Size = 6)] public CardTypeEntry[] repeat = new CardTypeEntry[0];
     }
 
     /// <summary>Vector 5.41 (1341): foreign-issuer card types by issuer.</summary>
@@ -101,7 +101,7 @@ namespace Model
     {
         public HeaderInfo header = new HeaderInfo();
         [StructElement(Size = 3)] public int no_entries;
-        [StructElement(Size = 5)] public CardTypeEntry[] repeat = new CardTypeEntry[0];
+        [StructElement(Size = 6)] public CardTypeEntry[] repeat = new CardTypeEntry[0];
     }
 
     /// <summary>Vector 5.18 (1318): Cal card names by name entry.</summary>
@@ -162,7 +162,7 @@ namespace Model
 
     public class ManpikDefs
     {
-        [StructElement(Size = 1)] public int manpik;
+        [StructElement(Size = 2)] public int manpik;
         [StructElement(Size = 16, Occurs = 38)] public string[] card_name = Enumerable.Repeat("", 38).ToArray();
     }
 
@@ -171,12 +171,12 @@ namespace Model
     {
         public HeaderInfo header = new HeaderInfo();
         [StructElement(Size = 1)] public int no_entries;
-        [StructElement(Size = 609)] public ManpikDefs[] manpik_defs = new ManpikDefs[0];
+        [StructElement(Size = 610)] public ManpikDefs[] manpik_defs = new ManpikDefs[0];
     }
 
     public class Vector80Entry
     {
-        [StructElement(Size = 1)] public int manpik;
+        [StructElement(Size = 2)] public int manpik;
         [StructElement(Size = 2)] public int tran_type;
         [StructElement(Size = 1)] public int sp_type;
     }
@@ -186,7 +186,7 @@ namespace Model
     {
         public HeaderInfo header = new HeaderInfo();
         [StructElement(Size = 3)] public int no_entries;
-        [StructElement(Size = 4)] public Vector80Entry[] repeat = new Vector80Entry[0];
+        [StructElement(Size = 5)] public Vector80Entry[] repeat = new Vector80Entry[0];
     }
 
     public class Vector81Entry
@@ -204,7 +204,7 @@ namespace Model
 
     public class Vector83Entry
     {
-        [StructElement(Size = 1)] public int manpik;
+        [StructElement(Size = 2)] public int manpik;
         [StructElement(Size = 1)] public int brand;
         [StructElement(Size = 1)] public int sp_type;
         [StructElement(Size = 2)] public int From_pos;
@@ -216,7 +216,7 @@ namespace Model
     {
         public HeaderInfo header = new HeaderInfo();
         [StructElement(Size = 3)] public int no_entries;
-        [StructElement(Size = 7)] public Vector83Entry[] repetitions = new Vector83Entry[0];
+        [StructElement(Size = 8)] public Vector83Entry[] repetitions = new Vector83Entry[0];
     }
 
     /// <summary>Method 1 of a vector 5.90 range: the card type and name entry are given.</summary>
@@ -239,7 +239,7 @@ namespace Model
         [StructElement(Size = 10, IsNumeric = true)] public string low_range = "";
         [StructElement(Size = 10, IsNumeric = true)] public string high_range = "";
         [StructElement(Size = 2)] public int card_length;
-        [StructElement(Size = 1)] public int manpik;
+        [StructElement(Size = 2)] public int manpik;
         [StructElement(Size = 1)] public int brand;
         [StructElement(Size = 1)] public int card_type_method;
         [StructElement(Size = 5)] public string method1_or_method2 = "";
@@ -252,7 +252,7 @@ namespace Model
     {
         public HeaderInfo header = new HeaderInfo();
         [StructElement(Size = 3)] public int no_entries;
-        [StructElement(Size = 30)] public Vector90Repetition[] repetitions = new Vector90Repetition[0];
+        [StructElement(Size = 31)] public Vector90Repetition[] repetitions = new Vector90Repetition[0];
     }
 
     public class Vector91Repeat
@@ -285,7 +285,7 @@ namespace Model
 
     public class Vector93Repeat
     {
-        [StructElement(Size = 1)] public int manpik;
+        [StructElement(Size = 2)] public int manpik;
         [StructElement(Size = 16)] public string manpik_name = "";
         [StructElement(Size = 1)] public int use_tkefim;
     }
@@ -295,6 +295,6 @@ namespace Model
     {
         public HeaderInfo header = new HeaderInfo();
         [StructElement(Size = 2)] public int no_entries;
-        [StructElement(Size = 18)] public Vector93Repeat[] repeat = new Vector93Repeat[0];
+        [StructElement(Size = 19)] public Vector93Repeat[] repeat = new Vector93Repeat[0];
     }
 }

@@ -4,7 +4,7 @@ using System;
 using System.Reflection;
 using System.Resources;
 
-using PTxCore;
+using static TELNOVO.PaymentTransactionEngine.PTxCore;
 
 #endregion
 

@@ -210,7 +210,10 @@ namespace TELNOVO.PaymentTransactionEngine
             FoodStamp = 0, 
             /// <summary>Cash Benefit</summary>
             [DescriptionAttribute("Cash Benefit")]
-            CashBenefit 
+            CashBenefit,
+            /// <summary>Default account</summary>
+            [DescriptionAttribute("Default")]
+            Default
         }
 
         /// <summary>Enumeration of card entry methods.</summary>
@@ -333,7 +336,10 @@ namespace TELNOVO.PaymentTransactionEngine
             BrandNotPresent, 
             /// <summary>Technical</summary>
             [DescriptionAttribute("Technical")]
-            Technical
+            Technical,
+            /// <summary>Fallback to the magnetic stripe</summary>
+            [DescriptionAttribute("MSR")]
+            Msr
         }
 
         /// <summary>EMV data receive enumeration.</summary>
@@ -464,7 +470,11 @@ namespace TELNOVO.PaymentTransactionEngine
             AdminOutOfBalance, 
             /// <summary>PIN Operation Complete.</summary>
             [DescriptionAttribute("PIN Operation Successful")]
-            PINOperationSuccessful
+            PINOperationSuccessful,
+            [DescriptionAttribute("Approved - Honor with ID")]
+            HonorID,
+            [DescriptionAttribute("Declined - Card Reported")]
+            CardReported
         };
 
         /// <summary>Enumeration of host responses.</summary>

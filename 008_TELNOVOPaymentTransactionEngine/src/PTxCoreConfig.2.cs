@@ -290,7 +290,7 @@ namespace TELNOVO.PaymentTransactionEngine
 		{
 			try
 			{
-				_caKeyListObj.PTxCoreVersion = PTxCoreProperties.Version;
+				_visaDRLTableObj.PTxCoreVersion = PTxCoreProperties.Version;
 				XmlFileHelper<VisaDRLTableObject> xmlHelper = new XmlFileHelper<VisaDRLTableObject>(xmlVisaDRLTableRootAttributeName);
 				xmlHelper.SaveToFile(visaDRLTableFileName, _visaDRLTableObj);
 			}
@@ -645,9 +645,9 @@ namespace TELNOVO.PaymentTransactionEngine
 				throw new PTxCoreException("FileName is empty");
 
 			// Creates a missing folder and an empty file before writing. A file name with no
-			// folder part makes GetDirectoryName return an empty string.
+			// folder part makes GetDirectoryName return an empty string: the current folder.
 			if (!File.Exists(fileName)) {
-				if (!Directory.Exists(Path.GetDirectoryName(fileName)))
+				if (Path.GetDirectoryName(fileName).Length > 0 && !Directory.Exists(Path.GetDirectoryName(fileName)))
 					Directory.CreateDirectory(Path.GetDirectoryName(fileName));
 				FileStream file = File.Create(fileName);
 				file.Close();

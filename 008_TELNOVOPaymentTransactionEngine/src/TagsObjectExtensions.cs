@@ -2,7 +2,6 @@
   using System.Globalization;
   using System.ComponentModel;
   using System.Reflection;
-  using TELNOVO.Logging;
 
   namespace TELNOVO.PaymentTransactionEngine
   {

@@ -210,7 +210,7 @@ namespace TELNOVO.PaymentTransactionEngine.HostDrivers
         {
             // Any status already recorded by SetError makes this false, whatever the host result
             // was.
-            if (_tagsObj.GetIntValue(TagsObject.Element.TXN_STATUS) != (int)PTxCore.TxnStatus.None) return false;
+            if (_tagsObj.GetIntValue(TagsObject.Element.TXN_STATUS) != (int)PTxCore.TxnStatus.OK) return false;
             var hostResult = (PTxCore.HostResult)_tagsObj.GetIntValue(TagsObject.Element.HOST_RESULT);
             switch (hostResult)
             {

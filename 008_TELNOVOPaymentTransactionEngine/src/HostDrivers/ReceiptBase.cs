@@ -483,7 +483,7 @@ namespace TELNOVO.PaymentTransactionEngine.HostDrivers
                     {
                         case PTxCore.TxnOutcome.ApprovedOnline:
                         case PTxCore.TxnOutcome.ApprovedOffline:
-                        case PTxCore.TxnOutcome.PartialApproval:
+                        case PTxCore.TxnOutcome.ApprovedPartial:
                         // Partial approval and honor-ID count as approved here. The approval code
                         // is trimmed before it is printed.
                         case PTxCore.TxnOutcome.HonorID:

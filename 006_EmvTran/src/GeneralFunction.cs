@@ -10,9 +10,8 @@ namespace EmvTran
         {
             try
             {
-                // Trim strips zeros at both ends, so a trailing-zero number like "1000" counts as
-                // 1 and is rejected; non-digits make ToInt64 throw and return false.
-                if (sRetailer.Trim('0').Equals("") || Convert.ToInt64(sRetailer.Trim('0')) < 100)
+                // Leading zeros are ignored; non-digits make ToInt64 throw and return false.
+                if (sRetailer.TrimStart('0').Equals("") || Convert.ToInt64(sRetailer.TrimStart('0')) < 100)
                 {
                     return false;
                 }

@@ -99,6 +99,67 @@ namespace TELNOVO.PaymentTransactionEngine
         }
 
         /// <summary>
+        /// What a transport's Receive does: waits (with a command timer when timeout, in
+        /// milliseconds, is above zero) and returns a copy of all that is buffered, or throws for a
+        /// timeout, a cancel or an error the transport stored.
+        /// </summary>
+        protected byte[] WaitForReceive(double timeout, string transportName)
+        {
+            StopReceiveTimer();
+            if (timeout > 0)
+                StartReceiveTimer(timeout);
+            int signalled = WaitHandle.WaitAny(_deviceCommEvents, GetSystemTimeoutValue());
+            StopReceiveTimer();
+            switch (signalled)
+            {
+                case (int)WaitEvent.ReceiveCompleted:
+                    lock (_commsLock)
+                    {
+                        byte[] received = new byte[_receiveBufferLength];
+                        Array.Copy(_receiveBuffer, received, _receiveBufferLength);
+                        return received;
+                    }
+                case (int)WaitEvent.ReceiveTimeout:
+                    throw new CommandTimeoutException();
+                case (int)WaitEvent.ReceiveCancelled:
+                    throw new ReceiveCancelledException();
+                case (int)WaitEvent.ErrorReceived:
+                    throw new GeneralErrorException(transportName + " Exception", _storedException);
+                default:
+                    throw new SystemTimeoutException();
+            }
+        }
+
+        /// <summary>
+        /// Adds received bytes to the receive buffer and signals ReceiveCompleted; a full buffer is
+        /// reported as an error instead.
+        /// </summary>
+        protected void AddToReceiveBuffer(byte[] data, int count)
+        {
+            lock (_commsLock)
+            {
+                if (_receiveBufferLength + count > ReceiveBufferMax)
+                {
+                    _storedException = new PTxCoreException(Message.GetOperatorText(Message.OperatorMessageID.RECEIVE_BUFFER_OVERRUN));
+                    _deviceCommEvents[(int)WaitEvent.ErrorReceived].Set();
+                    return;
+                }
+                Array.Copy(data, 0, _receiveBuffer, _receiveBufferLength, count);
+                _receiveBufferLength += count;
+                _deviceCommEvents[(int)WaitEvent.ReceiveCompleted].Set();
+            }
+        }
+
+        protected void ClearReceiveBuffer()
+        {
+            lock (_commsLock)
+            {
+                Array.Clear(_receiveBuffer, 0, _receiveBuffer.Length);
+                _receiveBufferLength = 0;
+            }
+        }
+
+        /// <summary>
         /// The longest a Receive waits (milliseconds) when no receive timer runs.
         /// </summary>
         protected int GetSystemTimeoutValue()

@@ -9,8 +9,8 @@ namespace TELNOVO.PaymentTransactionEngine
 	/// </summary>
 	class DeviceCommsBluetooth : DeviceCommsBase, IDeviceComms
 	{
-		private SerialPort _outgoingCommPort;
-		private SerialPort _incomingCommPort;
+		private SerialLink _outgoingCommPort;
+		private SerialLink _incomingCommPort;
 
 		/// <summary>
 		/// Constructor
@@ -46,7 +46,7 @@ namespace TELNOVO.PaymentTransactionEngine
 				throw new PTxCoreException(Message.GetOperatorText(Message.OperatorMessageID.NO_COMM_PORT_SELECTED));
 
 			//incoming
-			_incomingCommPort = new SerialPort();
+			_incomingCommPort = new SerialLink();
 			// Attach a method to be called when there is data waiting in the port's buffer
 			_incomingCommPort.DataReceived += this.CommPortReceiveDataEventHandler;
 			// Attach a method to be called when an error occurs
@@ -67,7 +67,7 @@ namespace TELNOVO.PaymentTransactionEngine
 				throw new PTxCoreException(Message.GetOperatorText(Message.OperatorMessageID.COULD_NOT_OPEN_COMM_PORT));
 
 			//outgoing
-			_outgoingCommPort = new SerialPort();
+			_outgoingCommPort = new SerialLink();
 			// Attach a method to be called when there is data waiting in the port's buffer
 			_outgoingCommPort.DataReceived += this.CommPortReceiveDataEventHandler;
 			// Attach a method to be called when an error occurs

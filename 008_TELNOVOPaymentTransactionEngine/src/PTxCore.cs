@@ -236,7 +236,10 @@ namespace TELNOVO.PaymentTransactionEngine
             EmvInserted,
             /// <summary>EMV_Contactless</summary>
             [DescriptionAttribute("EMV Contactless")]
-            EmvContactless
+            EmvContactless,
+            /// <summary>MSR after a failed chip read</summary>
+            [DescriptionAttribute("MSR Fallback")]
+            MsrFallback
 
         }
 
@@ -509,7 +512,10 @@ namespace TELNOVO.PaymentTransactionEngine
             AdminCompleted,
             /// <summary>Admin Out-of-Ballance</summary>
             [DescriptionAttribute("Admin Out-of-Balance")]
-            AdminOutOfBalance
+            AdminOutOfBalance,
+            /// <summary>Host message protocol error</summary>
+            [DescriptionAttribute("Packet Protocol Error")]
+            PacketProtocolError
         };
 
         /// <summary>Transaction class enumeration.</summary>
@@ -615,7 +621,25 @@ namespace TELNOVO.PaymentTransactionEngine
             PINSet, 
             /// <summary>merchant entered PIN for private label cards</summary>
             [DescriptionAttribute("PIN Change")]
-            PINChange 
+            PINChange,
+            /// <summary>Purchase with cash back</summary>
+            [DescriptionAttribute("Cashback")]
+            Cashback,
+            /// <summary>Authorization response</summary>
+            [DescriptionAttribute("Auth Response")]
+            AuthResponse,
+            /// <summary>Store and forward authorization</summary>
+            [DescriptionAttribute("Store Authorization")]
+            StoreAuthorization,
+            /// <summary>Purchase card level 1</summary>
+            [DescriptionAttribute("Sale CPC Level 1")]
+            SaleCPC1,
+            /// <summary>Purchase card level 2</summary>
+            [DescriptionAttribute("Sale CPC Level 2")]
+            SaleCPC2,
+            /// <summary>Purchase card level 3</summary>
+            [DescriptionAttribute("Sale CPC Level 3")]
+            SaleCPC3
         };
 
         /// <summary>AVS Result Enumeration</summary>

@@ -4,6 +4,7 @@ using System.Text;
 using System.Threading;
 using System.Collections.Generic;
 using TELNOVO.PaymentTransactionEngine;
+using static TELNOVO.PaymentTransactionEngine.DeviceCommsBase;
 
 namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 {
@@ -92,7 +93,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 			int panLength = (((int)buffer[index++] - 48) * 10) + ((int)buffer[index++] - 48);
 
 			char mod10Check = (char)buffer[index++];
-			TriggerEventLog(EventLogArgs.Level.High, "Mod10 Check: " + mod10Check);
+			TriggerEventLog(EventLogArgs.Level.Level1, "Mod10 Check: " + mod10Check);
 
 			// MMYY expiration date
 			string expDate = _encoding.GetString(buffer, index, 4);
@@ -110,25 +111,25 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 			if (parseManualEntry)
 			{
 				acctNumber = panData.PadRight(panLength - extraData.Length, '0') + extraData;  // pad right with 0's
-				TriggerEventLog(EventLogArgs.Level.High, "Masked PAN: " + PciDss.MaskTrack2(acctNumber));
-				_tagsObj.SetStringValue(TagsObject.Element.Card_PAN, acctNumber);
-				_tagsObj.SetStringValue(TagsObject.Element.Card_ExpirationDate, expDate);
+				TriggerEventLog(EventLogArgs.Level.Level1, "Masked PAN: " + PciDss.MaskTrack2(acctNumber));
+				_tagsObj.SetStringValue(TagsObject.Element.t5A_APP_PAN, acctNumber);
+				_tagsObj.SetStringValue(TagsObject.Element.t5F24_EXPIRY_DATE, expDate);
 			}
 			else
 			{
 				acctNumber = panData.PadRight(panLength - extraData.Length, '0') + extraData + "=" + expDate + serviceCode + discretionaryDataCode;  // pad right with 0's
-				TriggerEventLog(EventLogArgs.Level.High, "Masked PAN: " + PciDss.MaskTrack2(acctNumber));
-				_tagsObj.SetStringValue(TagsObject.Element.Track2_Data, acctNumber);
+				TriggerEventLog(EventLogArgs.Level.Level1, "Masked PAN: " + PciDss.MaskTrack2(acctNumber));
+				_tagsObj.SetStringValue(TagsObject.Element.t57_TRACK2_DATA, acctNumber);
 
 				// cardholder name
 				int cardholderNameLength = (((int)buffer[index++] - 48) * 10) + ((int)buffer[index++] - 48);
 				string cardholderName = _encoding.GetString(buffer, index, cardholderNameLength);
 				index += cardholderNameLength;
-				_tagsObj.SetStringValue(TagsObject.Element.Card_CardholderName, cardholderName.Replace('/', ' '));
+				_tagsObj.SetStringValue(TagsObject.Element.t5F20_CARDHOLDER_NAME, cardholderName.Replace('/', ' '));
 			}
 
 			char encryptedDataFlag = (char)buffer[index++];
-			TriggerEventLog(EventLogArgs.Level.High, "Encrypted Data Flag: " + encryptedDataFlag);
+			TriggerEventLog(EventLogArgs.Level.Level1, "Encrypted Data Flag: " + encryptedDataFlag);
 			if (encryptedDataFlag == '1')
 			{
 				char e2eeKeyType = (char)buffer[index++];
@@ -140,25 +141,25 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 					cardDataLength = (((int)buffer[index++] - 48) * 10) + ((int)buffer[index++] - 48);
 					string kmeData = _encoding.GetString(buffer, index, cardDataLength);
 					index += cardDataLength;
-					TriggerEventLog(EventLogArgs.Level.High, "KME Card Data (E2EE): " + kmeData);
+					TriggerEventLog(EventLogArgs.Level.Level1, "KME Card Data (E2EE): " + kmeData);
 
 					// AES card data
 					cardDataLength = (((int)buffer[index++] - 48) * 10) + ((int)buffer[index++] - 48);
 					string aesPan = _encoding.GetString(buffer, index, cardDataLength);
 					index += cardDataLength;
-					TriggerEventLog(EventLogArgs.Level.High, "AES PAN (E2EE): " + aesPan);
+					TriggerEventLog(EventLogArgs.Level.Level1, "AES PAN (E2EE): " + aesPan);
 
-					_tagsObj.SetStringValue(TagsObject.Element.E2EE_ExSEPr_EncBlk, aesPan + ":" + kmeData);
+					_tagsObj.SetStringValue(TagsObject.Element.ENCRYPTED_CARD_DATA, aesPan + ":" + kmeData);
 
 					// LS card data
 					cardDataLength = (((int)buffer[index++] - 48) * 10) + ((int)buffer[index++] - 48);
 					string lsData = _encoding.GetString(buffer, index, cardDataLength);
 					index += cardDataLength;
-					TriggerEventLog(EventLogArgs.Level.High, "LS Card Data (E2EE): " + lsData);
+					TriggerEventLog(EventLogArgs.Level.Level1, "LS Card Data (E2EE): " + lsData);
 
 					// extended language code
 					char extendedLanguageCode = (char)buffer[index++];
-					TriggerEventLog(EventLogArgs.Level.High, "Extended Language Code (E2EE): " + extendedLanguageCode);
+					TriggerEventLog(EventLogArgs.Level.Level1, "Extended Language Code (E2EE): " + extendedLanguageCode);
 				}
 				// DUKPT
 				else if (e2eeKeyType == 'B')
@@ -168,31 +169,31 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 					// DUKPT KSN Field
 					string ksn = _encoding.GetString(buffer, index, 24);
 					index += 24;
-					TriggerEventLog(EventLogArgs.Level.High, "DUKPT KSN (E2EE): " + ksn);
+					TriggerEventLog(EventLogArgs.Level.Level1, "DUKPT KSN (E2EE): " + ksn);
 
 					// IC card data
 					cardDataLength = (((int)buffer[index++] - 48) * 10) + ((int)buffer[index++] - 48);
 					string icData = _encoding.GetString(buffer, index, cardDataLength);
 					index += cardDataLength;
-					TriggerEventLog(EventLogArgs.Level.High, "IC Card Data (E2EE): " + icData);
+					TriggerEventLog(EventLogArgs.Level.Level1, "IC Card Data (E2EE): " + icData);
 
 					// AES card data
 					cardDataLength = (((int)buffer[index++] - 48) * 10) + ((int)buffer[index++] - 48);
 					string aesPan = _encoding.GetString(buffer, index, cardDataLength);
 					index += cardDataLength;
-					TriggerEventLog(EventLogArgs.Level.High, "AES PAN (E2EE): " + aesPan);
+					TriggerEventLog(EventLogArgs.Level.Level1, "AES PAN (E2EE): " + aesPan);
 
-					_tagsObj.SetStringValue(TagsObject.Element.E2EE_ExSEPr_EncBlk, aesPan + ":" + icData + ":" + ksn);
+					_tagsObj.SetStringValue(TagsObject.Element.ENCRYPTED_CARD_DATA, aesPan + ":" + icData + ":" + ksn);
 
 					// LS card data
 					cardDataLength = (((int)buffer[index++] - 48) * 10) + ((int)buffer[index++] - 48);
 					string lsData = _encoding.GetString(buffer, index, cardDataLength);
 					index += cardDataLength;
-					TriggerEventLog(EventLogArgs.Level.High, "LS Card Data (E2EE): " + lsData);
+					TriggerEventLog(EventLogArgs.Level.Level1, "LS Card Data (E2EE): " + lsData);
 
 					// extended language code
 					char extendedLanguageCode = (char)buffer[index++];
-					TriggerEventLog(EventLogArgs.Level.High, "Extended Language Code (E2EE): " + extendedLanguageCode);
+					TriggerEventLog(EventLogArgs.Level.Level1, "Extended Language Code (E2EE): " + extendedLanguageCode);
 				}
 			}
 			else
@@ -205,8 +206,8 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 				{
 					string track1Data = _encoding.GetString(buffer, index, cardDataLength);
 					index += cardDataLength;
-					_tagsObj.SetStringValue(TagsObject.Element.Track1_Data, track1Data);
-					TriggerEventLog(EventLogArgs.Level.High, "Track1 Data: " + PciDss.MaskTrack1(track1Data));
+					_tagsObj.SetStringValue(TagsObject.Element.TRACK1_DATA, track1Data);
+					TriggerEventLog(EventLogArgs.Level.Level1, "Track1 Data: " + PciDss.MaskTrack1(track1Data));
 				}
 
 				// track 2 card data
@@ -215,13 +216,13 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 				{
 					string track2Data = _encoding.GetString(buffer, index, cardDataLength);
 					index += cardDataLength;
-					_tagsObj.SetStringValue(TagsObject.Element.Track2_Data, track2Data);
-					TriggerEventLog(EventLogArgs.Level.High, "Track2 Data: " + PciDss.MaskTrack2(track2Data));
+					_tagsObj.SetStringValue(TagsObject.Element.t57_TRACK2_DATA, track2Data);
+					TriggerEventLog(EventLogArgs.Level.Level1, "Track2 Data: " + PciDss.MaskTrack2(track2Data));
 				}
 
 				// extended language code
 				char extendedLanguageCode = (char)buffer[index++];
-				TriggerEventLog(EventLogArgs.Level.High, "Extended Language Code (E2EE): " + extendedLanguageCode);
+				TriggerEventLog(EventLogArgs.Level.Level1, "Extended Language Code (E2EE): " + extendedLanguageCode);
 			}
 		}
 
@@ -257,8 +258,8 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 		//=========================================================================================
 		private int CpxP16Encode(byte[] inputBuffer, int inputBufferLength, byte[] outputBuffer, int outputBufferIndex, string traceMessage)
 		{
-			TriggerPINPadTraceEvent(TraceEventArgs.Mode.Request, traceMessage);
-			TriggerPINPadTraceEvent(TraceEventArgs.Mode.Request, inputBuffer, inputBufferLength);
+			TriggerPINPadTraceEvent(TraceEventArgs.Mode.Send, traceMessage);
+			TriggerPINPadTraceEvent(TraceEventArgs.Mode.Send, inputBuffer, inputBufferLength);
 
 			int outputBitCount = 0;
 			byte outputBits = 0;
@@ -350,31 +351,31 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 				}
 				catch (CommandTimeoutException)
 				{
-					_tagsObj.SetIntValue(TagsObject.Element.Transaction_Status, (int)TagsObject.TransactionStatus.Comms_Error);
-					TriggerEventLog(EventLogArgs.Level.High, "RecvAck - Timeout, No Character Received", true);
+					_tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, (int)PTxCore.TxnStatus.PINPadCommsError);
+					TriggerEventLog(EventLogArgs.Level.Level1, "RecvAck - Timeout, No Character Received", true);
 					return false;
 				}
 				catch (ReceiveCancelledException)
 				{
-					TriggerEventLog(EventLogArgs.Level.High, "SendMessage - Thread Cancelled");
+					TriggerEventLog(EventLogArgs.Level.Level1, "SendMessage - Thread Cancelled");
 					return false;
 				}
 				catch (SystemTimeoutException)
 				{
-					_tagsObj.SetIntValue(TagsObject.Element.Transaction_Status, (int)TagsObject.TransactionStatus.Comms_Error);
-					TriggerEventLog(EventLogArgs.Level.High, "SendMessage - System Timeout", true);
+					_tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, (int)PTxCore.TxnStatus.PINPadCommsError);
+					TriggerEventLog(EventLogArgs.Level.Level1, "SendMessage - System Timeout", true);
 					return false;
 				}
 				catch (GeneralErrorException ex)
 				{
-					_tagsObj.SetIntValue(TagsObject.Element.Transaction_Status, (int)TagsObject.TransactionStatus.General_Error);
-					TriggerEventLog(EventLogArgs.Level.High, "SendMessage - Error: " + ex.InnerException.ToString(), true);
-					throw ex.InnerException;
+					_tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, (int)PTxCore.TxnStatus.TransactionError);
+					TriggerEventLog(EventLogArgs.Level.Level1, "SendMessage - Error: " + ex.InnerException, true);
+					throw ex.InnerException ?? ex;
 				}
 			}
 
-			_tagsObj.SetIntValue(TagsObject.Element.Transaction_Status, (int)TagsObject.TransactionStatus.Comms_Retries_Exhausted);
-			TriggerEventLog(EventLogArgs.Level.High, "SendMessage - Attempts to send exhausted", true);
+			_tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, (int)PTxCore.TxnStatus.PINPadCommsError);
+			TriggerEventLog(EventLogArgs.Level.Level1, "SendMessage - Attempts to send exhausted", true);
 			return false;
 		}
 
@@ -399,7 +400,6 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 					}
 				}
 
-				_receiveMessageEvent.Reset();
 				if (!_receiveMessageEvent.WaitOne((int)2000))
 					throw new CommandTimeoutException();
 			}
@@ -413,7 +413,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 				try
 				{
 					if (_receiveMessageException != null)
-						throw _receiveMessageException;
+						throw Interlocked.Exchange(ref _receiveMessageException, null);
 
 					foreach (ReceiveMessageItem pinpadMessageItem in _receiveMessageQueue)
 					{
@@ -431,15 +431,14 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 						}
 					}
 
-					_receiveMessageEvent.Reset();
 					if (timeout == 0)
 						_receiveMessageEvent.WaitOne();
 					else
 					{
 						if (!_receiveMessageEvent.WaitOne((int)timeout))
 						{
-							TriggerEventLog(EventLogArgs.Level.High, "RecvMessage - Timeout, No Response Received", true);
-							_tagsObj.SetIntValue(TagsObject.Element.Transaction_Status, (int)TagsObject.TransactionStatus.Comms_Error);
+							TriggerEventLog(EventLogArgs.Level.Level1, "RecvMessage - Timeout, No Response Received", true);
+							_tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, (int)PTxCore.TxnStatus.PINPadCommsError);
 							return null;
 						}
 					}
@@ -447,31 +446,31 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 				catch (CommandTimeoutException)
 				{
 					_receiveMessageException = null;
-					_tagsObj.SetIntValue(TagsObject.Element.Transaction_Status, (int)TagsObject.TransactionStatus.Comms_Error);
-					TriggerEventLog(EventLogArgs.Level.High, "RecvMessage - Timeout, No Response Received", true);
+					_tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, (int)PTxCore.TxnStatus.PINPadCommsError);
+					TriggerEventLog(EventLogArgs.Level.Level1, "RecvMessage - Timeout, No Response Received", true);
 					return null;
 				}
 				catch (ReceiveCancelledException)
 				{
 					_receiveMessageException = null;
-					TriggerEventLog(EventLogArgs.Level.High, "RecvMessage - Thread Cancelled");
+					TriggerEventLog(EventLogArgs.Level.Level1, "RecvMessage - Thread Cancelled");
 					Sleep(500);
 					return null;
 				}
 				catch (SystemTimeoutException)
 				{
 					_receiveMessageException = null;
-					_tagsObj.SetIntValue(TagsObject.Element.Transaction_Status, (int)TagsObject.TransactionStatus.Comms_Error);
-					TriggerEventLog(EventLogArgs.Level.High, "RecvMessage - System Timeout", true);
+					_tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, (int)PTxCore.TxnStatus.PINPadCommsError);
+					TriggerEventLog(EventLogArgs.Level.Level1, "RecvMessage - System Timeout", true);
 					Sleep(500);
 					return null;
 				}
 				catch (GeneralErrorException ex)
 				{
 					_receiveMessageException = null;
-					_tagsObj.SetIntValue(TagsObject.Element.Transaction_Status, (int)TagsObject.TransactionStatus.General_Error);
-					TriggerEventLog(EventLogArgs.Level.High, "RecvMessage - Error: " + ex.InnerException.ToString(), true);
-					throw ex.InnerException;
+					_tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, (int)PTxCore.TxnStatus.TransactionError);
+					TriggerEventLog(EventLogArgs.Level.Level1, "RecvMessage - Error: " + ex.InnerException, true);
+					throw ex.InnerException ?? ex;
 				}
 			}
 		}
@@ -502,7 +501,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 					}
 					else if (packetBuffer[0] == 0x06)
 					{
-						TriggerEventLog(EventLogArgs.Level.High, "RecvAck - ACK");
+						TriggerEventLog(EventLogArgs.Level.Level1, "RecvAck - ACK");
 
 						RemoveFromReceiveBuffer(1, "");
 						_receiveMessageQueue.Add(new ReceiveMessageItem("ACK", null));
@@ -510,7 +509,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 					}
 					else if (packetBuffer[0] == 0x15)
 					{
-						TriggerEventLog(EventLogArgs.Level.High, "RecvAck - NAK", true);
+						TriggerEventLog(EventLogArgs.Level.Level1, "RecvAck - NAK", true);
 
 						RemoveFromReceiveBuffer(1, "");
 						_receiveMessageQueue.Add(new ReceiveMessageItem("NAK", null));
@@ -518,7 +517,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 					}
 					else if (packetBuffer[0] == 0x18)
 					{
-						TriggerEventLog(EventLogArgs.Level.High, "RecvAck - CAN - Unsupported Command", true);
+						TriggerEventLog(EventLogArgs.Level.Level1, "RecvAck - CAN - Unsupported Command", true);
 
 						RemoveFromReceiveBuffer(1, "");
 						_receiveMessageQueue.Add(new ReceiveMessageItem("CAN", null));
@@ -530,7 +529,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 						if (_enableP16Encoding)
 							packetIndex = Array.IndexOf(packetBuffer, (byte)0x03);
 						else
-							packetIndex = Array.LastIndexOf(packetBuffer, (byte)0x03, packetBuffer.Length - 1, packetBuffer.Length);
+							packetIndex = Array.LastIndexOf(packetBuffer, (byte)0x03, Math.Max(packetBuffer.Length - 2, 0), Math.Max(packetBuffer.Length - 1, 1));
 
 						if (packetIndex <= 0)
 							continue;
@@ -549,7 +548,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 						{
 							if (packetBuffer[packetLength - 1] != CalcLrc(packetBuffer, 1, packetLength - 2))
 							{
-								TriggerEventLog(EventLogArgs.Level.High, "RecvMessageThread - Format Error LRC", true);
+								TriggerEventLog(EventLogArgs.Level.Level1, "RecvMessageThread - Format Error LRC", true);
 								SendChar(0x15); // send NAK
 							}
 							else
@@ -559,8 +558,8 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 									if (_enableP16Encoding)
 									{
 										dataPayload = CpxP16Decode(packetBuffer, 4, packetLength - 2);
-										TriggerPINPadTraceEvent(TraceEventArgs.Mode.Response, "[Decoded] F0 Command Response");
-										TriggerPINPadTraceEvent(TraceEventArgs.Mode.Response, dataPayload, dataPayload.Length);
+										TriggerPINPadTraceEvent(TraceEventArgs.Mode.Receive, "[Decoded] F0 Command Response");
+										TriggerPINPadTraceEvent(TraceEventArgs.Mode.Receive, dataPayload, dataPayload.Length);
 										_receiveMessageQueue.Add(new ReceiveMessageItem(commandType, dataPayload));
 									}
 									else
@@ -576,8 +575,8 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 									if (_enableP16Encoding)
 									{
 										dataPayload = CpxP16Decode(packetBuffer, 4, packetLength - 2);
-										TriggerPINPadTraceEvent(TraceEventArgs.Mode.Response, "[Decoded] F1 Command Response");
-										TriggerPINPadTraceEvent(TraceEventArgs.Mode.Response, dataPayload, dataPayload.Length);
+										TriggerPINPadTraceEvent(TraceEventArgs.Mode.Receive, "[Decoded] F1 Command Response");
+										TriggerPINPadTraceEvent(TraceEventArgs.Mode.Receive, dataPayload, dataPayload.Length);
 										_receiveMessageQueue.Add(new ReceiveMessageItem(commandType, dataPayload));
 									}
 									else
@@ -631,7 +630,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 				}
 				catch (GeneralErrorException ex)
 				{
-					_receiveMessageException = new GeneralErrorException("", (PTxCoreException)ex.InnerException);
+					_receiveMessageException = new GeneralErrorException("", ex.InnerException);
 					_receiveMessageEvent.Set();
 				}
 				Thread.Sleep(10); // help out the receive loop thread in grabbing the lock

@@ -1,8 +1,6 @@
 using System;
 using System.Threading;
 using TELNOVO.PaymentTransactionEngine;
-using TELNOVO.PaymentTransactionEngine.DeviceConfig;
-using TELNOVO.PaymentTransactionEngine.PINPadDrivers.Common;
 using static TELNOVO.PaymentTransactionEngine.PTxCore;
 using static TELNOVO.PaymentTransactionEngine.TagsObject;
 
@@ -28,7 +26,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 
                 while (true)
                 {
-                    PINPadEvent selection = Cpx58DisplayText(Message.GetPINPadText(Message.PINPadMessageID.SELECT,
+                    PINPadEvent selection = Cpx58DisplayText(Message.GetPINPadText(Message.PINPadMessageID.SELECT_CARD_TYPE,
                         _cardHolderLanguage), "", text2, true);
                     // F1 selects credit, stored as CARDTYPE 1, and F3 selects debit, stored as
                     // CARDTYPE 2. Success or F2 shows the prompt again. Any terminating event
@@ -36,19 +34,18 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                     switch (selection)
                     {
                         case PINPadEvent.F1KeyPressed:
-                            _tagsObj.SetIntValue(Element.CARDTYPE, 1);
+                            _tagsObj.SetIntValue(Element.TXN_CLASS, 1);
                             Cpx59ClearDisplay();
                             return PINPadEvent.Success;
 
                         case PINPadEvent.F3KeyPressed:
-                            _tagsObj.SetIntValue(Element.CARDTYPE, 2);
+                            _tagsObj.SetIntValue(Element.TXN_CLASS, 2);
                             Cpx59ClearDisplay();
                             return PINPadEvent.Success;
 
-                        case PINPadEvent.Cancel:
+                        case PINPadEvent.Cancelled:
                         case PINPadEvent.Timeout:
-                        case PINPadEvent.Failed:
-                        case PINPadEvent.CommError:
+                        case PINPadEvent.Error:
                             Cpx59ClearDisplay();
                             return selection;
 
@@ -62,11 +59,11 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 
         public PINPadEvent DoMsrDebit(bool retryAttempt)
         {
-            SetCancelSection(CancelSection.CANCEL_ALLOWED_ALL);
-            _cardHolderLanguage = (Language)_tagsObj.GetIntValue(Element.LANGUAGE);
+            SetCancelSection(CancelSection.CancelingEnabled);
+            _cardHolderLanguage = (Language)_tagsObj.GetIntValue(Element.CARDHOLDER_LANGUAGE);
             PINPadEvent selectRslt;
 
-            if (_configObj.Terminal.E2EEMode == E2EEMode.E2EE_ENABLED || _configObj.Terminal.E2EEMode == E2EEMode.E2EE_VERIFY)
+            if (_configObj.Terminal.E2EEMode == E2EEMode.IngenicoKME || _configObj.Terminal.E2EEMode == E2EEMode.IngenicoIngeCrypt)
             {
                 // Cashback is only offered on the first attempt, so a PIN retry does not ask for
                 // it again.
@@ -79,7 +76,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                 // In one-key mode the account is chosen here. F1 stores account type 0, F2 or F3
                 // stores 1, and any other event ends the sequence. When E2EE is used with two-key
                 // mode, no account selection or amount confirmation happens in this method.
-                if (_configObj.Terminal.KeyManagement == KeyManagement.One_Key_System)
+                if (_configObj.Terminal.KeyManagement == KeyManagement.MasterSession)
                 {
                     PINPadEvent account = DebitAccountEntry();
                     if (account == PINPadEvent.F1KeyPressed) _tagsObj.SetIntValue(Element.DEBIT_ACCOUNT_TYPE, 0);
@@ -90,10 +87,10 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                     if (confirmResult != PINPadEvent.Success) return confirmResult;
                 }
             
-                if (_cardHolderLanguage == Language.EN) return Cpx6LE2EEPinEntry(_configObj.Terminal.KeyManagement, "ENTER PIN & OK  ", Element.ONLINEPIN);
-                else return Cpx6LE2EEPinEntry(_configObj.Terminal.KeyManagement, "ENTRER NIP & OK ", Element.ONLINEPIN);
+                if (_cardHolderLanguage == Language.English) return Cpx6LE2EEPinEntry(_configObj.Terminal.KeyManagement, "ENTER PIN & OK  ", Element.PIN_BLOCK);
+                else return Cpx6LE2EEPinEntry(_configObj.Terminal.KeyManagement, "ENTRER NIP & OK ", Element.PIN_BLOCK);
             }
-            else if (_configObj.Terminal.KeyManagement == KeyManagement.One_Key_System)
+            else if (_configObj.Terminal.KeyManagement == KeyManagement.MasterSession)
             {
                 // The one-key sequence receives a flag telling the device whether to collect
                 // cashback, which again is only offered on the first attempt.
@@ -102,7 +99,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                 else
                     return Cpx6BInteracDebitSequence(false);
             }
-            else if (_configObj.Terminal.KeyManagement == KeyManagement.Two_Key_System)
+            else if (_configObj.Terminal.KeyManagement == KeyManagement.DUKPT)
             {
                 if (PTxCore.IsCashbackAllowed(_tagsObj, _configObj) && ((retryAttempt == false)))
                 {
@@ -114,12 +111,12 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                 if (confirmRslt != PINPadEvent.Success) return confirmRslt;
                 else
                 {
-                    if (_cardHolderLanguage == Language.EN) Cpx58DisplayPinPrompt("ENTER PIN & OK  ");
+                    if (_cardHolderLanguage == Language.English) Cpx58DisplayPinPrompt("ENTER PIN & OK  ");
                     else Cpx58DisplayPinPrompt("ENTRER NIP & OK ");
-                    return Cpx31DukptpinEncryption(Element.ONLINEPIN);
+                    return Cpx31DukptpinEncryption(Element.PIN_BLOCK);
                 }
             }
-            else throw new PTxCoreException(Message.GetOperatorText(Message.OperatorMessageID.NO_PINPAD));
+            else throw new PTxCoreException(Message.GetOperatorText(Message.OperatorMessageID.NO_PINPAD_SELECTED));
         }
 
         #endregion
@@ -138,7 +135,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 
         public bool EmvStart()
         {
-            if (Cpx58DisplayText(Message.GetPINPadText(Message.PINPadMessageID.PROCESSING, _cardHolderLanguage), "", "", false) == PINPadEvent.Failed) return false;
+            if (Cpx58DisplayText(Message.GetPINPadText(Message.PINPadMessageID.PLEASE_WAIT, _cardHolderLanguage), "", "", false) == PINPadEvent.Error) return false;
             // The sequence counter is incremented after its value is used, so each EMV start takes
             // a new sequence number.
             byte[] cmdParams = _vega.BuildEmvStart(_tagsObj, _driverProperties.TxnSeqCounter++);
@@ -149,7 +146,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             do
             {
                 rslt = CpxParseReceivedMessageEvent(0, "F1");
-            } while (rslt == PINPadEvent.UnknownCmd);
+            } while (rslt == PINPadEvent.None);
 
             if (rslt == PINPadEvent.Success) return true;
             else return false;
@@ -163,7 +160,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             do
             {
                 rslt = CpxParseReceivedMessageEvent(0, "F1");
-            } while (rslt == PINPadEvent.UnknownCmd);
+            } while (rslt == PINPadEvent.None);
             if (rslt == PINPadEvent.Success) return true;
             else return false;
         }
@@ -172,19 +169,19 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
         {
             // A host decline flag stops the finish step with an exception before anything is sent
             // to the device.
-            if (_tagsObj.GetIntValue(Element.TRANSACTION_HOST_DECLINE) == 1)
-                throw new PTxCoreException(Message.GetOperatorText(Message.OperatorMessageID.LOCAL_VERIFY_FAILED) + ": EmvFinish() Method");
+            if (_tagsObj.GetIntValue(Element.EMV_MERCHANT_OVERRIDE_FORCE_DECLINE) == 1)
+                throw new PTxCoreException(Message.GetOperatorText(Message.OperatorMessageID.TRANSACTION_CANT_BE_COMPLETED) + ": EmvFinish() Method");
             byte[] cmdParams = _vega.BuildEmvGoOnlineResponse(_tagsObj);
-            PTxCore.HostResult hostResult = (PTxCore.HostResult)_tagsObj.GetIntValue(Element.HOSTRESULT);
+            PTxCore.HostResult hostResult = (PTxCore.HostResult)_tagsObj.GetIntValue(Element.HOST_RESULT);
             // When the host is unavailable, the device is told so. A protocol error with action
             // code "00" stops the transaction as a user cancel instead of going online. Every
             // other result is passed on as an online response.
-            if (hostResult == PTxCore.HostResult.HOST_UNAVAILABLE)
+            if (hostResult == PTxCore.HostResult.ConnectionError)
             {
                 if (!CpxF1AsyncEmvData(IngenicoCPXVega.EmvServiceCode.EMV_GO_ONLINE, IngenicoCPXVega.EmvReasonCode.EMV_HOST_NOT_AVAILABLE, cmdParams, false)) return false;
             }
             else
-            if ((hostResult == PTxCore.HostResult.PACKET_PROTOCOL_ERROR) && (_tagsObj.GetStringValue(Element.ACTIONCODE) == "00"))
+            if ((hostResult == PTxCore.HostResult.PacketProtocolError) && (_tagsObj.GetStringValue(Element.HOST_RESPONSE_CODE) == "00"))
             {
                 if (!CpxF1AsyncEmvData(IngenicoCPXVega.EmvServiceCode.EMV_STOP_TRANSACTION, IngenicoCPXVega.EmvReasonCode.EMV_USER_CANCELLED, cmdParams, false)) return false;
             }
@@ -197,7 +194,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             do
             {
                 rslt = CpxParseReceivedMessageEvent(0, "F1");
-            } while (rslt == PINPadEvent.UnknownCmd);
+            } while (rslt == PINPadEvent.None);
             if (rslt == PINPadEvent.Success) return true;
             else return false;
         }
@@ -227,11 +224,11 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 
             if (text != null && text.Length > 0)
             {
-                if (Cpx58DisplayText(text, "", Message.GetPINPadText(Message.PINPadMessageID.REMOVE_CARD, _cardHolderLanguage), false) == PINPadEvent.Failed) return false;
+                if (Cpx58DisplayText(text, "", Message.GetPINPadText(Message.PINPadMessageID.REMOVE_CARD, _cardHolderLanguage), false) == PINPadEvent.Error) return false;
             }
             else
             {
-                if (Cpx58DisplayText(Message.GetPINPadText(Message.PINPadMessageID.REMOVE_CARD, _cardHolderLanguage), "", "", false) == PINPadEvent.Failed) return false;
+                if (Cpx58DisplayText(Message.GetPINPadText(Message.PINPadMessageID.REMOVE_CARD, _cardHolderLanguage), "", "", false) == PINPadEvent.Error) return false;
             }
             // The beep and the removal check repeat until _cardInserted is cleared. A failure of
             // either one ends the wait and returns false.
@@ -253,70 +250,70 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
         /// </summary>
         public PINPadEvent GetOnlinePin(PinEntryPrompt promptType)
         {
-            _cardHolderLanguage = (Language)_tagsObj.GetIntValue(Element.LANGUAGE);
+            _cardHolderLanguage = (Language)_tagsObj.GetIntValue(Element.CARDHOLDER_LANGUAGE);
 
             // In E2EE mode only the EnterPin prompt is handled. Every other prompt type, and any
             // prompt not matched in the key-mode branches below, falls through to Failed.
-            if (_configObj.Terminal.E2EEMode == E2EEMode.E2EE_ENABLED || _configObj.Terminal.E2EEMode == E2EEMode.E2EE_VERIFY)
+            if (_configObj.Terminal.E2EEMode == E2EEMode.IngenicoKME || _configObj.Terminal.E2EEMode == E2EEMode.IngenicoIngeCrypt)
             {
                 switch (promptType)
                 {
                     case PinEntryPrompt.EnterPin: 
-                        if (_cardHolderLanguage == Language.EN) return Cpx6LE2EEPinEntry(_configObj.Terminal.KeyManagement, "ENTER PIN & OK  ", Element.ONLINEPIN);
-                        else return Cpx6LE2EEPinEntry(_configObj.Terminal.KeyManagement, "ENTRER NIP & OK ", Element.ONLINEPIN);                            
+                        if (_cardHolderLanguage == Language.English) return Cpx6LE2EEPinEntry(_configObj.Terminal.KeyManagement, "ENTER PIN & OK  ", Element.PIN_BLOCK);
+                        else return Cpx6LE2EEPinEntry(_configObj.Terminal.KeyManagement, "ENTRER NIP & OK ", Element.PIN_BLOCK);                            
                 }
             }
-            else if (_configObj.Terminal.KeyManagement == KeyManagement.One_Key_System)
+            else if (_configObj.Terminal.KeyManagement == KeyManagement.MasterSession)
             {
                 switch (promptType)
                 {
                     case PinEntryPrompt.EnterPin:
-                        if (_cardHolderLanguage == Language.EN)
-                            return Cpx6HMasterSessionPinDataEntry("ENTER PIN & OK  ", Element.ONLINEPIN);
+                        if (_cardHolderLanguage == Language.English)
+                            return Cpx6HMasterSessionPinDataEntry("ENTER PIN & OK  ", Element.PIN_BLOCK);
                         else
-                            return Cpx6HMasterSessionPinDataEntry("ENTRER NIP & OK ", Element.ONLINEPIN);
+                            return Cpx6HMasterSessionPinDataEntry("ENTRER NIP & OK ", Element.PIN_BLOCK);
 
                     case PinEntryPrompt.ReenterPin:
-                        if (_cardHolderLanguage == Language.EN)
-                            return Cpx6HMasterSessionPinDataEntry(REEnterPinStringEnglish, Element.ONLINEPIN);
+                        if (_cardHolderLanguage == Language.English)
+                            return Cpx6HMasterSessionPinDataEntry(REEnterPinStringEnglish, Element.PIN_BLOCK);
                         else
-                            return Cpx6HMasterSessionPinDataEntry(REEnterPinStringFrench, Element.ONLINEPIN);
+                            return Cpx6HMasterSessionPinDataEntry(REEnterPinStringFrench, Element.PIN_BLOCK);
 
                     case PinEntryPrompt.Accept:
-                        if (_cardHolderLanguage == Language.EN)
-                            return Cpx6HMasterSessionPinDataEntry("ENTER PIN & OK  ", Element.ONLINEPIN);
+                        if (_cardHolderLanguage == Language.English)
+                            return Cpx6HMasterSessionPinDataEntry("ENTER PIN & OK  ", Element.PIN_BLOCK);
                         else
-                            return Cpx6HMasterSessionPinDataEntry("ENTRER NIP & OK ", Element.ONLINEPIN);
+                            return Cpx6HMasterSessionPinDataEntry("ENTRER NIP & OK ", Element.PIN_BLOCK);
 
                     // VerifyPin stores the PIN under ADMINPIN. Every other prompt stores it under
                     // ONLINEPIN.
                     case PinEntryPrompt.VerifyPin:
-                        if (_cardHolderLanguage == Language.EN)
-                            return Cpx6HMasterSessionPinDataEntry("ENTER PIN & OK  ", Element.ADMINPIN);
+                        if (_cardHolderLanguage == Language.English)
+                            return Cpx6HMasterSessionPinDataEntry("ENTER PIN & OK  ", Element.NEW_PIN_BLOCK);
                         else
-                            return Cpx6HMasterSessionPinDataEntry("ENTRER NIP & OK ", Element.ADMINPIN);
+                            return Cpx6HMasterSessionPinDataEntry("ENTRER NIP & OK ", Element.NEW_PIN_BLOCK);
 
                     case PinEntryPrompt.AdminPINConfirm:
-                        if (_cardHolderLanguage == Language.EN)
-                            return Cpx6HMasterSessionPinDataEntry("ENTER PIN & OK  ", Element.ONLINEPIN);
+                        if (_cardHolderLanguage == Language.English)
+                            return Cpx6HMasterSessionPinDataEntry("ENTER PIN & OK  ", Element.PIN_BLOCK);
                         else
-                            return Cpx6HMasterSessionPinDataEntry("ENTRER NIP & OK ", Element.ONLINEPIN);
+                            return Cpx6HMasterSessionPinDataEntry("ENTRER NIP & OK ", Element.PIN_BLOCK);
 
                 }
             }
-            else if (_configObj.Terminal.KeyManagement == KeyManagement.Two_Key_System)
+            else if (_configObj.Terminal.KeyManagement == KeyManagement.DUKPT)
             {
                 switch (promptType)
                 {
                     case PinEntryPrompt.EnterPin:
-                        if (_cardHolderLanguage == Language.EN) Cpx58DisplayPinPrompt("ENTER PIN & OK  ");
+                        if (_cardHolderLanguage == Language.English) Cpx58DisplayPinPrompt("ENTER PIN & OK  ");
                         else Cpx58DisplayPinPrompt("ENTRER NIP & OK ");
-                        return Cpx31DukptpinEncryption(Element.ONLINEPIN);
+                        return Cpx31DukptpinEncryption(Element.PIN_BLOCK);
                 }
             }
-            else throw new PTxCoreException(Message.GetOperatorText(Message.OperatorMessageID.NO_PINPAD));
+            else throw new PTxCoreException(Message.GetOperatorText(Message.OperatorMessageID.NO_PINPAD_SELECTED));
 
-            return PINPadEvent.Failed;
+            return PINPadEvent.Error;
         }
 
         #endregion
@@ -332,20 +329,20 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             do
             {
                 rslt = CpxParseReceivedMessageEvent(0, "F1");
-            } while (rslt == PINPadEvent.UnknownCmd);
+            } while (rslt == PINPadEvent.None);
             if (rslt != PINPadEvent.Success) return false;
 
             // Byte 0 of the TVR must have bit 0x10 set, or offline PIN verification is treated as
             // not performed.
-            byte[] terminalVerificationResult = B2Utilities.StringToHexArray(_tagsObj.GetStringValue(Element.TERMINAL_VERIFICATION_RESULT));
+            byte[] terminalVerificationResult = B2Utilities.StringToHexArray(_tagsObj.GetStringValue(Element.t95_TVR));
             if ((terminalVerificationResult[0] & 0x10) == 0)
             {
                 //PIN verification NOT performed
-                _tagsObj.SetIntValue(Element.EMV_ERROR, (int)EmvError.E_EMV_OFFLINE_PIN_NOT_PERFORMED);                
+                _tagsObj.SetIntValue(Element.TXN_STATUS, (int)TxnStatus.PINVerificationNotSupportedByCard);                
                 return false;
             }
 
-            byte[] cvmResults = B2Utilities.StringToHexArray(_tagsObj.GetStringValue(Element.CVM_RESULTS));
+            byte[] cvmResults = B2Utilities.StringToHexArray(_tagsObj.GetStringValue(Element.t9F34_CVM));
             // The low six bits of the first CVM results byte hold the method. Only the listed
             // methods count as offline PIN methods.
             byte cvmMethod = (byte)(cvmResults[0] &0x3F);
@@ -356,7 +353,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                     (cvmMethod == (byte)CvmConditionMethod.ENCIPHERED_PIN_PublicKey_FailedPinEntry)))
             {
                 //PIN not required
-                _tagsObj.SetIntValue(Element.EMV_ERROR, (int)EmvError.E_EMV_OFFLINE_PIN_NOT_PERFORMED);                
+                _tagsObj.SetIntValue(Element.TXN_STATUS, (int)TxnStatus.PINVerificationNotSupportedByCard);                
                 return false;
             }
 
@@ -364,21 +361,21 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             if (cvmResults[2] == 1)
             {
                 //PIN verification FAILED
-                _tagsObj.SetIntValue(Element.EMV_ERROR, (int)EmvError.E_EMV_OFFLINE_PIN_FAILED);
+                _tagsObj.SetIntValue(Element.TXN_STATUS, (int)TxnStatus.PINVerificationFailed);
                 return false;
             }
 
-            byte[] cardStatus = B2Utilities.StringToHexArray(_tagsObj.GetStringValue(Element.OFFLINE_PINBLOCK_DESKEYED));
+            byte[] cardStatus = B2Utilities.StringToHexArray(_tagsObj.GetStringValue(Element.t9F10_ISSUER_APP_DATA));
 
             // Byte 0 of this status must have bit 0x40 set for the PIN to be counted as passed.
             if ((cardStatus[0] & 0x40) == 0)
             {
-                _tagsObj.SetIntValue(Element.EMV_ERROR, (int)EmvError.E_EMV_OFFLINE_PIN_FAILED);
+                _tagsObj.SetIntValue(Element.TXN_STATUS, (int)TxnStatus.PINVerificationFailed);
                 return false;
             }
             
             // Success is recorded in EMV_STATUS, while failures are recorded in EMV_ERROR.
-            _tagsObj.SetIntValue(Element.EMV_STATUS, (int)EmvError.E_EMV_OFFLINE_PIN_PASSED);
+            _tagsObj.SetIntValue(Element.TXN_STATUS, (int)TxnStatus.OK);
             return true;
         }
 
@@ -423,7 +420,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                     PINPadEvent trash1;
                     return CpxF1Receive(rmi.Buffer, out trash1);
                 default:
-                    TriggerEventLog(EventLogArgs.Level.Trace, "IngenicoCPX: Unhandled response: " + rmi.CommandType, true);
+                    TriggerEventLog(EventLogArgs.Level.Level4, "IngenicoCPX: Unhandled response: " + rmi.CommandType, true);
                     return false;
 
             }
@@ -444,7 +441,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                 case "64":
                     return Cpx64MacCalculationReceive(rmi.Buffer);
                 default:
-                    TriggerEventLog(EventLogArgs.Level.Trace, "IngenicoCPX: Unhandled response: " + rmi.CommandType, true);
+                    TriggerEventLog(EventLogArgs.Level.Level4, "IngenicoCPX: Unhandled response: " + rmi.CommandType, true);
                     return "";
 
             }
@@ -457,7 +454,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             if (rmi == null)
             {
                 if (_promptTimeout) return PINPadEvent.Timeout;
-                else return PINPadEvent.Failed;
+                else return PINPadEvent.Error;
             }
 
             switch (rmi.CommandType)
@@ -486,14 +483,14 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                     // An F0 reply is turned into Success or Failed, so callers of this variant
                     // always get an event.
                     if (CpxF0Receive(rmi.Buffer)) return PINPadEvent.Success;
-                    return PINPadEvent.Failed;
+                    return PINPadEvent.Error;
                 case "F1":
                     PINPadEvent rslt;
                     CpxF1Receive(rmi.Buffer, out rslt);
                     return rslt;
                 default:
-                    TriggerEventLog(EventLogArgs.Level.Trace, "IngenicoCPX: Unhandled response: " + rmi.CommandType, true);
-                    return PINPadEvent.Failed;
+                    TriggerEventLog(EventLogArgs.Level.Level4, "IngenicoCPX: Unhandled response: " + rmi.CommandType, true);
+                    return PINPadEvent.Error;
 
             }
         }
@@ -509,7 +506,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 
             _onlinePINStorageElement = storageElement;
 
-            TriggerEventLog(EventLogArgs.Level.Trace, "IngenicoCPX: 31 DUKPT PIN Encryption");
+            TriggerEventLog(EventLogArgs.Level.Level4, "IngenicoCPX: 31 DUKPT PIN Encryption");
 
             Array.Copy(_encoding.GetBytes("31."), 0, cmdBuffer, offset, 3);
             offset = 3;
@@ -524,13 +521,13 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                 cmdBuffer[offset++] = (byte)(0x30 + (pinEntryTimeout / 5));
             else
                 cmdBuffer[offset++] = (byte)(0x41 + ((pinEntryTimeout / 5) - 10));
-            TriggerEventLog(EventLogArgs.Level.Debug, "PIN Entry Timeout: " + (pinEntryTimeout / 5) + "(in 5sec increments)");
+            TriggerEventLog(EventLogArgs.Level.Level3, "PIN Entry Timeout: " + (pinEntryTimeout / 5) + "(in 5sec increments)");
 
             //field 2 - PIN format code
             cmdBuffer[offset++] = (byte)'3';
 
             //Field 3 - Account Number (16 character rt/lft justified and padded with zeroes)
-            string accountNumber = _tagsObj.GetStringValue(Element.ACCOUNT_NUMBER);
+            string accountNumber = _tagsObj.GetStringValue(Element.t5A_APP_PAN);
             // The final character of the account number is dropped. Of what remains, the rightmost
             // 12 digits are kept and zero-padded on the left to 16. For example, a 16-digit number
             // leaves 15 digits, its last 12 are kept, and "0000" goes in front. Numbers shorter
@@ -545,19 +542,19 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             // Exactly 16 bytes are copied, matching the fixed width produced by the padding above.
             Array.Copy(_encoding.GetBytes(bcdAccountNumber), 0, cmdBuffer, offset, 16);
             offset += 16;
-            TriggerEventLog(EventLogArgs.Level.Debug, "Account: " + PciDss.MaskPan(bcdAccountNumber));
+            TriggerEventLog(EventLogArgs.Level.Level3, "Account: " + PciDss.MaskPan(bcdAccountNumber));
 
             //Field 4 - Message Sequence Number
             Array.Copy(_encoding.GetBytes("    "), 0, cmdBuffer, offset, 4);
             offset += 4;
 
 
-            if (!CpxSend(cmdBuffer, offset, true, "31 DUKPT PIN Encryption Command")) return PINPadEvent.Failed;
+            if (!CpxSend(cmdBuffer, offset, true, "31 DUKPT PIN Encryption Command")) return PINPadEvent.Error;
             PINPadEvent rslt = CpxParseReceivedMessageEvent(0, "31");
 
             // Only an outright failure sends a cancel to the device. Cancel and Timeout results
             // are returned as they are, with no cancel sent.
-            if (rslt == PINPadEvent.Failed) Cpx50Cancel();
+            if (rslt == PINPadEvent.Error) Cpx50Cancel();
 
             return rslt;
         }
@@ -568,7 +565,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
         /// <returns>Success if the PIN block was received</returns>
         private PINPadEvent Cpx31DukptpinEncryptionReceive(byte[] receiveBuffer)
         {
-            TriggerEventLog(EventLogArgs.Level.Trace, "IngenicoCPX: 31 DUKPT PIN Encryption Response");
+            TriggerEventLog(EventLogArgs.Level.Level4, "IngenicoCPX: 31 DUKPT PIN Encryption Response");
             // The response code is the ASCII digit at byte 3, just after the command id and its
             // separator.
             int respCode = receiveBuffer[3] - 0x30;
@@ -579,19 +576,19 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                     //PIN Block Format
                     string pinBlockFormat = _encoding.GetString(receiveBuffer, offset, 2);
                     offset += 2;
-                    TriggerEventLog(EventLogArgs.Level.Debug, "PIN Block Format: " + pinBlockFormat);
+                    TriggerEventLog(EventLogArgs.Level.Level3, "PIN Block Format: " + pinBlockFormat);
                     //PIN Block (16 bytes)
                     string pinBlock = _encoding.GetString(receiveBuffer, offset, 16);
                     offset += 16;
-                    _tagsObj.SetStringValue(Element.ONLINEPIN, pinBlock);
-                    TriggerEventLog(EventLogArgs.Level.Debug, "PIN Block: " + new string('*', pinBlock.Length));
+                    _tagsObj.SetStringValue(Element.PIN_BLOCK, pinBlock);
+                    TriggerEventLog(EventLogArgs.Level.Level3, "PIN Block: " + new string('*', pinBlock.Length));
                     //KSN (20 bytes), the last 16 characters are kept
                     string pinPadKSN = _encoding.GetString(receiveBuffer, offset, 20);                    
                     // The device returns a 20-character KSN, and only its last 16 characters are
                     // stored.
                     pinPadKSN = pinPadKSN.Substring(pinPadKSN.Length - 16);
-                    _tagsObj.SetStringValue(Element.PINPAD_KSN, pinPadKSN);
-                    TriggerEventLog(EventLogArgs.Level.Debug, "KSN: " + pinPadKSN);
+                    _tagsObj.SetStringValue(Element.DUKPT_KSN, pinPadKSN);
+                    TriggerEventLog(EventLogArgs.Level.Level3, "KSN: " + pinPadKSN);
 
                     return PINPadEvent.Success;
 
@@ -599,25 +596,25 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                 case 2:
                     // Failure codes 1 and 2, and any unknown code, set EMV_ERROR to 9. Cancel sets
                     // 3 and timeout sets 4.
-                    _tagsObj.SetIntValue(Element.EMV_ERROR, 9);
-                    TriggerEventLog(EventLogArgs.Level.Debug, "Response Code: " + respCode + " - Failure", true);
-                    return PINPadEvent.Failed;
+                    _tagsObj.SetIntValue(Element.TXN_STATUS, 9);
+                    TriggerEventLog(EventLogArgs.Level.Level3, "Response Code: " + respCode + " - Failure", true);
+                    return PINPadEvent.Error;
 
                 case 3:
                 case 4:
-                    _tagsObj.SetIntValue(Element.EMV_ERROR, 3);
-                    TriggerEventLog(EventLogArgs.Level.Debug, "Response Code: " + respCode + " - User Cancel", true);
-                    return PINPadEvent.Cancel;
+                    _tagsObj.SetIntValue(Element.TXN_STATUS, 3);
+                    TriggerEventLog(EventLogArgs.Level.Level3, "Response Code: " + respCode + " - User Cancel", true);
+                    return PINPadEvent.Cancelled;
 
                 case 5:
-                    _tagsObj.SetIntValue(Element.EMV_ERROR, 4);
-                    TriggerEventLog(EventLogArgs.Level.Debug, "Response Code: " + respCode + " - User Timeout", true);
+                    _tagsObj.SetIntValue(Element.TXN_STATUS, 4);
+                    TriggerEventLog(EventLogArgs.Level.Level3, "Response Code: " + respCode + " - User Timeout", true);
                     return PINPadEvent.Timeout;
 
                 default:
-                    _tagsObj.SetIntValue(Element.EMV_ERROR, 9);
-                    TriggerEventLog(EventLogArgs.Level.Debug, "Response Code: " + respCode + " - Error", true);
-                    return PINPadEvent.Failed;
+                    _tagsObj.SetIntValue(Element.TXN_STATUS, 9);
+                    TriggerEventLog(EventLogArgs.Level.Level3, "Response Code: " + respCode + " - Error", true);
+                    return PINPadEvent.Error;
             }
 
         }
@@ -628,7 +625,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             byte[] cmdBuffer = new byte[200];
             int offset = 0;
 
-            TriggerEventLog(EventLogArgs.Level.Trace, "IngenicoCPX: 40 Load Session Key");
+            TriggerEventLog(EventLogArgs.Level.Level4, "IngenicoCPX: 40 Load Session Key");
 
             Array.Copy(_encoding.GetBytes("40."), 0, cmdBuffer, offset, 3);
             offset += 3;
@@ -646,7 +643,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                     Array.Copy(_encoding.GetBytes("00"), 0, cmdBuffer, offset, 2); // TDES For PIN
                 
                 offset += 2;
-                TriggerEventLog(EventLogArgs.Level.Debug, "Session Key Type: PIN");
+                TriggerEventLog(EventLogArgs.Level.Level3, "Session Key Type: PIN");
             }
             else if (sessionKeyType == SessionKeyType.MAC)
             {
@@ -659,7 +656,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                     Array.Copy(_encoding.GetBytes("12"), 0, cmdBuffer, offset, 2); // TDES For MACs
                                 
                 offset += 2;
-                TriggerEventLog(EventLogArgs.Level.Debug, "Session Key Type: MAC");
+                TriggerEventLog(EventLogArgs.Level.Level3, "Session Key Type: MAC");
             }
             else if (sessionKeyType == SessionKeyType.BAL)
             {
@@ -672,7 +669,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                     Array.Copy(_encoding.GetBytes("21"), 0, cmdBuffer, offset, 2); // TDES For DEBT ENQ
                                 
                 offset += 2;
-                TriggerEventLog(EventLogArgs.Level.Debug, "Session Key Type: BAL");
+                TriggerEventLog(EventLogArgs.Level.Level3, "Session Key Type: BAL");
             }
             else
                 return false;
@@ -691,20 +688,20 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             }
             Array.Copy(_encoding.GetBytes(sessionKeyValue), 0, cmdBuffer, offset, sessionKeyValue.Length);
             offset += sessionKeyValue.Length;
-            TriggerEventLog(EventLogArgs.Level.Debug, "Session Key: " + new string('*', sessionKeyValue.Length));
+            TriggerEventLog(EventLogArgs.Level.Level3, "Session Key: " + new string('*', sessionKeyValue.Length));
 
             if (sessionKeyValue.Length == 32)
             {
                 Array.Copy(_encoding.GetBytes(keyValueEx), 0, cmdBuffer, offset, keyValueEx.Length);
                 offset += keyValueEx.Length;
-                TriggerEventLog(EventLogArgs.Level.Debug, "Check Value: " + keyValueEx);
+                TriggerEventLog(EventLogArgs.Level.Level3, "Check Value: " + keyValueEx);
             }
 
             // The key serial number field is always sent as sixteen '0' characters.
             string keySerialNumber = "0000000000000000";
             Array.Copy(_encoding.GetBytes(keySerialNumber), 0, cmdBuffer, offset, keySerialNumber.Length);
             offset += keySerialNumber.Length;
-            TriggerEventLog(EventLogArgs.Level.Debug, "Key Serial Number: " + keySerialNumber);
+            TriggerEventLog(EventLogArgs.Level.Level3, "Key Serial Number: " + keySerialNumber);
 
             if (!CpxSend(cmdBuffer, offset, true, "40 LoadKey Command")) return false;
             // The command waits for a "40" reply with a timeout of 2000. Only a reply code of 0
@@ -714,20 +711,20 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 
         private bool Cpx40LoadSessionKeyReceive(byte[] receiveBuffer)
         {
-            TriggerEventLog(EventLogArgs.Level.Trace, "IngenicoCPX: 40 Load Session Key Response");
+            TriggerEventLog(EventLogArgs.Level.Level4, "IngenicoCPX: 40 Load Session Key Response");
             int respCode = receiveBuffer[3] - 0x30;
             switch (respCode)
             {
                 // Every code other than 0 is treated as an error and sets EMV_ERROR to 9.
                 case 0:
-                    TriggerEventLog(EventLogArgs.Level.Debug, "Response Code: " + respCode);
+                    TriggerEventLog(EventLogArgs.Level.Level3, "Response Code: " + respCode);
                     return true;
 
                 case 1:
                 case 9:
                 default:
-                    _tagsObj.SetIntValue(Element.EMV_ERROR, 9);
-                    TriggerEventLog(EventLogArgs.Level.Debug, "Response Code: " + respCode + " - Error", true);
+                    _tagsObj.SetIntValue(Element.TXN_STATUS, 9);
+                    TriggerEventLog(EventLogArgs.Level.Level3, "Response Code: " + respCode + " - Error", true);
                     return false;
             }
         }

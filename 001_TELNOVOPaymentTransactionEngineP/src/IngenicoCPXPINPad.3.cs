@@ -1,9 +1,9 @@
 using System;
 using System.Globalization;
 using System.Text;
-using TELNOVO.PaymentTransactionEngine.EventLogArgs;
-using TELNOVO.PaymentTransactionEngine.PTxCore;
-using TELNOVO.PaymentTransactionEngine.TagsObject;
+using static TELNOVO.PaymentTransactionEngine.EventLogArgs;
+using static TELNOVO.PaymentTransactionEngine.PTxCore;
+using static TELNOVO.PaymentTransactionEngine.TagsObject;
 
 namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 {
@@ -19,7 +19,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             var requestBytes = new byte[requestLen];
             var ptr = 0;
 
-            TriggerEventLog(Level.Brief, "IngenicoCPX: 50 Cancel");
+            TriggerEventLog(Level.Level1, "IngenicoCPX: 50 Cancel");
             Array.Copy(_encoding.GetBytes("50."), 0, requestBytes, ptr, 3);
             ptr += 3;
 
@@ -31,7 +31,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 
         private bool Cpx50CancelReceive(byte[] receiveBuffer)
         {
-            TriggerEventLog(Level.Brief, "IngenicoCPX: 50 Cancel Response");
+            TriggerEventLog(Level.Level1, "IngenicoCPX: 50 Cancel Response");
 
             // The response code is the ASCII digit at offset 3, after the two-character command id
             // and the separator. Subtracting 0x30 gives '0' -> 0; a non-digit gives a value
@@ -40,15 +40,15 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             switch (respCd)
             {
                 case 0:
-                    TriggerEventLog(Level.Detail, "Response Code: " + respCd);
+                    TriggerEventLog(Level.Level3, "Response Code: " + respCd);
                     return true;
                 case 1:
                 case 9:
                 default:
                     // Every non-zero code is treated as a device error and records PINPadResult 9
                     // before returning false.
-                    _tagsObj.SetIntValue(TagsObject.Element.PINPadResult, 9);
-                    TriggerEventLog(Level.Detail, "Response Code: " + respCd + " - Error", true);
+                    _tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, 9);
+                    TriggerEventLog(Level.Level3, "Response Code: " + respCd + " - Error", true);
                     return false;
             }
         }
@@ -61,7 +61,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             var requestBytes = new byte[requestLen];
             var ptr = 0;
 
-            TriggerEventLog(Level.Brief, "IngenicoCPX: 51 Inquire Serial Number");
+            TriggerEventLog(Level.Level1, "IngenicoCPX: 51 Inquire Serial Number");
             // "51.S" is four bytes; the rest of the 50-byte buffer is not sent because CpxSend is
             // given ptr as the length.
             Array.Copy(_encoding.GetBytes("51.S"), 0, requestBytes, ptr, 4);
@@ -73,29 +73,29 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 
         private string Cpx51InquireSerialReceive(byte[] receiveBuffer)
         {
-            TriggerEventLog(Level.Brief, "IngenicoCPX: 51 Inquire Serial Number Response");
+            TriggerEventLog(Level.Level1, "IngenicoCPX: 51 Inquire Serial Number Response");
 
             var respCd = receiveBuffer[3] - 0x30;
             switch (respCd)
             {
                 case 0:
                     {
-                        TriggerEventLog(Level.Detail, "Response Code: " + respCd);
+                        TriggerEventLog(Level.Level3, "Response Code: " + respCd);
 
                         // The serial number is a fixed 16 characters starting at offset 5, one
                         // byte past the response code. A reply shorter than 21 bytes makes
                         // GetString throw.
                         var serNum = _encoding.GetString(receiveBuffer, 5, 16);
-                        TriggerEventLog(Level.Detail, "Serial Number: " + serNum);
+                        TriggerEventLog(Level.Level3, "Serial Number: " + serNum);
                         // The serial number is stored in the tags object only on success; on error
                         // the tag is left as it was and an empty string is returned.
-                        _tagsObj.SetStringValue(TagsObject.Element.PINPadSerialNumber, serNum);
+                        _tagsObj.SetStringValue(TagsObject.Element.PINPAD_SERIAL_NUMBER, serNum);
                         return serNum;
                     }
                 case 1:
                 default:
-                    _tagsObj.SetIntValue(TagsObject.Element.PINPadResult, 9);
-                    TriggerEventLog(Level.Detail, "Response Code: " + respCd + " - Error", true);
+                    _tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, 9);
+                    TriggerEventLog(Level.Level3, "Response Code: " + respCd + " - Error", true);
                     return "";
             }
         }
@@ -108,14 +108,14 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             var requestBytes = new byte[requestLen];
             var ptr = 0;
 
-            TriggerEventLog(Level.Brief, "IngenicoCPX: 53 Diagnostic Key Checkword");
+            TriggerEventLog(Level.Level1, "IngenicoCPX: 53 Diagnostic Key Checkword");
             Array.Copy(_encoding.GetBytes("53."), 0, requestBytes, ptr, 3);
             ptr += 3;
 
             // The key indicator is cast straight to a byte, so only a single-byte character
             // round-trips correctly; a char above 0xFF is truncated.
             requestBytes[ptr++] = (byte)keyIndicator;
-            TriggerEventLog(Level.Detail, "Key Indicator: " + keyIndicator);
+            TriggerEventLog(Level.Level3, "Key Indicator: " + keyIndicator);
 
             return CpxSend(requestBytes, ptr, true, "53 DiagnosticKeyCheckword Command") ? 
                 CpxParseReceivedMessageString(2000, "53") : "";
@@ -123,25 +123,25 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 
         private string Cpx53DiagnosticKeyCheckwordReceive(byte[] receiveBuffer)
         {
-            TriggerEventLog(Level.Brief, "IngenicoCPX: 53 Diagnostic Key Checkword Response");
+            TriggerEventLog(Level.Level1, "IngenicoCPX: 53 Diagnostic Key Checkword Response");
 
             var respCd = receiveBuffer[3] - 0x30;
             switch (respCd)
             {
                 case 0:
                     {
-                        TriggerEventLog(Level.Detail, "Response Code: " + respCd);
+                        TriggerEventLog(Level.Level3, "Response Code: " + respCd);
 
                         // The check value is 8 characters starting right after the response code
                         // at offset 4, with no separator byte, unlike the serial-number reply.
                         var chkValue = _encoding.GetString(receiveBuffer, 4, 8);
-                        TriggerEventLog(Level.Detail, "Check Value: " + chkValue);
+                        TriggerEventLog(Level.Level3, "Check Value: " + chkValue);
                         return chkValue;
                     }
                 case 1:
                 default:
-                    _tagsObj.SetIntValue(TagsObject.Element.PINPadResult, 9);
-                    TriggerEventLog(Level.Detail, "Response Code: " + respCd + " - Error", true);
+                    _tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, 9);
+                    TriggerEventLog(Level.Level3, "Response Code: " + respCd + " - Error", true);
                     return "";
             }
         }
@@ -155,7 +155,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             var requestBytes = new byte[requestLen];
             var ptr = 0;
 
-            TriggerEventLog(Level.Brief, "IngenicoCPX: 58 Display Text");
+            TriggerEventLog(Level.Level1, "IngenicoCPX: 58 Display Text");
             Array.Copy(_encoding.GetBytes("58."), 0, requestBytes, ptr, 3);
             ptr += 3;
             // _58PromptActive must be set before the reply is parsed, because
@@ -189,7 +189,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             ptr += 16;
 
             // line3 is sent to the device but is not logged.
-            TriggerEventLog(Level.Detail, "Message: " + line1 + " / " + line2);
+            TriggerEventLog(Level.Level3, "Message: " + line1 + " / " + line2);
 
             if (!CpxSend(requestBytes, ptr, true, "58 DisplayText Command")) return PINPadEvent.Error;
             PINPadEvent return58Result;
@@ -217,7 +217,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             var requestBytes = new byte[requestLen];
             var ptr = 0;
 
-            TriggerEventLog(Level.Brief, "IngenicoCPX: 58 Display Text");
+            TriggerEventLog(Level.Level1, "IngenicoCPX: 58 Display Text");
             Array.Copy(_encoding.GetBytes("58."), 0, requestBytes, ptr, 3);
             ptr += 3;
             // _58PromptActive is set true so the response parser reads the key pressed and any
@@ -231,7 +231,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             Array.Copy(_encoding.GetBytes(string.Format(CultureInfo.InvariantCulture, "{0,-16}", line2)), 0, requestBytes, ptr, 16);
             ptr += 16;
 
-            TriggerEventLog(Level.Detail, "Message: " + line1 + " / " + line2);
+            TriggerEventLog(Level.Level3, "Message: " + line1 + " / " + line2);
 
             // The request ends in four digits, the prompt MAC index then 09, both zero-padded to
             // two digits. For example, index 3 gives "0309". An index above 99 yields more than
@@ -253,7 +253,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                 {
                     case PINPadEvent.DisplayAdvised:
                     case PINPadEvent.Cancelled:
-                    case PINPadEvent.Entered:
+                    case PINPadEvent.Success:
                         return resultEvent;
                     case PINPadEvent.Error:
                         // On Error, a 50 Cancel is sent before returning; the cancel result is
@@ -272,7 +272,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             var requestBytes = new byte[requestLen];
             var ptr = 0;
 
-            TriggerEventLog(Level.Brief, "IngenicoCPX: 58 Display Text");
+            TriggerEventLog(Level.Level1, "IngenicoCPX: 58 Display Text");
             Array.Copy(_encoding.GetBytes("58."), 0, requestBytes, ptr, 3);
             ptr += 3;
             // Leaves _58PromptActive false so the reply is reported as DisplayAdvised without
@@ -285,7 +285,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             Array.Copy(_encoding.GetBytes(string.Format(CultureInfo.InvariantCulture, "{0,-16}", line1)), 0, requestBytes, ptr, 16);
             ptr += 16;
 
-            TriggerEventLog(Level.Detail, "Prompt: " + line1);
+            TriggerEventLog(Level.Level3, "Prompt: " + line1);
 
             if (!CpxSend(requestBytes, ptr, true, "58 DisplayText Command")) return PINPadEvent.Error;
             PINPadEvent return58Result = CpxParseReceivedMessageEvent(2000, "58");
@@ -299,14 +299,14 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 
         private PINPadEvent Cpx58DisplayTextReceive(byte[] receiveBuffer)
         {
-            TriggerEventLog(Level.Brief, "IngenicoCPX: 58 Display Text Response");
+            TriggerEventLog(Level.Level1, "IngenicoCPX: 58 Display Text Response");
 
             var respCd = receiveBuffer[3] - 0x30;
             switch (respCd)
             {
                 case 0:
                 {
-                    TriggerEventLog(Level.Detail, "Response Code: " + respCd);
+                    TriggerEventLog(Level.Level3, "Response Code: " + respCd);
                     // Plain display requests stop here. Key codes and input data are only parsed
                     // while a prompt is active.
                     if (!_58PromptActive) return PINPadEvent.DisplayAdvised;
@@ -323,20 +323,20 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                         case 0x44: //Correction key pressed.
                             retPinPadEvent = PINPadEvent.Cancelled;
                             // Both Correction and Enter record PINPadResult 3.
-                            _tagsObj.SetIntValue(TagsObject.Element.PINPadResult, 3);
+                            _tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, 3);
                             break;
                         case 0x45: //Enter key pressed.
-                            retPinPadEvent = PINPadEvent.Entered;
-                            _tagsObj.SetIntValue(TagsObject.Element.PINPadResult, 3);
+                            retPinPadEvent = PINPadEvent.Success;
+                            _tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, 3);
                             break;
                         case 0x41: //Function Key A
-                            retPinPadEvent = PINPadEvent.KeyPressed_F1;
+                            retPinPadEvent = PINPadEvent.F1KeyPressed;
                             break;
                         case 0x42: //Function Key B
-                            retPinPadEvent = PINPadEvent.KeyPressed_F2;
+                            retPinPadEvent = PINPadEvent.F2KeyPressed;
                             break;
                         case 0x43: //Function Key C
-                            retPinPadEvent = PINPadEvent.KeyPressed_F3;
+                            retPinPadEvent = PINPadEvent.F3KeyPressed;
                             break;
                         default:
                             retPinPadEvent = PINPadEvent.Error;
@@ -344,11 +344,11 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                     }
                     // Only the normal outcomes are logged without the error flag; Cancelled,
                     // Entered and Error pass true.
-                    if (retPinPadEvent == PINPadEvent.DisplayAdvised || retPinPadEvent == PINPadEvent.KeyPressed_F1 ||
-                        retPinPadEvent == PINPadEvent.KeyPressed_F2 || retPinPadEvent == PINPadEvent.KeyPressed_F3)
-                        TriggerEventLog(Level.Detail, "Key Pressed = " + (char)receiveBuffer[4] + " - " + retPinPadEvent);
+                    if (retPinPadEvent == PINPadEvent.DisplayAdvised || retPinPadEvent == PINPadEvent.F1KeyPressed ||
+                        retPinPadEvent == PINPadEvent.F2KeyPressed || retPinPadEvent == PINPadEvent.F3KeyPressed)
+                        TriggerEventLog(Level.Level3, "Key Pressed = " + (char)receiveBuffer[4] + " - " + retPinPadEvent);
                     else
-                        TriggerEventLog(Level.Detail, "Key Pressed = " + (char)receiveBuffer[4] + " - " + retPinPadEvent, true);
+                        TriggerEventLog(Level.Level3, "Key Pressed = " + (char)receiveBuffer[4] + " - " + retPinPadEvent, true);
 
                     // Any reply longer than 5 bytes is taken to carry a length digit at offset 5
                     // and that many characters from offset 6. The length is one ASCII digit, so at
@@ -361,7 +361,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                     {
                         // A short reply leaves the secure input as the UserInput tag's current
                         // value.
-                        _securePromptInput = _tagsObj.GetStringValue(TagsObject.Element.UserInput);
+                        _securePromptInput = _tagsObj.GetStringValue(TagsObject.Element.SECURE_PROMPT_ENTRY);
                     }
 
                     return retPinPadEvent;
@@ -370,15 +370,15 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                 case 1:
                 case 4:
                 case 6:
-                    _tagsObj.SetIntValue(TagsObject.Element.PINPadResult, 3);
-                    TriggerEventLog(Level.Detail, "Response Code: " + respCd + " - User Cancel", true);
+                    _tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, 3);
+                    TriggerEventLog(Level.Level3, "Response Code: " + respCd + " - User Cancel", true);
                     return PINPadEvent.Cancelled;
                 case 2:
                 case 3:
                 case 5:
                 case 9:
-                    _tagsObj.SetIntValue(TagsObject.Element.PINPadResult, 9);
-                    TriggerEventLog(Level.Detail, "Response Code: " + respCd + " - Error", true);
+                    _tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, 9);
+                    TriggerEventLog(Level.Level3, "Response Code: " + respCd + " - Error", true);
                     return PINPadEvent.Error;
             }
 
@@ -395,7 +395,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             var requestBytes = new byte[requestLen];
             var ptr = 0;
 
-            TriggerEventLog(Level.Brief, "IngenicoCPX: 59 Clear Display");
+            TriggerEventLog(Level.Level1, "IngenicoCPX: 59 Clear Display");
             Array.Copy(_encoding.GetBytes("59.0"), 0, requestBytes, ptr, 4);
             ptr += 4;
 
@@ -405,19 +405,19 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 
         private bool Cpx59ClearDisplayReceive(byte[] receiveBuffer)
         {
-            TriggerEventLog(Level.Brief, "IngenicoCPX: 59 Clear Display Response");
+            TriggerEventLog(Level.Level1, "IngenicoCPX: 59 Clear Display Response");
 
             var respCd = receiveBuffer[3] - 0x30;
             switch (respCd)
             {
                 case 0:
-                    TriggerEventLog(Level.Detail, "Response Code: " + respCd);
+                    TriggerEventLog(Level.Level3, "Response Code: " + respCd);
                     return true;
                 case 1:
                 case 9:
                 default:
-                    _tagsObj.SetIntValue(TagsObject.Element.PINPadResult, 9);
-                    TriggerEventLog(Level.Detail, "Response Code: " + respCd + " - Error", true);
+                    _tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, 9);
+                    TriggerEventLog(Level.Level3, "Response Code: " + respCd + " - Error", true);
                     return false;
             }
         }
@@ -431,7 +431,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             var requestBytes = new byte[requestLen];
             var ptr = 0;
 
-            TriggerEventLog(Level.Brief, "IngenicoCPX: 5B Beep");
+            TriggerEventLog(Level.Level1, "IngenicoCPX: 5B Beep");
             Array.Copy(_encoding.GetBytes("5B.0"), 0, requestBytes, ptr, 4);
             ptr += 4;
 
@@ -441,19 +441,19 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 
         private bool Cpx5BBeepReceive(byte[] receiveBuffer)
         {
-            TriggerEventLog(Level.Brief, "IngenicoCPX: 5B Beep Response");
+            TriggerEventLog(Level.Level1, "IngenicoCPX: 5B Beep Response");
 
             var respCd = receiveBuffer[3] - 0x30;
             switch (respCd)
             {
                 case 0:
-                    TriggerEventLog(Level.Detail, "Response Code: " + respCd);
+                    TriggerEventLog(Level.Level3, "Response Code: " + respCd);
                     return true;
                 case 1:
                 case 9:
                 default:
-                    _tagsObj.SetIntValue(TagsObject.Element.PINPadResult, 9);
-                    TriggerEventLog(Level.Detail, "Response Code: " + respCd + " - Error", true);
+                    _tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, 9);
+                    TriggerEventLog(Level.Level3, "Response Code: " + respCd + " - Error", true);
                     return false;
             }
         }
@@ -466,7 +466,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             var requestBytes = new byte[requestLen];
             var ptr = 0;
 
-            TriggerEventLog(Level.Brief, "IngenicoCPX: 5D Device Information");
+            TriggerEventLog(Level.Level1, "IngenicoCPX: 5D Device Information");
             Array.Copy(_encoding.GetBytes("5D."), 0, requestBytes, ptr, 3);
             ptr += 3;
 
@@ -474,7 +474,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             // value is sent as a single raw byte.
             if (option != DeviceInformationOption.None)
                 requestBytes[ptr++] = (byte)option;
-            TriggerEventLog(Level.Detail, "Option: " + option);
+            TriggerEventLog(Level.Level3, "Option: " + option);
 
             if (!CpxSend(requestBytes, ptr, true, "5D Device Information Command")) return "";
             // On device error the parser is expected to yield an empty string, and the option
@@ -490,9 +490,9 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                         // values unchanged.
                         if (versionInfo.Length >= 7)
                         {
-                            _tagsObj.SetStringValue(TagsObject.Element.PINPadSoftwareVersion, versionInfo[3]);
+                            _tagsObj.SetStringValue(TagsObject.Element.PINPAD_SW_VERSION, versionInfo[3]);
                             _driverProperties.CpxKeyMgmtMode = versionInfo[6];
-                            TriggerEventLog(Level.Detail, string.Format(CultureInfo.InvariantCulture, 
+                            TriggerEventLog(Level.Level3, string.Format(CultureInfo.InvariantCulture, 
                                 "Device Information: Version:{0} Version Date:{1}/{2} KeyMgmtMode:{3}", 
                                 versionInfo[3], versionInfo[4], versionInfo[5], versionInfo[6]));
                         }
@@ -508,7 +508,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                             // IndexOutOfRangeException. The flag chooses the MAC mode and KSN
                             // format for commands 64 and 66.
                             _driverProperties.CpxKeyMgmtFlag = versionInfo[2][5];
-                            TriggerEventLog(Level.Detail, string.Format(CultureInfo.InvariantCulture,
+                            TriggerEventLog(Level.Level3, string.Format(CultureInfo.InvariantCulture,
                                 "Device Information: Internal Serial Number: {0} Serial Number: {1} Options: {2}",
                                 versionInfo[0], versionInfo[1], versionInfo[2]));
                         }
@@ -518,13 +518,13 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                     // An empty reply is logged as not installed; a first character other than 0, 1
                     // or 2 is not logged.
                     if (recStr.Length == 0)
-                        TriggerEventLog(Level.Detail, "E2EE Mode: Not Installed");
+                        TriggerEventLog(Level.Level3, "E2EE Mode: Not Installed");
                     else if (recStr[0] == '0')
-                        TriggerEventLog(Level.Detail, "E2EE Mode: Installed & Disabled");
+                        TriggerEventLog(Level.Level3, "E2EE Mode: Installed & Disabled");
                     else if (recStr[0] == '1')
-                        TriggerEventLog(Level.Detail, "E2EE Mode: KME Enabled");
+                        TriggerEventLog(Level.Level3, "E2EE Mode: KME Enabled");
                     else if (recStr[0] == '2')
-                        TriggerEventLog(Level.Detail, "E2EE Mode: IngeCrypt Enabled");
+                        TriggerEventLog(Level.Level3, "E2EE Mode: IngeCrypt Enabled");
                     break;
             }
 
@@ -533,14 +533,14 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 
         private string Cpx5DDeviceInformationReceive(byte[] receiveBuffer)
         {
-            TriggerEventLog(Level.Brief, "IngenicoCPX: 5D Device Information Response");
+            TriggerEventLog(Level.Level1, "IngenicoCPX: 5D Device Information Response");
 
             var respCd = receiveBuffer[3] - 0x30;
             switch (respCd)
             {
                 case 0:
                     {
-                        TriggerEventLog(Level.Detail, "Response Code: " + respCd);
+                        TriggerEventLog(Level.Level3, "Response Code: " + respCd);
 
                         // The payload is everything after offset 5 up to the end of the buffer, so
                         // the buffer is assumed to hold exactly the reply with no trailing
@@ -551,8 +551,8 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                 case 1:
                 case 9:
                 default:
-                    _tagsObj.SetIntValue(TagsObject.Element.PINPadResult, 9);
-                    TriggerEventLog(Level.Detail, "Response Code: " + respCd + " - Error", true);
+                    _tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, 9);
+                    TriggerEventLog(Level.Level3, "Response Code: " + respCd + " - Error", true);
                     return "";
             }
         }
@@ -565,7 +565,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             var requestBytes = new byte[requestLen];
             var ptr = 0;
 
-            TriggerEventLog(Level.Brief, "IngenicoCPX: 64 MAC Calculation");
+            TriggerEventLog(Level.Level1, "IngenicoCPX: 64 MAC Calculation");
             Array.Copy(_encoding.GetBytes("64."), 0, requestBytes, ptr, 3);
             ptr += 3;
 
@@ -590,11 +590,11 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 
             // In KME mode, the clear last-four digits inside the MAC text are replaced by an
             // escape-led mask so the device can substitute them itself.
-            if (_configObj.Terminal.E2EEMode == E2EEMode.Kme)
+            if (_configObj.Terminal.E2EEMode == E2EEMode.IngenicoKME)
             {
-                var cardFormat = _tagsObj.GetStringValue(TagsObject.Element.CardFormat);
+                var cardFormat = _tagsObj.GetStringValue(TagsObject.Element.ENCRYPTED_CARD_DATA);
                 var cardInfo = cardFormat.Split(':');
-                var clearPan = _tagsObj.GetStringValue(TagsObject.Element.TrackLast4);
+                var clearPan = _tagsObj.GetStringValue(TagsObject.Element.t5A_APP_PAN);
                 // IndexOf returning 0 (a match at the very start) is treated as not found, as is
                 // -1. An empty TrackLast4 matches at 0 and is skipped as well.
                 if (macText.IndexOf(clearPan, 0) > 0 && cardInfo.Length >= 3)
@@ -611,7 +611,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             // the remaining space in the 200-byte buffer. Too long a text makes Array.Copy throw.
             Array.Copy(_encoding.GetBytes(macText), 0, requestBytes, ptr, macText.Length);
             ptr += macText.Length;
-            TriggerEventLog(Level.Detail, "MAC Data: " + macText);
+            TriggerEventLog(Level.Level3, "MAC Data: " + macText);
 
             return CpxSend(requestBytes, ptr, true, "64 MACCalculation Command") ?
                 CpxParseReceivedMessageString(2000, "64") : "";
@@ -619,25 +619,25 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 
         private string Cpx64MacCalculationReceive(byte[] receiveBuffer)
         {
-            TriggerEventLog(Level.Brief, "IngenicoCPX: 64 MAC Calculation Response");
+            TriggerEventLog(Level.Level1, "IngenicoCPX: 64 MAC Calculation Response");
 
             var respCd = receiveBuffer[3] - 0x30;
             switch (respCd)
             {
                 case 0:
                     {
-                        TriggerEventLog(Level.Detail, "Response Code: " + respCd);
+                        TriggerEventLog(Level.Level3, "Response Code: " + respCd);
 
                         // The MAC value is the 8 characters right after the response code at
                         // offset 4.
                         var macValue = _encoding.GetString(receiveBuffer, 4, 8);
-                        TriggerEventLog(Level.Detail, "MAC Value: " + macValue);
+                        TriggerEventLog(Level.Level3, "MAC Value: " + macValue);
                         return macValue;
                     }
                 case 1:
                 default:
-                    _tagsObj.SetIntValue(TagsObject.Element.PINPadResult, 9);
-                    TriggerEventLog(Level.Detail, "Response Code: " + respCd + " - Error", true);
+                    _tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, 9);
+                    TriggerEventLog(Level.Level3, "Response Code: " + respCd + " - Error", true);
                     return "";
             }
         }
@@ -650,7 +650,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             var requestBytes = new byte[requestLen];
             var ptr = 0;
 
-            TriggerEventLog(Level.Brief, "IngenicoCPX: 66 MAC Verification");
+            TriggerEventLog(Level.Level1, "IngenicoCPX: 66 MAC Verification");
             Array.Copy(_encoding.GetBytes("66."), 0, requestBytes, ptr, 3);
             ptr += 3;
 
@@ -678,8 +678,8 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             Array.Copy(_encoding.GetBytes(macText), 0, requestBytes, ptr, macText.Length);
             ptr += macText.Length;
 
-            TriggerEventLog(Level.Detail, "MAC Value: " + macValue);
-            TriggerEventLog(Level.Detail, "MAC Data: " + macText);
+            TriggerEventLog(Level.Level3, "MAC Value: " + macValue);
+            TriggerEventLog(Level.Level3, "MAC Data: " + macText);
 
             return CpxSend(requestBytes, ptr, true, "66 MACVerification Command") &&
                    CpxParseReceivedMessageBool(2000, "66");
@@ -687,27 +687,27 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 
         private bool Cpx66MacVerificationReceive(byte[] receiveBuffer)
         {
-            TriggerEventLog(Level.Brief, "IngenicoCPX: 66 MAC Verification Response");
+            TriggerEventLog(Level.Level1, "IngenicoCPX: 66 MAC Verification Response");
 
             var respCd = receiveBuffer[3] - 0x30;
             switch (respCd)
             {
                 case 0:
-                    TriggerEventLog(Level.Detail, "Response Code: " + respCd);
+                    TriggerEventLog(Level.Level3, "Response Code: " + respCd);
                     // A response code of 0 only means the command ran; the verification result is
                     // the character at offset 4, where '0' means it matched.
                     if (receiveBuffer[4] == '0')
                     {
-                        TriggerEventLog(Level.Detail, "MAC Verification Successful");
+                        TriggerEventLog(Level.Level3, "MAC Verification Successful");
                         return true;
                     }
-                    TriggerEventLog(Level.Detail, "MAC Verification Unsuccessful", true);
+                    TriggerEventLog(Level.Level3, "MAC Verification Unsuccessful", true);
                     return false;
                 case 1:
                 case 9:
                 default:
-                    _tagsObj.SetIntValue(TagsObject.Element.PINPadResult, 9);
-                    TriggerEventLog(Level.Detail, "Response Code: " + respCd + " - Error", true);
+                    _tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, 9);
+                    TriggerEventLog(Level.Level3, "Response Code: " + respCd + " - Error", true);
                     return false;
             }
         }
@@ -720,7 +720,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             var requestBytes = new byte[requestLen];
             var ptr = 0;
 
-            TriggerEventLog(Level.Brief, "IngenicoCPX: 67 Activate MSR with Display");
+            TriggerEventLog(Level.Level1, "IngenicoCPX: 67 Activate MSR with Display");
             Array.Copy(_encoding.GetBytes("67.3"), 0, requestBytes, ptr, 4);
             ptr += 4;
             var swipeTimeout = _configObj.Terminal.CardEntryTimeout;
@@ -729,7 +729,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             Array.Copy(_encoding.GetBytes(string.Format(CultureInfo.InvariantCulture, "{0:00}", swipeTimeout)), 0, requestBytes,
                 ptr, 2);
             ptr += 2;
-            TriggerEventLog(Level.Detail, "Swipe Timeout: " + swipeTimeout);
+            TriggerEventLog(Level.Level3, "Swipe Timeout: " + swipeTimeout);
 
             requestBytes[ptr++] = 0x31; //FS - use active font
             // With only one line, left alignment on the shared line is asked for; with a second
@@ -759,7 +759,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                 Array.Copy(_encoding.GetBytes(text2), 0, requestBytes, ptr, text2.Length);
                 ptr += text2.Length;
             }
-            TriggerEventLog(Level.Detail, "Display Text: " + text1 + " / " + text2);
+            TriggerEventLog(Level.Level3, "Display Text: " + text1 + " / " + text2);
 
             // Only the send result is returned. No reply is awaited here, so the swipe reply must
             // be read elsewhere.

@@ -5,10 +5,7 @@ using System.Linq;
 using System.Text;
 using System.Threading;
 using TELNOVO.PaymentTransactionEngine;
-using TELNOVO.PaymentTransactionEngine.Extensions;
-using TELNOVO.PaymentTransactionEngine.PINPadInterface;
-using TELNOVO.PaymentTransactionEngine.PTxCore;
-using static TELNOVO.PaymentTransactionEngine.TxnObjectExtensions;
+using static TELNOVO.PaymentTransactionEngine.PTxCore;
 using Level = TELNOVO.PaymentTransactionEngine.EventLogArgs.Level;
 
 namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
@@ -20,7 +17,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
         // ########################################################################################
         private PINPadEvent Cpx67ActivateMsrReceive(byte[] receiveBuffer)
         {
-            TriggerEventLog(Level.Info, "IngenicoCPX: 67 Activate MSR with Display Response");
+            TriggerEventLog(Level.Level2, "IngenicoCPX: 67 Activate MSR with Display Response");
 
             // The response code is the single ASCII digit at offset 3, right after the three-byte
             // command header. A non-digit byte gives a value outside 0-9 and falls to the default
@@ -29,7 +26,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             switch(responseCode)
             {
             case 0 :
-                TriggerEventLog(Level.Debug, "Response Code: " + responseCode);
+                TriggerEventLog(Level.Level3, "Response Code: " + responseCode);
 
                 const int keypressOffset = 4;
                 byte keypressCode        = receiveBuffer[keypressOffset];
@@ -43,14 +40,14 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                 case (byte)'D' :
                 case (byte)'E' :
                 case (byte)'F' :
-                    _tagsObj.SetIntValue(TagsObject.Element.OperatorAction, 3);
-                    TriggerEventLog(Level.Debug, $"Key Pressed: '{(char) keypressCode}' - User Cancel", true);
-                    return PINPadEvent.UserCanceled;
+                    _tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, 3);
+                    TriggerEventLog(Level.Level3, $"Key Pressed: '{(char) keypressCode}' - User Cancel", true);
+                    return PINPadEvent.Cancelled;
 
                 default :
                     // Card entry mode is set before the track lengths are checked, so it stays set
-                    // even when parsing later ends in AbnormalEnd.
-                    _tagsObj.SetIntValue(TagsObject.Element.CardEntryMode, 2);
+                    // even when parsing later ends in Error.
+                    _tagsObj.SetIntValue(TagsObject.Element.CARD_ENTRY_METHOD, 2);
 
                     // The track 2 length field starts at offset 5, so offset 4 holds only the
                     // keypress byte and is never read as data.
@@ -61,56 +58,56 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                     // of range.
                     if(!TryReadTrackLength(receiveBuffer, cursor, out length))
                     {
-                        _tagsObj.SetIntValue(TagsObject.Element.OperatorAction, 9);
-                        TriggerEventLog(Level.Debug, "Invalid Track2 Length - Error", true);
-                        return PINPadEvent.AbnormalEnd;
+                        _tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, 9);
+                        TriggerEventLog(Level.Level3, "Invalid Track2 Length - Error", true);
+                        return PINPadEvent.Error;
                     }
                     cursor           += 2;
                     string strLength  = _encoding.GetString(receiveBuffer, cursor, length);
 
-                    TriggerEventLog(Level.Debug, "Track2 Data: " + PciDss.MaskTrack2(strLength));
+                    TriggerEventLog(Level.Level3, "Track2 Data: " + PciDss.MaskTrack2(strLength));
                     // Start and end sentinels are added only when there is data, so an empty track
                     // is stored as an empty string rather than a bare ";?".
                     if(strLength.Length > 0)
                         strLength = ";" + strLength + "?";
-                    _tagsObj.SetStringValue(TagsObject.Element.Track2Data, strLength);
+                    _tagsObj.SetStringValue(TagsObject.Element.t57_TRACK2_DATA, strLength);
                     // The track 1 length field starts right after the track 2 data, so the cursor
                     // must move past both the two-digit length and the data.
                     cursor   += length;
 
                     if(!TryReadTrackLength(receiveBuffer, cursor, out length))
                     {
-                        _tagsObj.SetIntValue(TagsObject.Element.OperatorAction, 9);
-                        TriggerEventLog(Level.Debug, "Invalid Track1 Length - Error", true);
-                        return PINPadEvent.AbnormalEnd;
+                        _tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, 9);
+                        TriggerEventLog(Level.Level3, "Invalid Track1 Length - Error", true);
+                        return PINPadEvent.Error;
                     }
                     cursor   += 2;
                     strLength = _encoding.GetString(receiveBuffer, cursor, length);
-                    TriggerEventLog(Level.Debug, "Track1 Data: " + PciDss.MaskTrack1(strLength));
+                    TriggerEventLog(Level.Level3, "Track1 Data: " + PciDss.MaskTrack1(strLength));
                     // Track 1 is framed with '%' and '?' only when it is non-empty, the same rule
                     // as track 2.
                     if(strLength.Length > 0)
                         strLength = "%" + strLength + "?";
-                    _tagsObj.SetStringValue(TagsObject.Element.Track1Data, strLength);
+                    _tagsObj.SetStringValue(TagsObject.Element.TRACK1_DATA, strLength);
 
                     // ParseTrack1 receives the framed string, or an empty string when no track 1
                     // was read.
                     base.ParseTrack1(strLength);
-                    return PINPadEvent.CardSwipeSuccess;
+                    return PINPadEvent.Success;
                 }
 
             case 5 :
-                _tagsObj.SetIntValue(TagsObject.Element.OperatorAction, 4);
-                TriggerEventLog(Level.Debug, "Response Code: " + responseCode + " - User Timeout", true);
-                return PINPadEvent.UserTimeout;
+                _tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, 4);
+                TriggerEventLog(Level.Level3, "Response Code: " + responseCode + " - User Timeout", true);
+                return PINPadEvent.Timeout;
 
             case 6 :
             case 7 :
             case 8 :
             default :
-                _tagsObj.SetIntValue(TagsObject.Element.OperatorAction, 9);
-                TriggerEventLog(Level.Debug, "Response Code: " + responseCode + " - Error", true);
-                return PINPadEvent.AbnormalEnd;
+                _tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, 9);
+                TriggerEventLog(Level.Level3, "Response Code: " + responseCode + " - Error", true);
+                return PINPadEvent.Error;
             } // switch
         } // Cpx67ActivateMsrReceive
 
@@ -157,7 +154,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 
             int cursor = 0;
 
-            TriggerEventLog(Level.Info, "IngenicoCPX: 6A Interac Debit Sequence Init");
+            TriggerEventLog(Level.Level2, "IngenicoCPX: 6A Interac Debit Sequence Init");
 
             Array.Copy(_encoding.GetBytes("6A."), 0, sendBuffer, cursor, 3);
             cursor                            = 3;
@@ -166,7 +163,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             sendBuffer[cursor++] = (byte) '2';
 
             // CARD SWIPE PROMPT language E/F
-            string english = Message.GetPINPadText(Message.PINPadMessageID.CardSwipe, Language.English);
+            string english = Message.GetPINPadText(Message.PINPadMessageID.SWIPE_CARD, Language.English);
             // Prompts are cut to 16 characters. The copy length is the character count, so it
             // assumes one byte per character in _encoding.
             if(english.Length > 16)
@@ -175,35 +172,35 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             cursor += english.Length;
             sendBuffer[cursor++] = (byte) 28;
 
-            string french = Message.GetPINPadText(Message.PINPadMessageID.CardSwipe, Language.French);
+            string french = Message.GetPINPadText(Message.PINPadMessageID.SWIPE_CARD, Language.French);
             if(french.Length > 16)
                 french = french.Substring(0, 16);
             Array.Copy(_encoding.GetBytes(french), 0, sendBuffer, cursor, french.Length);
             cursor += french.Length;
             sendBuffer[cursor++] = (byte) 28;
 
-            TriggerEventLog(Level.Debug, "Card Swipe English Prompt: " + english);
-            TriggerEventLog(Level.Debug, "Card Swipe French Prompt: "  + french);
+            TriggerEventLog(Level.Level3, "Card Swipe English Prompt: " + english);
+            TriggerEventLog(Level.Level3, "Card Swipe French Prompt: "  + french);
 
             // CONFIRM AMOUNT PROMPT language E/F
             sendBuffer[cursor++] = (byte) '2';
 
-            english = Message.GetPINPadText(Message.PINPadMessageID.ConfirmAmount, Language.English);
+            english = Message.GetPINPadText(Message.PINPadMessageID.CONFIRM_AMOUNT, Language.English);
             if(english.Length > 16)
                 english = english.Substring(0, 16);
             Array.Copy(_encoding.GetBytes(english), 0, sendBuffer, cursor, english.Length);
             cursor += english.Length;
             sendBuffer[cursor++] = (byte) 28;
 
-            french = Message.GetPINPadText(Message.PINPadMessageID.ConfirmAmount, Language.French);
+            french = Message.GetPINPadText(Message.PINPadMessageID.CONFIRM_AMOUNT, Language.French);
             if(french.Length > 16)
                 french = french.Substring(0, 16);
             Array.Copy(_encoding.GetBytes(french), 0, sendBuffer, cursor, french.Length);
             cursor += french.Length;
             sendBuffer[cursor++] = (byte) 28;
 
-            TriggerEventLog(Level.Debug, "Confirm Amount English Prompt: " + english);
-            TriggerEventLog(Level.Debug, "Confirm Amount French Prompt: " + french);
+            TriggerEventLog(Level.Level3, "Confirm Amount English Prompt: " + english);
+            TriggerEventLog(Level.Level3, "Confirm Amount French Prompt: " + french);
 
             // TIP AMOUNT PROMPT language E/F
             sendBuffer[cursor++] = (byte) '2';
@@ -230,8 +227,8 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             cursor += french.Length;
             sendBuffer[cursor++] = (byte) 28;
 
-            TriggerEventLog(Level.Debug, "Tip Amount English Prompt: " + _driverProperties.TipAmountPromptEnglish.ToString());
-            TriggerEventLog(Level.Debug, "Tip Amount French Prompt: " + _driverProperties.TipAmountPromptFrench.ToString());
+            TriggerEventLog(Level.Level3, "Tip Amount English Prompt: " + _driverProperties.TipAmountPromptEnglish.ToString());
+            TriggerEventLog(Level.Level3, "Tip Amount French Prompt: " + _driverProperties.TipAmountPromptFrench.ToString());
 
             // CASHBACK AMOUNT PROMPT language E/F
             sendBuffer[cursor++] = (byte) '2';
@@ -255,49 +252,49 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             cursor += french.Length;
             sendBuffer[cursor++] = (byte) 28;
 
-            TriggerEventLog(Level.Debug, "Cashback Amount English Prompt: " + _driverProperties.CashbackPromptEnglish.ToString());
+            TriggerEventLog(Level.Level3, "Cashback Amount English Prompt: " + _driverProperties.CashbackPromptEnglish.ToString());
             // The French cashback log shows only the index, not the prompt text.
-            TriggerEventLog(Level.Debug, "Cashback Amount French Prompt: "  + _driverProperties.CashbackPromptFrench.Index.ToString());
+            TriggerEventLog(Level.Level3, "Cashback Amount French Prompt: "  + _driverProperties.CashbackPromptFrench.Index.ToString());
 
             // TOTAL AMOUNT PROMPT language E/F
             sendBuffer[cursor++] = (byte) '2';
 
-            english = Message.GetPINPadText(Message.PINPadMessageID.ConfirmTotal, Language.English);
+            english = Message.GetPINPadText(Message.PINPadMessageID.TOTAL_AMOUNT, Language.English);
             if(english.Length > 16)
                 english = english.Substring(0, 16);
             Array.Copy(_encoding.GetBytes(english), 0, sendBuffer, cursor, english.Length);
             cursor += english.Length;
             sendBuffer[cursor++] = (byte) 28;
 
-            french = Message.GetPINPadText(Message.PINPadMessageID.ConfirmTotal, Language.French);
+            french = Message.GetPINPadText(Message.PINPadMessageID.TOTAL_AMOUNT, Language.French);
             if(french.Length > 16)
                 french = french.Substring(0, 16);
             Array.Copy(_encoding.GetBytes(french), 0, sendBuffer, cursor, french.Length);
             cursor += french.Length;
             sendBuffer[cursor++] = (byte) 28;
 
-            TriggerEventLog(Level.Debug, "Total Amount English Prompt: " + english);
-            TriggerEventLog(Level.Debug, "Total Amount French Prompt: "  + french);
+            TriggerEventLog(Level.Level3, "Total Amount English Prompt: " + english);
+            TriggerEventLog(Level.Level3, "Total Amount French Prompt: "  + french);
 
             // ACCOUNT SELECT PROMPT language E/F
             sendBuffer[cursor++] = (byte) '2';
 
-            english = Message.GetPINPadText(Message.PINPadMessageID.SelectAccount, Language.English);
+            english = Message.GetPINPadText(Message.PINPadMessageID.SELECT_ACCOUNT, Language.English);
             if(english.Length > 16)
                 english = english.Substring(0, 16);
             Array.Copy(_encoding.GetBytes(english), 0, sendBuffer, cursor, english.Length);
             cursor += english.Length;
             sendBuffer[cursor++] = (byte) 28;
 
-            french = Message.GetPINPadText(Message.PINPadMessageID.SelectAccount, Language.French);
+            french = Message.GetPINPadText(Message.PINPadMessageID.SELECT_ACCOUNT, Language.French);
             if(french.Length > 16)
                 french = french.Substring(0, 16);
             Array.Copy(_encoding.GetBytes(french), 0, sendBuffer, cursor, french.Length);
             cursor += french.Length;
             sendBuffer[cursor++] = (byte) 28;
 
-            TriggerEventLog(Level.Debug, "Select Account English Prompt: " + english);
-            TriggerEventLog(Level.Debug, "Select Account French Prompt: "  + french);
+            TriggerEventLog(Level.Level3, "Select Account English Prompt: " + english);
+            TriggerEventLog(Level.Level3, "Select Account French Prompt: "  + french);
 
             // ENTER PIN PROMPT language E/F
             sendBuffer[cursor++] = (byte) '2';
@@ -320,8 +317,8 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             cursor += french.Length;
             sendBuffer[cursor++] = (byte) 28;
 
-            TriggerEventLog(Level.Debug, "Enter PIN English Prompt: (FF)" + english);
-            TriggerEventLog(Level.Debug, "Enter PIN French Prompt: (FF)"  + french);
+            TriggerEventLog(Level.Level3, "Enter PIN English Prompt: (FF)" + english);
+            TriggerEventLog(Level.Level3, "Enter PIN French Prompt: (FF)"  + french);
 
             // REENTER PIN PROMPT  language E/F
             sendBuffer[cursor++] = (byte) '2';
@@ -338,8 +335,8 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             cursor += french.Length;
             sendBuffer[cursor++] = (byte) 28;
 
-            TriggerEventLog(Level.Debug, "ReEnter PIN English Prompt: " + english);
-            TriggerEventLog(Level.Debug, "ReEnter PIN French Prompt: "  + french);
+            TriggerEventLog(Level.Level3, "ReEnter PIN English Prompt: " + english);
+            TriggerEventLog(Level.Level3, "ReEnter PIN French Prompt: "  + french);
 
             // FILLER
             Array.Copy(_encoding.GetBytes("120220         "), 0, sendBuffer, cursor, 15);
@@ -355,7 +352,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 
         private bool Cpx6AInteracDebitSequenceInitReceive(byte[] receiveBuffer)
         {
-            TriggerEventLog(Level.Info, "IngenicoCPX: 6A Interac Debit Sequence Init Response");
+            TriggerEventLog(Level.Level2, "IngenicoCPX: 6A Interac Debit Sequence Init Response");
 
             int responseCode = (receiveBuffer[3] - '0');
 
@@ -364,21 +361,21 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             // Only code 0 counts as success. Every other code records operator action 9 and
             // returns false.
             case 0 :  // Buffer Succesfully Updated
-                TriggerEventLog(Level.Debug, "Response Code: " + responseCode);
+                TriggerEventLog(Level.Level3, "Response Code: " + responseCode);
                 return true;
 
             case 2 :
-                _tagsObj.SetIntValue(TagsObject.Element.OperatorAction, 9);
+                _tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, 9);
                 {
-                    TriggerEventLog(Level.Debug, "Response Code: " + responseCode + " - Error", true);
+                    TriggerEventLog(Level.Level3, "Response Code: " + responseCode + " - Error", true);
                     return false;
                 }
 
             case 1 :
             case 9 :
             default :
-                _tagsObj.SetIntValue(TagsObject.Element.OperatorAction, 9);
-                TriggerEventLog(Level.Debug, "Response Code: " + responseCode + " - Error", true);
+                _tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, 9);
+                TriggerEventLog(Level.Level3, "Response Code: " + responseCode + " - Error", true);
                 return false;
             } // switch
         } // Cpx6AInteracDebitSequenceInitReceive
@@ -390,14 +387,14 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 
             int cursor = 0;
 
-            TriggerEventLog(Level.Info, "IngenicoCPX: 6B Interac Debit Sequence");
+            TriggerEventLog(Level.Level2, "IngenicoCPX: 6B Interac Debit Sequence");
 
             Array.Copy(_encoding.GetBytes("6B."), 0, sendBuffer, cursor, 3);
             cursor = 3;
 
             // 1st parameter ------ Language
             sendBuffer[cursor++] = (byte) ('0' + (int) _cardHolderLanguage);
-            TriggerEventLog(Level.Debug, "Language Code: " + _cardHolderLanguage);
+            TriggerEventLog(Level.Level3, "Language Code: " + _cardHolderLanguage);
 
             // 2nd parameter ------ Partial Authorization Timeout in seconds
             sendBuffer[cursor++] = (byte) '0';
@@ -413,7 +410,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                 timeout = 99;
             sendBuffer[cursor++] = (byte) ('0' + (timeout / 10));
             sendBuffer[cursor++] = (byte) ('0' + (timeout % 10));
-            TriggerEventLog(Level.Debug, "Data Entry Timeout: " + timeout);
+            TriggerEventLog(Level.Level3, "Data Entry Timeout: " + timeout);
 
             // 4th parameter ------ PIN entry Timeout in 5 second increments
             timeout = _configObj.Terminal.PinEntryTimeout;
@@ -426,21 +423,21 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                 sendBuffer[cursor++] = (byte) ('0' + (timeout / 5));
             else
                 sendBuffer[cursor++] = (byte) ('A' + (timeout / 5) - 10);
-            TriggerEventLog(Level.Debug, "PIN Entry Timeout: " + (timeout / 5) + "(in 5sec increments)");
+            TriggerEventLog(Level.Level3, "PIN Entry Timeout: " + (timeout / 5) + "(in 5sec increments)");
 
             // 5th parameter ------ PIN Display Prompt
             Array.Copy(_encoding.GetBytes("    "), 0, sendBuffer, cursor, 4);
             cursor += 4;
-            TriggerEventLog(Level.Debug, "PIN Display Prompt : '    ' (Ignored)");
+            TriggerEventLog(Level.Level3, "PIN Display Prompt : '    ' (Ignored)");
 
             // 6th parameter ------ Authorized Amount
             const int AmountLength = 9;
             // The total is sent as 9 zero-padded digits. For example, 1234 is sent as "000001234".
-            int amount             = _tagsObj.GetIntValue(TagsObject.Element.AmountTotal);
+            int amount             = _tagsObj.GetIntValue(TagsObject.Element.AUTHORIZATION_AMOUNT);
 
             Array.Copy(_encoding.GetBytes(amount.ToString("D" + AmountLength, CultureInfo.InvariantCulture)), 0, sendBuffer, cursor, AmountLength);
             cursor += AmountLength;
-            TriggerEventLog(Level.Debug, "Amount: " + amount);
+            TriggerEventLog(Level.Level3, "Amount: " + amount);
 
             // 7th parameter ------ Manual Entry TermAllow
             sendBuffer[cursor++] = (byte) '0';
@@ -464,17 +461,17 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             // remains are kept and left-padded with '0' to 16. For example, "4500123456789012"
             // becomes "450012345678901", then "012345678901", then "0000012345678901". Shorter
             // numbers are simply padded.
-            string pan          = _tagsObj.GetStringValue(TagsObject.Element.AccountNumber);
+            string pan          = _tagsObj.GetStringValue(TagsObject.Element.t5A_APP_PAN);
             pan             = pan.Substring(0, pan.Length - 1);
             string shortPan = pan.Length < 12 ? pan.PadLeft(PanLength, '0') : pan.Substring(pan.Length - 12).PadLeft(PanLength, '0');
 
             Array.Copy(_encoding.GetBytes(shortPan), 0, sendBuffer, cursor, PanLength);
             cursor += PanLength;
-            TriggerEventLog(Level.Debug, "Account: " + PciDss.MaskPan(shortPan));
+            TriggerEventLog(Level.Level3, "Account: " + PciDss.MaskPan(shortPan));
 
             // commit command
             if(!CpxSend(sendBuffer, cursor, true, "6B InteracDebitSequence Command"))
-                return PINPadEvent.AbnormalEnd;
+                return PINPadEvent.Error;
 
             // The 6B result comes from the reply parser, called here with a timeout argument of 0.
             return CpxParseReceivedMessageEvent(0L, "6B");
@@ -482,7 +479,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 
         private PINPadEvent Cpx6BInteracDebitSequenceReceive(byte[] receiveBuffer)
         {
-            TriggerEventLog(Level.Info, "IngenicoCPX: 6B Interac Debit Sequence Response");
+            TriggerEventLog(Level.Level2, "IngenicoCPX: 6B Interac Debit Sequence Response");
             int responseCode         = (receiveBuffer[3] - '0');
             // The total in the reply is 10 digits, while the request sent 9.
             const int totalAmntLen   = 10;
@@ -496,16 +493,16 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 
                 // Amount Parameter
                 string amountStr = _encoding.GetString(receiveBuffer, cursor, totalAmntLen);
-                int newAmount    = _tagsObj.GetIntValue(TagsObject.Element.AmountTotal);
+                int newAmount    = _tagsObj.GetIntValue(TagsObject.Element.AUTHORIZATION_AMOUNT);
                 int oldAmount    = Convert.ToInt32(amountStr, CultureInfo.InvariantCulture);
 
                 // The total returned by the pad replaces the stored AmountTotal whenever the two
                 // differ.
                 if(newAmount != oldAmount)
-                    _tagsObj.SetIntValue(TagsObject.Element.AmountTotal, oldAmount);
+                    _tagsObj.SetIntValue(TagsObject.Element.AUTHORIZATION_AMOUNT, oldAmount);
 
                 cursor = cursor + totalAmntLen;
-                TriggerEventLog(Level.Debug, "Total Amount: " + oldAmount);
+                TriggerEventLog(Level.Level3, "Total Amount: " + oldAmount);
 
                 // Cashback Amount Parameter
                 if(_enableCashback)
@@ -514,25 +511,25 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                     int cashbackAmount = Convert.ToInt32(amountStr, CultureInfo.InvariantCulture);
 
                     cursor = cursor + cashbackAmntLen;
-                    TriggerEventLog(Level.Debug, "Cashback Amount: " + cashbackAmount);
+                    TriggerEventLog(Level.Level3, "Cashback Amount: " + cashbackAmount);
 
-                    _tagsObj.SetIntValue(TagsObject.Element.AmountCashback, cashbackAmount);
+                    _tagsObj.SetIntValue(TagsObject.Element.CASHBACK_AMOUNT, cashbackAmount);
                 }
 
                 // Account Type Parameter
                 if(receiveBuffer[cursor] == 'C')
-                    _tagsObj.SetIntValue(TagsObject.Element.AccountType, (int) DebitAccountType.Checking);
+                    _tagsObj.SetIntValue(TagsObject.Element.DEBIT_ACCOUNT_TYPE, (int) DebitAccountType.Checking);
                 else if(receiveBuffer[cursor] == 'S')
-                    _tagsObj.SetIntValue(TagsObject.Element.AccountType, (int) DebitAccountType.Savings);
+                    _tagsObj.SetIntValue(TagsObject.Element.DEBIT_ACCOUNT_TYPE, (int) DebitAccountType.Savings);
                 else
                 {
-                    _tagsObj.SetIntValue(TagsObject.Element.OperatorAction, 9);
-                    TriggerEventLog(Level.Debug, "Unexpected Account Type", true);
-                    return PINPadEvent.AbnormalEnd;
+                    _tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, 9);
+                    TriggerEventLog(Level.Level3, "Unexpected Account Type", true);
+                    return PINPadEvent.Error;
                 }
 
                 cursor = cursor + 1;
-                TriggerEventLog(Level.Debug, "Account Type: " + ((DebitAccountType) _tagsObj.GetIntValue(TagsObject.Element.AccountType)).ToDescription());
+                TriggerEventLog(Level.Level3, "Account Type: " + ((DebitAccountType) _tagsObj.GetIntValue(TagsObject.Element.DEBIT_ACCOUNT_TYPE)).ToDescription());
 
                 // Skip Session Key Index Parameter
                 const int pinBlockLen      = 16;
@@ -543,34 +540,34 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 
                 string pinBlockStr = _encoding.GetString(receiveBuffer, cursor, pinBlockLen);
 
-                _tagsObj.SetStringValue(TagsObject.Element.PinBlock, pinBlockStr);
+                _tagsObj.SetStringValue(TagsObject.Element.PIN_BLOCK, pinBlockStr);
                 // Only the length of the PIN block is logged. Its content is not.
-                TriggerEventLog(Level.Debug, "PIN Block: " + new string('*', pinBlockStr.Length));
+                TriggerEventLog(Level.Level3, "PIN Block: " + new string('*', pinBlockStr.Length));
 
-                return PINPadEvent.CardSwipeSuccess;
+                return PINPadEvent.Success;
             }
 
             case 1 : // Card Read only
             case 2 : // Card Read with No PIN but Amount Verification
-                _tagsObj.SetIntValue(TagsObject.Element.OperatorAction, 9);
-                TriggerEventLog(Level.Debug, "Response Code: " + responseCode + " - Failure", true);
-                return PINPadEvent.AbnormalEnd;
+                _tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, 9);
+                TriggerEventLog(Level.Level3, "Response Code: " + responseCode + " - Failure", true);
+                return PINPadEvent.Error;
 
             case 3 : // No Card & No PIN
-                _tagsObj.SetIntValue(TagsObject.Element.OperatorAction, 3);
-                TriggerEventLog(Level.Debug, "Response Code: " + responseCode + " - User Cancel", true);
-                return PINPadEvent.UserCanceled;
+                _tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, 3);
+                TriggerEventLog(Level.Level3, "Response Code: " + responseCode + " - User Cancel", true);
+                return PINPadEvent.Cancelled;
 
             case 5 : // No Card Timeout
-                _tagsObj.SetIntValue(TagsObject.Element.OperatorAction, 4);
-                TriggerEventLog(Level.Debug, "Response Code: " + responseCode + " - User Timeout", true);
-                // A timeout here records operator action 4 but returns UserCanceled.
-                return PINPadEvent.UserCanceled;
+                _tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, 4);
+                TriggerEventLog(Level.Level3, "Response Code: " + responseCode + " - User Timeout", true);
+                // A timeout here records a user timeout but returns Cancelled.
+                return PINPadEvent.Cancelled;
 
             default :
-                _tagsObj.SetIntValue(TagsObject.Element.OperatorAction, 9);
-                TriggerEventLog(Level.Debug, "Response Code: " + responseCode + " - Error", true);
-                return PINPadEvent.AbnormalEnd;
+                _tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, 9);
+                TriggerEventLog(Level.Level3, "Response Code: " + responseCode + " - Error", true);
+                return PINPadEvent.Error;
             } // switch
         } // Cpx6BInteracDebitSequenceReceive
 
@@ -584,7 +581,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 
             int cursor = 0;
 
-            TriggerEventLog(Level.Info, "IngenicoCPX: 6C Scroll Select");
+            TriggerEventLog(Level.Level2, "IngenicoCPX: 6C Scroll Select");
 
             Array.Copy(_encoding.GetBytes("6C."), 0, sendBuffer, cursor, 3);
             cursor = 3;
@@ -604,7 +601,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             Array.Copy(_encoding.GetBytes(string.Format(CultureInfo.InvariantCulture, "{0,-16}", title)), 0, sendBuffer, cursor, 16);
             cursor += 16;
             sendBuffer[cursor++] = 0x1E;
-            TriggerEventLog(Level.Debug, "Title: " + string.Format(CultureInfo.InvariantCulture, "{0,-16}", title), false);
+            TriggerEventLog(Level.Level3, "Title: " + string.Format(CultureInfo.InvariantCulture, "{0,-16}", title), false);
 
             // Disclaimer
             Array.Copy(_encoding.GetBytes($"{"F1=Next F2=Prev",-16}"), 0, sendBuffer, cursor, 16);
@@ -633,16 +630,16 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 
                 langStr += string.Format(CultureInfo.InvariantCulture, "{0,-16}", item) + "/";
             }
-            TriggerEventLog(Level.Debug, langStr, false);
+            TriggerEventLog(Level.Level3, langStr, false);
 
             // commit command
             if(!CpxSend(sendBuffer, cursor, true, "6C ScrollSelect Command"))
-                return PINPadEvent.AbnormalEnd;
+                return PINPadEvent.Error;
 
             var pinpadEvent = CpxParseReceivedMessageEvent(0L, "6C");
-            // A cancel is sent to the pad only on AbnormalEnd. Cancel and timeout results are
+            // A cancel is sent to the pad only on Error. Cancel and timeout results are
             // returned without sending it.
-            if(pinpadEvent == PINPadEvent.AbnormalEnd)
+            if(pinpadEvent == PINPadEvent.Error)
                 Cpx50Cancel();
 
             return pinpadEvent;
@@ -650,45 +647,45 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 
         private PINPadEvent Cpx6CScrollSelectReceive(byte[] receiveBuffer)
         {
-            TriggerEventLog(Level.Info, "IngenicoCPX: 6C Scroll Select Response");
+            TriggerEventLog(Level.Level2, "IngenicoCPX: 6C Scroll Select Response");
             int responseCode = (receiveBuffer[3] - '0');
             switch(responseCode)
             {
             case 0 :
             {
-                TriggerEventLog(Level.Debug, "Response Code: " + responseCode);
+                TriggerEventLog(Level.Level3, "Response Code: " + responseCode);
 
                 // Get Selected Item
                 int index = ((receiveBuffer[4] - '0') * 10) +
                             ((receiveBuffer[5] - '0') + 0);
-                TriggerEventLog(Level.Debug, "Selected Item: " + index, false);
+                TriggerEventLog(Level.Level3, "Selected Item: " + index, false);
 
                 // Selections map to consecutive events starting at B24, so item 1 is B24 and item
                 // 3 is B24 + 2. This relies on those enum values being contiguous.
-                return (PINPadEvent) ((int) PINPadEvent.B24 + index - 1);
+                return (PINPadEvent) ((int) PINPadEvent.Select1 + index - 1);
             }
 
             case 3 :
-                _tagsObj.SetIntValue(TagsObject.Element.OperatorAction, 3);
-                TriggerEventLog(Level.Debug, "Response Code: " + responseCode + " - User Cancel", true);
-                return PINPadEvent.UserCanceled;
+                _tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, 3);
+                TriggerEventLog(Level.Level3, "Response Code: " + responseCode + " - User Cancel", true);
+                return PINPadEvent.Cancelled;
 
             case 4 :
-                _tagsObj.SetIntValue(TagsObject.Element.OperatorAction, 3);
-                TriggerEventLog(Level.Debug, "Response Code: " + responseCode + " - User Cancel", true);
+                _tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, 3);
+                TriggerEventLog(Level.Level3, "Response Code: " + responseCode + " - User Cancel", true);
                 // Code 4 records the same operator action as a cancel but returns B23, so callers
                 // can tell it apart from code 3.
-                return PINPadEvent.B23;
+                return PINPadEvent.Clear;
 
             case 5 :
-                _tagsObj.SetIntValue(TagsObject.Element.OperatorAction, 4);
-                TriggerEventLog(Level.Debug, "Response Code: " + responseCode + " - User Timeout", true);
-                return PINPadEvent.UserTimeout;
+                _tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, 4);
+                TriggerEventLog(Level.Level3, "Response Code: " + responseCode + " - User Timeout", true);
+                return PINPadEvent.Timeout;
 
             default :
-                _tagsObj.SetIntValue(TagsObject.Element.OperatorAction, 9);
-                TriggerEventLog(Level.Debug, "Response Code: " + responseCode + " - Error", true);
-                return PINPadEvent.AbnormalEnd;
+                _tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, 9);
+                TriggerEventLog(Level.Level3, "Response Code: " + responseCode + " - Error", true);
+                return PINPadEvent.Error;
             } // switch
         } // Cpx6CScrollSelectReceive
     } // class IngenicoCPXPINPad

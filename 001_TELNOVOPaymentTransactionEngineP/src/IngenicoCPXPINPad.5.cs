@@ -17,7 +17,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             byte[] sendBuffer = new byte[150];
             int ctr = 0;
 
-            this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Med, "IngenicoCPX: 6D Timed Multi-Display");
+            this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Level2, "IngenicoCPX: 6D Timed Multi-Display");
 
             Array.Copy(_encoding.GetBytes("6D."), 0, sendBuffer, ctr, 3);
             ctr += 3;
@@ -34,17 +34,17 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                 ctr += 16; sendBuffer[ctr++] = 0x1C;
             }
             if (!this.CpxSend(sendBuffer, ctr, true, "6D Timed Multi-Display Command"))
-                return PINPadEvent.CommunicationFail;
+                return PINPadEvent.Error;
 
-            // Without a wait the caller gets Fn_Ok_pressed as soon as the send succeeds, even
+            // Without a wait the caller gets Success as soon as the send succeeds, even
             // though no key has been read.
             if (!waitForResponse)
-                return PINPadEvent.Fn_Ok_pressed;
+                return PINPadEvent.Success;
 
             PINPadEvent pnd = this.CpxParseReceivedMessageEvent(0, "6D");
             // A failed or unreadable reply is followed by a 50 cancel so the terminal does not
             // stay in the prompt.
-            if (pnd == PINPadEvent.CommunicationFail)
+            if (pnd == PINPadEvent.Error)
                 this.Cpx50Cancel();
 
             return pnd;
@@ -55,7 +55,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
         /// </summary>
         PINPadEvent Cpx6DTimedMultiDisplayReceive(byte[] receiveBuffer)
         {
-            this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Med, "IngenicoCPX: 6D Timed Multi-Display Response");
+            this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Level2, "IngenicoCPX: 6D Timed Multi-Display Response");
 
             int responseCode = receiveBuffer[3] - '0';
             switch (responseCode)
@@ -63,39 +63,39 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                 case 0x00:
 					PINPadEvent inputAccepted;
 					
-                    this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.High, "Response Code: " + responseCode);
+                    this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Level1, "Response Code: " + responseCode);
                     switch (receiveBuffer[4])
                     {
                         // '0' and 'F' both count as OK.
                         case (byte)'0':
                         case (byte)'F':
-                            inputAccepted = PINPadEvent.Fn_Ok_pressed;
+                            inputAccepted = PINPadEvent.Success;
                             break;
                         // Cancel and Corr both record USER_ABORT, but they still return different
                         // events.
                         case (byte)'D':
-                            inputAccepted = PINPadEvent.Fn_Cancel_pressed;
-                            _tagsObj.SetIntValue(TagsObject.Element.ResponseCode, (int)RspCodeConstants.USER_ABORT);
+                            inputAccepted = PINPadEvent.Cancelled;
+                            _tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, (int)PTxCore.TxnStatus.UserCancelled);
                             break;
                         case (byte)'E':
-                            inputAccepted = PINPadEvent.Fn_Corr_pressed;
-                            _tagsObj.SetIntValue(TagsObject.Element.ResponseCode, (int)RspCodeConstants.USER_ABORT);
+                            inputAccepted = PINPadEvent.Clear;
+                            _tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, (int)PTxCore.TxnStatus.UserCancelled);
                             break;
                         // Any other key byte is treated as a communication failure, although no
                         // response code is recorded.
                         default:
-                            inputAccepted = PINPadEvent.CommunicationFail;
+                            inputAccepted = PINPadEvent.Error;
                             break;
                     }
-                    this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.High, "Key Pressed = " + (char)receiveBuffer[4] + " - " + inputAccepted.ToString(), true);
+                    this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Level1, "Key Pressed = " + (char)receiveBuffer[4] + " - " + inputAccepted.ToString(), true);
                     return inputAccepted;
                 // Every non-zero code, not only 1 and 9, records DRIVER_ERROR.
                 case 1:
                 case 9:
                 default:
-                    _tagsObj.SetIntValue(TagsObject.Element.ResponseCode, (int)RspCodeConstants.DRIVER_ERROR);
-                    this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.High, "Response Code: " + responseCode + " - Error", true);
-                    return PINPadEvent.CommunicationFail;
+                    _tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, (int)PTxCore.TxnStatus.PINPadMessageError);
+                    this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Level1, "Response Code: " + responseCode + " - Error", true);
+                    return PINPadEvent.Error;
             }
         }
 
@@ -112,7 +112,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             // to store the PIN block.
             _onlinePINStorageElement = storageElement;
 
-            this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Med, "IngenicoCPX: 6H Master/Session PIN Data Entry");
+            this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Level2, "IngenicoCPX: 6H Master/Session PIN Data Entry");
 
             Array.Copy(_encoding.GetBytes("6H."), 0, sendBuffer, ctr, 3);
             ctr = 3;
@@ -128,12 +128,12 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                 sendBuffer[ctr++] = (byte)('0' + timeOut / 5);
             else
                 sendBuffer[ctr++] = (byte)('A' + (timeOut / 5 - 10));
-            this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.High, "PIN Entry Timeout: " + (timeOut / 5) + "(in 5sec increments)");
+            this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Level1, "PIN Entry Timeout: " + (timeOut / 5) + "(in 5sec increments)");
             sendBuffer[ctr++] = (byte)'3'; sendBuffer[ctr++] = (byte)'4'; sendBuffer[ctr++] = (byte)'C'; sendBuffer[ctr++] = (byte)'0';
 
             // The PAN must hold at least one character, because Substring throws on an empty
             // string here.
-            string s = _tagsObj.GetStringValue(TagsObject.Element.PAN);
+            string s = _tagsObj.GetStringValue(TagsObject.Element.t5A_APP_PAN);
             s = s.Substring(0, s.Length - 1); // remove checksum
             string sAcct;
             // The account field is the 12 PAN digits just before the check digit, left-padded with
@@ -146,13 +146,13 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                 sAcct = s.Substring(s.Length - 12).PadLeft(16, '0');
 
             Array.Copy(_encoding.GetBytes(sAcct), 0, sendBuffer, ctr, 16); ctr += 16;
-            this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.High, "Account: " + PciDss.MaskPan(sAcct));
+            this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Level1, "Account: " + PciDss.MaskPan(sAcct));
             sendBuffer[ctr++] = (byte)'0';
 
             // Four spaces are sent in the display prompt field, and the log marks that field as
             // ignored.
             Array.Copy(_encoding.GetBytes("    "), 0, sendBuffer, ctr, 4); ctr += 4;
-            this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.High, "PIN Display Prompt : '    ' (Ignored)");
+            this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Level1, "PIN Display Prompt : '    ' (Ignored)");
 
             sendBuffer[ctr++] = (byte)'1'; sendBuffer[ctr++] = (byte)'2';
 
@@ -169,10 +169,10 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                 sendBuffer[ctr++] = (byte)'0';
 
             if (!this.CpxSend(sendBuffer, ctr, true, "6H Master/Session PIN Data Entry Command"))
-                return PINPadEvent.CommunicationFail;
+                return PINPadEvent.Error;
 
             PINPadEvent pnd = this.CpxParseReceivedMessageEvent(0, "6H");
-            if (pnd == PINPadEvent.CommunicationFail)
+            if (pnd == PINPadEvent.Error)
                 this.Cpx50Cancel();
 
             return pnd;
@@ -183,7 +183,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
         /// </summary>
         PINPadEvent Cpx6HMasterSessionPinDataEntryReceive(byte[] receiveBuffer)
         {
-            this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Med, "IngenicoCPX: 6H Master/Session PIN Data Entry Response");
+            this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Level2, "IngenicoCPX: 6H Master/Session PIN Data Entry Response");
 
             int responseCode = receiveBuffer[3] - '0';
             switch (responseCode)
@@ -191,32 +191,32 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                 case 0x00:
                     int ptr = 4;
                     string pinBlockFormat = _encoding.GetString(receiveBuffer, ptr, 2); ptr += 2;
-                    this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.High, "PIN Block Format: " + pinBlockFormat);
+                    this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Level1, "PIN Block Format: " + pinBlockFormat);
                     string pinBlock = _encoding.GetString(receiveBuffer, ptr, 16);
                     _tagsObj.SetStringValue(_onlinePINStorageElement, pinBlock);
                     // Only asterisks of the same length are logged, never the PIN block itself.
-                    this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.High, "PIN Block: " + new string('*', pinBlock.Length));
+                    this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Level1, "PIN Block: " + new string('*', pinBlock.Length));
 
-                    return PINPadEvent.Fn_Ok_pressed;
+                    return PINPadEvent.Success;
                 case 1:
                 case 2:
-                    _tagsObj.SetIntValue(TagsObject.Element.ResponseCode, (int)RspCodeConstants.DRIVER_ERROR);
-                    this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.High, "Response Code: " + responseCode + " - Failure", true);
-                    return PINPadEvent.CommunicationFail;
+                    _tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, (int)PTxCore.TxnStatus.PINPadMessageError);
+                    this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Level1, "Response Code: " + responseCode + " - Failure", true);
+                    return PINPadEvent.Error;
                 // Codes 3 and 4 are both reported as a user cancel.
                 case 3:
                 case 4:
-                    _tagsObj.SetIntValue(TagsObject.Element.ResponseCode, (int)RspCodeConstants.USER_ABORT);
-                    this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.High, "Response Code: " + responseCode + " - User Cancel", true);
-                    return PINPadEvent.Fn_Cancel_pressed;
+                    _tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, (int)PTxCore.TxnStatus.UserCancelled);
+                    this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Level1, "Response Code: " + responseCode + " - User Cancel", true);
+                    return PINPadEvent.Cancelled;
                 case 5:
-                    _tagsObj.SetIntValue(TagsObject.Element.ResponseCode, (int)RspCodeConstants.TIMEOUT);
-                    this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.High, "Response Code: " + responseCode + " - User Timeout", true);
+                    _tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, (int)PTxCore.TxnStatus.UserTimeout);
+                    this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Level1, "Response Code: " + responseCode + " - User Timeout", true);
                     return PINPadEvent.Timeout;
                 default:
-                    _tagsObj.SetIntValue(TagsObject.Element.ResponseCode, (int)RspCodeConstants.DRIVER_ERROR);
-                    this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.High, "Response Code: " + responseCode + " - Error", true);
-                    return PINPadEvent.CommunicationFail;
+                    _tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, (int)PTxCore.TxnStatus.PINPadMessageError);
+                    this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Level1, "Response Code: " + responseCode + " - Error", true);
+                    return PINPadEvent.Error;
             }
         }
 
@@ -229,7 +229,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             byte[] sendBuffer = new byte[150];
             int ctr = 0;
 
-            this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Med, "IngenicoCPX: 6I E2EE Activate MSR with Display");
+            this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Level2, "IngenicoCPX: 6I E2EE Activate MSR with Display");
 
             Array.Copy(_encoding.GetBytes("6I.3"), 0, sendBuffer, ctr, 4);
             ctr += 4;
@@ -237,7 +237,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             // The card entry timeout is written as two digits, for example 5 becomes "05". Values
             // above 99 give more digits, but only the first two are copied.
             Array.Copy(_encoding.GetBytes(string.Format(CultureInfo.InvariantCulture, "{0:00}", timeOut)), 0, sendBuffer, ctr, 2); ctr += 2;
-            this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.High, "Swipe Timeout: " + timeOut);
+            this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Level1, "Swipe Timeout: " + timeOut);
             sendBuffer[ctr++] = (byte)'1';
 
             // Toggle mode sends the fixed pair "15". Otherwise the line count goes out as one
@@ -269,13 +269,13 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
         /// </summary>
         PINPadEvent Cpx6IE2EEActivateMSRReceive(byte[] receiveBuffer)
         {
-            this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Med, "IngenicoCPX: 6I E2EE Activate MSR with Display Response");
+            this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Level2, "IngenicoCPX: 6I E2EE Activate MSR with Display Response");
 
             int responseCode = receiveBuffer[3] - '0';
             switch (responseCode)
             {
                 case 0x00:
-                    this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.High, "Response Code: " + responseCode);
+                    this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Level1, "Response Code: " + responseCode);
                     int ptr = 4;
                     // For example, "123" gives 1*100 + 2*10 + 3 = 123.
                     int bytesRead = (receiveBuffer[ptr++] - '0') * 100 + (receiveBuffer[ptr++] - '0') * 10 + (receiveBuffer[ptr++] - '0');
@@ -285,37 +285,37 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                         case (byte)'A':
                         case (byte)'B':
                         case (byte)'C':
-                            this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.High, "Key Pressed: '" + (char) keyCode + "' - Function Key", true);
-                            return PINPadEvent.Fn_Function;
+                            this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Level1, "Key Pressed: '" + (char) keyCode + "' - Function Key", true);
+                            return PINPadEvent.FunctionKey;
                         case (byte)'D':
-                            _tagsObj.SetIntValue(TagsObject.Element.ResponseCode, (int)RspCodeConstants.USER_ABORT);
-                            this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.High, "Key Pressed: '" + (char) keyCode + "' - Cancel Button", true);
-                            return PINPadEvent.Fn_Cancel_pressed;
+                            _tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, (int)PTxCore.TxnStatus.UserCancelled);
+                            this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Level1, "Key Pressed: '" + (char) keyCode + "' - Cancel Button", true);
+                            return PINPadEvent.Cancelled;
                         case (byte)'E':
-                            _tagsObj.SetIntValue(TagsObject.Element.ResponseCode, (int)RspCodeConstants.USER_ABORT);
-                            this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.High, "Key Pressed: '" + (char) keyCode + "' - Corr Button", true);
-                            return PINPadEvent.Fn_Corr_pressed;
+                            _tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, (int)PTxCore.TxnStatus.UserCancelled);
+                            this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Level1, "Key Pressed: '" + (char) keyCode + "' - Corr Button", true);
+                            return PINPadEvent.Clear;
                         // The OK key ends the swipe prompt as a function key, not as a successful
                         // read.
                         case (byte)'F':
-                            this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.High, "Key Pressed: '" + (char) keyCode + "' - Ok Key", true);
-                            return PINPadEvent.Fn_Function;
+                            this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Level1, "Key Pressed: '" + (char) keyCode + "' - Ok Key", true);
+                            return PINPadEvent.FunctionKey;
                         // Any byte other than 'A' to 'F' is taken as the start of the encrypted
                         // card data. CardEntry 2 marks a swipe; the manual path sets 1.
                         default:
-                            _tagsObj.SetIntValue(TagsObject.Element.CardEntry, 2);
+                            _tagsObj.SetIntValue(TagsObject.Element.CARD_ENTRY_METHOD, 2);
                             this.ParseE2EEData(receiveBuffer, ptr, bytesRead, false);
-                            return PINPadEvent.Fn_Ok_pressed;
+                            return PINPadEvent.Success;
                     }
                 case 2:
-                    _tagsObj.SetIntValue(TagsObject.Element.ResponseCode, (int)RspCodeConstants.DRIVER_ERROR);
-                    this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.High, "Response Code: " + responseCode + " - Encryption Key Not Loaded", true);
+                    _tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, (int)PTxCore.TxnStatus.PINPadMessageError);
+                    this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Level1, "Response Code: " + responseCode + " - Encryption Key Not Loaded", true);
 
-                    return PINPadEvent.CommunicationFail;
+                    return PINPadEvent.Error;
 
                 case 5:
-                    _tagsObj.SetIntValue(TagsObject.Element.ResponseCode, (int)RspCodeConstants.TIMEOUT);
-                    this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.High, "Response Code: " + responseCode + " - User Timeout", true);
+                    _tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, (int)PTxCore.TxnStatus.UserTimeout);
+                    this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Level1, "Response Code: " + responseCode + " - User Timeout", true);
                     return PINPadEvent.Timeout;
 				// Codes 6, 7 and 8, like any code not listed, fall through to the DRIVER_ERROR
 				// handling after the switch.
@@ -324,10 +324,10 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 				case 8:
 						break;
 				}
-				_tagsObj.SetIntValue(TagsObject.Element.ResponseCode, (int)RspCodeConstants.DRIVER_ERROR);
-                this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.High, "Response Code: " + responseCode + " - Error", true);
+				_tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, (int)PTxCore.TxnStatus.PINPadMessageError);
+                this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Level1, "Response Code: " + responseCode + " - Error", true);
                 
-                return PINPadEvent.CommunicationFail;
+                return PINPadEvent.Error;
             }
         
         /// <summary>
@@ -341,12 +341,12 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             string s;
             int i;
 
-            this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Med, "IngenicoCPX: 6K E2EE Manual Card Entry");
+            this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Level2, "IngenicoCPX: 6K E2EE Manual Card Entry");
 
             Array.Copy(_encoding.GetBytes("6K."), 0, sendBuffer, ctr, 3);
             ctr += 3;
             sendBuffer[ctr++] = (byte) '2';
-            // Only English and French have prompts. Any other language returns CommunicationFail
+            // Only English and French have prompts. Any other language returns Error
             // before anything is sent.
             if (_cardHolderLanguage == TELNOVO.PaymentTransactionEngine.PTxCore.Language.English)
             {
@@ -361,12 +361,12 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                 i = _driverProperties.ManualCardPromptFrench.Index;
             }
             else
-                return PINPadEvent.CommunicationFail;
+                return PINPadEvent.Error;
             Array.Copy(_encoding.GetBytes(s), 0, sendBuffer, ctr, s.Length);
             ctr += s.Length;
             Array.Copy(_encoding.GetBytes(string.Format(CultureInfo.InvariantCulture, "{0:X2}", i)), 0, sendBuffer, ctr, 2);
             ctr += 2;
-            this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.High, string.Format(CultureInfo.InvariantCulture, "PAN Entry Prompt: ({0:X2}) {1}", i, s));
+            this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Level1, string.Format(CultureInfo.InvariantCulture, "PAN Entry Prompt: ({0:X2}) {1}", i, s));
             if (_cardHolderLanguage == TELNOVO.PaymentTransactionEngine.PTxCore.Language.English)
             {
                 s = _driverProperties.ExpiryDatePromptEnglish.Prompt.PadRight(32, ' ');
@@ -378,15 +378,15 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                 i = _driverProperties.ExpiryDatePromptFrench.Index;
             }
             else
-                return PINPadEvent.CommunicationFail;
+                return PINPadEvent.Error;
             Array.Copy(_encoding.GetBytes(s), 0, sendBuffer, ctr, s.Length);
             ctr += s.Length;
             Array.Copy(_encoding.GetBytes(string.Format(CultureInfo.InvariantCulture, "{0:X2}", i)), 0, sendBuffer, ctr, 2);
             ctr += 2;
-            this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.High, string.Format(CultureInfo.InvariantCulture, "Expiry Date Entry Prompt: ({0:X2}) {1}", i, s));
+            this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Level1, string.Format(CultureInfo.InvariantCulture, "Expiry Date Entry Prompt: ({0:X2}) {1}", i, s));
 
             if (!CpxSend(sendBuffer, ctr, true, "6K E2EE Manual Card Entry Command"))
-                return PINPadEvent.CommunicationFail;
+                return PINPadEvent.Error;
             // The prompt timer runs only while the reply is awaited, and it is stopped before the
             // event is returned.
             this.StartPromptTimer(_configObj.Terminal.StandardEntryTimeout);
@@ -400,13 +400,13 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
         /// </summary>
         PINPadEvent Cpx6KE2EEManualCardEntryReceive(byte[] receiveBuffer)
         {
-            this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Med, "IngenicoCPX: 6K E2EE Manual Card Entry Response");
+            this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Level2, "IngenicoCPX: 6K E2EE Manual Card Entry Response");
 
             int responseCode = receiveBuffer[3] - '0';
             switch (responseCode)
             {
                 case 0x00:
-                    this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.High, "Response Code: " + responseCode);
+                    this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Level1, "Response Code: " + responseCode);
 
                     int ptr = 4;
                     byte keyCode = receiveBuffer[ptr];
@@ -415,55 +415,55 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                         case (byte)'A':
                         case (byte)'B':
                         case (byte)'C':
-                            this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.High, "Key Pressed: '" + (char)keyCode + "' - Function Key", true);
-                            return PINPadEvent.Fn_Function;
+                            this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Level1, "Key Pressed: '" + (char)keyCode + "' - Function Key", true);
+                            return PINPadEvent.FunctionKey;
                         case (byte)'D':
-                            _tagsObj.SetIntValue(TagsObject.Element.ResponseCode, (int)RspCodeConstants.USER_ABORT);
-                            this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.High, "Key Pressed: '" + (char)keyCode + "' - Cancel Button", true);
-                            return PINPadEvent.Fn_Cancel_pressed;
+                            _tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, (int)PTxCore.TxnStatus.UserCancelled);
+                            this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Level1, "Key Pressed: '" + (char)keyCode + "' - Cancel Button", true);
+                            return PINPadEvent.Cancelled;
                         case (byte)'E':
-                            _tagsObj.SetIntValue(TagsObject.Element.ResponseCode, (int)RspCodeConstants.USER_ABORT);
-                            this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.High, "Key Pressed: '" + (char)keyCode + "' - Corr Button", true);
-                            return PINPadEvent.Fn_Corr_pressed;
+                            _tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, (int)PTxCore.TxnStatus.UserCancelled);
+                            this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Level1, "Key Pressed: '" + (char)keyCode + "' - Corr Button", true);
+                            return PINPadEvent.Clear;
                         case (byte)'F':
-                            this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.High, "Key Pressed: '" + (char)keyCode + "' - Ok Key", true);
-                            return PINPadEvent.Fn_Function;
+                            this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Level1, "Key Pressed: '" + (char)keyCode + "' - Ok Key", true);
+                            return PINPadEvent.FunctionKey;
                         default:
                             // CardEntry 1 marks manual entry.
-                            _tagsObj.SetIntValue(TagsObject.Element.CardEntry, 1);
+                            _tagsObj.SetIntValue(TagsObject.Element.CARD_ENTRY_METHOD, 1);
                             this.ParseE2EEData(receiveBuffer, ptr, receiveBuffer.Length - ptr, true);
-                            return PINPadEvent.Fn_Ok_pressed;
+                            return PINPadEvent.Success;
                     }
                 case 2:
-                    _tagsObj.SetIntValue(TagsObject.Element.ResponseCode, (int)RspCodeConstants.DRIVER_ERROR);
-                    this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.High, "Response Code: " + responseCode + " - Encryption Key Not Loaded", true);
+                    _tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, (int)PTxCore.TxnStatus.PINPadMessageError);
+                    this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Level1, "Response Code: " + responseCode + " - Encryption Key Not Loaded", true);
 
-                    return PINPadEvent.CommunicationFail;
-                // Codes 4 and 6 record USER_ABORT but return CommunicationFail, not a cancel
+                    return PINPadEvent.Error;
+                // Codes 4 and 6 record USER_ABORT but return Error, not a cancel
                 // event.
                 case 4:
-                    _tagsObj.SetIntValue(TagsObject.Element.ResponseCode, (int)RspCodeConstants.USER_ABORT);
-                    this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.High, "Response Code: " + responseCode + " - User Cancelled", true);
+                    _tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, (int)PTxCore.TxnStatus.UserCancelled);
+                    this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Level1, "Response Code: " + responseCode + " - User Cancelled", true);
 
-                    return PINPadEvent.CommunicationFail;
+                    return PINPadEvent.Error;
                 case 6:
-                    _tagsObj.SetIntValue(TagsObject.Element.ResponseCode, (int)RspCodeConstants.USER_ABORT);
-                    this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.High, "Response Code: " + responseCode + " - Corr Key Pressed", true);
+                    _tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, (int)PTxCore.TxnStatus.UserCancelled);
+                    this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Level1, "Response Code: " + responseCode + " - Corr Key Pressed", true);
 
-                    return PINPadEvent.CommunicationFail;
+                    return PINPadEvent.Error;
                 case 5:
-                    _tagsObj.SetIntValue(TagsObject.Element.ResponseCode, (int)RspCodeConstants.TIMEOUT);
-                    this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.High, "Response Code: " + responseCode + " - User Timeout", true);
+                    _tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, (int)PTxCore.TxnStatus.UserTimeout);
+                    this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Level1, "Response Code: " + responseCode + " - User Timeout", true);
 
                     return PINPadEvent.Timeout;
                 // Code 7, like any code not listed, falls through to DRIVER_ERROR.
                 case 7:
 				break;
 			}
-			_tagsObj.SetIntValue(TagsObject.Element.ResponseCode, (int)RspCodeConstants.DRIVER_ERROR);
-            this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.High, "Response Code: " + responseCode + " - Error", true);
+			_tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, (int)PTxCore.TxnStatus.PINPadMessageError);
+            this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Level1, "Response Code: " + responseCode + " - Error", true);
 
-            return PINPadEvent.CommunicationFail;
+            return PINPadEvent.Error;
         }
 
         /// <summary>
@@ -479,7 +479,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             // element the caller chose.
             _onlinePINStorageElement = storageElement;
 
-            this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Med, "IngenicoCPX: 6L E2EE PIN Entry");
+            this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Level2, "IngenicoCPX: 6L E2EE PIN Entry");
 
             Array.Copy(_encoding.GetBytes("6L."), 0, sendBuffer, ctr, 3);
             ctr += 3;
@@ -491,21 +491,21 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                 sendBuffer[ctr++] = (byte)('0' + timeOut / 5);
             else
                 sendBuffer[ctr++] = (byte)('A' + (timeOut / 5 - 10));
-            this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.High, "PIN Entry Timeout: " + (timeOut / 5) + "(in 5sec increments)");
+            this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Level1, "PIN Entry Timeout: " + (timeOut / 5) + "(in 5sec increments)");
 
             sendBuffer[ctr++] = (byte)'3';
             // Asymmetric keys are sent as 'S' and symmetric keys as 'D'. Any other mode returns
-            // CommunicationFail without sending.
-            if (keyMangementMode == PTxCore.KeyManagement.AsymmetricKeys)
+            // Error without sending.
+            if (keyMangementMode == PTxCore.KeyManagement.MasterSession)
                 sendBuffer[ctr++] = (byte)'S';
-            else if (keyMangementMode == PTxCore.KeyManagement.SymmetricKeys)
+            else if (keyMangementMode == PTxCore.KeyManagement.DUKPT)
                 sendBuffer[ctr++] = (byte)'D';
             else
-                return PINPadEvent.CommunicationFail;
+                return PINPadEvent.Error;
             sendBuffer[ctr++] = (byte)'0';
 
             // Use Account passed from STARGO, not the pinpad PAN
-            string sAcct = _tagsObj.GetStringValue(TagsObject.Element.STARGO_PAN);
+            string sAcct = _tagsObj.GetStringValue(TagsObject.Element.ENCRYPTED_CARD_DATA);
             // '0' marks a PAN taken from the pinpad data and '1' marks the account supplied in
             // STARGO_PAN.
             if (sAcct == null || sAcct.Length == 0)
@@ -514,10 +514,10 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                 // The two length digits count the full PAN, including the check digit, even though
                 // the account field drops it. For example, a 16-digit PAN is sent as "16". Lengths
                 // of 100 or more do not fit in two digits.
-                sendBuffer[ctr++] = (byte)('0' + _tagsObj.GetStringValue(TagsObject.Element.PAN).Length / 10);
-                sendBuffer[ctr++] = (byte)('0' + _tagsObj.GetStringValue(TagsObject.Element.PAN).Length % 10);
+                sendBuffer[ctr++] = (byte)('0' + _tagsObj.GetStringValue(TagsObject.Element.t5A_APP_PAN).Length / 10);
+                sendBuffer[ctr++] = (byte)('0' + _tagsObj.GetStringValue(TagsObject.Element.t5A_APP_PAN).Length % 10);
 
-                string s = _tagsObj.GetStringValue(TagsObject.Element.PAN);
+                string s = _tagsObj.GetStringValue(TagsObject.Element.t5A_APP_PAN);
                 s = s.Substring(0, s.Length - 1); // remove checksum
                 if (s.Length < 12)
                     sAcct = s.PadLeft(16, '0');
@@ -527,19 +527,19 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                 // The 16-character account is padded with spaces to a 32-character field.
                 sAcct = sAcct.PadRight(32, ' ');
                 Array.Copy(_encoding.GetBytes(sAcct), 0, sendBuffer, ctr, sAcct.Length); ctr += sAcct.Length;
-                this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.High, "Account: " + PciDss.MaskPan(sAcct));
+                this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Level1, "Account: " + PciDss.MaskPan(sAcct));
             }
             else
             {
                 sendBuffer[ctr++] = (byte)'1';
-                sendBuffer[ctr++] = (byte)('0' + _tagsObj.GetStringValue(TagsObject.Element.PAN).Length / 10);
-                sendBuffer[ctr++] = (byte)('0' + _tagsObj.GetStringValue(TagsObject.Element.PAN).Length % 10);
+                sendBuffer[ctr++] = (byte)('0' + _tagsObj.GetStringValue(TagsObject.Element.t5A_APP_PAN).Length / 10);
+                sendBuffer[ctr++] = (byte)('0' + _tagsObj.GetStringValue(TagsObject.Element.t5A_APP_PAN).Length % 10);
 
                 // Only the text before the first ':' is sent, and it is copied at its own length
                 // with no padding.
                 string[] parameters = sAcct.Split(':');
                 Array.Copy(_encoding.GetBytes(parameters[0]), 0, sendBuffer, ctr, parameters[0].Length); ctr += parameters[0].Length;
-                this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.High, "Account: " + PciDss.MaskPan(parameters[0]));
+                this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Level1, "Account: " + PciDss.MaskPan(parameters[0]));
 
             }
 
@@ -556,10 +556,10 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                 sendBuffer[ctr++] = (byte)'0';
 
             if (!this.CpxSend(sendBuffer, ctr, true, "6L E2EE PIN Entry"))
-                return PINPadEvent.CommunicationFail;
+                return PINPadEvent.Error;
 
             PINPadEvent eventReceived = this.CpxParseReceivedMessageEvent(0, "6L");
-            if (eventReceived == PINPadEvent.CommunicationFail)
+            if (eventReceived == PINPadEvent.Error)
                 this.Cpx50Cancel();
 
             return eventReceived;
@@ -570,7 +570,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
         /// </summary>
         PINPadEvent Cpx6LE2EEPinEntryReceive(byte[] receiveBuffer)
         {
-            this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Med, "IngenicoCPX: 6L E2EE PIN Entry Response");
+            this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Level2, "IngenicoCPX: 6L E2EE PIN Entry Response");
 
             int responseCode = receiveBuffer[3] - '0';
             switch (responseCode)
@@ -578,43 +578,43 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                 case 0x00:
                     int ptr = 4;
                     string pinBlockFormat = _encoding.GetString(receiveBuffer, ptr, 2); ptr += 2;
-                    this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.High, "PIN Block Format: " + pinBlockFormat);
+                    this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Level1, "PIN Block Format: " + pinBlockFormat);
                     string pinBlock = _encoding.GetString(receiveBuffer, ptr, 16);
                     ptr += 16;
                     _tagsObj.SetStringValue(_onlinePINStorageElement, pinBlock);
-                    this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.High, TagsObject.Element.OnlinePinBlock.TagLabel() + new string('*', pinBlock.Length));
+                    this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Level1, TagsObject.Element.PIN_BLOCK.TagLabel() + new string('*', pinBlock.Length));
                     // The trailing track data is optional. When absent, Track2EncodedPAN keeps
                     // whatever value it held before.
                     if (ptr < receiveBuffer.Length)
                     {
                         string encodedTrack = _encoding.GetString(receiveBuffer, ptr, receiveBuffer.Length - ptr); ptr += encodedTrack.Length;
-                        _tagsObj.SetStringValue(TagsObject.Element.Track2EncodedPAN, encodedTrack);
-                        this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.High, TagsObject.Element.Track2EncodedPAN.TagLabel() + encodedTrack);
+                        _tagsObj.SetStringValue(TagsObject.Element.ENCRYPTED_CARD_DATA, encodedTrack);
+                        this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Level1, TagsObject.Element.ENCRYPTED_CARD_DATA.TagLabel() + encodedTrack);
                     }
-                    return PINPadEvent.Fn_Ok_pressed;
+                    return PINPadEvent.Success;
                 case 1:
                 case 2:
-                    _tagsObj.SetIntValue(TagsObject.Element.ResponseCode, (int)RspCodeConstants.DRIVER_ERROR);
-                    this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.High, "Response Code: " + responseCode + " - Failure", true);
-                    return PINPadEvent.CommunicationFail;
+                    _tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, (int)PTxCore.TxnStatus.PINPadMessageError);
+                    this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Level1, "Response Code: " + responseCode + " - Failure", true);
+                    return PINPadEvent.Error;
                 case 3:
                 case 4:
-                    _tagsObj.SetIntValue(TagsObject.Element.ResponseCode, (int)RspCodeConstants.USER_ABORT);
-                    this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.High, "Response Code: " + responseCode + " - User Cancel", true);
-                    return PINPadEvent.Fn_Cancel_pressed;
+                    _tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, (int)PTxCore.TxnStatus.UserCancelled);
+                    this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Level1, "Response Code: " + responseCode + " - User Cancel", true);
+                    return PINPadEvent.Cancelled;
                 case 5:
-                    _tagsObj.SetIntValue(TagsObject.Element.ResponseCode, (int)RspCodeConstants.TIMEOUT);
-                    this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.High, "Response Code: " + responseCode + " - User Timeout", true);
+                    _tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, (int)PTxCore.TxnStatus.UserTimeout);
+                    this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Level1, "Response Code: " + responseCode + " - User Timeout", true);
                     return PINPadEvent.Timeout;
-                // A bypassed PIN returns Fn_Ok_pressed without storing a PIN block, so the storage
+                // A bypassed PIN returns Success without storing a PIN block, so the storage
                 // element keeps its earlier value.
                 case 6:
-                    this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.High, "Response Code: " + responseCode + " - PIN Bypassed");
-                    return PINPadEvent.Fn_Ok_pressed;
+                    this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Level1, "Response Code: " + responseCode + " - PIN Bypassed");
+                    return PINPadEvent.Success;
                 default:
-                    _tagsObj.SetIntValue(TagsObject.Element.ResponseCode, (int)RspCodeConstants.DRIVER_ERROR);
-                    this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.High, "Response Code: " + responseCode + " - Error", true);
-                    return PINPadEvent.CommunicationFail;
+                    _tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, (int)PTxCore.TxnStatus.PINPadMessageError);
+                    this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Level1, "Response Code: " + responseCode + " - Error", true);
+                    return PINPadEvent.Error;
             }
         }
 
@@ -626,19 +626,19 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             byte[] sendBuffer = new byte[150];
             int ctr = 0;
 
-            this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Med, "IngenicoCPX: 6N E2EE Enable");
+            this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Level2, "IngenicoCPX: 6N E2EE Enable");
 
             Array.Copy(_encoding.GetBytes("6N."), 0, sendBuffer, ctr, 3);
             ctr += 3;
             // Only the two listed modes are encoded. Any other mode throws before anything is
             // sent.
-            if (mode == PTxCore.E2EEMode.IDTECH_2_STAR_0_E2EE_Mode)
+            if (mode == PTxCore.E2EEMode.IngenicoKME)
                 sendBuffer[ctr++] = (byte)'1';
-            else if (mode == PTxCore.E2EEMode.IDTECH_2_STAR_1_E2EE_Mode)
+            else if (mode == PTxCore.E2EEMode.IngenicoIngeCrypt)
                 sendBuffer[ctr++] = (byte)'2';
             else
-                throw new TELNOVO.PaymentTransactionEngine.PTxCoreException(TELNOVO.PaymentTransactionEngine.Message.GetOperatorText(TELNOVO.PaymentTransactionEngine.Message.OperatorMessageID.Null_Data));
-            this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.High, "E2EE Mode: " + mode.ToString());
+                throw new TELNOVO.PaymentTransactionEngine.PTxCoreException(TELNOVO.PaymentTransactionEngine.Message.GetOperatorText(TELNOVO.PaymentTransactionEngine.Message.OperatorMessageID.MISSING_OR_INVALID_DATA_ELEMENT));
+            this.TriggerEventLog(TELNOVO.PaymentTransactionEngine.EventLogArgs.Level.Level1, "E2EE Mode: " + mode.ToString());
             // The output format, key type and key number are sent as raw single bytes taken from
             // their enum or char values, so those values must already be the wire characters.
             sendBuffer[ctr++] = (byte)outputFormat;

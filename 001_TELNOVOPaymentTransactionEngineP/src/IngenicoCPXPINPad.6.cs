@@ -13,25 +13,25 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 		private bool Cpx6NE2EEEnableReceive(byte[] receiveBuffer)
 		{
 			int responseCode;
-			TriggerEventLog (EventLogArgs.Level.Information, "IngenicoCPX: 6N E2EE Enable Response");
+			TriggerEventLog (EventLogArgs.Level.Level2, "IngenicoCPX: 6N E2EE Enable Response");
 
 			// The response code is one ASCII digit, turned into a number by subtracting '0'.
 			responseCode = receiveBuffer[CpxHeaderOffset] - (int) '0';
 
 			switch (responseCode) {
 			case 0:
-				TriggerEventLog (EventLogArgs.Level.Debug, "Response Code: " + responseCode);
+				TriggerEventLog (EventLogArgs.Level.Level3, "Response Code: " + responseCode);
 				return true;
 			case 1:
 			case 2:
 				// A response of "1" (Parse Error) or "2" (Parameter Error) means that Encryption (E2EE) is not available in PAYware Transact
-				_tagsObj.SetIntValue((TagsObject.Element) TagsObject.Element.OutTransactionResponseCode, PinPadErrors.INVALID_OPERATION);
-				TriggerEventLog (EventLogArgs.Level.Debug, "Response Code: " + responseCode + " - Error", true);				
+				_tagsObj.SetIntValue((TagsObject.Element) TagsObject.Element.TXN_STATUS, (int)PTxCore.TxnStatus.PINPadMessageError);
+				TriggerEventLog (EventLogArgs.Level.Level3, "Response Code: " + responseCode + " - Error", true);				
 				return false;
 			}
 
-			_tagsObj.SetIntValue((TagsObject.Element) TagsObject.Element.OutTransactionResponseCode, PinPadErrors.INVALID_OPERATION);
-			TriggerEventLog (EventLogArgs.Level.Debug, "Response Code: " + responseCode + " - Error", true);				
+			_tagsObj.SetIntValue((TagsObject.Element) TagsObject.Element.TXN_STATUS, (int)PTxCore.TxnStatus.PINPadMessageError);
+			TriggerEventLog (EventLogArgs.Level.Level3, "Response Code: " + responseCode + " - Error", true);				
 			return false;
 		}
 
@@ -40,7 +40,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 			byte[] sendBuffer = new byte[20];
 			int sendBufferLength = 0;
 			
-			TriggerEventLog (EventLogArgs.Level.Information, "IngenicoCPX: 6T Set Date & Time");
+			TriggerEventLog (EventLogArgs.Level.Level2, "IngenicoCPX: 6T Set Date & Time");
 
 			// Message ID / Sequence Number
 			Array.Copy (_encoding.GetBytes ("6T.1"), 0, sendBuffer, sendBufferLength, 4);
@@ -53,7 +53,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 			Array.Copy (_encoding.GetBytes (timeString), 0, sendBuffer, sendBufferLength, timeString.Length);
 			sendBufferLength += timeString.Length;
 
-			TriggerEventLog (EventLogArgs.Level.Verbose, "Date & Time: " + timeString);
+			TriggerEventLog (EventLogArgs.Level.Level4, "Date & Time: " + timeString);
 
 			if (!CpxSend (sendBuffer, sendBufferLength, true, "6T Set Date & Time Command"))
 				return false;
@@ -65,23 +65,23 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 		private bool Cpx6TSetDateTimeReceive(byte[] receiveBuffer)
 		{
 			int responseCode;
-			TriggerEventLog (EventLogArgs.Level.Information, "IngenicoCPX: 6T Set Date & Time Response");
+			TriggerEventLog (EventLogArgs.Level.Level2, "IngenicoCPX: 6T Set Date & Time Response");
 			
 			responseCode = receiveBuffer[CpxHeaderOffset] - (int) '0';
 			
 			switch (responseCode) {
 			case 0:
-				TriggerEventLog (EventLogArgs.Level.Debug, "Response Code: " + responseCode);
+				TriggerEventLog (EventLogArgs.Level.Level3, "Response Code: " + responseCode);
 				return true;
 			case 1:
 			case 9:
-				_tagsObj.SetIntValue((TagsObject.Element) TagsObject.Element.OutTransactionResponseCode, PinPadErrors.INVALID_OPERATION);
-				TriggerEventLog (EventLogArgs.Level.Debug, "Response Code: " + responseCode + " - Error", true);				
+				_tagsObj.SetIntValue((TagsObject.Element) TagsObject.Element.TXN_STATUS, (int)PTxCore.TxnStatus.PINPadMessageError);
+				TriggerEventLog (EventLogArgs.Level.Level3, "Response Code: " + responseCode + " - Error", true);				
 				return false;
 			}
 			
-			_tagsObj.SetIntValue((TagsObject.Element) TagsObject.Element.OutTransactionResponseCode, PinPadErrors.INVALID_OPERATION);
-			TriggerEventLog (EventLogArgs.Level.Debug, "Response Code: " + responseCode + " - Error", true);				
+			_tagsObj.SetIntValue((TagsObject.Element) TagsObject.Element.TXN_STATUS, (int)PTxCore.TxnStatus.PINPadMessageError);
+			TriggerEventLog (EventLogArgs.Level.Level3, "Response Code: " + responseCode + " - Error", true);				
 			return false;
 		}
 
@@ -93,7 +93,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 			byte[] f0BufferToEncode = new byte[30];
 			int f0BufferToEncodeLength = 0;
 			
-			TriggerEventLog (EventLogArgs.Level.Information, "IngenicoCPX: F0 MSR Read Command");
+			TriggerEventLog (EventLogArgs.Level.Level2, "IngenicoCPX: F0 MSR Read Command");
 			
 			// Message ID / Sequence Number
 			Array.Copy (_encoding.GetBytes ("F0."), 0, sendMsgBuffer, sendMsgBufferLength, 3);
@@ -114,7 +114,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 			// 3000 gives 0x0B, 0xB8. Values above 655 seconds overflow the two bytes.
 			f0BufferToEncode [f0BufferToEncodeLength++] = (byte)((insertTimeoutSeconds * 100) / 256);
 			f0BufferToEncode [f0BufferToEncodeLength++] = (byte)((insertTimeoutSeconds * 100) % 256);
-			TriggerEventLog (EventLogArgs.Level.Debug, "Insert Timeout: " + insertTimeoutSeconds);
+			TriggerEventLog (EventLogArgs.Level.Level3, "Insert Timeout: " + insertTimeoutSeconds);
 
 			// Number of Tracks
 			f0BufferToEncode [f0BufferToEncodeLength++] = 3;
@@ -152,7 +152,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 			byte[] f0BufferToEncode = new byte[30];
 			int f0BufferToEncodeLength = 0;
 			
-			TriggerEventLog (EventLogArgs.Level.Information, "IngenicoCPX: F0 MSR Read + SC Detect Command");
+			TriggerEventLog (EventLogArgs.Level.Level2, "IngenicoCPX: F0 MSR Read + SC Detect Command");
 			
 			// Message ID / Sequence Number
 			Array.Copy (_encoding.GetBytes ("F0."), 0, sendMsgBuffer, sendMsgBufferLength, 3);
@@ -170,7 +170,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 			// Card Entry Timeout Seconds
 			f0BufferToEncode [f0BufferToEncodeLength++] = (byte)((timeout * 100) / 256);
 			f0BufferToEncode [f0BufferToEncodeLength++] = (byte)((timeout * 100) % 256);
-			TriggerEventLog (EventLogArgs.Level.Debug, "Card Entry Timeout: " + timeout);
+			TriggerEventLog (EventLogArgs.Level.Level3, "Card Entry Timeout: " + timeout);
 
 			// Number of Tracks
 			f0BufferToEncode [f0BufferToEncodeLength++] = 3;
@@ -208,7 +208,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 			// Set the card inserted function to current state
 			_currentF0Command = F0CommandType.InsertCard;
 			
-			TriggerEventLog (EventLogArgs.Level.Information, "IngenicoCPX: F0 Insert Card Command");
+			TriggerEventLog (EventLogArgs.Level.Level2, "IngenicoCPX: F0 Insert Card Command");
 			
 			// Message ID / Sequence Number
 			Array.Copy (_encoding.GetBytes ("F0."), 0, sendMsgBuffer, sendMsgBufferLength, 3);
@@ -226,7 +226,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 			// Insert Timeout Seconds
 			f0BufferToEncode [f0BufferToEncodeLength++] = (byte)((timeout * 100) / 256);
 			f0BufferToEncode [f0BufferToEncodeLength++] = (byte)((timeout * 100) % 256);
-			TriggerEventLog (EventLogArgs.Level.Debug, "Insert Timeout: " + timeout);
+			TriggerEventLog (EventLogArgs.Level.Level3, "Insert Timeout: " + timeout);
 			
 			// Option Code (Both EMV & MSR)
 			f0BufferToEncode [f0BufferToEncodeLength++] = 4; 
@@ -263,7 +263,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 			// Set the card inserted function to current state
 			_currentF0Command = F0CommandType.RemoveCard;
 
-			TriggerEventLog (EventLogArgs.Level.Information, "IngenicoCPX: F0 Remove Card Command");
+			TriggerEventLog (EventLogArgs.Level.Level2, "IngenicoCPX: F0 Remove Card Command");
 			// Message ID / Sequence Number
 			Array.Copy (_encoding.GetBytes ("F0."), 0, sendMsgBuffer, sendMsgBufferLength, 3);
 			sendMsgBufferLength += 3;
@@ -282,7 +282,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 			// The 2-second remove timeout is sent as 200 hundredths, giving 0x00, 0xC8.
 			f0BufferToEncode [f0BufferToEncodeLength++] = (byte)((removeTimeout * 100) / 256);
 			f0BufferToEncode [f0BufferToEncodeLength++] = (byte)((removeTimeout * 100) % 256);
-			TriggerEventLog (EventLogArgs.Level.Debug, "Remove Timeout: " + removeTimeout);
+			TriggerEventLog (EventLogArgs.Level.Level3, "Remove Timeout: " + removeTimeout);
 
 			// Option Code (Remove)
 			f0BufferToEncode [f0BufferToEncodeLength++] = 12; 
@@ -319,7 +319,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 			// Set the card inserted function to current state
 			_currentF0Command = F0CommandType.CancelInsert;
 			
-			TriggerEventLog (EventLogArgs.Level.Information, "IngenicoCPX: F0 Cancel Insert Command");
+			TriggerEventLog (EventLogArgs.Level.Level2, "IngenicoCPX: F0 Cancel Insert Command");
 			
 			// Message ID / Sequence Number
 			Array.Copy (_encoding.GetBytes ("F0."), 0, sendMsgBuffer, sendMsgBufferLength, 3);
@@ -363,12 +363,12 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 
 		private bool CpxF0Receive(byte[] decodedBuffer)
 		{
-			TriggerEventLog (EventLogArgs.Level.Information, "IngenicoCPX: F0 Command Response");
+			TriggerEventLog (EventLogArgs.Level.Level2, "IngenicoCPX: F0 Command Response");
 			
 			// The minimum-length check covers the header byte only. The track parsers that follow
 			// read past it using lengths taken from the buffer.
 			if (decodedBuffer == null || decodedBuffer.Length < CpxHeaderOffset + 1) {
-				_tagsObj.SetIntValue((TagsObject.Element) TagsObject.Element.OutTransactionResponseCode, PinPadErrors.INVALID_OPERATION);
+				_tagsObj.SetIntValue((TagsObject.Element) TagsObject.Element.TXN_STATUS, (int)PTxCore.TxnStatus.PINPadMessageError);
 				return false;
 			}
 
@@ -389,8 +389,8 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 			}
 			default:
 			{
-				_tagsObj.SetIntValue((TagsObject.Element) TagsObject.Element.OutTransactionResponseCode, PinPadErrors.INVALID_OPERATION);
-				TriggerEventLog (EventLogArgs.Level.Debug, "Unhandled F0 Response: " + decodedBuffer[2], true);
+				_tagsObj.SetIntValue((TagsObject.Element) TagsObject.Element.TXN_STATUS, (int)PTxCore.TxnStatus.PINPadMessageError);
+				TriggerEventLog (EventLogArgs.Level.Level3, "Unhandled F0 Response: " + decodedBuffer[2], true);
 				return false;
 			}
 			}			
@@ -404,8 +404,8 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 			switch (responseCode) {
 			case 0:
 			{
-				TriggerEventLog (EventLogArgs.Level.Debug, "Response Code: " + responseCode);
-				_tagsObj.SetIntValue((TagsObject.Element) TagsObject.Element.OutTransactionCardDataSource, (int) CardEntryMethod.TRACK2_KEYED);
+				TriggerEventLog (EventLogArgs.Level.Level3, "Response Code: " + responseCode);
+				_tagsObj.SetIntValue((TagsObject.Element) TagsObject.Element.CARD_ENTRY_METHOD, (int) PTxCore.CardEntryMethod.Msr);
 
 				// currentOffset starts at the response code itself, so the first status checked is
 				// that byte, already known to be 0.
@@ -425,10 +425,10 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 							track2Data += (char) ((int) '0' + decodeBuffer [currentOffset]);
 					}
 					
-					TriggerEventLog (EventLogArgs.Level.Debug, "Track2 Data: " + PciDss.MaskTrack2(track2Data));
+					TriggerEventLog (EventLogArgs.Level.Level3, "Track2 Data: " + PciDss.MaskTrack2(track2Data));
 					if (track2Data.Length != 0)
 						track2Data = ';' + track2Data + '?';
-					_tagsObj.SetStringValue((TagsObject.Element) TagsObject.Element.OutTransactionTrack2Data, track2Data);
+					_tagsObj.SetStringValue((TagsObject.Element) TagsObject.Element.t57_TRACK2_DATA, track2Data);
 				}
 
 				// Get the track 1
@@ -443,11 +443,11 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 							track1Data += (char) ((int) ' ' + decodeBuffer [currentOffset]);
 					}
 					
-					TriggerEventLog (EventLogArgs.Level.Debug, "Track1 Data: " + PciDss.MaskTrack1(track1Data));
+					TriggerEventLog (EventLogArgs.Level.Level3, "Track1 Data: " + PciDss.MaskTrack1(track1Data));
 					
 					if (track1Data.Length != 0)
 						track1Data = '%' + track1Data + '?';
-					_tagsObj.SetStringValue((TagsObject.Element) TagsObject.Element.OutTransactionTrack1Data, track1Data);
+					_tagsObj.SetStringValue((TagsObject.Element) TagsObject.Element.TRACK1_DATA, track1Data);
 					// ParseTrack1 receives the track with its '%' and '?' sentinels already added.
 					ParseTrack1 (track1Data);
 				}
@@ -456,14 +456,14 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 			}
 			case 1:
 			{
-				_tagsObj.SetIntValue((TagsObject.Element) TagsObject.Element.OutTransactionResponseCode, PinPadErrors.USER_TIMEOUT);
-				TriggerEventLog (EventLogArgs.Level.Debug, "Response Code: 1 - User Timeout", true);
+				_tagsObj.SetIntValue((TagsObject.Element) TagsObject.Element.TXN_STATUS, (int)PTxCore.TxnStatus.UserTimeout);
+				TriggerEventLog (EventLogArgs.Level.Level3, "Response Code: 1 - User Timeout", true);
 				return false;
 			}
 			default:
 			{
-				_tagsObj.SetIntValue((TagsObject.Element) TagsObject.Element.OutTransactionResponseCode, PinPadErrors.INVALID_OPERATION);
-				TriggerEventLog (EventLogArgs.Level.Debug, "Response Code: " + responseCode + "- Error", true);
+				_tagsObj.SetIntValue((TagsObject.Element) TagsObject.Element.TXN_STATUS, (int)PTxCore.TxnStatus.PINPadMessageError);
+				TriggerEventLog (EventLogArgs.Level.Level3, "Response Code: " + responseCode + "- Error", true);
 				return false;
 			}
 			}			
@@ -481,8 +481,8 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 				switch (responseCode) {
 					case 0:
 					{
-						TriggerEventLog (EventLogArgs.Level.Debug, "Response Code: 0 - MSR Swipe");
-						_tagsObj.SetIntValue((TagsObject.Element) TagsObject.Element.OutTransactionCardDataSource, (int) CardEntryMethod.TRACK2_KEYED);
+						TriggerEventLog (EventLogArgs.Level.Level3, "Response Code: 0 - MSR Swipe");
+						_tagsObj.SetIntValue((TagsObject.Element) TagsObject.Element.CARD_ENTRY_METHOD, (int) PTxCore.CardEntryMethod.Msr);
 						
 						// The offset starts at the response code, which is also the track 2 status
 						// byte, so a swipe reply with code 0 means track 2 is present.
@@ -500,10 +500,10 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 									track2Data += (char) ((int) '0' + decodeBuffer [currentOffset]);
 							}
 							
-							TriggerEventLog (EventLogArgs.Level.Debug, "Track2 Data: " +PciDss.MaskTrack2(track2Data));
+							TriggerEventLog (EventLogArgs.Level.Level3, "Track2 Data: " +PciDss.MaskTrack2(track2Data));
 							if (track2Data.Length != 0)
 								track2Data = ';' + track2Data + '?';
-							_tagsObj.SetStringValue((TagsObject.Element) TagsObject.Element.OutTransactionTrack2Data, track2Data);
+							_tagsObj.SetStringValue((TagsObject.Element) TagsObject.Element.t57_TRACK2_DATA, track2Data);
 						}
 						
 						// Get the track 1
@@ -518,11 +518,11 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 									track1Data += (char) ((int) ' ' + decodeBuffer [currentOffset]);
 							}
 							
-							TriggerEventLog (EventLogArgs.Level.Debug, "Track1 Data: " + PciDss.MaskTrack1(track1Data));
+							TriggerEventLog (EventLogArgs.Level.Level3, "Track1 Data: " + PciDss.MaskTrack1(track1Data));
 							
 							if (track1Data.Length != 0)
 								track1Data = '%' + track1Data + '?';
-							_tagsObj.SetStringValue((TagsObject.Element) TagsObject.Element.OutTransactionTrack1Data, track1Data);
+							_tagsObj.SetStringValue((TagsObject.Element) TagsObject.Element.TRACK1_DATA, track1Data);
 							ParseTrack1 (track1Data);
 						}
 						
@@ -530,32 +530,32 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 					}
 					case 1:
 					{
-						_tagsObj.SetIntValue((TagsObject.Element) TagsObject.Element.OutTransactionResponseCode, PinPadErrors.USER_TIMEOUT);
-						TriggerEventLog (EventLogArgs.Level.Debug, "Response Code: 1 - User Timeout", true);
+						_tagsObj.SetIntValue((TagsObject.Element) TagsObject.Element.TXN_STATUS, (int)PTxCore.TxnStatus.UserTimeout);
+						TriggerEventLog (EventLogArgs.Level.Level3, "Response Code: 1 - User Timeout", true);
 						return false;
 					}
 					default:
 					{
-						_tagsObj.SetIntValue((TagsObject.Element) TagsObject.Element.OutTransactionResponseCode, PinPadErrors.INVALID_OPERATION);
-						TriggerEventLog (EventLogArgs.Level.Debug, "Response Code: " + responseCode + "- Error", true);
+						_tagsObj.SetIntValue((TagsObject.Element) TagsObject.Element.TXN_STATUS, (int)PTxCore.TxnStatus.PINPadMessageError);
+						TriggerEventLog (EventLogArgs.Level.Level3, "Response Code: " + responseCode + "- Error", true);
 						return false;
 					}
 				}	
 			}
 			else if(decodeBuffer[CpxHeaderOffset] == 1)
 			{
-				TriggerEventLog (EventLogArgs.Level.Debug, "Response Code: 1 - EMV Insert");
+				TriggerEventLog (EventLogArgs.Level.Level3, "Response Code: 1 - EMV Insert");
 				// A chip insert sets only the inserted flag and the card source. The chip data is
 				// then read through F1.
 				_cardInserted = true;
-				_tagsObj.SetIntValue((TagsObject.Element) TagsObject.Element.OutTransactionCardDataSource, (int) CardEntryMethod.CHIP_CARD_INSERT);
+				_tagsObj.SetIntValue((TagsObject.Element) TagsObject.Element.CARD_ENTRY_METHOD, (int) PTxCore.CardEntryMethod.EmvInserted);
 
 				return true;
 			}
 			else
 			{
-				TriggerEventLog (EventLogArgs.Level.Debug, "Unhandled F0 MSR Read + SC Detect Response: " + decodeBuffer [CpxHeaderOffset + 1], true);
-				_tagsObj.SetIntValue((TagsObject.Element) TagsObject.Element.OutTransactionResponseCode, PinPadErrors.INVALID_OPERATION);
+				TriggerEventLog (EventLogArgs.Level.Level3, "Unhandled F0 MSR Read + SC Detect Response: " + decodeBuffer [CpxHeaderOffset + 1], true);
+				_tagsObj.SetIntValue((TagsObject.Element) TagsObject.Element.TXN_STATUS, (int)PTxCore.TxnStatus.PINPadMessageError);
 				return false;
 			}
 		}
@@ -567,12 +567,12 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 			
 			switch (responseCode) {
 			case 0:
-				TriggerEventLog (EventLogArgs.Level.Debug, "Response Code: " + responseCode);				
+				TriggerEventLog (EventLogArgs.Level.Level3, "Response Code: " + responseCode);				
 				// If we are responding to an insert card message - show the insert display
 				switch (_currentF0Command) {
 				case F0CommandType.InsertCard:
 					_cardInserted = true;
-					_tagsObj.SetIntValue((TagsObject.Element) TagsObject.Element.OutTransactionCardDataSource, (int) CardEntryMethod.CHIP_CARD_INSERT);
+					_tagsObj.SetIntValue((TagsObject.Element) TagsObject.Element.CARD_ENTRY_METHOD, (int) PTxCore.CardEntryMethod.EmvInserted);
 					break;
 				case F0CommandType.RemoveCard:
 					_cardInserted = false;
@@ -587,16 +587,16 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 				// After a remove request, a timeout is treated as success, and nothing is logged
 				// as an error.
 				if (_currentF0Command == F0CommandType.RemoveCard) {
-					TriggerEventLog (EventLogArgs.Level.Debug, "Response Code: 1 - User Timeout");
+					TriggerEventLog (EventLogArgs.Level.Level3, "Response Code: 1 - User Timeout");
 					return true;
 				}
-				TriggerEventLog (EventLogArgs.Level.Debug, "Response Code: 1 - User Timeout", true);
-				_tagsObj.SetIntValue((TagsObject.Element) TagsObject.Element.OutTransactionResponseCode, PinPadErrors.USER_TIMEOUT);
+				TriggerEventLog (EventLogArgs.Level.Level3, "Response Code: 1 - User Timeout", true);
+				_tagsObj.SetIntValue((TagsObject.Element) TagsObject.Element.TXN_STATUS, (int)PTxCore.TxnStatus.UserTimeout);
 				return false;
 			}
 			default:
-				_tagsObj.SetIntValue((TagsObject.Element) TagsObject.Element.OutTransactionResponseCode, PinPadErrors.INVALID_OPERATION);
-			TriggerEventLog (EventLogArgs.Level.Debug, "Response Code: " + responseCode + "- Error", true);
+				_tagsObj.SetIntValue((TagsObject.Element) TagsObject.Element.TXN_STATUS, (int)PTxCore.TxnStatus.PINPadMessageError);
+			TriggerEventLog (EventLogArgs.Level.Level3, "Response Code: " + responseCode + "- Error", true);
 			return false;
 			}
 		}
@@ -612,7 +612,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 			// Opening a session restarts the async sequence id that later F1 Async EMV commands
 			// place in their header.
 			_cpxSeqId = 0;
-			TriggerEventLog (EventLogArgs.Level.Information, "IngenicoCPX: F1 Open Session Command");
+			TriggerEventLog (EventLogArgs.Level.Level2, "IngenicoCPX: F1 Open Session Command");
 			
 			// Message ID / Sequence Number
 			Array.Copy (_encoding.GetBytes ("F1."), 0, sendMsgBuffer, sendMsgBufferLength, 3);
@@ -652,7 +652,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 			byte[] f1BufferToEncode = new byte[30];
 			int f1BufferToEncodeLength = 0;
 			
-			TriggerEventLog (EventLogArgs.Level.Information, "IngenicoCPX: F1 Close Session Command");
+			TriggerEventLog (EventLogArgs.Level.Level2, "IngenicoCPX: F1 Close Session Command");
 
 			// Message ID / Sequence Number
 			Array.Copy (_encoding.GetBytes ("F1."), 0, sendMsgBuffer, sendMsgBufferLength, 3);
@@ -690,7 +690,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 			byte[] f1BufferToEncode = new byte[600];
 			int f1BufferToEncodeLength = 0;
 			
-			TriggerEventLog (EventLogArgs.Level.Information, "IngenicoCPX: F1 Async EMV Command - " + serviceCode);
+			TriggerEventLog (EventLogArgs.Level.Level2, "IngenicoCPX: F1 Async EMV Command - " + serviceCode);
 			
 			// Message ID / Sequence Number
 			Array.Copy (_encoding.GetBytes ("F1."), 0, sendMsgBuffer, sendMsgBufferLength, 3);
@@ -702,7 +702,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 			f1BufferToEncode[f1BufferToEncodeLength++] = 4;	// Host Command: Async EMV
 			
 			f1BufferToEncode[f1BufferToEncodeLength++] = (byte) _cpxSeqId;
-			TriggerEventLog (EventLogArgs.Level.Debug, "Async Seq ID: " + string.Format (CultureInfo.InvariantCulture, "{0:X}", _cpxSeqId));
+			TriggerEventLog (EventLogArgs.Level.Level3, "Async Seq ID: " + string.Format (CultureInfo.InvariantCulture, "{0:X}", _cpxSeqId));
 			
 			// Serial Port 0 - OS Application (PAYware Transact PT200)
 			f1BufferToEncode[f1BufferToEncodeLength++] = 0;
@@ -716,11 +716,11 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 
 			// Service Code
 			f1BufferToEncode [f1BufferToEncodeLength++] = (byte)serviceCode;
-			TriggerEventLog (EventLogArgs.Level.Debug, "Service Code: " + serviceCode);
+			TriggerEventLog (EventLogArgs.Level.Level3, "Service Code: " + serviceCode);
 			
 			// Reason Code:
 			f1BufferToEncode [f1BufferToEncodeLength++] = (byte) ((int) reasonCode & 0xFF);
-			TriggerEventLog (EventLogArgs.Level.Debug, "Reason Code: " + reasonCode);
+			TriggerEventLog (EventLogArgs.Level.Level3, "Reason Code: " + reasonCode);
 			
 			// Async Message Data Length
 			if (asyncDataBuffer == null) {
@@ -775,7 +775,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 			int sendMsgBufferLength = 0;
 			byte[] f1BufferToEncode = new byte[4];
 			
-			TriggerEventLog (EventLogArgs.Level.Information, "IngenicoCPX: F1 Async EMV ACK");
+			TriggerEventLog (EventLogArgs.Level.Level2, "IngenicoCPX: F1 Async EMV ACK");
 			
 			// Message ID / Sequence Number
 			Array.Copy (_encoding.GetBytes ("F1."), 0, sendMsgBuffer, sendMsgBufferLength, 3);
@@ -788,14 +788,14 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 			f1BufferToEncode[2] = 5;
 			f1BufferToEncode[3] = asyncSeqID;
 
-			TriggerEventLog (EventLogArgs.Level.Debug, "Async Seq ID: " + string.Format (CultureInfo.InvariantCulture, "{0:X}", asyncSeqID));
+			TriggerEventLog (EventLogArgs.Level.Level3, "Async Seq ID: " + string.Format (CultureInfo.InvariantCulture, "{0:X}", asyncSeqID));
 			
 			if(_enableP16Encoding)
 			{
 				sendMsgBufferLength = CpxP16Encode (f1BufferToEncode, 4, sendMsgBuffer, sendMsgBufferLength, "[Decoded] F1 AsyncEMV ACK Command");
 				
 				if (!CpxSend (sendMsgBuffer, sendMsgBufferLength, false, "[Encoded] F1 AsyncEMV ACK Command")) {
-					TriggerEventLog (EventLogArgs.Level.Debug, "F1 Async EMV ACK Send Error", true);
+					TriggerEventLog (EventLogArgs.Level.Level3, "F1 Async EMV ACK Send Error", true);
 					return false;
 				}
 			}
@@ -805,7 +805,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 				sendMsgBufferLength += 4;
 				
 				if (!CpxSend (sendMsgBuffer, sendMsgBufferLength, false, "F1 AsyncEMV ACK Command")) {
-					TriggerEventLog (EventLogArgs.Level.Debug, "F1 Async EMV ACK Send Error", true);
+					TriggerEventLog (EventLogArgs.Level.Level3, "F1 Async EMV ACK Send Error", true);
 					return false;
 				}
 			}

@@ -1,7 +1,7 @@
 namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 {
     using TELNOVO.PaymentTransactionEngine;
-    using TELNOVO.PaymentTransactionEngine.EventLogArgs;
+    using static TELNOVO.PaymentTransactionEngine.EventLogArgs;
     using System;
     using System.Globalization;
 
@@ -15,15 +15,15 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
         /// </summary>
         private bool CpxF1Receive(byte[] decodedBuffer, out PINPadEvent eventResult)
         {
-            // Preset to PP_ERROR so every early return leaves the out value as an error; only the
+            // Preset to Error so every early return leaves the out value as an error; only the
             // EMV path replaces it.
-            eventResult = PINPadEvent.PP_ERROR;
+            eventResult = PINPadEvent.Error;
 
             // Byte 3 holds the sequence ID, so anything shorter cannot be read at all.
             if ((decodedBuffer == null) || (decodedBuffer.Length < 4))
             {
-                _tagsObj.SetIntValue(TagsObject.Element.ChipBankError, 9);
-                TriggerEventLog(Level.ERROR, "F1 Async EMV Response Decode Error", true);
+                _tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, 9);
+                TriggerEventLog(Level.Level1, "F1 Async EMV Response Decode Error", true);
                 return false;
             }
 
@@ -32,12 +32,12 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 
             if (decodedBuffer.Length == 4) // ACK
             {
-                TriggerEventLog(Level.BRIEF, "IngenicoCPX: F1 Async EMV ACK Response");
-                TriggerEventLog(Level.ERROR, "Async Seq ID: " + inSeqID.ToString("X", CultureInfo.InvariantCulture));
+                TriggerEventLog(Level.Level1, "IngenicoCPX: F1 Async EMV ACK Response");
+                TriggerEventLog(Level.Level1, "Async Seq ID: " + inSeqID.ToString("X", CultureInfo.InvariantCulture));
 
                 if (inSeqID != _cpxSeqId)
                 {
-                    TriggerEventLog(Level.ERROR, "Async Seq ID Error - Received: " + inSeqID.ToString("X", CultureInfo.InvariantCulture) + "Expected: " + _cpxSeqId, true);
+                    TriggerEventLog(Level.Level1, "Async Seq ID Error - Received: " + inSeqID.ToString("X", CultureInfo.InvariantCulture) + "Expected: " + _cpxSeqId, true);
                     isApproved = false;
                 }
                 else
@@ -54,26 +54,26 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             // returned as an ACK.
             if (decodedBuffer.Length <= 30) // Command Response
             {
-                TriggerEventLog(Level.BRIEF, "IngenicoCPX: F1 Command Response");
-                TriggerEventLog(Level.ERROR, "Async Seq ID: " + inSeqID.ToString("X", CultureInfo.InvariantCulture));
+                TriggerEventLog(Level.Level1, "IngenicoCPX: F1 Command Response");
+                TriggerEventLog(Level.Level1, "Async Seq ID: " + inSeqID.ToString("X", CultureInfo.InvariantCulture));
 
                 switch (decodedBuffer[4])
                 {
                     case (int)IngenicoCPXVega.F1ResponseCodes.F1_RESPONSE_OK:
                     case (int)IngenicoCPXVega.F1ResponseCodes.F1_RESPONSE_CARD_NOT_REMOVED:
-                        TriggerEventLog(Level.ERROR, "Response Code: " + decodedBuffer[4]);
+                        TriggerEventLog(Level.Level1, "Response Code: " + decodedBuffer[4]);
                         isApproved = true;
                         break;
                     case (int)IngenicoCPXVega.F1ResponseCodes.F1_RESPONSE_BAD_PARAM:
-                        TriggerEventLog(Level.ERROR, "Response Code: " + decodedBuffer[4] + " - Session left open", true);
+                        TriggerEventLog(Level.Level1, "Response Code: " + decodedBuffer[4] + " - Session left open", true);
                         // A bad parameter reply leaves the terminal's session open, so it is
                         // closed here before reporting failure.
                         CpxF1CloseSession();
                         isApproved = false;
                         break;
                     default:
-                        _tagsObj.SetIntValue(TagsObject.Element.ChipBankError, 9); 
-                        TriggerEventLog(Level.ERROR, "Response Code: " + decodedBuffer[4] + " - Error", true);
+                        _tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, 9); 
+                        TriggerEventLog(Level.Level1, "Response Code: " + decodedBuffer[4] + " - Error", true);
                         isApproved = false;
                         break;
                 }
@@ -84,18 +84,18 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             IngenicoCPXVega.EmvServiceCode serviceCode = _vega.ParseServiceCode(decodedBuffer[30]);
             IngenicoCPXVega.EmvReasonCode reasonCode = _vega.ParseReasonCode(decodedBuffer[31]);
 
-            TriggerEventLog(Level.BRIEF, "IngenicoCPX: F1 Async EMV Response - " + serviceCode);
-            TriggerEventLog(Level.ERROR, "Async Seq ID: " + inSeqID.ToString("X", CultureInfo.InvariantCulture));
+            TriggerEventLog(Level.Level1, "IngenicoCPX: F1 Async EMV Response - " + serviceCode);
+            TriggerEventLog(Level.Level1, "Async Seq ID: " + inSeqID.ToString("X", CultureInfo.InvariantCulture));
 
             switch (decodedBuffer[4])
             {
                 case (int)IngenicoCPXVega.F1ResponseCodes.F1_RESPONSE_OK:
-                    TriggerEventLog(Level.ERROR, "Response Code: " + decodedBuffer[4]);
+                    TriggerEventLog(Level.Level1, "Response Code: " + decodedBuffer[4]);
                     isApproved = true;
                     break;
                 default:
-                    _tagsObj.SetIntValue(TagsObject.Element.ChipBankError, 9);
-                    TriggerEventLog(Level.ERROR, "Response Code: " + decodedBuffer[4] + " - Error", true);
+                    _tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, 9);
+                    TriggerEventLog(Level.Level1, "Response Code: " + decodedBuffer[4] + " - Error", true);
                     isApproved = false;
                     break;
             }
@@ -109,9 +109,9 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             mm = messageCount >> 9;
             int mmTotal = messageCount & 0x01FF;
 
-            TriggerEventLog(Level.ERROR, "Multi-Message Protocol: " + mm + "/" + mmTotal);
+            TriggerEventLog(Level.Level1, "Multi-Message Protocol: " + mm + "/" + mmTotal);
 
-            TriggerEventLog(Level.ERROR, "Service Code: " + serviceCode);
+            TriggerEventLog(Level.Level1, "Service Code: " + serviceCode);
 
             switch (reasonCode)
             {
@@ -123,18 +123,18 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                 case IngenicoCPXVega.EmvReasonCode.EMV_OK_NO_MAC_KEY:
                 case IngenicoCPXVega.EmvReasonCode.EMV_ACK:
                 case IngenicoCPXVega.EmvReasonCode.EMV_CONTACTLESS_PERMITTED:
-                    TriggerEventLog(Level.ERROR, "Reason Code: " + reasonCode.ToString());
+                    TriggerEventLog(Level.Level1, "Reason Code: " + reasonCode.ToString());
                     break;
 
                 default:
-                    TriggerEventLog(Level.ERROR, "Reason Code: " + reasonCode.ToString(), true);
+                    TriggerEventLog(Level.Level1, "Reason Code: " + reasonCode.ToString(), true);
                     break;
             }
 
             // The state machine's result decides success even when the response code above was not
             // OK; that code only sets the bank error and logs.
             if ((eventResult = CpxEmvStateMachine(serviceCode, reasonCode, mm, decodedBuffer, decodedBuffer.Length))
-                == PINPadEvent.PP_ERROR)
+                == PINPadEvent.Error)
             {
                 return false;
             }

@@ -3,11 +3,9 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 
-using TELNOVO.PaymentTransactionEngine.LowLevelExtension;
 using static TELNOVO.PaymentTransactionEngine.Message;
-using TELNOVO.PaymentTransactionEngine.PINPadDevice;
 using static TELNOVO.PaymentTransactionEngine.PTxCore;
-using TELNOVO.PaymentTransactionEngine.TagsObject;
+using static TELNOVO.PaymentTransactionEngine.TagsObject;
 
 
 
@@ -19,13 +17,13 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 
         /// <summary>
         /// Handles one EMV message received from the pad and returns what the caller should do
-        /// next. NONE means the dialogue goes on and the pad will send more. OPTION1 means the
-        /// current step is done. CANCEL or ERROR end the card dialogue. ERROR_SENDING_VEGA_RESPONSE
-        /// means an acknowledgement or reply could not be sent.
+        /// next. None means the dialogue goes on and the pad will send more. Success means the
+        /// current step is done. Cancelled or Error end the card dialogue; Error also when an
+        /// acknowledgement or reply could not be sent.
         /// </summary>
         private PINPadEvent CpxEmvStateMachine(IngenicoCPXVega.EmvServiceCode serviceCode, IngenicoCPXVega.EmvReasonCode reasonCode, int multiMessagePacketsRemaining, byte[] receiveBuffer, int receiveBufferLength)
         {
-            PINPadEvent pinpadEvent = PINPadEvent.NONE;
+            PINPadEvent pinpadEvent = PINPadEvent.None;
             byte[] sendBuffer = null;
 
             // Most requests expect a reply after the acknowledgement. Cases that end the dialogue,
@@ -41,7 +39,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             if (receiveBufferLength > (int)IngenicoCPXVega.EmvReceiveFormat.DataStart)
                 dataLength = receiveBuffer[i++] + (receiveBuffer[i++] * 256);
 
-            TxnType txnType = (TxnType)_tagsObj.GetIntValue((int)Element.TxnType);
+            TxnType txnType = (TxnType)_tagsObj.GetIntValue(Element.TXN_TYPE);
             // Kept in a field so code outside this method can tell which EMV request is being
             // answered.
             _currentServiceCode = serviceCode;
@@ -57,7 +55,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                         // handled. If the acknowledgement fails, the method stops without
                         // replying.
                         if (!CpxF1AsyncEmvAck(receiveBuffer[(int)IngenicoCPXVega.EmvReceiveFormat.ExtendedReasonCode]))
-                            return PINPadEvent.ERROR_SENDING_VEGA_RESPONSE;
+                            return PINPadEvent.Error;
 
                         // The pad expects no data reply to these start-up codes. Any reason code
                         // other than the four accepted ones ends the dialogue as CANCEL.
@@ -70,7 +68,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                             // Nothing
                         }
                         else
-                            pinpadEvent = PINPadEvent.CANCEL;
+                            pinpadEvent = PINPadEvent.Cancelled;
 
                         break;
                     }
@@ -78,7 +76,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                 case IngenicoCPXVega.EmvServiceCode.EMV_SELECT_LANGUAGE:
                     {
                         if (!CpxF1AsyncEmvAck(receiveBuffer[(int)IngenicoCPXVega.EmvReceiveFormat.ExtendedReasonCode]))
-                            return PINPadEvent.ERROR_SENDING_VEGA_RESPONSE;
+                            return PINPadEvent.Error;
 
                         // Empty data means the pad asks the terminal to choose the language, so
                         // the cardholder picks from a menu. Non-empty data carries the card's
@@ -86,28 +84,28 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                         if (dataLength == 0)
                         {
                             PINPadEvent localMenuResponse = Cpx6CScrollSelect(
-                                $"{Message.GetPINPadText(PINPadMessageID.EmvSelectLanguage, _cardHolderLanguage)}",
+                                $"{Message.GetPINPadText(PINPadMessageID.SELECT_LANGUAGE, _cardHolderLanguage)}",
                                 new string[] { Language.English.ToDescription(), Language.French.ToDescription() });
                             switch (localMenuResponse)
                             {
-                                case PINPadEvent.OPTION1:
-                                case PINPadEvent.OPTION2:
-                                case PINPadEvent.OPTION3:
-                                case PINPadEvent.OPTION4:
-                                case PINPadEvent.OPTION5:
+                                case PINPadEvent.Select1:
+                                case PINPadEvent.Select2:
+                                case PINPadEvent.Select3:
+                                case PINPadEvent.Select4:
+                                case PINPadEvent.Select5:
                                     // The menu position maps straight onto the Language enum, so
-                                    // OPTION1 gives value 0. The menu entries must stay in enum
+                                    // Select1 gives value 0. The menu entries must stay in enum
                                     // order.
-                                    _cardHolderLanguage = (Language)(localMenuResponse - PINPadEvent.OPTION1);
+                                    _cardHolderLanguage = (Language)(localMenuResponse - PINPadEvent.Select1);
                                     reasonCode = IngenicoCPXVega.EmvReasonCode.EMV_OK;
                                     break;
-                                case PINPadEvent.ERROR:
-                                case PINPadEvent.CANCEL:
-                                case PINPadEvent.TIMEOUT:
+                                case PINPadEvent.Error:
+                                case PINPadEvent.Cancelled:
+                                case PINPadEvent.Timeout:
                                 default:
                                     // On cancel reasonCode is left unchanged and sendResponse is
                                     // cleared, so no language reply is sent.
-                                    pinpadEvent = PINPadEvent.CANCEL;
+                                    pinpadEvent = PINPadEvent.Cancelled;
                                     sendResponse = false;
                                     break;
                             }
@@ -115,7 +113,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                             // The display is cleared and the processing text shown after the menu
                             // closes, whether or not a choice was made.
                             Cpx59ClearDisplay();
-                            Cpx58DisplayText($"{Message.GetPINPadText(PINPadMessageID.EmvProcessingTransaction, _cardHolderLanguage)}", "", "", false);
+                            Cpx58DisplayText($"{Message.GetPINPadText(PINPadMessageID.PLEASE_WAIT, _cardHolderLanguage)}", "", "", false);
                         }
                         else
                         {
@@ -136,7 +134,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                         {
                             // The chosen language is stored in the tags before the reply is built,
                             // so later steps read the same value.
-                            _tagsObj.SetIntValue((int)Element.LanguageSelection, (int)_cardHolderLanguage);
+                            _tagsObj.SetIntValue(Element.CARDHOLDER_LANGUAGE, (int)_cardHolderLanguage);
                             sendBuffer = _vega.BuildEmvSelectLanguage(_cardHolderLanguage);
                         }
 
@@ -146,7 +144,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                 case IngenicoCPXVega.EmvServiceCode.EMV_SELECT_APPLICATION:
                     {
                         if (!CpxF1AsyncEmvAck(receiveBuffer[(int)IngenicoCPXVega.EmvReceiveFormat.ExtendedReasonCode]))
-                            return PINPadEvent.ERROR_SENDING_VEGA_RESPONSE;
+                            return PINPadEvent.Error;
 
                         List<string> aids = new List<string>();
                         List<string> labels = new List<string>();
@@ -173,37 +171,38 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                         // list.
                         if (aids.Count == 1)
                         {
-                            _tagsObj.SetStringValue((int)Element.ApplicationName, labels[0]);
-                            pinpadEvent = PINPadEvent.OPTION1;
+                            _tagsObj.SetStringValue(Element.t50_APP_LABEL, labels[0]);
+                            pinpadEvent = PINPadEvent.Select1;
                         }
                         else
                         {
                             // The menu lists the AID strings, not the labels.
                             pinpadEvent = Cpx6CScrollSelect(
-                                Message.GetPINPadText(PINPadMessageID.EmvSelectApplication, _cardHolderLanguage),
+                                Message.GetPINPadText(PINPadMessageID.SELECT_APP, _cardHolderLanguage),
                                 aids.ToArray());
                         }
                         
                         switch (pinpadEvent)
                         {
-                            case PINPadEvent.OPTION1:
-                            case PINPadEvent.OPTION2:
-                            case PINPadEvent.OPTION3:
-                            case PINPadEvent.OPTION4:
-                            case PINPadEvent.OPTION5:
+                            case PINPadEvent.Select1:
+                            case PINPadEvent.Select2:
+                            case PINPadEvent.Select3:
+                            case PINPadEvent.Select4:
+                            case PINPadEvent.Select5:
                                 // The option number is the index into both lists, which were
                                 // filled in step so AID and label stay paired.
-                                int index = pinpadEvent - PINPadEvent.OPTION1; // item number
+                                int index = pinpadEvent - PINPadEvent.Select1; // item number
                                 // The reply echoes the chosen record in the same "aid\nlabel" form
                                 // it arrived in.
                                 sendBuffer = _vega.BuildEmvSelectApplication($"{aids[index]}\n{labels[index]}");
                                 reasonCode = IngenicoCPXVega.EmvReasonCode.EMV_OK;
+                                pinpadEvent = PINPadEvent.None;
                                 break;
-                            case PINPadEvent.ERROR:
-                            case PINPadEvent.CANCEL:
-                            case PINPadEvent.TIMEOUT:
+                            case PINPadEvent.Error:
+                            case PINPadEvent.Cancelled:
+                            case PINPadEvent.Timeout:
                             default:
-                                pinpadEvent = PINPadEvent.CANCEL;
+                                pinpadEvent = PINPadEvent.Cancelled;
                                 sendResponse = false;
                                 break;
                         }
@@ -218,7 +217,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                 case IngenicoCPXVega.EmvServiceCode.EMV_CONFIRM:
                     {
                         if (!CpxF1AsyncEmvAck(receiveBuffer[(int)IngenicoCPXVega.EmvReceiveFormat.ExtendedReasonCode]))
-                            return PINPadEvent.ERROR_SENDING_VEGA_RESPONSE;
+                            return PINPadEvent.Error;
 
                         // EMV_UNDEF here asks for confirmation of an application. The rest of the
                         // packet after the header is that application's text.
@@ -232,18 +231,19 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                         else if (reasonCode == IngenicoCPXVega.EmvReasonCode.EMV_INVALID_PIN)
                             pinpadEvent = ConfirmInvalidPin();
                         else
-                            pinpadEvent = PINPadEvent.OPTION1;
+                            pinpadEvent = PINPadEvent.Success;
 
                         switch (pinpadEvent)
                         {
-                            case PINPadEvent.OPTION1:
+                            case PINPadEvent.Success:
                                 reasonCode = IngenicoCPXVega.EmvReasonCode.EMV_OK;
+                                pinpadEvent = PINPadEvent.None;
                                 break;
-                            case PINPadEvent.ERROR:
-                            case PINPadEvent.CANCEL:
-                            case PINPadEvent.TIMEOUT:
+                            case PINPadEvent.Error:
+                            case PINPadEvent.Cancelled:
+                            case PINPadEvent.Timeout:
                             default:
-                                pinpadEvent = PINPadEvent.CANCEL;
+                                pinpadEvent = PINPadEvent.Cancelled;
                                 sendResponse = false;
                                 break;
                         }
@@ -254,7 +254,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                 case IngenicoCPXVega.EmvServiceCode.EMV_CALL_BACK:
                     {
                         if (!CpxF1AsyncEmvAck(receiveBuffer[(int)IngenicoCPXVega.EmvReceiveFormat.ExtendedReasonCode]))
-                            return PINPadEvent.ERROR_SENDING_VEGA_RESPONSE;
+                            return PINPadEvent.Error;
 
                         // Each packet's tag list is appended to a shared buffer. While packets
                         // remain, only a multi-message acknowledgement carrying the remaining
@@ -273,8 +273,8 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                             ParseTagList(_vegaEmvDataBuffer.ToArray(), 0, (int)_vegaEmvDataBuffer.Length);
                             _vegaEmvDataBuffer = new MemoryStream();
 
-                            pinpadEvent = PINPadEvent.OPTION1;
-                            // The call-back needs no data reply once complete. OPTION1 tells the
+                            pinpadEvent = PINPadEvent.Success;
+                            // The call-back needs no data reply once complete. Success tells the
                             // caller this step is finished.
                             sendResponse = false;
                             
@@ -287,7 +287,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                 case IngenicoCPXVega.EmvServiceCode.EMV_PASS_ICC_CVM_LIST:
                     {
                         if (!CpxF1AsyncEmvAck(receiveBuffer[(int)IngenicoCPXVega.EmvReceiveFormat.ExtendedReasonCode]))
-                            return PINPadEvent.ERROR_SENDING_VEGA_RESPONSE;
+                            return PINPadEvent.Error;
 
                         sendResponse = false;
                         break;
@@ -296,11 +296,11 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                 case IngenicoCPXVega.EmvServiceCode.EMV_GET_AMOUNT:
                     {
                         if (!CpxF1AsyncEmvAck(receiveBuffer[(int)IngenicoCPXVega.EmvReceiveFormat.ExtendedReasonCode]))
-                            return PINPadEvent.ERROR_SENDING_VEGA_RESPONSE;
+                            return PINPadEvent.Error;
 
                         // Credit refunds, reversals and adjustments skip both cashback entry and
                         // amount confirmation and reply with the stored amounts.
-                        if ((txnType == TxnType.CreditRefund) || (txnType == TxnType.CreditReversal) || (txnType == TxnType.CreditAdjustment))
+                        if ((txnType == TxnType.Return) || (txnType == TxnType.VoidPurchase) || (txnType == TxnType.Adjustment))
                             reasonCode = IngenicoCPXVega.EmvReasonCode.EMV_OK;
                         else
                         {
@@ -308,14 +308,14 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                             {
                                 switch (CashbackEntry())
                                 {
-                                    case PINPadEvent.OPTION1:
+                                    case PINPadEvent.Success:
                                         reasonCode = IngenicoCPXVega.EmvReasonCode.EMV_OK;
                                         break;
-                                    case PINPadEvent.ERROR:
-                                    case PINPadEvent.CANCEL:
-                                    case PINPadEvent.TIMEOUT:
+                                    case PINPadEvent.Error:
+                                    case PINPadEvent.Cancelled:
+                                    case PINPadEvent.Timeout:
                                     default:
-                                        pinpadEvent = PINPadEvent.CANCEL;
+                                        pinpadEvent = PINPadEvent.Cancelled;
                                         sendResponse = false;
                                         // A cancelled cashback sets USER_CANCELLED, so the amount
                                         // confirmation below is skipped and no reply is sent.
@@ -330,14 +330,14 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                             {
                                 switch (ConfirmAmount())
                                 {
-                                    case PINPadEvent.OPTION1:
+                                    case PINPadEvent.Success:
                                         reasonCode = IngenicoCPXVega.EmvReasonCode.EMV_OK;
                                         break;
-                                    case PINPadEvent.ERROR:
-                                    case PINPadEvent.CANCEL:
-                                    case PINPadEvent.TIMEOUT:
+                                    case PINPadEvent.Error:
+                                    case PINPadEvent.Cancelled:
+                                    case PINPadEvent.Timeout:
                                     default:
-                                        pinpadEvent = PINPadEvent.CANCEL;
+                                        pinpadEvent = PINPadEvent.Cancelled;
                                         sendResponse = false;
                                         break;
                                 }
@@ -350,8 +350,8 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                         {
                             // The amounts are read after cashback entry, so any cashback just
                             // entered goes into the other amount sent to the pad.
-                            UInt64 transactionAmount = (UInt64)_tagsObj.GetIntValue((int)Element.TransactionAmount);
-                            UInt64 otherAmount = (UInt64)_tagsObj.GetIntValue((int)Element.OtherAmount);
+                            int transactionAmount = _tagsObj.GetIntValue(Element.AUTHORIZATION_AMOUNT);
+                            int otherAmount = _tagsObj.GetIntValue(Element.CASHBACK_AMOUNT);
                             sendBuffer = _vega.BuildEmvGetAmount(transactionAmount, otherAmount);
                         }
 
@@ -361,7 +361,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                 case IngenicoCPXVega.EmvServiceCode.EMV_GET_PREVIOUS_AMOUNT:
                     {
                         if (!CpxF1AsyncEmvAck(receiveBuffer[(int)IngenicoCPXVega.EmvReceiveFormat.ExtendedReasonCode]))
-                            return PINPadEvent.ERROR_SENDING_VEGA_RESPONSE;
+                            return PINPadEvent.Error;
                         
                         // Multi-packet handling here works the same way as the call-back: append,
                         // acknowledge while packets remain, then parse and reset.
@@ -377,26 +377,26 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                             ParseTagList(_vegaEmvDataBuffer.ToArray(), 0, (int)_vegaEmvDataBuffer.Length);
                             _vegaEmvDataBuffer = new MemoryStream();
 
-                            if ((txnType == TxnType.CreditRefund) || (txnType == TxnType.CreditReversal) || (txnType == TxnType.CreditAdjustment))
+                            if ((txnType == TxnType.Return) || (txnType == TxnType.VoidPurchase) || (txnType == TxnType.Adjustment))
                                 reasonCode = IngenicoCPXVega.EmvReasonCode.EMV_OK;
-                            else if ((_tagsObj.GetIntValue((int)Element.CardType) == (int)CardType.Maestro) && (_configObj.Terminal.KeyManagement == KeyManagement.Master))
+                            else if ((_tagsObj.GetIntValue(Element.CARD_BRAND) == (int)CardBrand.MasterCardMaestro) && (_configObj.Terminal.KeyManagement == KeyManagement.MasterSession))
                             {
                                 switch (DebitAccountEntry())
                                 {
-                                    case PINPadEvent.OPTION1:
-                                        _tagsObj.SetIntValue((int)Element.DebitAccount, (int)DebitAccount.Default);
+                                    case PINPadEvent.F1KeyPressed:
+                                        _tagsObj.SetIntValue(Element.DEBIT_ACCOUNT_TYPE, (int)DebitAccountType.Default);
                                         reasonCode = IngenicoCPXVega.EmvReasonCode.EMV_OK;
                                         break;
-                                    case PINPadEvent.OPTION2:
-                                    case PINPadEvent.OPTION3:
-                                        _tagsObj.SetIntValue((int)Element.DebitAccount, (int)DebitAccount.Alternate);
+                                    case PINPadEvent.F2KeyPressed:
+                                    case PINPadEvent.F3KeyPressed:
+                                        _tagsObj.SetIntValue(Element.DEBIT_ACCOUNT_TYPE, (int)DebitAccountType.Savings);
                                         reasonCode = IngenicoCPXVega.EmvReasonCode.EMV_OK;
                                         break;
-                                    case PINPadEvent.ERROR:
-                                    case PINPadEvent.CANCEL:
-                                    case PINPadEvent.TIMEOUT:
+                                    case PINPadEvent.Error:
+                                    case PINPadEvent.Cancelled:
+                                    case PINPadEvent.Timeout:
                                     default:
-                                        pinpadEvent = PINPadEvent.CANCEL;
+                                        pinpadEvent = PINPadEvent.Cancelled;
                                         sendResponse = false;
                                         break;
                                 }
@@ -414,7 +414,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                 case IngenicoCPXVega.EmvServiceCode.EMV_GET_OFFLINE_PIN:
                     {
                         if (!CpxF1AsyncEmvAck(receiveBuffer[(int)IngenicoCPXVega.EmvReceiveFormat.ExtendedReasonCode]))
-                            return PINPadEvent.ERROR_SENDING_VEGA_RESPONSE;
+                            return PINPadEvent.Error;
 
                         reasonCode = IngenicoCPXVega.EmvReasonCode.EMV_OK;
                         break;
@@ -423,34 +423,34 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                 case IngenicoCPXVega.EmvServiceCode.EMV_GET_ONLINE_PIN:
                     {
                         if (!CpxF1AsyncEmvAck(receiveBuffer[(int)IngenicoCPXVega.EmvReceiveFormat.ExtendedReasonCode]))
-                            return PINPadEvent.ERROR_SENDING_VEGA_RESPONSE;
+                            return PINPadEvent.Error;
 
-                        PINPadEvent pinResponse = PINPadEvent.ERROR;
+                        PINPadEvent pinResponse = PINPadEvent.Error;
 
                         // Voids and refunds use the offline-style prompt. Completions, and cards
                         // whose PIN status is online, use the pre-auth prompt. All other cases
                         // take no PIN and reply OK.
-                        if (txnType == TxnType.Void)
+                        if (txnType == TxnType.VoidPurchase)
                             pinResponse = GetOnlinePin(PinEntryPrompt.Offline);
-                        else if (txnType == TxnType.Refund)
+                        else if (txnType == TxnType.Return)
                             pinResponse = GetOnlinePin(PinEntryPrompt.Offline);
                         else if (txnType == TxnType.Completion)
                             pinResponse = GetOnlinePin(PinEntryPrompt.PreAuth);
-                        else if (_tagsObj.GetIntValue((int)Element.PinStatus) == (int)PinStatus.Online)
+                        else if (_tagsObj.GetIntValue(Element.TXN_CLASS) == (int)TxnClass.Debit)
                             pinResponse = GetOnlinePin(PinEntryPrompt.PreAuth);
                         else
-                            pinResponse = PINPadEvent.OPTION1;
+                            pinResponse = PINPadEvent.Success;
 
                         switch (pinResponse)
                         {
-                            case PINPadEvent.OPTION1:
+                            case PINPadEvent.Success:
                                 reasonCode = IngenicoCPXVega.EmvReasonCode.EMV_OK;
                                 break;
-                            case PINPadEvent.ERROR:
-                            case PINPadEvent.CANCEL:
-                            case PINPadEvent.TIMEOUT:
+                            case PINPadEvent.Error:
+                            case PINPadEvent.Cancelled:
+                            case PINPadEvent.Timeout:
                             default:
-                                pinpadEvent = PINPadEvent.CANCEL;
+                                pinpadEvent = PINPadEvent.Cancelled;
                                 sendResponse = false;
                                 // A failed or cancelled PIN entry ends the dialogue with no reply,
                                 // and reasonCode is set to USER_CANCELLED.
@@ -464,7 +464,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                 case IngenicoCPXVega.EmvServiceCode.EMV_RELEASE_SSA:
                     {
                         if (!CpxF1AsyncEmvAck(receiveBuffer[(int)IngenicoCPXVega.EmvReceiveFormat.ExtendedReasonCode]))
-                            return PINPadEvent.ERROR_SENDING_VEGA_RESPONSE;
+                            return PINPadEvent.Error;
 
                         reasonCode = IngenicoCPXVega.EmvReasonCode.EMV_OK;
                         break;
@@ -473,7 +473,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                 case IngenicoCPXVega.EmvServiceCode.EMV_GO_ONLINE:
                     {
                         if (!CpxF1AsyncEmvAck(receiveBuffer[(int)IngenicoCPXVega.EmvReceiveFormat.ExtendedReasonCode]))
-                            return PINPadEvent.ERROR_SENDING_VEGA_RESPONSE;
+                            return PINPadEvent.Error;
 
                         _vegaEmvDataBuffer.Write(receiveBuffer, (int)IngenicoCPXVega.EmvReceiveFormat.TagListStart, receiveBuffer.Length - (int)IngenicoCPXVega.EmvReceiveFormat.TagListStart);
 
@@ -490,17 +490,17 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                             // If the approval type is already online chip or online decline, the
                             // pad's request to go online is answered with USER_CANCELLED after
                             // cancelling its screen and showing the processing text. Otherwise no
-                            // reply is sent, and OPTION1 hands control back so the caller can go
+                            // reply is sent, and Success hands control back so the caller can go
                             // online.
-                            if ((_tagsObj.GetIntValue((int)Element.ApprovalType) == (int)ApprovalType.OnlineChip) || (_tagsObj.GetIntValue((int)Element.ApprovalType) == (int)ApprovalType.OnlineDecline))
+                            if ((_tagsObj.GetIntValue(Element.TXN_OUTCOME) == (int)TxnOutcome.ApprovedOnline) || (_tagsObj.GetIntValue(Element.TXN_OUTCOME) == (int)TxnOutcome.DeclinedOnline))
                             {
                                 Cpx50Cancel();
-                                Cpx58DisplayText($"{Message.GetPINPadText(PINPadMessageID.EmvProcessingTransaction, _cardHolderLanguage)}", "", "", false);
+                                Cpx58DisplayText($"{Message.GetPINPadText(PINPadMessageID.PLEASE_WAIT, _cardHolderLanguage)}", "", "", false);
                                 reasonCode = IngenicoCPXVega.EmvReasonCode.EMV_USER_CANCELLED;
                             }
                             else
                             {
-                                pinpadEvent = PINPadEvent.OPTION1;
+                                pinpadEvent = PINPadEvent.Success;
                                 sendResponse = false;
                                 reasonCode = IngenicoCPXVega.EmvReasonCode.EMV_OK;
                             }
@@ -517,10 +517,10 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 
                         if (reasonCode == IngenicoCPXVega.EmvReasonCode.EMV_OK)
                         {
-                            pinpadEvent = PINPadEvent.OPTION1;
+                            pinpadEvent = PINPadEvent.Success;
                         }
                         else
-                            pinpadEvent = PINPadEvent.CANCEL;
+                            pinpadEvent = PINPadEvent.Cancelled;
 
                         break;
                     }
@@ -528,7 +528,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                 case IngenicoCPXVega.EmvServiceCode.EMV_MOBILE_PHONE_MESSAGE:
                     {
                         if (!CpxF1AsyncEmvAck(receiveBuffer[(int)IngenicoCPXVega.EmvReceiveFormat.ExtendedReasonCode]))
-                            return PINPadEvent.ERROR_SENDING_VEGA_RESPONSE;
+                            return PINPadEvent.Error;
                         
                         // The data holds a three-byte tag, most significant byte first, then one
                         // length byte and the value. For example, bytes 0xDF, 0x81, 0x16 give tag
@@ -539,7 +539,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                             int tagLength = receiveBuffer[i++];
                             string value = ParseTlvHex(receiveBuffer, i, tagLength);
 
-                            TriggerEventLog(EventLogArgs.Level.Information, string.Format(CultureInfo.InvariantCulture, "tag{0:X}: {1}", tag, value));
+                            TriggerEventLog(EventLogArgs.Level.Level2, string.Format(CultureInfo.InvariantCulture, "tag{0:X}: {1}", tag, value));
 
                             // Only this tag drives the display. The pad's screen is cancelled and
                             // a beep given before any message is shown.
@@ -554,28 +554,28 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                                 switch (values[0])
                                 {
                                     case SCVEGA_MOBILEMESSAGE.REDIRECT_TO_MAGSTRIPE:
-                                        Cpx58DisplayText($"{Message.GetPINPadText(PINPadMessageID.PleaseInsertSwipeOrTryAnotherCard, _cardHolderLanguage)}", "", "", false);
+                                        Cpx58DisplayText($"{Message.GetPINPadText(PINPadMessageID.INSERT_OR_SWIPE_CARD, _cardHolderLanguage)}", "", "", false);
                                         break;
                                     case SCVEGA_MOBILEMESSAGE.RESUME_TRANSACTION:
-                                        Cpx58DisplayText($"{Message.GetPINPadText(PINPadMessageID.ProcessingPleaseWait, _cardHolderLanguage)}", "", "", false);
+                                        Cpx58DisplayText($"{Message.GetPINPadText(PINPadMessageID.PLEASE_WAIT, _cardHolderLanguage)}", "", "", false);
                                         break;
                                     case SCVEGA_MOBILEMESSAGE.REJECTED_CARD:
-                                        Cpx58DisplayText($"{Message.GetPINPadText(PINPadMessageID.CardDeclined, _cardHolderLanguage)}", "", "", false);
+                                        Cpx58DisplayText($"{Message.GetPINPadText(PINPadMessageID.DECLINED, _cardHolderLanguage)}", "", "", false);
                                         break;
                                     case SCVEGA_MOBILEMESSAGE.PLEASE_TAP:
-                                        Cpx58DisplayText($"{Message.GetPINPadText(PINPadMessageID.PleaseRetap, _cardHolderLanguage)}", "", "", false);
+                                        Cpx58DisplayText($"{Message.GetPINPadText(PINPadMessageID.TAP_CARD, _cardHolderLanguage)}", "", "", false);
                                         break;
                                     case SCVEGA_MOBILEMESSAGE.ONLINE_REQUESTED:
-                                        Cpx58DisplayText($"{Message.GetPINPadText(PINPadMessageID.ProcessingWaitForApproval, _cardHolderLanguage)}", "", "", false);
+                                        Cpx58DisplayText($"{Message.GetPINPadText(PINPadMessageID.AUTHORIZING, _cardHolderLanguage)}", "", "", false);
                                         break;
                                     case SCVEGA_MOBILEMESSAGE.REMOVE_CARD:
-                                        Cpx58DisplayText($"{Message.GetPINPadText(PINPadMessageID.ProcessingSucceeded, _cardHolderLanguage)}", $"{Message.GetPINPadText(PINPadMessageID.ProcessingPleaseWait, _cardHolderLanguage)}", "", false);
+                                        Cpx58DisplayText($"{Message.GetPINPadText(PINPadMessageID.CARD_READ_OK, _cardHolderLanguage)}", $"{Message.GetPINPadText(PINPadMessageID.PLEASE_WAIT, _cardHolderLanguage)}", "", false);
                                         break;
                                     case SCVEGA_MOBILEMESSAGE.LAST_PIN_TRY:
-                                        Cpx58DisplayText($"{Message.GetPINPadText(PINPadMessageID.PleaseEnterOfflinePin, _cardHolderLanguage)}", "", "", false);
+                                        Cpx58DisplayText($"{Message.GetPINPadText(PINPadMessageID.ENTER_PIN, _cardHolderLanguage)}", "", "", false);
                                         break;
                                     case SCVEGA_MOBILEMESSAGE.INSERT_CARD:
-                                        Cpx58DisplayText($"{Message.GetPINPadText(PINPadMessageID.PleaseInsertSwipeOrTryAnotherCard, _cardHolderLanguage)}", "", "", false);
+                                        Cpx58DisplayText($"{Message.GetPINPadText(PINPadMessageID.INSERT_OR_SWIPE_CARD, _cardHolderLanguage)}", "", "", false);
                                         break;
 
                                     case SCVEGA_MOBILEMESSAGE.SEE_MOBILE_PHONE:
@@ -588,9 +588,9 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                         }
 
                         // Mobile phone messages never get a data reply, and the step always
-                        // reports OPTION1.
+                        // reports Success.
                         sendResponse = false;
-                        pinpadEvent = PINPadEvent.OPTION1;
+                        pinpadEvent = PINPadEvent.Success;
                         break;
                     }
 
@@ -598,7 +598,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                 case IngenicoCPXVega.EmvServiceCode.EMV_STOP_TRANSACTION:
                     {
                         if (!CpxF1AsyncEmvAck(receiveBuffer[(int)IngenicoCPXVega.EmvReceiveFormat.ExtendedReasonCode]))
-                            return PINPadEvent.ERROR_SENDING_VEGA_RESPONSE;
+                            return PINPadEvent.Error;
 
                         // This is the final message of the dialogue. Its tag list is collected
                         // across packets the same way as above before the outcome is judged.
@@ -623,14 +623,14 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                                 case IngenicoCPXVega.EmvReasonCode.EMV_APPROVED:
                                 case IngenicoCPXVega.EmvReasonCode.EMV_DECLINED:
                                 case IngenicoCPXVega.EmvReasonCode.EMV_END_OF_EMV_DIALOG:
-                                    pinpadEvent = PINPadEvent.OPTION1;
+                                    pinpadEvent = PINPadEvent.Success;
                                     break;
                                 case IngenicoCPXVega.EmvReasonCode.EMV_USER_CANCELLED:
-                                    _tagsObj.SetIntValue((int)Element.TransactionResult, (int)TransactionResult.Cancelled);
-                                    pinpadEvent = PINPadEvent.CANCEL;
+                                    _tagsObj.SetIntValue(Element.TXN_STATUS, (int)TxnStatus.UserCancelled);
+                                    pinpadEvent = PINPadEvent.Cancelled;
                                     break;
                                 default:
-                                    pinpadEvent = PINPadEvent.ERROR;
+                                    pinpadEvent = PINPadEvent.Error;
                                     break;
                             }
                         }
@@ -641,10 +641,10 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                 default:
                     {
                         if (!CpxF1AsyncEmvAck(receiveBuffer[(int)IngenicoCPXVega.EmvReceiveFormat.ExtendedReasonCode]))
-                            return PINPadEvent.ERROR_SENDING_VEGA_RESPONSE;
+                            return PINPadEvent.Error;
 
                         reasonCode = IngenicoCPXVega.EmvReasonCode.EMV_OK;
-                        pinpadEvent = PINPadEvent.ERROR;
+                        pinpadEvent = PINPadEvent.Error;
                         break;
                     }
             }
@@ -654,7 +654,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             if (sendResponse)
             {
                 if (!CpxF1AsyncEmvData(serviceCode, reasonCode, sendBuffer))
-                    return PINPadEvent.ERROR_SENDING_VEGA_RESPONSE;
+                    return PINPadEvent.Error;
             }
 
             // The session is closed and the outcome recorded only after the last packet of the
@@ -672,17 +672,17 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                 switch (reasonCode)
                 {
                     case IngenicoCPXVega.EmvReasonCode.EMV_CARD_REMOVED:
-                        _tagsObj.SetIntValue((int)Element.TransactionResult, (int)TransactionResult.CardRemoved);
+                        _tagsObj.SetIntValue(Element.TXN_STATUS, (int)TxnStatus.UserCardRemoved);
                         _cardInserted = false;
                         break;
                     case IngenicoCPXVega.EmvReasonCode.EMV_NO_AID_MATCH:
                         // The fallback result is set only when configured. The "not accepted"
                         // message and beep are shown either way.
                         if (_configObj.EMV.EnableBrandNotPresentFallback)
-                            _tagsObj.SetIntValue((int)Element.TransactionResult, (int)TransactionResult.BrandNotPresentFallback);
+                            _tagsObj.SetIntValue(Element.FALLBACK, (int)Fallback.BrandNotPresent);
 
                         Cpx5BBeep();
-                        Cpx58DisplayText($"{Message.GetPINPadText(PINPadMessageID.CardNotAccepted, _cardHolderLanguage)}", $"{Message.GetPINPadText(PINPadMessageID.PleaseInsertSwipeOrTryAnotherCard, _cardHolderLanguage)}", "", false);
+                        Cpx58DisplayText($"{Message.GetPINPadText(PINPadMessageID.CARD_NOT_ACCEPTED, _cardHolderLanguage)}", $"{Message.GetPINPadText(PINPadMessageID.INSERT_OR_SWIPE_CARD, _cardHolderLanguage)}", "", false);
                         // A two-second pause keeps the message on screen before the caller moves
                         // on. The other failure messages below do the same.
                         PINPadBase.Sleep(2000);
@@ -690,35 +690,35 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                     case IngenicoCPXVega.EmvReasonCode.EMV_CARD_OR_APP_BLOCKED:
                         // A blocked card or application is declined at the terminal and marked for
                         // card removal.
-                        _tagsObj.SetIntValue((int)Element.ApprovalType, (int)ApprovalType.DeclineTerminal);
-                        _tagsObj.SetIntValue((int)Element.TransactionResult, (int)TransactionResult.CardToBeRemoved);
+                        _tagsObj.SetIntValue(Element.TXN_OUTCOME, (int)TxnOutcome.DeclinedOffline);
+                        _tagsObj.SetIntValue(Element.TXN_STATUS, (int)TxnStatus.TransactionError);
                         Cpx5BBeep();
-                        Cpx58DisplayText($"{Message.GetPINPadText(PINPadMessageID.CardBlocked, _cardHolderLanguage)}", "", "", false);
+                        Cpx58DisplayText($"{Message.GetPINPadText(PINPadMessageID.CARD_BLOCKED, _cardHolderLanguage)}", "", "", false);
                         PINPadBase.Sleep(2000);
                         break;
                     case IngenicoCPXVega.EmvReasonCode.EMV_AID_BLOCKED:
-                        _tagsObj.SetIntValue((int)Element.ApprovalType, (int)ApprovalType.DeclineTerminal);
-                        _tagsObj.SetIntValue((int)Element.TransactionResult, (int)TransactionResult.CardToBeRemoved);
+                        _tagsObj.SetIntValue(Element.TXN_OUTCOME, (int)TxnOutcome.DeclinedOffline);
+                        _tagsObj.SetIntValue(Element.TXN_STATUS, (int)TxnStatus.TransactionError);
                         Cpx5BBeep();
-                        Cpx58DisplayText($"{Message.GetPINPadText(PINPadMessageID.AppBlocked, _cardHolderLanguage)}", "", "", false);
+                        Cpx58DisplayText($"{Message.GetPINPadText(PINPadMessageID.APP_BLOCKED, _cardHolderLanguage)}", "", "", false);
                         PINPadBase.Sleep(2000);
                         break;
                     case IngenicoCPXVega.EmvReasonCode.EMV_CHIP_DATA_INACCESSIBLE:
                     case IngenicoCPXVega.EmvReasonCode.EMV_CARD_PROCESS_ERROR:
                         Cpx5BBeep();
-                        Cpx58DisplayText($"{Message.GetPINPadText(PINPadMessageID.CardReadFailure, _cardHolderLanguage)}", "", "", false);
+                        Cpx58DisplayText($"{Message.GetPINPadText(PINPadMessageID.CARD_ERROR, _cardHolderLanguage)}", "", "", false);
                         PINPadBase.Sleep(2000);
 
                         // A read failure becomes technical fallback when allowed. Otherwise it is
                         // a terminal decline.
                         if (TELNOVO.PaymentTransactionEngine.PTxCore.IsTechnicalFallbackAllowed(_tagsObj, _configObj))
-                            _tagsObj.SetIntValue((int)Element.TransactionResult, (int)TransactionResult.TechnicalFallback);
+                            _tagsObj.SetIntValue(Element.FALLBACK, (int)Fallback.Technical);
                         else
-                            _tagsObj.SetIntValue((int)Element.ApprovalType, (int)ApprovalType.DeclineTerminal);
+                            _tagsObj.SetIntValue(Element.TXN_OUTCOME, (int)TxnOutcome.DeclinedOffline);
 
                         break;
                     case IngenicoCPXVega.EmvReasonCode.EMV_NOT_INITIALIZED:
-                        _tagsObj.SetIntValue((int)Element.TransactionResult, (int)TransactionResult.ChipNotAllowed);
+                        _tagsObj.SetIntValue(Element.TXN_STATUS, (int)TxnStatus.PINPadNotInitialized);
                         break;
                     case IngenicoCPXVega.EmvReasonCode.EMV_FAIL:
                     case IngenicoCPXVega.EmvReasonCode.EMV_HOST_NOT_AVAILABLE:
@@ -729,8 +729,8 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                         break;
                     case IngenicoCPXVega.EmvReasonCode.EMV_DECLINED:
                         // final decline which was taken care above has to be triggered as a decline transaction on the host.
-                        if (_tagsObj.GetIntValue((int)Element.TxnType) == (int)TxnType.Completion)
-                            _tagsObj.SetIntValue((int)Element.TransactionCondition, (int)TransactionCondition.OfflineDecline);
+                        if (_tagsObj.GetIntValue(Element.TXN_TYPE) == (int)TxnType.Completion)
+                            _tagsObj.SetIntValue(Element.TXN_OUTCOME, (int)TxnOutcome.DeclinedOffline);
                         break;
                     case IngenicoCPXVega.EmvReasonCode.EMV_OK:
                     case IngenicoCPXVega.EmvReasonCode.EMV_APPROVED:
@@ -738,7 +738,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                         break;
                     case IngenicoCPXVega.EmvReasonCode.EMV_REVERT:
                         Cpx5BBeep();
-                        Cpx58DisplayText($"{Message.GetPINPadText(PINPadMessageID.PleaseRetapCard, _cardHolderLanguage)}", "", "", false);
+                        Cpx58DisplayText($"{Message.GetPINPadText(PINPadMessageID.TAP_CARD, _cardHolderLanguage)}", "", "", false);
                         PINPadBase.Sleep(2000);
                         break;
                 }

@@ -34,9 +34,9 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             // fire while a prompt is still waiting for a key.
             _promptTimer.Enabled = false;
             _promptTimeout = true;
-            _tagsObj.SetIntValue(TagsObject.Element.PPResult, (int)PPResult.Timeout);
+            _tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, (int)PTxCore.TxnStatus.UserTimeout);
 
-            this.TriggerEventLog(EventLogArgs.Level.INFO_INT, "Prompt timeout", true);
+            this.TriggerEventLog(EventLogArgs.Level.Level2, "Prompt timeout", true);
             // The flag and PPResult are set before Cancel, so the call blocked on the device sees
             // a timeout result as soon as it is released.
             _deviceComms.Cancel();
@@ -51,11 +51,11 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                 // does, so the caller must tell them apart.
                 switch (pinPadEvent)
                 {
-                    case PINPadEvent.ENTER_PRESSED:
-                    case PINPadEvent.CLEAR_PRESSED:
-                    case PINPadEvent.CANCEL_PRESSED:
-                    case PINPadEvent.RESPONSE_TIMEOUT:
-                    case PINPadEvent.COMMS_TIMEOUT:
+                    case PINPadEvent.Success:
+                    case PINPadEvent.Clear:
+                    case PINPadEvent.Cancelled:
+                    case PINPadEvent.Timeout:
+                    case PINPadEvent.Error:
                         Cpx59ClearDisplay();
                         return pinPadEvent;
                     default:
@@ -68,7 +68,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
         {
             // The text is right-aligned in 15 characters with '?' after it, e.g. "OK" gives 13
             // spaces then "OK?" (16 characters). Longer text is not cut.
-            string questionMarkLine = string.Format(CultureInfo.InvariantCulture, "{0,15}?", Message.GetPINPadText(Message.PINPadMessageID.ConfirmLine, _cardHolderLanguage));
+            string questionMarkLine = string.Format(CultureInfo.InvariantCulture, "{0,15}?", Message.GetPINPadText(Message.PINPadMessageID.PRESS_OK, _cardHolderLanguage));
 
             while (true)
             {
@@ -76,11 +76,11 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 
                 switch (pinPadEvent)
                 {
-                    case PINPadEvent.ENTER_PRESSED:
-                    case PINPadEvent.CLEAR_PRESSED:
-                    case PINPadEvent.CANCEL_PRESSED:
-                    case PINPadEvent.RESPONSE_TIMEOUT:
-                    case PINPadEvent.COMMS_TIMEOUT:
+                    case PINPadEvent.Success:
+                    case PINPadEvent.Clear:
+                    case PINPadEvent.Cancelled:
+                    case PINPadEvent.Timeout:
+                    case PINPadEvent.Error:
                         Cpx59ClearDisplay();
                         return pinPadEvent;
                     default:
@@ -94,17 +94,17 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             while (true)
             {
                 PINPadEvent pinPadEvent = Cpx58DisplayText(
-                    Message.GetPINPadText(Message.PINPadMessageID.LastPinTry, 
-                        _cardHolderLanguage), Message.GetPINPadText(Message.PINPadMessageID.ConfirmLine, 
+                    Message.GetPINPadText(Message.PINPadMessageID.LAST_PIN_TRY, 
+                        _cardHolderLanguage), Message.GetPINPadText(Message.PINPadMessageID.PRESS_OK, 
                         _cardHolderLanguage) + "?", "", true);
 
                 switch (pinPadEvent)
                 {
-                    case PINPadEvent.ENTER_PRESSED:
-                    case PINPadEvent.CLEAR_PRESSED:
-                    case PINPadEvent.CANCEL_PRESSED:
-                    case PINPadEvent.RESPONSE_TIMEOUT:
-                    case PINPadEvent.COMMS_TIMEOUT:
+                    case PINPadEvent.Success:
+                    case PINPadEvent.Clear:
+                    case PINPadEvent.Cancelled:
+                    case PINPadEvent.Timeout:
+                    case PINPadEvent.Error:
                         Cpx59ClearDisplay();
                         return pinPadEvent;
                     default:
@@ -118,17 +118,17 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             while (true)
             {
                 PINPadEvent pinPadEvent = Cpx58DisplayText(
-                    Message.GetPINPadText(Message.PINPadMessageID.InvalidPIN, 
-                        _cardHolderLanguage), Message.GetPINPadText(Message.PINPadMessageID.ConfirmLine, 
+                    Message.GetPINPadText(Message.PINPadMessageID.INVALID_PIN, 
+                        _cardHolderLanguage), Message.GetPINPadText(Message.PINPadMessageID.PRESS_OK, 
                         _cardHolderLanguage) + "?", "", true);
 
                 switch (pinPadEvent)
                 {
-                    case PINPadEvent.ENTER_PRESSED:
-                    case PINPadEvent.CLEAR_PRESSED:
-                    case PINPadEvent.CANCEL_PRESSED:
-                    case PINPadEvent.RESPONSE_TIMEOUT:
-                    case PINPadEvent.COMMS_TIMEOUT:
+                    case PINPadEvent.Success:
+                    case PINPadEvent.Clear:
+                    case PINPadEvent.Cancelled:
+                    case PINPadEvent.Timeout:
+                    case PINPadEvent.Error:
                         Cpx59ClearDisplay();
                         return pinPadEvent;
                     default:
@@ -143,22 +143,22 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             {
                 // The second text is right-aligned in 13 characters after the first, e.g. a
                 // 3-character second text gets 10 leading spaces. Longer text is not cut.
-                string defaultAccount = string.Format(CultureInfo.InvariantCulture, "{0}{1,13}", Message.GetPINPadText(Message.PINPadMessageID.AccountPromptLine1, _cardHolderLanguage), Message.GetPINPadText(Message.PINPadMessageID.AccountPromptLine2, _cardHolderLanguage));
-                PINPadEvent pinPadEvent = Cpx58DisplayText(Message.GetPINPadText(Message.PINPadMessageID.SelectAccount, _cardHolderLanguage), "", defaultAccount, true);
+                string defaultAccount = string.Format(CultureInfo.InvariantCulture, "{0}{1,13}", Message.GetPINPadText(Message.PINPadMessageID.CHEQ, _cardHolderLanguage), Message.GetPINPadText(Message.PINPadMessageID.SAV, _cardHolderLanguage));
+                PINPadEvent pinPadEvent = Cpx58DisplayText(Message.GetPINPadText(Message.PINPadMessageID.SELECT_ACCOUNT, _cardHolderLanguage), "", defaultAccount, true);
                 switch (pinPadEvent)
                 {
-                    case PINPadEvent.CLEAR_PRESSED:
-                    case PINPadEvent.CANCEL_PRESSED:
-                    case PINPadEvent.RESPONSE_TIMEOUT:
-                    case PINPadEvent.COMMS_TIMEOUT:
-                    case PINPadEvent.SAF_PRESSED:
-                    case PINPadEvent.SEL_PRESSED:
-                    case PINPadEvent.CRED_PRESSED:
+                    case PINPadEvent.Clear:
+                    case PINPadEvent.Cancelled:
+                    case PINPadEvent.Timeout:
+                    case PINPadEvent.Error:
+                    case PINPadEvent.F1KeyPressed:
+                    case PINPadEvent.F2KeyPressed:
+                    case PINPadEvent.F3KeyPressed:
                         Cpx59ClearDisplay();
                         return pinPadEvent;
                     // Enter alone does not choose an account; the prompt is shown again until a
                     // key that names an account is pressed, or the cardholder cancels.
-                    case PINPadEvent.ENTER_PRESSED:
+                    case PINPadEvent.Success:
                         continue;
                     default:
                         break;
@@ -172,7 +172,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             {
                 PINPadEvent pinPadEvent;
                 // Any language other than EN gets the French prompt.
-                if (_cardHolderLanguage == PTxCore.Language.EN)
+                if (_cardHolderLanguage == PTxCore.Language.English)
                     pinPadEvent = Cpx58PromptAmount(_driverProperties.CashbackPromptEnglish.Prompt, "", _driverProperties.CashbackPromptEnglish.Index);
                 else
                     pinPadEvent = Cpx58PromptAmount(_driverProperties.CashbackPromptFrench.Prompt, "", _driverProperties.CashbackPromptFrench.Index);
@@ -183,18 +183,18 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                 {
                     // The display is left as it is after Enter; only the cancel and timeout paths
                     // clear it.
-                    case PINPadEvent.ENTER_PRESSED:
+                    case PINPadEvent.Success:
                         int cashbackAmount = 0;
                         // An empty entry means no cashback and is stored as 0. Input that is not
                         // digits, or is above int.MaxValue, makes Convert.ToInt32 throw.
                         if (_securePromptInput.Length > 0)
                             cashbackAmount = Convert.ToInt32(_securePromptInput, CultureInfo.InvariantCulture);
-                        this.TriggerEventLog(EventLogArgs.Level.INFO_INT, "Cashback Amount: " + cashbackAmount);
+                        this.TriggerEventLog(EventLogArgs.Level.Level2, "Cashback Amount: " + cashbackAmount);
                         PTxCore.SetCashbackAmount(cashbackAmount, _tagsObj);
                         return pinPadEvent;
-                    case PINPadEvent.CANCEL_PRESSED:
-                    case PINPadEvent.RESPONSE_TIMEOUT:
-                    case PINPadEvent.COMMS_TIMEOUT:
+                    case PINPadEvent.Cancelled:
+                    case PINPadEvent.Timeout:
+                    case PINPadEvent.Error:
                         Cpx59ClearDisplay();
                         return pinPadEvent;
                 }

@@ -6,7 +6,7 @@ using System.IO;
 using System.IO.Ports;
 using System.Xml.Serialization;
 using TELNOVO.PaymentTransactionEngine;
-using TELNOVO.PaymentTransactionEngine.PTxCore;
+using static TELNOVO.PaymentTransactionEngine.PTxCore;
 using File = System.IO.File;
 
 namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
@@ -50,7 +50,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
         private TagsObject.Element _onlinePINStorageElement;
         private MemoryStream _vegaEmvDataBuffer = new MemoryStream();
         private Exception _receiveMessageException;
-        private List<ReceiveMessageItem> _receiveMessageQueue;
+        private ReceiveMessageQueue _receiveMessageQueue;
         private AutoResetEvent _receiveMessageEvent;
         private AutoResetEvent _killReceiveThread;
 
@@ -70,7 +70,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             var fileloaded = ds.Open(PTxCoreProperties.DriversFolder + "IngenicoCPX.xml");
             if (!fileloaded)
             {
-                throw new PTxCoreException(Message.GetOperatorText(Message.OperatorMessageID.SettingFileReadAccessFailed));
+                throw new PTxCoreException(Message.GetOperatorText(Message.OperatorMessageID.DRIVER_SETTINGS_FILE_ERROR));
             }
             return ds.DriverProperties;
         }
@@ -83,7 +83,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             var fileloaded = ds.Open(PTxCoreProperties.DriversFolder + "IngenicoCPX.xml");
             if (!fileloaded)
             {
-                throw new PTxCoreException(Message.GetOperatorText(Message.OperatorMessageID.SettingFileReadAccessFailed));
+                throw new PTxCoreException(Message.GetOperatorText(Message.OperatorMessageID.DRIVER_SETTINGS_FILE_ERROR));
             }
             ds.DriverProperties = dataObj;
             ds.Save();
@@ -102,7 +102,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 
             // Setup the communicaitons port
             if (_driverProperties.BaudRate == 0) _driverProperties.BaudRate = 9600;
-            if (_configObj.PINPad.ConnectionType == PTxCore.DeviceConnectionType.RS232)
+            if (_configObj.PINPad.ConnectionType == PTxCore.DeviceConnectionType.SerialPort || _configObj.PINPad.ConnectionType == PTxCore.DeviceConnectionType.BlueTooth)
             {
                 // The serial link uses 7 data bits with even parity. The rate defaults to 9600
                 // when no baud rate is configured.
@@ -117,11 +117,11 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             }
             else
             {
-                throw new PTxCoreException(Message.GetOperatorText(Message.OperatorMessageID.ConnectionTypeNotSupported));
+                throw new PTxCoreException(Message.GetOperatorText(Message.OperatorMessageID.UNSUPPORTED_DEVICE_CONNECTION_TYPE));
             }
 
             // Start the receive message thread
-            _receiveMessageQueue = new List<ReceiveMessageItem>();
+            _receiveMessageQueue = new ReceiveMessageQueue();
             _receiveMessageEvent = new AutoResetEvent(false);
             _killReceiveThread = new AutoResetEvent(false);
             _commsThread = new Thread(CpxRecvMessageThread);
@@ -196,7 +196,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             Cpx5DDeviceInformation(DeviceInformationOption.SerialNumberAndOptions);
 
             // Determines if E2EE is enabled
-            if (_configObj.Terminal.E2EEMode != E2EEMode.NoEncryption)
+            if (_configObj.Terminal.E2EEMode != E2EEMode.NotEnabled)
             {
                 Cpx5DDeviceInformation(DeviceInformationOption.E2eeEnabled);
             }
@@ -217,12 +217,12 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 
             if (_configObj.EMV.EnableEMV && _configObj.EMV.SupportedAIDs.Count == 0)
             {
-                throw new PTxCoreException(Message.GetOperatorText(Message.OperatorMessageID.EMV_AIDsNotDefined));
+                throw new PTxCoreException(Message.GetOperatorText(Message.OperatorMessageID.NO_EMV_AIDS_DEFINED));
             }
 
             // The device is shown a wait prompt first. If that fails, initialization stops before
             // any configuration command is sent.
-            if (Cpx58DisplayText(Message.GetPINPadText(Message.PINPadMessageID.PleaseWait, _cardHolderLanguage), "", "", false) == PINPadEvent.ErrorOccurred)
+            if (Cpx58DisplayText(Message.GetPINPadText(Message.PINPadMessageID.PLEASE_WAIT, _cardHolderLanguage), "", "", false) == PINPadEvent.Error)
             {
                 return false;
             }
@@ -243,7 +243,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             }
 
             string e2eeStatus = Cpx5DDeviceInformation(DeviceInformationOption.E2eeEnabled);
-            if (_configObj.Terminal.E2EEMode == PTxCore.E2EEMode.E2EE_Balance)
+            if (_configObj.Terminal.E2EEMode == PTxCore.E2EEMode.IngenicoKME)
             {
                 // E2EE is enabled only when the device reports one of the listed status values in
                 // the first character. Any other value leaves the device as it is.
@@ -255,7 +255,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                     }
                 }
             }
-            else if (_configObj.Terminal.E2EEMode == PTxCore.E2EEMode.E2EE_DUKPT)
+            else if (_configObj.Terminal.E2EEMode == PTxCore.E2EEMode.IngenicoIngeCrypt)
             {
                 // The DUKPT mode checks a different pair of status values and uses the DUKPT key
                 // type, so each mode's enable step is skipped when the device already reports that
@@ -268,14 +268,14 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                     }
                 }
             }
-            else if (_configObj.Terminal.E2EEMode != PTxCore.E2EEMode.NoEncryption)
+            else if (_configObj.Terminal.E2EEMode != PTxCore.E2EEMode.NotEnabled)
             {
-                throw new PTxCoreException(Message.GetOperatorText(Message.OperatorMessageID.E2EE_ConfigNotSupported));
+                throw new PTxCoreException(Message.GetOperatorText(Message.OperatorMessageID.INVALID_E2EE_MODE));
             }
 
             // The Interac debit sequence is set up only for DUKPT key management without E2EE; in
             // the E2EE modes this step is skipped.
-            if ((_configObj.Terminal.KeyManagement == PTxCore.KeyManagement.DUKPT) && (_configObj.Terminal.E2EEMode != PTxCore.E2EEMode.E2EE_Balance) && (_configObj.Terminal.E2EEMode != PTxCore.E2EEMode.E2EE_DUKPT))
+            if ((_configObj.Terminal.KeyManagement == PTxCore.KeyManagement.DUKPT) && (_configObj.Terminal.E2EEMode != PTxCore.E2EEMode.IngenicoKME) && (_configObj.Terminal.E2EEMode != PTxCore.E2EEMode.IngenicoIngeCrypt))
             {
                 if (!Cpx6AInteracDebitSequenceInit())
                 {
@@ -295,7 +295,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                 // send the data from the host in packets.
                 if (_driverProperties.InitMode == InitMode.LoadFromPINPadFile)
                 {
-                    TriggerEventLog(EventLogArgs.Level.Debug, "IngenicoCPX: Initializing from PINPad File");
+                    TriggerEventLog(EventLogArgs.Level.Level3, "IngenicoCPX: Initializing from PINPad File");
                     result = CpxF1AsyncEmvData(IngenicoCPXVega.EmvServiceCode.EMV_INIT, IngenicoCPXVega.EmvReasonCode.EMV_FROM_FILE, null, true);
                 }
                 else
@@ -303,7 +303,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                     byte[] dataBuffer;
                     if (_driverProperties.InitMode == InitMode.RebuildAndLoad)
                     {
-                        TriggerEventLog(EventLogArgs.Level.Debug, "IngenicoCPX: Building Initialization Data");
+                        TriggerEventLog(EventLogArgs.Level.Level3, "IngenicoCPX: Building Initialization Data");
 
                         // These flags must be set before BuildInitilizationData because they shape
                         // the data it produces.
@@ -313,16 +313,16 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                         _vega.EnableMultiMessaging = EnableMultiMessaging;
 
                         dataBuffer = _vega.BuildInitilizationData(PTxCoreProperties.DriversFolder + "IngenicoCPX.dat", serialNumber);
-                        TriggerEventLog(EventLogArgs.Level.Detail, "Build Initialization Data - Total Length: " + dataBuffer.Length);
+                        TriggerEventLog(EventLogArgs.Level.Level3, "Build Initialization Data - Total Length: " + dataBuffer.Length);
                     }
                     else
                     {
                         string fileName = PTxCoreProperties.DriversFolder + "IngenicoCPX.dat";
                         if (!Directory.Exists(PTxCoreProperties.DriversFolder) || !File.Exists(fileName))
                         {
-                            throw new PTxCoreException(Message.GetOperatorText(Message.OperatorMessageID.EMV_NoDataFileFound));
+                            throw new PTxCoreException(Message.GetOperatorText(Message.OperatorMessageID.VEGA_INIT_FILE_MISSING));
                         }
-                        TriggerEventLog(EventLogArgs.Level.Debug, "IngenicoCPX: Loading Initialization Data from file: " + fileName);
+                        TriggerEventLog(EventLogArgs.Level.Level3, "IngenicoCPX: Loading Initialization Data from file: " + fileName);
                         using (Stream readStream = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.Read))
                         {
                             int numInClear = (int)readStream.Length, clearIndex = 0;
@@ -330,8 +330,8 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                             do
                             {
                                 int numRead = readStream.Read(dataBuffer, clearIndex, numInClear - clearIndex);
-                                clearIndex = numRead;
-                            } while (clearIndex > 0);
+                                clearIndex += numRead;
+                            } while (clearIndex < numInClear);
                         }
                     }
 
@@ -379,7 +379,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 
         public bool Download(string fileName, bool restartDevice)
         {
-            throw new PTxCoreException(Message.GetOperatorText(Message.OperatorMessageID.MsgNotSupported));
+            throw new PTxCoreException(Message.GetOperatorText(Message.OperatorMessageID.FUNCTION_NOT_SUPPORTED));
         }
 
         public bool LoadSessionKeys(string macSessionKey, string pinSessionKey, string msgSessionKey)
@@ -388,7 +388,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             // before a key is sent.
             if (_configObj.Terminal.KeyManagement != PTxCore.KeyManagement.DUKPT)
             {
-                throw new PTxCoreException(Message.GetOperatorText(Message.OperatorMessageID.KeyManagementNotSupported));
+                throw new PTxCoreException(Message.GetOperatorText(Message.OperatorMessageID.KEY_MANAGEMENT_MODE_DOES_NOT_SUPPORT_THIS_FUNCTION));
             }
 
             SetCancelSection(CancelSection.NoCanceling);
@@ -407,7 +407,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 
             if ((msgSessionKey != null) && (msgSessionKey.Length > 0))
             {
-                if (!Cpx40LoadSessionKey(SessionKeyType.MSG, msgSessionKey)) return false;
+                if (!Cpx40LoadSessionKey(SessionKeyType.BAL, msgSessionKey)) return false;
             }
 
             return true;
@@ -424,7 +424,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             string line1 = "";
             string line2 = "";
 
-            if (text == null) return PINPadEvent.ErrorOccurred;
+            if (text == null) return PINPadEvent.Error;
 
             SetCancelSection(CancelSection.NoCanceling);
             while (true)
@@ -451,14 +451,15 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                 // one of these results comes back.
                 switch (result)
                 {
-                    case PINPadEvent.KeyOK:
-                        // Without waitForKey, a KeyOK only confirms the text was shown, so it is
+                    case PINPadEvent.DisplayAdvised:
+                    case PINPadEvent.Success:
+                        // Without waitForKey, the reply only confirms the text was shown, so it is
                         // reported as None and the text stays on screen.
                         if (!waitForKey) return PINPadEvent.None;
                         Cpx59ClearDisplay();
-                        return PINPadEvent.KeyOK;
-                    case PINPadEvent.PaymentCancel:
-                    case PINPadEvent.ErrorOccurred:
+                        return PINPadEvent.Success;
+                    case PINPadEvent.Cancelled:
+                    case PINPadEvent.Error:
                     case PINPadEvent.NotSupported:
                         Cpx59ClearDisplay();
                         return result;
@@ -479,22 +480,22 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 
         public PINPadEvent DisplayRawText(string[] textLines, bool waitForKey)
         {
-            throw new PTxCoreException(Message.GetOperatorText(Message.OperatorMessageID.MsgNotSupported));
+            throw new PTxCoreException(Message.GetOperatorText(Message.OperatorMessageID.FUNCTION_NOT_SUPPORTED));
         }
 
         public PINPadEvent DisplaySecurePrompt(int promptIndex, string formName)
         {
-            throw new PTxCoreException(Message.GetOperatorText(Message.OperatorMessageID.MsgNotSupported));
+            throw new PTxCoreException(Message.GetOperatorText(Message.OperatorMessageID.FUNCTION_NOT_SUPPORTED));
         }
 
         public PINPadEvent DisplayCustomForm(string localFileName, string formName, string[] textLines, bool waitForKey)
         {
-            throw new PTxCoreException(Message.GetOperatorText(Message.OperatorMessageID.MsgNotSupported));
+            throw new PTxCoreException(Message.GetOperatorText(Message.OperatorMessageID.FUNCTION_NOT_SUPPORTED));
         }
 
         public bool DisplayWelcomeScreen()
         {
-            string text = Message.GetPINPadText(Message.PINPadMessageID.EntireYourPINAndPressEnter, _configObj.Merchant.Language);
+            string text = Message.GetPINPadText(Message.PINPadMessageID.WELCOME, _configObj.Merchant.Language);
             Cpx58DisplayText(text, "", "", false);
             return true;
         }
@@ -503,7 +504,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
         {
             if (_configObj.Terminal.KeyManagement != PTxCore.KeyManagement.DUKPT)
             {
-                throw new PTxCoreException(Message.GetOperatorText(Message.OperatorMessageID.KeyManagementNotSupported));
+                throw new PTxCoreException(Message.GetOperatorText(Message.OperatorMessageID.KEY_MANAGEMENT_MODE_DOES_NOT_SUPPORT_THIS_FUNCTION));
             }
 
             // Empty or null text returns an empty MAC without contacting the device.
@@ -515,7 +516,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
         {
             if (_configObj.Terminal.KeyManagement != PTxCore.KeyManagement.DUKPT)
             {
-                throw new PTxCoreException(Message.GetOperatorText(Message.OperatorMessageID.KeyManagementNotSupported));
+                throw new PTxCoreException(Message.GetOperatorText(Message.OperatorMessageID.KEY_MANAGEMENT_MODE_DOES_NOT_SUPPORT_THIS_FUNCTION));
             }
 
             // Missing text or MAC counts as a failed verification and never reaches the device.
@@ -525,55 +526,56 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 
         public bool DecryptBalance(string encryptedBalance, string msgSessionKey)
         {
-            throw new PTxCoreException(Message.GetOperatorText(Message.OperatorMessageID.MsgNotSupported));
+            throw new PTxCoreException(Message.GetOperatorText(Message.OperatorMessageID.FUNCTION_NOT_SUPPORTED));
         }
 
         public bool GetManualEntry()
         {
             // A non-zero BinaryStatusCode means an earlier step already failed, so card entry is
             // not attempted.
-            if (_tagsObj.GetIntValue(TagsObject.Element.BinaryStatusCode) != 0) return false;
+            if (_tagsObj.GetIntValue(TagsObject.Element.TXN_STATUS) != 0) return false;
 
             // Manual entry is only offered in the E2EE modes; otherwise it throws.
-            if ((_configObj.Terminal.E2EEMode != PTxCore.E2EEMode.E2EE_Balance) && (_configObj.Terminal.E2EEMode != PTxCore.E2EEMode.E2EE_DUKPT))
+            if ((_configObj.Terminal.E2EEMode != PTxCore.E2EEMode.IngenicoKME) && (_configObj.Terminal.E2EEMode != PTxCore.E2EEMode.IngenicoIngeCrypt))
             {
-                throw new PTxCoreException(Message.GetOperatorText(Message.OperatorMessageID.MsgRequirees_E2EE_Sred));
+                throw new PTxCoreException(Message.GetOperatorText(Message.OperatorMessageID.E2EE_MODE_DOES_NOT_SUPPORT_THIS_FUNCTION));
             }
 
             PINPadEvent result = Cpx6KE2EEManualCardEntry();
-            if (result == PINPadEvent.KeyOK) return true;
+            if (result == PINPadEvent.Success) return true;
             if (result == PINPadEvent.ServiceCancel) Cpx50Cancel();
             return false;
         }
 
         public bool GetSwipe()
         {
-            if (_tagsObj.GetIntValue(TagsObject.Element.BinaryStatusCode) != 0) return false;
+            if (_tagsObj.GetIntValue(TagsObject.Element.TXN_STATUS) != 0) return false;
             bool cardValid = false;
+            _cancelThread = false;
 
-            if ((_configObj.Terminal.E2EEMode == PTxCore.E2EEMode.E2EE_Balance) || (_configObj.Terminal.E2EEMode == PTxCore.E2EEMode.E2EE_DUKPT))
+            if ((_configObj.Terminal.E2EEMode == PTxCore.E2EEMode.IngenicoKME) || (_configObj.Terminal.E2EEMode == PTxCore.E2EEMode.IngenicoIngeCrypt))
             {
-                string[] textLines = new string[] { Message.GetPINPadText(Message.PINPadMessageID.SwipeCard, _cardHolderLanguage), Message.GetPINPadText(Message.PINPadMessageID.Invalid, _cardHolderLanguage) };
+                string[] textLines = new string[] { Message.GetPINPadText(Message.PINPadMessageID.SWIPE_CARD, _cardHolderLanguage), Message.GetPINPadText(Message.PINPadMessageID.CARD_ERROR, _cardHolderLanguage) };
                 if (!Cpx6IE2EEActivateMSR(false, textLines))
                 {
                     Cpx59ClearDisplay();
                     return false;
                 }
                 PINPadEvent result = CpxParseReceivedMessageEvent(0, "6I");
-                if (result == PINPadEvent.KeyOK)
+                if (result == PINPadEvent.Success)
                 {
                     cardValid = true;
                 }
             }
             else
             {
-                if (!Cpx67ActivateMsr(Message.PINPadMessageID.SwipeCard, Message.PINPadMessageID.Invalid))
+                if (!Cpx67ActivateMsr(Message.PINPadMessageID.SWIPE_CARD, Message.PINPadMessageID.CARD_ERROR))
                 {
                     Cpx59ClearDisplay();
                     return false;
                 }
                 PINPadEvent result = CpxParseReceivedMessageEvent(0, "67");
-                if (result == PINPadEvent.KeyOK)
+                if (result == PINPadEvent.Success)
                 {
                     cardValid = true;
                 }
@@ -591,23 +593,24 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
         public bool GetSwipeOrInsert()
         {
             SetCancelSection(CancelSection.CancelingDisabled);
+            _cancelThread = false;
 
-            if (_tagsObj.GetIntValue(TagsObject.Element.BinaryStatusCode) != 0) return false;
+            if (_tagsObj.GetIntValue(TagsObject.Element.TXN_STATUS) != 0) return false;
             // Pending device activity is cancelled first so card entry starts from a known device
             // state.
             Cpx50Cancel();
-            _tagsObj.SetIntValue(TagsObject.Element.BinaryStatusCode, 0); // Start out well
+            _tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, 0); // Start out well
 
             while (true)
             {
                 // CardEntryMethod is cleared on every attempt, so the switch in DoCardEntry sees
                 // only what this attempt reported.
-                _tagsObj.SetIntValue(TagsObject.Element.CardEntryMethod, 0);
+                _tagsObj.SetIntValue(TagsObject.Element.CARD_ENTRY_METHOD, 0);
                 if (DoCardEntry()) return true;
                 // An inserted card must be removed before the next attempt. The loop ends only on
                 // success, a non-zero status code, or a cancel.
                 if (_cardInserted) EmvRemoveCard("");
-                if ((_tagsObj.GetIntValue(TagsObject.Element.BinaryStatusCode) != 0) || _cancelThread) return false;
+                if ((_tagsObj.GetIntValue(TagsObject.Element.TXN_STATUS) != 0) || _cancelThread) return false;
             }
         }
 
@@ -617,16 +620,16 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 
             string[] textLines;
             PINPadEvent result;
-            if (_configObj.Contactless.ContactlessSupport == PTxCore.ContactlessSupportType.PaywaveAndNonPaywave)
+            if (_configObj.Contactless.EnableContactless)
             {
-                PTxCore.TxnType txnType = (PTxCore.TxnType)_tagsObj.GetIntValue(TagsObject.Element.TransactionType);
-                if ((txnType == PTxCore.TxnType.Balance) || (txnType == PTxCore.TxnType.BalanceCash))
+                PTxCore.TxnType txnType = (PTxCore.TxnType)_tagsObj.GetIntValue(TagsObject.Element.TXN_TYPE);
+                if ((txnType == PTxCore.TxnType.BalanceInquiry) || (txnType == PTxCore.TxnType.BalanceInquiry))
                 {
                     textLines = new string[]
                                 {
                                     GetTransactionString(),
-                                    Message.GetPINPadText(Message.PINPadMessageID.Ready, _cardHolderLanguage),
-                                    Message.GetPINPadText(Message.PINPadMessageID.SwipeCard, _cardHolderLanguage)
+                                    Message.GetPINPadText(Message.PINPadMessageID.INSERT_TAP_OR, _cardHolderLanguage),
+                                    Message.GetPINPadText(Message.PINPadMessageID.SWIPE_CARD, _cardHolderLanguage)
                                 };
                 }
                 else
@@ -634,12 +637,12 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                     textLines = new string[]
                                 {
                                     GetTransactionString(),
-                                    GetAmountString(_tagsObj.GetIntValue(TagsObject.Element.ContactlessTransactionAmount)),
-                                    Message.GetPINPadText(Message.PINPadMessageID.Ready, _cardHolderLanguage),
-                                    Message.GetPINPadText(Message.PINPadMessageID.SwipeCard, _cardHolderLanguage)
+                                    GetAmountString(_tagsObj.GetIntValue(TagsObject.Element.AUTHORIZATION_AMOUNT)),
+                                    Message.GetPINPadText(Message.PINPadMessageID.INSERT_TAP_OR, _cardHolderLanguage),
+                                    Message.GetPINPadText(Message.PINPadMessageID.SWIPE_CARD, _cardHolderLanguage)
                                 };
                 }
-                if ((_configObj.Terminal.E2EEMode == PTxCore.E2EEMode.E2EE_Balance) || (_configObj.Terminal.E2EEMode == PTxCore.E2EEMode.E2EE_DUKPT))
+                if ((_configObj.Terminal.E2EEMode == PTxCore.E2EEMode.IngenicoKME) || (_configObj.Terminal.E2EEMode == PTxCore.E2EEMode.IngenicoIngeCrypt))
                 {
                     // In the E2EE modes, the reader and card insertion are armed together with the
                     // prompt lines. Otherwise, MSR and chip detection are armed before the timed
@@ -653,7 +656,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                 else
                 {
                     if (!CpxF0MsrReadSCDetect(_configObj.Terminal.CardEntryTimeout)) return false;
-                    if (Cpx6DTimedMultiDisplay(1, textLines, false) != PINPadEvent.KeyOK)
+                    if (Cpx6DTimedMultiDisplay(1, textLines, false) != PINPadEvent.Success)
                     {
                         Cpx50Cancel();
                         Cpx59ClearDisplay();
@@ -674,7 +677,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                 {
                     // Status 9 is set only when no earlier code was recorded, so a more specific
                     // failure code is kept.
-                    if (_tagsObj.GetIntValue(TagsObject.Element.BinaryStatusCode) == 0) _tagsObj.SetIntValue(TagsObject.Element.BinaryStatusCode, 9);
+                    if (_tagsObj.GetIntValue(TagsObject.Element.TXN_STATUS) == 0) _tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, 9);
                     Cpx50Cancel();
                     return false;
                 }
@@ -684,7 +687,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                 SetCancelSection(CancelSection.CancelingEnabled);
                 result = CpxParseReceivedMessageEvent(0, "");
                 // On failure, the contactless path also closes the EMV session it opened.
-                if ((result == PINPadEvent.NotSupported) || (result == PINPadEvent.PaymentCancel) || (result == PINPadEvent.ServiceCancel) || (result == PINPadEvent.ErrorOccurred))
+                if ((result == PINPadEvent.NotSupported) || (result == PINPadEvent.Cancelled) || (result == PINPadEvent.ServiceCancel) || (result == PINPadEvent.Error))
                 {
                     SetCancelSection(CancelSection.NoCanceling);
                     Cpx50Cancel();
@@ -695,9 +698,9 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             }
             else
             {
-                if ((_configObj.Terminal.E2EEMode == PTxCore.E2EEMode.E2EE_Balance) || (_configObj.Terminal.E2EEMode == PTxCore.E2EEMode.E2EE_DUKPT))
+                if ((_configObj.Terminal.E2EEMode == PTxCore.E2EEMode.IngenicoKME) || (_configObj.Terminal.E2EEMode == PTxCore.E2EEMode.IngenicoIngeCrypt))
                 {
-                    textLines = new string[] { Message.GetPINPadText(Message.PINPadMessageID.InsertCard, _cardHolderLanguage), Message.GetPINPadText(Message.PINPadMessageID.SwipeCard, _cardHolderLanguage) };
+                    textLines = new string[] { Message.GetPINPadText(Message.PINPadMessageID.INSERT_CARD, _cardHolderLanguage), Message.GetPINPadText(Message.PINPadMessageID.SWIPE_CARD, _cardHolderLanguage) };
                     if (!Cpx6IE2EEActivateMSR(false, textLines))
                     {
                         Cpx59ClearDisplay();
@@ -706,7 +709,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                 }
                 else
                 {
-                    if (!Cpx67ActivateMsr(Message.PINPadMessageID.InsertCard, Message.PINPadMessageID.SwipeCard))
+                    if (!Cpx67ActivateMsr(Message.PINPadMessageID.INSERT_CARD, Message.PINPadMessageID.SWIPE_CARD))
                     {
                         Cpx59ClearDisplay();
                         return false;
@@ -721,7 +724,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 
                 SetCancelSection(CancelSection.CancelingEnabled);
                 result = CpxParseReceivedMessageEvent(0, "");
-                if ((result == PINPadEvent.NotSupported) || (result == PINPadEvent.PaymentCancel) || (result == PINPadEvent.ErrorOccurred))
+                if ((result == PINPadEvent.NotSupported) || (result == PINPadEvent.Cancelled) || (result == PINPadEvent.Error))
                 {
                     SetCancelSection(CancelSection.NoCanceling);
                     Cpx50Cancel();
@@ -733,12 +736,12 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             // From here on, a Cancel call waits instead of interrupting the clean-up commands
             // below.
             SetCancelSection(CancelSection.CancelingDisabled);
-            switch ((PTxCore.CardEntryMethod)_tagsObj.GetIntValue(TagsObject.Element.CardEntryMethod))
+            switch ((PTxCore.CardEntryMethod)_tagsObj.GetIntValue(TagsObject.Element.CARD_ENTRY_METHOD))
             {
-                case PTxCore.CardEntryMethod.MSR:
+                case PTxCore.CardEntryMethod.Msr:
                     // A swipe clears any status code left from the chip attempt. The pending
                     // insert and the EMV session are then closed before track 2 is parsed.
-                    _tagsObj.SetIntValue(TagsObject.Element.BinaryStatusCode, 0);
+                    _tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, 0);
                     Cpx50Cancel();
                     CpxF0CancelInsert();
                     CpxF1CloseSession();
@@ -746,11 +749,11 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                     ParseTrack2();
                     return true;
 
-                case PTxCore.CardEntryMethod.MsrFallBack:
+                case PTxCore.CardEntryMethod.MsrFallback:
                     Cpx50Cancel();
                     // In the E2EE modes the session is always closed, so it is reopened below. In
                     // the other modes an open session is reused.
-                    if ((_configObj.Terminal.E2EEMode == PTxCore.E2EEMode.E2EE_Balance) || (_configObj.Terminal.E2EEMode == PTxCore.E2EEMode.E2EE_DUKPT))
+                    if ((_configObj.Terminal.E2EEMode == PTxCore.E2EEMode.IngenicoKME) || (_configObj.Terminal.E2EEMode == PTxCore.E2EEMode.IngenicoIngeCrypt))
                     {
                         CpxF1CloseSession();
                         eMVSessionActive = false;
@@ -766,8 +769,8 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                         return true;
                     }
 
-                case PTxCore.CardEntryMethod.Smartcard:
-                case PTxCore.CardEntryMethod.Contactless:  // Card completely removed
+                case PTxCore.CardEntryMethod.EmvInserted:
+                case PTxCore.CardEntryMethod.EmvContactless:  // Card completely removed
                     // When the card has gone online, the F1 result is awaited before track 2 is
                     // parsed. None means no message yet, so the wait continues.
                     if (_currentServiceCode == IngenicoCPXVega.EmvServiceCode.EMV_GO_ONLINE)
@@ -780,12 +783,12 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 
                 default:
                     // Other entry methods succeed only when an online or mobile-phone service ends
-                    // with KeyOK.
+                    // with Success.
                     if ((_currentServiceCode == IngenicoCPXVega.EmvServiceCode.EMV_GO_ONLINE) || (_currentServiceCode == IngenicoCPXVega.EmvServiceCode.EMV_MOBILE_PHONE_MESSAGE))
                     {
                         while ((result = CpxParseReceivedMessageEvent(0, "F1")) == PINPadEvent.None) ;
                         Cpx59ClearDisplay();
-                        if (result == PINPadEvent.KeyOK)
+                        if (result == PINPadEvent.Success)
                         {
                             ParseTrack2();
                             return true;

@@ -8,7 +8,7 @@ using System.Globalization;
 
 namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 {
-    public class IngenicoCPXVega
+    public partial class IngenicoCPXVega
     {
         private const byte EMV_ALWAYS_CALL_APP_SELECTION = 0x80;
         private const byte EMV_PASS_AID_ON_APPLICATION_SELECTION = 0x20;
@@ -391,7 +391,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             {
                 terminalTlvDataStream.Write(new byte[] { 0x3F, 0x3F }, 0, 2);
 
-                if (_configObj.Contactless.ContactlessSupport == PTxCore.ContactlessSupportType.Enabled)
+                if (_configObj.Contactless.EnableContactless)
                 {
                     //Terminal Capabilities
                     terminalTlvDataStream.Write(new byte[] { 0xFF, 0x09 }, 0, 2);
@@ -416,7 +416,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                             supportedCardBrands[0] |= 0x04;
                         }
 
-                        if (_configObj.Contactless.IsCardBrandSupported(PTxCore.CardBrand.MasterCard) || _configObj.Contactless.IsCardBrandSupported(PTxCore.CardBrand.MaestroCard))
+                        if (_configObj.Contactless.IsCardBrandSupported(PTxCore.CardBrand.MasterCard) || _configObj.Contactless.IsCardBrandSupported(PTxCore.CardBrand.MasterCardMaestro))
                         {
                             supportedCardBrands[0] |= 0x10;
                             supportedCardBrands[0] |= 0x08;
@@ -428,7 +428,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                         if (_configObj.Contactless.IsCardBrandSupported(PTxCore.CardBrand.Interac))
                             supportedCardBrands[1] |= 0x80;
 
-                        if (_configObj.Contactless.IsCardBrandSupported(PTxCore.CardBrand.AMEX))
+                        if (_configObj.Contactless.IsCardBrandSupported(PTxCore.CardBrand.Amex))
                             supportedCardBrands[1] |= 0x08;
 
                         WriteTLV(tlvBuffer, 0xFF0A, supportedCardBrands);
@@ -612,7 +612,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                     ridDataSectionStream.Write(keyDataSection, 0, keyDataSection.Length);
 
                     //RID TAG SECTION
-                    if (_configObj.Contactless.ContactlessSupport == PTxCore.ContactlessSupportType.Enabled)
+                    if (_configObj.Contactless.EnableContactless)
                         WriteTagList(ridDataSectionStream, GoOnlineTags_Contactless, 2);
                     else
                         WriteTagList(ridDataSectionStream, GoOnlineTags, 2);
@@ -622,19 +622,19 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                     ridDataSectionStream.Write(endOfTxnSection, 0, endOfTxnSection.Length);
 
                     //ACTIVATE TAG MANAGEMENT
-                    if (PTxCore.IsFullEmvDataTransaction(PTxCore.TxnType.Sale, rid))
+                    if (PTxCore.IsFullEmvDataTransaction(PTxCore.TxnType.Purchase, rid))
                         ridDataSectionStream.WriteByte(0x08);
                     else
                         ridDataSectionStream.WriteByte(0x04);
 
-                    if (PTxCore.IsFullEmvDataTransaction(PTxCore.TxnType.Adjust, rid))
+                    if (PTxCore.IsFullEmvDataTransaction(PTxCore.TxnType.Adjustment, rid))
                         ridDataSectionStream.WriteByte(0x08);
                     else
                         ridDataSectionStream.WriteByte(0x04);
 
                     ridDataSectionStream.WriteByte(0xFF);
 
-                    if (PTxCore.IsFullEmvDataTransaction(PTxCore.TxnType.Refund, rid))
+                    if (PTxCore.IsFullEmvDataTransaction(PTxCore.TxnType.Return, rid))
                         ridDataSectionStream.WriteByte(0x08);
                     else
                         ridDataSectionStream.WriteByte(0x04);
@@ -644,7 +644,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                     else
                         ridDataSectionStream.WriteByte(0x04);
 
-                    if (PTxCore.IsFullEmvDataTransaction(PTxCore.TxnType.CardValidation, rid))
+                    if (PTxCore.IsFullEmvDataTransaction(PTxCore.TxnType.CardVerifyAvsInquiry, rid))
                         ridDataSectionStream.WriteByte(0x08);
                     else
                         ridDataSectionStream.WriteByte(0x04);
@@ -810,7 +810,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             {
                 ridTlvDataStream.Write(new byte[] { 0x3F, 0x3F }, 0, 2);
 
-                if (_configObj.Contactless.ContactlessSupport == PTxCore.ContactlessSupportType.Enabled)
+                if (_configObj.Contactless.EnableContactless)
                 {
                     //Terminal Capabilities
                     ridTlvDataStream.Write(new byte[] { 0xFF, 0x09 }, 0, 2);
@@ -931,7 +931,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             {
                 aidTlvDataStream.WriteByte(0x3F);
 
-                if (_configObj.Contactless.ContactlessSupport == PTxCore.ContactlessSupportType.Enabled)
+                if (_configObj.Contactless.EnableContactless)
                 {
                     aidTlvDataStream.Write(new byte[] { 0xFF, 0x09 }, 0, 2);
                     MemoryStream tlvBuffer = new MemoryStream();
@@ -1233,48 +1233,46 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             {
                 // A transaction type not listed in the switch writes no FF04 tag at all, and the
                 // message goes out without a transaction type.
-                PTxCore.TxnType transactionType = (PTxCore.TxnType)tagsObj.GetIntValue(TagsObject.Element.TransactionType);
+                PTxCore.TxnType transactionType = (PTxCore.TxnType)tagsObj.GetIntValue(TagsObject.Element.TXN_TYPE);
                 switch (transactionType)
                 {
-                    case PTxCore.TxnType.Sale:
+                    case PTxCore.TxnType.Purchase:
                         WriteTLV(emvStartContactlessStream, 0xFF04, new byte[] { 0x00 });    //EMV_PURCHASE
                         break;
 
-                    case PTxCore.TxnType.Adjust:
+                    case PTxCore.TxnType.Adjustment:
                         WriteTLV(emvStartContactlessStream, 0xFF04, new byte[] { 0x01 });    //EMV_PURCHASE_CORRECTION
                         break;
 
-                    case PTxCore.TxnType.Refund:
+                    case PTxCore.TxnType.Return:
                         WriteTLV(emvStartContactlessStream, 0xFF04, new byte[] { 0x03 });    //EMV_REFUND
                         break;
 
                     case PTxCore.TxnType.Cashback:
-                        // Cashback is sent as value 4 here. The class's EmvTransactionType enum
-                        // numbers EMV_PURCHASE_AND_CASHBACK as 2.
-                        WriteTLV(emvStartContactlessStream, 0xFF04, new byte[] { 0x04 });    //EMV_PURCHASE_AND_CASHBACK
+                        WriteTLV(emvStartContactlessStream, 0xFF04, new byte[] { 0x02 });    //EMV_PURCHASE_AND_CASHBACK
                         break;
 
-                    case PTxCore.TxnType.CardValidation:
-                    case PTxCore.TxnType.Balance:
+                    case PTxCore.TxnType.CardVerifyAvsInquiry:
+                    case PTxCore.TxnType.BalanceInquiry:
                         WriteTLV(emvStartContactlessStream, 0xFF04, new byte[] { 0x05 });    //EMV_PREAUTH
                         break;
 
-                    case PTxCore.TxnType.PreAuthComplete:
+                    case PTxCore.TxnType.Completion:
                         WriteTLV(emvStartContactlessStream, 0xFF04, new byte[] { 0x06 });    //EMV_PREAUTH_COMPLETION
                         break;
                 }
 
-                // The secondary amount goes into the authorized-amount tag and the primary amount
-                // into the other-amount tag. Each is 4 bytes, big-endian.
-                int amount = tagsObj.GetIntValue(TagsObject.Element.SecondaryAmount);
+                // The amount goes into the authorized-amount tag and the cashback into the
+                // other-amount tag. Each is 4 bytes, big-endian.
+                int amount = tagsObj.GetIntValue(TagsObject.Element.AUTHORIZATION_AMOUNT);
                 byte[] amountBuf = { (byte)(amount / 16777216), (byte)(amount / 65536), (byte)(amount / 256), (byte)(amount % 256) };
                 WriteTLV(emvStartContactlessStream, 0x0081, amountBuf); //EMV_AMOUNT_AUTHORIZED
 
-                amount = tagsObj.GetIntValue(TagsObject.Element.PrimaryAmount);
+                amount = tagsObj.GetIntValue(TagsObject.Element.CASHBACK_AMOUNT);
                 byte[] tip = { (byte)(amount / 16777216), (byte)(amount / 65536), (byte)(amount / 256), (byte)(amount % 256) };
                 WriteTLV(emvStartContactlessStream, 0x9F04, tip); //EMV_AMOUNT_OTHER
 
-                if (transactionType == PTxCore.TxnType.Refund)
+                if (transactionType == PTxCore.TxnType.Return)
                     WriteTLV(emvStartContactlessStream, 0x9F5A, new byte[] { 0x01 });    //WAVE REFUND
                 else
                     WriteTLV(emvStartContactlessStream, 0x9F5A, new byte[] { 0x00 });    //WAVE REFUND
@@ -1293,11 +1291,11 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                 byte[] service = { 0x05 }; //USE EMV_GET_AMOUNT
                 WriteTLV(emvStartStream, 0x9F39, service);
 
-                PTxCore.TxnType transactionType = (PTxCore.TxnType)tagsObj.GetIntValue(TagsObject.Element.TransactionType);
+                PTxCore.TxnType transactionType = (PTxCore.TxnType)tagsObj.GetIntValue(TagsObject.Element.TXN_TYPE);
                 switch (transactionType)
                 {
-                    case PTxCore.TxnType.Sale:
-                    case PTxCore.TxnType.Authorization:
+                    case PTxCore.TxnType.Purchase:
+                    case PTxCore.TxnType.AuthOnly:
                     case PTxCore.TxnType.AuthResponse:
                     case PTxCore.TxnType.StoreAuthorization:
                     case PTxCore.TxnType.SaleCPC1:
@@ -1306,25 +1304,25 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                         WriteTLV(emvStartStream, 0xFF04, new byte[] { 0x00 }); //EMV_PURCHASE
                         break;
 
-                    case PTxCore.TxnType.Adjust:
-                    case PTxCore.TxnType.ForceSale:
+                    case PTxCore.TxnType.Adjustment:
+                    case PTxCore.TxnType.ForcePostPurchase:
                         WriteTLV(emvStartStream, 0xFF04, new byte[] { 0x01 }); //EMV_PURCHASE_CORRECTION
                         break;
 
-                    case PTxCore.TxnType.Refund:
+                    case PTxCore.TxnType.Return:
                         WriteTLV(emvStartStream, 0xFF04, new byte[] { 0x03 }); //EMV_REFUND
                         break;
 
                     case PTxCore.TxnType.Cashback:
-                        WriteTLV(emvStartStream, 0xFF04, new byte[] { 0x04 }); //EMV_PURCHASE_AND_CASHBACK
+                        WriteTLV(emvStartStream, 0xFF04, new byte[] { 0x02 }); //EMV_PURCHASE_AND_CASHBACK
                         break;
 
-                    case PTxCore.TxnType.CardValidation:
-                    case PTxCore.TxnType.Balance:
+                    case PTxCore.TxnType.CardVerifyAvsInquiry:
+                    case PTxCore.TxnType.BalanceInquiry:
                         WriteTLV(emvStartStream, 0xFF04, new byte[] { 0x05 }); //EMV_PREAUTH
                         break;
 
-                    case PTxCore.TxnType.PreAuthComplete:
+                    case PTxCore.TxnType.Completion:
                         WriteTLV(emvStartStream, 0xFF04, new byte[] { 0x06 }); //EMV_PREAUTH_COMPLETION
                         break;
                 }
@@ -1376,13 +1374,13 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             {
                 // Transaction type 21 always gets value 5. For other types, only the listed debit
                 // AIDs get an FF15 tag, and every other AID produces an empty message.
-                if (tagsObj.GetIntValue(TagsObject.Element.TransactionType) == 21)
+                if (tagsObj.GetIntValue(TagsObject.Element.TXN_TYPE) == 21)
                     WriteTLV(emvCallbackStream, 0xFF15, new byte[] { 0x05 });
-                else if (tagsObj.GetStringValue(TagsObject.Element.AID).Substring(0, 14) == "A0000000043060" ||  //MASTERCARD MAESTRO PRIVATE LABEL (DEBIT)
-                    tagsObj.GetStringValue(TagsObject.Element.AID).Substring(0, 14) == "A0000000042203" ||          //MASTERCARD MAESTRO PRIVATE LABEL (DEBIT)
-                    tagsObj.GetStringValue(TagsObject.Element.AID).Substring(0, 14) == "A0000000033010")            //VISA INTERLINK (DEBIT)
+                else if (tagsObj.GetStringValue(TagsObject.Element.t4F_AID).Substring(0, 14) == "A0000000043060" ||  //MASTERCARD MAESTRO PRIVATE LABEL (DEBIT)
+                    tagsObj.GetStringValue(TagsObject.Element.t4F_AID).Substring(0, 14) == "A0000000042203" ||          //MASTERCARD MAESTRO PRIVATE LABEL (DEBIT)
+                    tagsObj.GetStringValue(TagsObject.Element.t4F_AID).Substring(0, 14) == "A0000000033010")            //VISA INTERLINK (DEBIT)
                 {
-                    if (PTxCore.IsFullEmvDataTransaction((PTxCore.TxnType)tagsObj.GetIntValue(TagsObject.Element.TransactionType), tagsObj.GetStringValue(TagsObject.Element.AID)))
+                    if (PTxCore.IsFullEmvDataTransaction((PTxCore.TxnType)tagsObj.GetIntValue(TagsObject.Element.TXN_TYPE), tagsObj.GetStringValue(TagsObject.Element.t4F_AID)))
                         WriteTLV(emvCallbackStream, 0xFF15, new byte[] { 0x08 });   //EMV_ALLOW_ANY_EMV
                     else
                         WriteTLV(emvCallbackStream, 0xFF15, new byte[] { 0x03 });   //EMV_ALLOW_VSDC_CARDS
@@ -1443,7 +1441,7 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             {
                 string tag;
 
-                tag = tagsObj.GetStringValue(TagsObject.Element.CommunicationErrorFlag);
+                tag = tagsObj.GetStringValue(TagsObject.Element.t8A_AUTH_RESPONSE_CODE);
                 // The communication error flag is always sent. Only the values "08" and "10" add a
                 // DF16 batch-status entry, and the two entries differ in the digits they carry.
                 WriteTLV(emvOnlineResponseStream, 0x8A, tag);
@@ -1459,21 +1457,21 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                     WriteTLV(emvOnlineResponseStream, 0xDF16, batchStatus);
                 }
 
-                tag = tagsObj.GetStringValue(TagsObject.Element.AuthRespCode);
+                tag = tagsObj.GetStringValue(TagsObject.Element.t89_APPROVAL_CODE);
                 // Empty host fields are left out. The response code is sent as ASCII, while the
                 // certificate and scripts are hex-decoded first.
                 if (tag.Length > 0)
                     WriteTLV(emvOnlineResponseStream, 0x89, tag);
 
-                tag = tagsObj.GetStringValue(TagsObject.Element.HostCertificate);
+                tag = tagsObj.GetStringValue(TagsObject.Element.t91_ISSUER_AUTH_DATA);
                 if (tag.Length > 0)
                     WriteTLV(emvOnlineResponseStream, 0x91, B2Utilities.StringToHexArray(tag));
 
-                tag = tagsObj.GetStringValue(TagsObject.Element.AcquirerResponse);
+                tag = tagsObj.GetStringValue(TagsObject.Element.t71_ISSUER_SCRIPT);
                 if (tag.Length > 0)
                     WriteTLV(emvOnlineResponseStream, 0x71, B2Utilities.StringToHexArray(tag));
 
-                tag = tagsObj.GetStringValue(TagsObject.Element.IssuerResponse);
+                tag = tagsObj.GetStringValue(TagsObject.Element.t72_ISSUER_SCRIPT);
                 if (tag.Length > 0)
                     WriteTLV(emvOnlineResponseStream, 0x72, B2Utilities.StringToHexArray(tag));
 

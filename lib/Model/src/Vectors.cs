@@ -72,12 +72,32 @@ namespace Model
         [StructElement(Size = 3)] public ServiceCodeEntry[] repeat = new ServiceCodeEntry[0];
     }
 
-    /// <summary>Card type of a brand or issuer in the 5.15/5.31/5.41 vectors.</summary>
+    /// <summary>
+    /// Card type of a brand or issuer in the 5.15/5.31/5.41 vectors, with what the issuer permits
+    /// for it (the m* flags: 0 not permitted, 1 in shekels only, 2 in any currency).
+    /// </summary>
     public class CardTypeEntry
     {
         [StructElement(Size = 2)] public int code;
         [StructElement(Size = 3)] public int card_type;
         [StructElement(Size = 1)] public int sp_type;
+        [StructElement(Size = 2)] public int dcode;
+        [StructElement(Size = 2)] public int floor_no;
+        [StructElement(Size = 1)] public int check_scode;
+        [StructElement(Size = 1)] public int mragil_auth;
+        [StructElement(Size = 1)] public int mimm_auth;
+        [StructElement(Size = 1)] public int m_payment_auth;
+        [StructElement(Size = 1)] public int msug2_auth;
+        [StructElement(Size = 1)] public int mcredit_auth;
+        [StructElement(Size = 1)] public int mphone_auth;
+        [StructElement(Size = 1)] public int mipay_auth;
+        [StructElement(Size = 1)] public int mdeferred_auth;
+        [StructElement(Size = 2)] public int mnum_payment;
+        [StructElement(Size = 1)] public int mforeign_curr;
+        [StructElement(Size = 1)] public int mtop_up_units;
+        [StructElement(Size = 1)] public int mno_pause_over_floor;
+        [StructElement(Size = 1)] public int mstnd_ordr_auth;
+        [StructElement(Size = 1)] public int mtop_up_auth;
     }
 
     /// <summary>Vector 5.15 (1315): card types by brand.</summary>

@@ -40,7 +40,7 @@ namespace CnpInterface
                 int res = 0;
                 int resReversal = 0;
 
-                resAuth = tEmvDLL.AuthReq(bAuth, ref OutData, ref res, ref resReversal);                
+                resAuth = tEmvDLL.AuthReq(bAuth, out OutData, out res, out resReversal);                
                 switch (resAuth)
                 {
                     case 0:

@@ -5,7 +5,7 @@ using ModelData;
 using Model;
 using BLL;
 using ModelInsideData;
-using TELNOVO.PaymentTransactionEngine.PTxCore;
+using static TELNOVO.PaymentTransactionEngine.PTxCore;
 using TELNOVO.PaymentTransactionEngine.EMVClasses;
 
 namespace EmvInterface

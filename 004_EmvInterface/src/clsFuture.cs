@@ -1,6 +1,5 @@
 using System;
 using DAL;
-using Utility;
 using ModelData;
 
 namespace EmvInterface

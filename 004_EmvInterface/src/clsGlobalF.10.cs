@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using ModelData;
 using EmvTran;
-using PTxCore;
 using PRUtility;
 using ModelInsideData;
 using System.Reflection;

@@ -5,7 +5,6 @@ using System.Text;
 using System.Reflection;
 using ModelData;
 using EmvTran;
-using Prutility;
 using System.Collections.Concurrent;
 using System.Security;
 using System.Xml.Schema;

@@ -1,5 +1,4 @@
 using DAL;
-using DAL.Global;
 using ModelData;
 using System;
 using System.Runtime.CompilerServices;

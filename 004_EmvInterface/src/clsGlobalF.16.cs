@@ -24,7 +24,7 @@ namespace EmvInterface
        /// false and logs the last field attempted when any step throws, so sErrorInField must be
        /// set before each risky step.
        /// </summary>
-       public bool initReceiptObj(ModelInsideData.clsInternalVariable internalVariable, clsInput inputObj)
+       public bool initReceiptObj(clsInternalVariable internalVariable, clsInput inputObj)
         {
             string sErrorInField = "";
             try
@@ -1076,7 +1076,7 @@ namespace EmvInterface
                         {
                             blist[b++] = Convert.ToByte((convertCharToInt32(s95.Substring(i, 1))) * 16 + (convertCharToInt32(s95.Substring(i + 1, 1))));
                         }
-                        bool bHasOnlinePin = isBitOn(blist, 0, 3);
+                        bool bHasOnlinePin = isBitOn1(blist, 0, 3);
                         if ((s9F27.Equals("40") || s9F27.Equals("80")) && !bHasOnlinePin)
                         {
                             bPrintVerified = true;

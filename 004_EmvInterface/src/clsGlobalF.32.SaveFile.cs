@@ -8,7 +8,6 @@ using ModelInsideData;
 using BLL;
 using PRUtility;
 using DAL;
-using PTxCore;
 using System.Runtime.CompilerServices;
 
 

@@ -8,17 +8,11 @@ using ModelData;
 using Model;
 using BLL;
 using DAL;
-using PTObj;
-using PTObj.DAL;
-using PTObj.BLL;
 
 namespace EmvInterface
 {
     public partial class clsGlobalF
     {
-        public clsLog logXmlObj;
-        public clsGlobal dal { get; set; }
-        public clsPath gPath { get; set; }
 
         /// <summary>
         /// Decides whether the sale may be approved offline or must go online by comparing the

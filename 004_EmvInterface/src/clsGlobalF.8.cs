@@ -1,13 +1,9 @@
 using System;
 using ModelData;
 using Model;
-using PTxCore;
 using EmvPinpad;
 using EmvTran;
-using xmlDom;
-using DecryptAES;
 using PRUtility;
-using dal;
 
 namespace EmvInterface
 {

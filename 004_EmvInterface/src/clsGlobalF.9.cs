@@ -2,7 +2,6 @@ using System;
 using EmvTran;
 using DAL;
 using System.Security.Principal;
-using PTxUtilityDLL;
 using System.Net.Sockets;
 using System.Configuration;
 using System.Security.Cryptography;
@@ -11,8 +10,6 @@ using ModelData;
 using ModelInsideData;
 using BLL;
 using Microsoft.Win32;
-using ClientService;
-using PTx_RegLib;
 
 namespace EmvInterface
 {

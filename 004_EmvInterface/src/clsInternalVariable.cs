@@ -1,7 +1,6 @@
 using System.Xml.Serialization;
 using System;
 using System.IO;
-using Utility;
 
 
 namespace EmvInterface

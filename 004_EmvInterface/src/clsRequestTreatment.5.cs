@@ -9,7 +9,7 @@ using System.Security.Cryptography;
 
 using BLL;
 using TELNOVO.PaymentTransactionEngine;
-using TELNOVO.PaymentTransactionEngine.PTxCore;
+using static TELNOVO.PaymentTransactionEngine.PTxCore;
 using EmvTran;
 using TransEMV;
 using ModelData;
@@ -586,7 +586,7 @@ namespace EmvInterface
                 clsXmlFile sXmlObj = new clsXmlFile();
                 // The entry for this serial number is written only when the stored hash differs,
                 // so unchanged configurations cause no file write.
-                if (!sXmlObj.getXmlTag("PinpadHashList", "pinpad", "serialNumber", ref serialNumber, "configHash", configSha1Name, true).Trim().Equals(HashString))
+                if (!sXmlObj.getXmlTag("PinpadHashList", "pinpad", "serialNumber", ref serialNumber, "configHash", configSha1Name, true, false).Trim().Equals(HashString))
                     sXmlObj.setXmlTag("PinpadHashList", "pinpad", "serialNumber", serialNumber, "configHash", HashString, configSha1Name);
                 sXmlObj = null;
                 status = 0;

@@ -7,9 +7,8 @@ using System.Xml.Serialization;
 using EmvPinpad;
 using ModelData;
 using ModelInsideData;
-using TELNOVO.PaymentTransactionEngine.PTxEngine;
-using TELNOVO.PaymentTransactionEngine.PTxCore;
 using System.Configuration;
+using static TELNOVO.PaymentTransactionEngine.PTxCore;
 using DAL;
 using Model;
 

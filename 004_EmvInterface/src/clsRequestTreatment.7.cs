@@ -2,7 +2,7 @@ using System;
 using ModelData;
 using ModelInsideData;
 using TELNOVO.PaymentTransactionEngine;
-using TELNOVO.PaymentTransactionEngine.PTxCore;
+using static TELNOVO.PaymentTransactionEngine.PTxCore;
 using PTxCore = TELNOVO.PaymentTransactionEngine.PTxCore;
 using EmvPinpad;
 using BLL;

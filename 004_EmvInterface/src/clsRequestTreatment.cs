@@ -4,7 +4,7 @@ using System.Text;
 using EmvPinpad;
 using ModelData;
 using TELNOVO.PaymentTransactionEngine;
-using TELNOVO.PaymentTransactionEngine.PTxCore;
+using static TELNOVO.PaymentTransactionEngine.PTxCore;
 
 namespace EmvInterface
 {

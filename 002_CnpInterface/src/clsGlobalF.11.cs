@@ -1,7 +1,5 @@
 using System;
 using System.Linq;
-using PRUtils;
-using Logger;
 using EmvTran;
 using ModelData;
 #region cnp DLL

@@ -1,6 +1,5 @@
 using System;
 using ModelData;
-using EmTran;
 using ModelInsideData;
 using TransEMV;
 

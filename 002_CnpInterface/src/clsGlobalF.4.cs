@@ -6,7 +6,6 @@ using ModelData;
 using DAL;
 using Model;
 using EmvTran;
-using enfTermData;
 using BLL;
 
 

@@ -8,7 +8,6 @@ namespace CnpInterface
 {
     public partial class clsGlobalF
     {
-        public clsGlobal dal { get; set; }
 
         //以客戶端資料產生表頭、TLV
         public byte[] buildTranRecord(clsInput inputObj)

@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using System.Net.Sockets;
-using DataObject;
 using TransEMV;
 using PRUtility;
 using ModelData;
@@ -9,7 +8,6 @@ using EmvTran;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
-using PRUtilities;
 using System.Reflection;
 using BLL;
 

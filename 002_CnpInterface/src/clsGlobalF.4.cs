@@ -72,7 +72,7 @@ namespace CnpInterface
                     dal.shareD.status = ErrorGlobal.Global_SeeTransactionManualAgent;
                     dal.shareD.ashStatus = ErrorGlobal.PreAuthUndone;
                     dal.shareD.bStopExamine = true;
-                    string ashreas = dal.shareD.ashreas;
+                    byte[] ashreas = dal.shareD.ashreas;
                     return;
                 }
 

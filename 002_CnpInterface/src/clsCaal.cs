@@ -30,8 +30,8 @@ namespace CnpInterface
                 // Looks up brand and card type in vector 5.15; its status decides whether the
                 // examination goes on.
                 v15.isExist(brand.code, cardType);
-                if (v15.status == ErrorGlobal.ERROR_IN_PARAM_DATA ||
-                    v15.status == ErrorGlobal.EXPIRATION_OR_NUM_PER_ID_IN_PARAM_IS_BAD)
+                if (v15.status == ErrorGlobal.ERR057 ||
+                    v15.status == ErrorGlobal.ERR108)
                 {
                     // Bad or expired parameter data turns the card into a settlement card that
                     // must go online, and the non-OK status below still stops the examination.

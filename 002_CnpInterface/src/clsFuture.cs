@@ -28,7 +28,7 @@ namespace CnpInterface
 
                 // A missing entry or a file error hands validation to the card company instead of
                 // failing here.
-                if (v41.status == ErrorGlobal.notExist || v41.status == ErrorGlobal.CnpexpFileError)
+                if (v41.status == ErrorGlobal.NOT_ACCEPT_AT_CARD_MANPIK || v41.status == ErrorGlobal.NOT_ACCEPT_AT_CARD_NOT_IN_RATZE || v41.status == ErrorGlobal.CnpexpFileError)
                     setCreditCompanyRequestParameter(CreditCompanyRequestCode.messageValidation);
 
                 // Any status other than OK stops the examination, including the two cases just

@@ -91,7 +91,7 @@ namespace CnpInterface
                     // emptiness is read again below to decide field 09, so this step must come
                     // first.
                     field = dal.requestObj.conversionAmount_06;
-                    if (!checkAndUpdateNormalityField(ref field))
+                    if (!checkAndUpdateNormalityField(ref field, "", false, ref bitMap))
                     {
                         return false;
                     }
@@ -151,7 +151,7 @@ namespace CnpInterface
                 }
                 else
                 {
-                    if (!checkAndUpdateNormalityField(ref field))
+                    if (!checkAndUpdateNormalityField(ref field, "", false, ref bitMap))
                     {
                         return false;
                     }
@@ -216,7 +216,7 @@ namespace CnpInterface
                }
                else
                {
-                   if (!checkAndUpdateNormalityField(ref field))
+                   if (!checkAndUpdateNormalityField(ref field, "", false, ref bitMap))
                    {
                        return false;
                    }
@@ -234,7 +234,7 @@ namespace CnpInterface
                 }
                 else
                 {
-                    if (!checkAndUpdateNormalityField(ref field))
+                    if (!checkAndUpdateNormalityField(ref field, "", false, ref bitMap))
                     {
                         return false;
                     }
@@ -251,7 +251,7 @@ namespace CnpInterface
                 }
                 else
                 {
-                    if (!checkAndUpdateNormalityField(ref field))
+                    if (!checkAndUpdateNormalityField(ref field, "", false, ref bitMap))
                     {
                         return false;
                     }
@@ -385,7 +385,7 @@ namespace CnpInterface
                         if (field.value.Trim().Equals("1"))
                         {
                             field = dal.requestObj.additionalData_48.cvv2Number;
-                            if (!checkAndUpdateExistFieldProperty(ref field))
+                            if (!checkAndUpdateExistFieldProperty(ref field, true))
                             {
                                 return false;
                             }
@@ -520,12 +520,12 @@ namespace CnpInterface
                         field = dal.requestObj.security_53.capResults;
                         checkAndUpdateExistFieldProperty(ref field, false);
                     }
-                    // The OTP is mandatory for manual deals on authorization and financial
-                    // requests.
+                    // The OTP is sent, when present, for manual deals on authorization and
+                    // financial requests.
                     if (dal.shareD.dealType.Equals(DealType.TYPE_MANUAL) && (mti.Equals(Mti.MTI_AUTHORIZATIN_REQUEST)|| mti.Equals(Mti.MTI_FINANCIAL_REQUEST)))
                     {
                         field = dal.requestObj.security_53.otp;
-                        if (!checkAndUpdateExistFieldProperty(ref field))
+                        if (!checkAndUpdateExistFieldProperty(ref field, false))
                         {
                             return false;
                         }
@@ -550,7 +550,7 @@ namespace CnpInterface
                         field = dal.requestObj.security_53.eci;
                         if (!bIsSpokeshMerchant)
                         {
-                            if (!checkAndUpdateExistFieldProperty(ref field))
+                            if (!checkAndUpdateExistFieldProperty(ref field, true))
                                 return false;
                             field = dal.requestObj.security_53.cavvUcaf;
                             checkAndUpdateExistFieldProperty(ref field, false);
@@ -569,7 +569,7 @@ namespace CnpInterface
                     field = dal.requestObj.security_53.infoTranCode;
                     if (mti.Equals(Mti.MTI_ADMINISTRATIVE_REQUEST))
                     {
-                        if (!checkAndUpdateExistFieldProperty(ref field))
+                        if (!checkAndUpdateExistFieldProperty(ref field, true))
                         {
                             return false;
                         }
@@ -625,7 +625,7 @@ namespace CnpInterface
                 if (tranType.Equals(TranType.TYPE_REFUND)) //2.type of deal 
                 {
                     field = dal.requestObj.additionalAmounts_54.cashbackAmount;
-                    if (!checkAndUpdateExistFieldProperty(ref field))
+                    if (!checkAndUpdateExistFieldProperty(ref field, true))
                     {
                         return false;
                     }
@@ -703,7 +703,7 @@ namespace CnpInterface
 
                 //credit terms 1-7 
                 field = dal.requestObj.creditTerms_57.CreditTerms;
-                if (!checkAndUpdateExistFieldProperty(ref field))
+                if (!checkAndUpdateExistFieldProperty(ref field, true))
                 {
                     return false;
                 }
@@ -714,17 +714,17 @@ namespace CnpInterface
                 if (w_credit.Equals(8))
                 {
                     field = dal.requestObj.creditTerms_57.firstPayment;
-                    if (!checkAndUpdateExistFieldProperty(ref field))
+                    if (!checkAndUpdateExistFieldProperty(ref field, true))
                     {
                         return false;
                     }
                     field = dal.requestObj.creditTerms_57.notFirstPayment;
-                    if (!checkAndUpdateExistFieldProperty(ref field))
+                    if (!checkAndUpdateExistFieldProperty(ref field, true))
                     {
                         return false;
                     }
                     field = dal.requestObj.creditTerms_57.noPayments;
-                    if (!checkAndUpdateExistFieldProperty(ref field))
+                    if (!checkAndUpdateExistFieldProperty(ref field, true))
                     {
                         return false;
                     }
@@ -740,7 +740,7 @@ namespace CnpInterface
                 int w_credit2 = inputFunction.getInt32Value(dal.requestObj.creditTerms_57.CreditTerms.value);
                 if (w_credit2.Equals(6))
                 {
-                    if (!checkAndUpdateExistFieldProperty(ref field))
+                    if (!checkAndUpdateExistFieldProperty(ref field, true))
                     {
                         return false;
                     }
@@ -830,7 +830,7 @@ namespace CnpInterface
                 // optional.
                 if (w_ipay.Equals(55) || w_ipay.Equals(30))
                 {
-                    if (!checkAndUpdateExistFieldProperty(ref field))
+                    if (!checkAndUpdateExistFieldProperty(ref field, true))
                     {
                         return false;
                     }
@@ -898,7 +898,7 @@ namespace CnpInterface
                 field = dal.requestObj.posData_61.mposDeviceType;
                 if (panEntryMode.Equals(PanEntryMode.MOBILE))
                 {
-                    if (!checkAndUpdateExistFieldProperty(ref field))
+                    if (!checkAndUpdateExistFieldProperty(ref field, true))
                     {
                         return false;
                     }
@@ -976,23 +976,23 @@ namespace CnpInterface
                             dal.requestObj.originalData_90.authorizedAmount.bIsExist = false;
                             dal.requestObj.originalData_90.pinkIncrAuth.bIsExist = false;
                             field = dal.requestObj.originalData_90.uid;
-                            if (!checkAndUpdateExistFieldProperty(ref field))
+                            if (!checkAndUpdateExistFieldProperty(ref field, true))
                             {
                                 return false;
                             }
                             field = dal.requestObj.originalData_90.tranDate;
-                            if (!checkAndUpdateExistFieldProperty(ref field))
+                            if (!checkAndUpdateExistFieldProperty(ref field, true))
                             {
                                 return false;
                             }
 
                             field = dal.requestObj.originalData_90.tranTime;
-                            if (!checkAndUpdateExistFieldProperty(ref field))
+                            if (!checkAndUpdateExistFieldProperty(ref field, true))
                             {
                                 return false;
                             }
                             field = dal.requestObj.originalData_90.amount;
-                            if (!checkAndUpdateExistFieldProperty(ref field))
+                            if (!checkAndUpdateExistFieldProperty(ref field, true))
                             {
                                 return false;
                             }
@@ -1003,7 +1003,7 @@ namespace CnpInterface
                             break;
                         case Mti.MTI_FINANCIAL_RESPONSE:
                             field = dal.requestObj.originalData_90.uid;
-                            if (!checkAndUpdateExistFieldProperty(ref field))
+                            if (!checkAndUpdateExistFieldProperty(ref field, true))
                             {
                                 return false;
                             }
@@ -1070,13 +1070,13 @@ namespace CnpInterface
                 else
                 {
                     field = dal.requestObj.addendum1Settl_104;
-                    if (!checkAndUpdateNormalityField(ref field)) // addendum field
+                    if (!checkAndUpdateNormalityField(ref field, "", false, ref bitMap)) // addendum field
                     {
                         return false;
                     }
                 }
                 field = dal.requestObj.addendum1_111;
-                if (!checkAndUpdateNormalityField(ref field)) // addendum field
+                if (!checkAndUpdateNormalityField(ref field, "", false, ref bitMap)) // addendum field
                 {
                     return false;
                 }
@@ -1098,7 +1098,7 @@ namespace CnpInterface
                 }
 
                 field = dal.requestObj.addendum2_113;
-                if (!checkAndUpdateNormalityField(ref field)) // Addendum field
+                if (!checkAndUpdateNormalityField(ref field, "", false, ref bitMap)) // Addendum field
                 {
                     return false;
                 }
@@ -1121,22 +1121,22 @@ namespace CnpInterface
                 field = dal.requestObj.softwareDetails_115.manufId;
                 // manufId, manufUse, termSerialNumber and ashVersion are mandatory, so field 115
                 // always gets its bit unless the message is rejected.
-                if (!checkAndUpdateExistFieldProperty(ref field))
+                if (!checkAndUpdateExistFieldProperty(ref field, true))
                 {
                     return false;
                 }
                 field = dal.requestObj.softwareDetails_115.manufUse;
-                if (!checkAndUpdateExistFieldProperty(ref field))
+                if (!checkAndUpdateExistFieldProperty(ref field, true))
                 {
                     return false;
                 }
                 field = dal.requestObj.softwareDetails_115.termSerialNumber;
-                if (!checkAndUpdateExistFieldProperty(ref field))
+                if (!checkAndUpdateExistFieldProperty(ref field, true))
                 {
                     return false;
                 }
                 field = dal.requestObj.softwareDetails_115.ashVersion;
-                if (!checkAndUpdateExistFieldProperty(ref field))
+                if (!checkAndUpdateExistFieldProperty(ref field, true))
                 {
                     return false;
                 }
@@ -1190,7 +1190,7 @@ namespace CnpInterface
                 else
                 {
                     field = dal.requestObj.addendum2Settl_118;
-                    if (!checkAndUpdateNormalityField(ref field)) // addendum field
+                    if (!checkAndUpdateNormalityField(ref field, "", false, ref bitMap)) // addendum field
                     {
                         return false;
                     }
@@ -1229,7 +1229,7 @@ namespace CnpInterface
                             }
                             else
                             {
-                                if (!checkAndUpdateExistFieldProperty(ref field))
+                                if (!checkAndUpdateExistFieldProperty(ref field, true))
                                 {
                                     return false;
                                 }
@@ -1266,7 +1266,7 @@ namespace CnpInterface
                 else
                 {
                     field = dal.requestObj.addendum3Settl_122;
-                    if (!checkAndUpdateNormalityField(ref field)) // addendum field
+                    if (!checkAndUpdateNormalityField(ref field, "", false, ref bitMap)) // addendum field
                     {
                         return false;
                     }
@@ -1279,7 +1279,7 @@ namespace CnpInterface
                 else
                 {
                     field = dal.requestObj.addendum4Settl_123;
-                    if (!checkAndUpdateNormalityField(ref field)) // addendum field
+                    if (!checkAndUpdateNormalityField(ref field, "", false, ref bitMap)) // addendum field
                     {
                         return false;
                     }
@@ -1306,7 +1306,7 @@ namespace CnpInterface
                 else
                 {
                     field = dal.requestObj.addendum5Settl_126;
-                    if (!checkAndUpdateNormalityField(ref field)) // addendum field
+                    if (!checkAndUpdateNormalityField(ref field, "", false, ref bitMap)) // addendum field
                     {
                         return false;
                     }

@@ -46,11 +46,11 @@ namespace CnpInterface
                     return track2Screen;
                 }
                 // Mask rules are looked up by manpik, brand and spType. Entries are read one at a
-                // time from iEntry 0 until the lookup stops reporting VECTOR_FOUND.
+                // time from iEntry 0 until the lookup stops reporting intOk.
                 Vector_5_83Ex VecTrack2Mask = new Vector_5_83Ex(gPath.vector);
-                VecTrack2Mask.status        = ModelData.ErrorGlobal.VECTOR_FOUND;
+                VecTrack2Mask.status        = ModelData.ErrorGlobal.intOk;
                 VecTrack2Mask.iEntry        = 0;
-                while (VecTrack2Mask.status.Equals(ModelData.ErrorGlobal.VECTOR_FOUND))
+                while (VecTrack2Mask.status.Equals(ModelData.ErrorGlobal.intOk))
                 {
                     // Convert.ToInt32 throws on non-numeric tag values. The catch below then
                     // records INTERNAL_ERROR and returns whatever has been built so far.
@@ -58,7 +58,7 @@ namespace CnpInterface
                                           Convert.ToInt32(dal.outputObj.spType.valueTag), VecTrack2Mask.iEntry);
                     switch (VecTrack2Mask.status)
                     {
-                        case ModelData.ErrorGlobal.VECTOR_FOUND:
+                        case ModelData.ErrorGlobal.intOk:
                             iCurFromPos = VecTrack2Mask.info.repetitions[VecTrack2Mask.iEntry].From_pos;
                             iCurLen     = VecTrack2Mask.info.repetitions[VecTrack2Mask.iEntry].len;
                             // A 0/0 entry means the track is shown as it is.
@@ -97,10 +97,10 @@ namespace CnpInterface
                         case ModelData.ErrorGlobal.INVALID_DATA:
                             track2Screen = sTrack2.track2;
                             break;
-                        case ModelData.ErrorGlobal.VEC_FILE_NOT_FOUND:
+                        case ModelData.ErrorGlobal.strInvalidDb:
                             track2Screen = sTrack2.track2;
                             break;
-                        case ModelData.ErrorGlobal.END_OF_FILE:
+                        case ModelData.ErrorGlobal.intNoDataFound:
                             break;
                         default:
                             dal.shareD.status = VecTrack2Mask.status;

@@ -61,7 +61,7 @@ namespace CnpInterface
                     bufferIndex = 0;
                     t = assemblyEmv.GetType("EmvTran.clsMessageSpecs");
                     subFieldDict = getSubFieldDictionary(t, dal.requestObj.messageSpecs_59);
-                    if (subFieldDict.TryGetValue(dal.requestObj.messageSpecs_59.brand.subNumber, out subLength))
+                    if (subFieldDict.TryGetValue((int)dal.requestObj.messageSpecs_59.brand.fieldIndex, out subLength))
                     {
                         dal.requestObj.messageSpecs_59.brand.value = getStr(data, ref strValue, bDebug, false, bufferIndex, subLength, FieldType.Str);
                         bufferIndex += subLength;
@@ -72,7 +72,7 @@ namespace CnpInterface
                         return false;
                     }
 
-                    if (subFieldDict.TryGetValue(dal.requestObj.messageSpecs_59.solek.subNumber, out subLength))
+                    if (subFieldDict.TryGetValue((int)dal.requestObj.messageSpecs_59.solek.fieldIndex, out subLength))
                     {
                         dal.requestObj.messageSpecs_59.solek.value = getStr(data, ref strValue, bDebug, false, bufferIndex, subLength, FieldType.Str);
                         bufferIndex += subLength;
@@ -83,7 +83,7 @@ namespace CnpInterface
                         return false;
                     }
 
-                    if (subFieldDict.TryGetValue(dal.requestObj.messageSpecs_59.manpik.subNumber, out subLength))
+                    if (subFieldDict.TryGetValue((int)dal.requestObj.messageSpecs_59.manpik.fieldIndex, out subLength))
                     {
                         dal.requestObj.messageSpecs_59.manpik.value = getStr(data, ref strValue, bDebug, false, bufferIndex, subLength, FieldType.Str);
                         bufferIndex += subLength;
@@ -94,7 +94,7 @@ namespace CnpInterface
                         return false;
                     }
 
-                    if (subFieldDict.TryGetValue(dal.requestObj.messageSpecs_59.uid.subNumber, out subLength))
+                    if (subFieldDict.TryGetValue((int)dal.requestObj.messageSpecs_59.uid.fieldIndex, out subLength))
                     {
                         if (dal.requestObj.mti_00.value.Trim().Equals(ConstValue.EMPTY))
                         {// Transacction Not Exist before, here generate it.
@@ -224,7 +224,7 @@ namespace CnpInterface
                     t = assemblyEmv.GetType("EmvTran.clsTransDateTime");
                     subFieldDict = getSubFieldDictionary(t, dal.requestObj.transDateTime_07);
 
-                    if (subFieldDict.TryGetValue(dal.requestObj.transDateTime_07.transDate.subNumber, out subLength))
+                    if (subFieldDict.TryGetValue((int)dal.requestObj.transDateTime_07.transDate.fieldIndex, out subLength))
                     {
                         dal.requestObj.transDateTime_07.transDate.value = getStr(data, ref strValue, bDebug, false, bufferIndex, subLength, FieldType.Str);
                         bufferIndex += subLength;
@@ -234,7 +234,7 @@ namespace CnpInterface
                         return false;
                     }
 
-                    if (subFieldDict.TryGetValue(dal.requestObj.transDateTime_07.transTime.subNumber, out subLength))
+                    if (subFieldDict.TryGetValue((int)dal.requestObj.transDateTime_07.transTime.fieldIndex, out subLength))
                     {
                         dal.requestObj.transDateTime_07.transTime.value = getStr(data, ref strValue, bDebug, false, bufferIndex, subLength, FieldType.Str);
                         bufferIndex += subLength;
@@ -252,7 +252,7 @@ namespace CnpInterface
                     t = assemblyEmv.GetType("EmvTran.clsConversionRate");
                     subFieldDict = getSubFieldDictionary(t, dal.requestObj.conversionRate_09);
 
-                    if (subFieldDict.TryGetValue(dal.requestObj.conversionRate_09.decimalInd.subNumber, out subLength))
+                    if (subFieldDict.TryGetValue((int)dal.requestObj.conversionRate_09.decimalInd.fieldIndex, out subLength))
                     {
                         dal.requestObj.conversionRate_09.decimalInd.value = getStr(data, ref strValue, bDebug, false, bufferIndex, subLength, FieldType.Str);
                         bufferIndex += subLength;
@@ -262,7 +262,7 @@ namespace CnpInterface
                         return false;
                     }
 
-                    if (subFieldDict.TryGetValue(dal.requestObj.conversionRate_09.changeRate.subNumber, out subLength))
+                    if (subFieldDict.TryGetValue((int)dal.requestObj.conversionRate_09.changeRate.fieldIndex, out subLength))
                     {
                         dal.requestObj.conversionRate_09.changeRate.value = getStr(data, ref strValue, bDebug, false, bufferIndex, subLength, FieldType.Str);
                         bufferIndex += subLength;
@@ -281,7 +281,7 @@ namespace CnpInterface
                     t = assemblyEmv.GetType("EmvTran.clsSystemTraceNo");
                     subFieldDict = getSubFieldDictionary(t, dal.requestObj.systemTraceNo_11);
 
-                    if (subFieldDict.TryGetValue(dal.requestObj.systemTraceNo_11.fileNo.subNumber, out subLength))
+                    if (subFieldDict.TryGetValue((int)dal.requestObj.systemTraceNo_11.fileNo.fieldIndex, out subLength))
                     {
                         dal.requestObj.systemTraceNo_11.fileNo.value = getStr(data, ref strValue, bDebug, false, bufferIndex, subLength, FieldType.Str);
                         bufferIndex += subLength;
@@ -291,7 +291,7 @@ namespace CnpInterface
                         return false;//sub no. 1  dye not exist !
                     }
 
-                    if (subFieldDict.TryGetValue(dal.requestObj.systemTraceNo_11.termNo.subNumber, out subLength))
+                    if (subFieldDict.TryGetValue((int)dal.requestObj.systemTraceNo_11.termNo.fieldIndex, out subLength))
                     {
                         dal.requestObj.systemTraceNo_11.termNo.value = getStr(data, ref strValue, bDebug, false, bufferIndex, subLength, FieldType.Str);
                         bufferIndex += subLength;
@@ -301,7 +301,7 @@ namespace CnpInterface
                         return false; //sub no. 2  dye not exist !
                     }
 
-                    if (subFieldDict.TryGetValue(dal.requestObj.systemTraceNo_11.termSeq.subNumber, out subLength))
+                    if (subFieldDict.TryGetValue((int)dal.requestObj.systemTraceNo_11.termSeq.fieldIndex, out subLength))
                     {
                         dal.requestObj.systemTraceNo_11.termSeq.value = getStr(data, ref strValue, bDebug, false, bufferIndex, subLength, FieldType.Str);
                         bufferIndex += subLength;
@@ -334,7 +334,7 @@ namespace CnpInterface
                     t = assemblyEmv.GetType("EmvTran.clsPosEntryMode");
                     subFieldDict = getSubFieldDictionary(t, dal.requestObj.posEntryMode_22);
 
-                    if (subFieldDict.TryGetValue(dal.requestObj.posEntryMode_22.panEntryMode.subNumber, out subLength))
+                    if (subFieldDict.TryGetValue((int)dal.requestObj.posEntryMode_22.panEntryMode.fieldIndex, out subLength))
                     {
                         dal.requestObj.posEntryMode_22.panEntryMode.value = getStr(data, ref strValue, bDebug, false, bufferIndex, subLength, FieldType.Str);
                         bufferIndex += subLength;
@@ -344,7 +344,7 @@ namespace CnpInterface
                         return false;//sub no. 1  dye not exist !
                     }
 
-                    if (subFieldDict.TryGetValue(dal.requestObj.posEntryMode_22.pinEntryMode.subNumber, out subLength))
+                    if (subFieldDict.TryGetValue((int)dal.requestObj.posEntryMode_22.pinEntryMode.fieldIndex, out subLength))
                     {
                         dal.requestObj.posEntryMode_22.pinEntryMode.value = getStr(data, ref strValue, bDebug, false, bufferIndex, subLength, FieldType.Str);
                         bufferIndex += subLength;
@@ -431,7 +431,7 @@ namespace CnpInterface
                     t = assemblyEmv.GetType("EmvTran.clsAuthCode");
                     subFieldDict = getSubFieldDictionary(t, dal.requestObj.authCode_43);
 
-                    if (subFieldDict.TryGetValue(dal.requestObj.authCode_43.authCodeSolek.subNumber, out subLength))
+                    if (subFieldDict.TryGetValue((int)dal.requestObj.authCode_43.authCodeSolek.fieldIndex, out subLength))
                     {
                         dal.requestObj.authCode_43.authCodeSolek.value = getStr(data, ref strValue, bDebug, false, bufferIndex, subLength, FieldType.Str);
                         bufferIndex += subLength;
@@ -442,7 +442,7 @@ namespace CnpInterface
                         return false; //sub no. 1  dye not exist !
                     }
 
-                    if (subFieldDict.TryGetValue(dal.requestObj.authCode_43.authCodeManpik.subNumber, out subLength))
+                    if (subFieldDict.TryGetValue((int)dal.requestObj.authCode_43.authCodeManpik.fieldIndex, out subLength))
                     {
                         dal.requestObj.authCode_43.authCodeManpik.value = getStr(data, ref strValue, bDebug, false, bufferIndex, subLength, FieldType.Str);
                         bufferIndex += subLength;

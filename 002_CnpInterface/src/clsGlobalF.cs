@@ -369,7 +369,7 @@ namespace CnpInterface
 
                 vr_80.isExist(manpik.code, (int)tranType, manpikD.spType);
 
-                if (vr_80.status == ErrorGlobal.Illegal_Credit_Type_Code)
+                if (vr_80.status == ErrorGlobal.CASH_WITH_CREDIT)
                 {
                     dal.shareD.ashStatus = ErrorGlobal.Only_Online_Deal;
                     dal.shareD.status = vr_80.status;
@@ -718,8 +718,8 @@ namespace CnpInterface
                             case ErrorGlobal.Issuer_Company_Cardno_Not_Recognizable:
                             case ErrorGlobal.Csd_Name_Not_Recognized:
                             case ErrorGlobal.Issuer_Company_Cardtype_Recognizable:
-                            case ErrorGlobal.Issuer_Company_Cardtype_Not_Recognizable:
-                            case ErrorGlobal.Csd_Type_Not_Recognized:
+                            case ErrorGlobal.OUT_RANGE_SERIAL_NUMBER:
+                            case ErrorGlobal.OUT_RANGE_SERIAL_NUMBER_6_3:
                                 dal.shareD.ashReason = AshReason.AshCardFile;
                                 break;
                             case ErrorGlobal.Invalid_Operation:

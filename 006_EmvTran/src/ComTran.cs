@@ -116,6 +116,23 @@ namespace EmvTran
                 _decimalInd = value;
             }
         }
+
+        /// <summary>
+        /// The rate as a receipt shows it: decimalInd is the number of decimal places of the
+        /// seven-digit changeRate, e.g. 3 and "0035250" give "0035.25"; 0 leaves the digits as they
+        /// are, and more than 7 gives "".
+        /// </summary>
+        public string getConversionRate()
+        {
+            string sRate = changeRate.value;
+            int iSize = decimalInd.value.Trim('0').Equals("") ? 0 : Convert.ToInt32(decimalInd.value);
+            if (iSize.Equals(0))
+                return sRate;
+            if (iSize > sRate.Length)
+                return "";
+            string s = sRate.Substring(0, sRate.Length - iSize) + "." + sRate.Substring(sRate.Length - iSize).TrimEnd('0');
+            return s.StartsWith(".") ? "0" + s : s;
+        }
     }
     [Serializable]
     public class clsSystemTraceNo  : General

@@ -322,12 +322,11 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                             break;
                         case 0x44: //Correction key pressed.
                             retPinPadEvent = PINPadEvent.Cancelled;
-                            // Both Correction and Enter record PINPadResult 3.
+                            // Correction records status 3 (UserCancelled); Enter is a success.
                             _tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, 3);
                             break;
                         case 0x45: //Enter key pressed.
                             retPinPadEvent = PINPadEvent.Success;
-                            _tagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, 3);
                             break;
                         case 0x41: //Function Key A
                             retPinPadEvent = PINPadEvent.F1KeyPressed;

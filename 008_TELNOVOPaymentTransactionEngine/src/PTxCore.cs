@@ -425,7 +425,16 @@ namespace TELNOVO.PaymentTransactionEngine
             PINVerificationNotSupportedByCard, 
             /// <summary>PIN verification not failed for card, retries exceeded.</summary>
             [DescriptionAttribute("PIN Verification Failed")]
-            PINVerificationFailed
+            PINVerificationFailed,
+            /// <summary>Declined: too many offline transactions in a row.</summary>
+            [DescriptionAttribute("Declined - Velocity")]
+            DeclinedVelocity,
+            /// <summary>Declined: the offline velocity limit is reached.</summary>
+            [DescriptionAttribute("Declined - Velocity Maximum")]
+            DeclinedVelocityMax,
+            /// <summary>Declined when stored for forwarding to the host.</summary>
+            [DescriptionAttribute("Declined - Stored Forward")]
+            DeclinedStoredForward
         }
 
         /// <summary>Transaction Outcome for POS application.</summary>
@@ -639,7 +648,10 @@ namespace TELNOVO.PaymentTransactionEngine
             SaleCPC2,
             /// <summary>Purchase card level 3</summary>
             [DescriptionAttribute("Sale CPC Level 3")]
-            SaleCPC3
+            SaleCPC3,
+            /// <summary>Card swipe only, no payment</summary>
+            [DescriptionAttribute("Get Swipe")]
+            GetSwipe
         };
 
         /// <summary>AVS Result Enumeration</summary>

@@ -156,6 +156,14 @@ namespace TELNOVO.PaymentTransactionEngine
             [Description("EMV Merchant Override - Random Selection")]
             EMV_MERCHANT_OVERRIDE_RANDOM_SELECTION = 0x39,
             #endregion
+            [Description("Select Menu Line")]
+            SELECT_MENU_LINE = 0x3A,
+            [Description("Term")]
+            TERM = 0x3B,
+            [Description("Term Year")]
+            TERM_YEAR = 0x3C,
+            [Description("Term Month")]
+            TERM_MONTH = 0x3D,
             /// <summary>
             /// -- TLV_50
             /// </summary>

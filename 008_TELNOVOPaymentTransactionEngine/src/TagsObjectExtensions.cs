@@ -87,6 +87,10 @@
           case TagsObject.Element.EMV_MERCHANT_OVERRIDE_BLACKLIST:
           case TagsObject.Element.EMV_MERCHANT_OVERRIDE_EXCEEDS_FLOORLIMIT:
           case TagsObject.Element.EMV_MERCHANT_OVERRIDE_RANDOM_SELECTION:
+          case TagsObject.Element.SELECT_MENU_LINE:
+          case TagsObject.Element.TERM:
+          case TagsObject.Element.TERM_YEAR:
+          case TagsObject.Element.TERM_MONTH:
           case TagsObject.Element.t9A_TRANSACTION_DATE:
           case TagsObject.Element.t9C_EMV_TXN_TYPE:
           case TagsObject.Element.t5F2A_CURRENCY_CODE:

@@ -458,8 +458,6 @@ namespace VegaPinPad
                 _insertArmed = true;
                 return;
             }
-            if (option == 18 && !_insertArmed)
-                return;
             _insertArmed = false;
             SendPayload("F0", new byte[] { payload[0], payload[1], payload[2], 0 });
         }

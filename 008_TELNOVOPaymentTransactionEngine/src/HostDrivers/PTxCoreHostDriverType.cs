@@ -53,5 +53,11 @@ namespace TELNOVO.PaymentTransactionEngine.HostDrivers
         /// </summary>
         [System.ComponentModel.Description("UL TLV Host Simulator")]
         ULTLV,
+
+        /// <summary>
+        /// No host driver: the point of sale authorises and hands the host's answer to the engine.
+        /// </summary>
+        [System.ComponentModel.Description("Diagnostic Host - Authorised by the POS")]
+        Diaghost,
     }
 }

@@ -6,7 +6,7 @@ using System.ComponentModel;
 using System.Runtime.Serialization;
 using ModelData;
 using TELNOVO.PaymentTransactionEngine;
-using TELNOVO.PaymentTransactionEngine.PTxCore;
+using static TELNOVO.PaymentTransactionEngine.PTxCore;
 using System.Runtime.CompilerServices;
 
 
@@ -251,7 +251,7 @@ namespace EmvPinpad
                 _pinpadSerialNumber = "";
                 pinpadSoftwareVersion = "";
                 pinpadHashConfig = "";
-                fallback = Fallback.invalid;
+                fallback = Fallback.None;
                 authForceManualEntry = false;
                 cardEntryMode = 0;
                 track2 = "";
@@ -260,7 +260,7 @@ namespace EmvPinpad
                 bFloorLimit = false;
                 bRandomSelection = false;
                 originalAuthTxnAuthType = 0;
-                hostResult = HostResult.invalid;
+                hostResult = HostResult.None;
                 txnOutcome = 0;
                 status = ErrorGlobal.OTHER_ERROR;
                 // Both status fields start at OTHER_ERROR, which lets the first ashStatus

@@ -4,15 +4,9 @@ using System.IO;
 using System.Threading;
 using TELNOVO.CTEngine;
 using TELNOVO.PaymentTransactionEngine;
-using TELNOVO.PaymentTransactionEngine.Utils;
-using TELNOVO.PaymentTransactionEngine.Message;
-using Pinpad;
-
-using PinpadTrxData;
+using static TELNOVO.PaymentTransactionEngine.Message;
 
 using BLL;
-using CustomizationModule.Messages;
-using CustomizationModule;
 
 namespace EmvPinpad
 {
@@ -37,13 +31,13 @@ namespace EmvPinpad
 
             try
             {
-                dal.txnObj.TagsObj.SetIntValue(TagsObject.Element.TERMINAL_TX_DATE, dal.tag9A);
-                dal.txnObj.TagsObj.SetIntValue(TagsObject.Element.TERMINAL_TX_TIME, dal.tag9F21);
-                dal.txnObj.TagsObj.SetIntValue(TagsObject.Element.TERMINAL_COUNTRY_CODE, dal.tag5F2A);
-                dal.txnObj.TagsObj.SetIntValue(TagsObject.Element.TERMINAL_TX_TYPE, dal.tag9C);
-                dal.txnObj.TagsObj.SetIntValue(TagsObject.Element.TERMINAL_TX_AMOUNT, dal.tag9F02);
-                dal.txnObj.TagsObj.SetIntValue(TagsObject.Element.TERMINAL_CASHBACK_AMOUNT, dal.tag9F03);
-                dal.txnObj.TagsObj.SetIntValue(TagsObject.Element.TRANSACTION_TYPE, (int)dal.authTxnAuthType);
+                dal.txnObj.TagsObj.SetIntValue(TagsObject.Element.t9A_TRANSACTION_DATE, dal.tag9A);
+                dal.txnObj.TagsObj.SetIntValue(TagsObject.Element.t9F21_TRANSACTION_TIME, dal.tag9F21);
+                dal.txnObj.TagsObj.SetIntValue(TagsObject.Element.t9F1A_TERMINAL_COUNTRY_CODE, dal.tag5F2A);
+                dal.txnObj.TagsObj.SetIntValue(TagsObject.Element.t9C_EMV_TXN_TYPE, dal.tag9C);
+                dal.txnObj.TagsObj.SetIntValue(TagsObject.Element.t9F02_PRIMARY_AMOUNT, dal.tag9F02);
+                dal.txnObj.TagsObj.SetIntValue(TagsObject.Element.t9F03_SECONDARY_AMOUNT, dal.tag9F03);
+                dal.txnObj.TagsObj.SetIntValue(TagsObject.Element.TXN_TYPE, (int)dal.authTxnAuthType);
 
                 try
                 {
@@ -53,7 +47,7 @@ namespace EmvPinpad
                 }
                 catch (PTxCoreException ptxEx)
                 {
-                    dal.txnStatus = PTxCore.TxnStatus.Error;
+                    dal.txnStatus = PTxCore.TxnStatus.TransactionError;
                     result = PTxEngineResult.FatalError;
                     dal.sResult = ptxEx.EnhancedMessage;
                     writeToLog("[processCard - ptxEngine.StartTransaction]\tException - " + dal.sResult);
@@ -86,10 +80,10 @@ namespace EmvPinpad
                                 // The contactless DF name is tried first, then the application
                                 // identifier; if both are blank the CVM limit is left empty
                                 // instead of failing.
-                                tag = dal.txnObj.TagsObj.GetStringValue(TagsObject.Element.CONTACTLESS_DF_NAME);
+                                tag = dal.txnObj.TagsObj.GetStringValue(TagsObject.Element.t84_DEDICATED_FILENAME);
                                 if (tag.Trim().Equals("")) 
                                 {
-                                    tag = dal.txnObj.TagsObj.GetStringValue(TagsObject.Element.APPLICATION_IDENTIFIER);
+                                    tag = dal.txnObj.TagsObj.GetStringValue(TagsObject.Element.t4F_AID);
                                 }
                                 if (tag.Trim().Equals(""))
                                 {
@@ -140,12 +134,12 @@ namespace EmvPinpad
                 // PAN matched no range and the card type and brand are left unchanged.
                 if (!(this.dal.cardEntryMode.Equals(PTxCore.CardEntryMethod.Manual)))
                 {
-                    this.dal.iBinEntry = dal.ptxConfig.GetBinRange(dal.txnObj.TagsObj.GetStringValue(TagsObject.Element.CARD_PAN));
+                    this.dal.iBinEntry = dal.ptxConfig.GetBinRange(dal.txnObj.TagsObj.GetStringValue(TagsObject.Element.t5A_APP_PAN));
                     if (this.dal.iBinEntry >= 0)
                     {
-                        this.dal.txnObj.TagsObj.GetIntValue(TagsObject.Element.CARD_TYPE);
-                        this.dal.txnObj.TagsObj.SetIntValue(TagsObject.Element.CARD_TYPE, (int)dal.ptxConfig.BinTable[this.dal.iBinEntry].CardType);
-                        this.dal.txnObj.TagsObj.GetIntValue(TagsObject.Element.CARD_TYPE);
+                        this.dal.txnObj.TagsObj.GetIntValue(TagsObject.Element.TXN_CLASS);
+                        this.dal.txnObj.TagsObj.SetIntValue(TagsObject.Element.TXN_CLASS, (int)dal.ptxConfig.BinTable[this.dal.iBinEntry].CardType);
+                        this.dal.txnObj.TagsObj.GetIntValue(TagsObject.Element.TXN_CLASS);
 
                         this.dal.txnObj.TagsObj.GetIntValue(TagsObject.Element.CARD_BRAND);
                         this.dal.txnObj.TagsObj.SetIntValue(TagsObject.Element.CARD_BRAND, (int)dal.ptxConfig.BinTable[this.dal.iBinEntry].CardBrand);
@@ -156,7 +150,7 @@ namespace EmvPinpad
                 // signature, 80 asks for host authorization, anything else declines.
                 if (dal.cardEntryMode.Equals(PTxCore.CardEntryMethod.MsrContactless))
                 {
-                    int cvmType = dal.txnObj.TagsObj.GetIntValue(TagsObject.Element.CONTACTLESS_CVM_REQUIRED);
+                    int cvmType = dal.txnObj.TagsObj.GetIntValue(TagsObject.Element.t9F27_CRYPTO_INFO_DATA);
                     string strCvmType = "";
                     switch (cvmType)
                     {
@@ -176,7 +170,7 @@ namespace EmvPinpad
                     dal.sResult = "cardEntryMode = MsrContactless/EmvContactless and Tag 9f27 = " + cvmType + " " + strCvmType;
                 }    
 
-                tag = dal.txnObj.TagsObj.GetStringValue(TagsObject.Element.APPLICATION_INTERCHANGE_PROFILE);
+                tag = dal.txnObj.TagsObj.GetStringValue(TagsObject.Element.t82_AIP);
                 if (!tag.Trim().Equals(""))
                 { 
                     // The first byte pair of the interchange-profile string is dropped; the loop
@@ -202,9 +196,9 @@ namespace EmvPinpad
                     }
                 }
 
-                dal.txnStatus = (PTxCore.TxnStatus)dal.txnObj.TagsObj.GetIntValue(TagsObject.Element.TRANSACTION_STATUS);
+                dal.txnStatus = (PTxCore.TxnStatus)dal.txnObj.TagsObj.GetIntValue(TagsObject.Element.TXN_STATUS);
 
-                dal.fallback = (PTxCore.Fallback)dal.txnObj.TagsObj.GetIntValue(TagsObject.Element.FALLBACK_REASON);
+                dal.fallback = (PTxCore.Fallback)dal.txnObj.TagsObj.GetIntValue(TagsObject.Element.FALLBACK);
                 // Any negative fallback reason is folded to -1, the same value the converters
                 // below use for "no fallback".
                 if ((int)dal.fallback < 0)
@@ -214,19 +208,19 @@ namespace EmvPinpad
 
                 // Only contact chip and swiped contactless entries set the full-EMV-data flag; a
                 // failure here marks the result fatal but the track 2 read below still runs.
-                if (dal.cardEntryMode.Equals(PTxCore.CardEntryMethod.EmvCt) || dal.cardEntryMode.Equals(PTxCore.CardEntryMethod.MsrContactless))
+                if (dal.cardEntryMode.Equals(PTxCore.CardEntryMethod.EmvInserted) || dal.cardEntryMode.Equals(PTxCore.CardEntryMethod.MsrContactless))
                 {
                     string ss = "";
                     try
                     {
-                        ss = dal.txnObj.TagsObj.GetStringValue(TagsObject.Element.APPLICATION_IDENTIFIER);
-                        if (PTxCore.IsFullEmvDataTransaction((PTxCore.TxnType)dal.txnObj.TagsObj.GetIntValue(TagsObject.Element.TRANSACTION_TYPE), dal.txnObj.TagsObj.GetStringValue(TagsObject.Element.APPLICATION_IDENTIFIER)) == true)
+                        ss = dal.txnObj.TagsObj.GetStringValue(TagsObject.Element.t4F_AID);
+                        if (PTxCore.IsFullEmvDataTransaction((PTxCore.TxnType)dal.txnObj.TagsObj.GetIntValue(TagsObject.Element.TXN_TYPE), dal.txnObj.TagsObj.GetStringValue(TagsObject.Element.t4F_AID)) == true)
                         {
-                            dal.txnObj.TagsObj.SetIntValue(TagsObject.Element.APPLICATION_PROCESS_EMV_DATA, 1);
+                            dal.txnObj.TagsObj.SetIntValue(TagsObject.Element.EMV_DATA_FLAG, 1);
                         }
                         else
                         {
-                            dal.txnObj.TagsObj.SetIntValue(TagsObject.Element.APPLICATION_PROCESS_EMV_DATA, 0);
+                            dal.txnObj.TagsObj.SetIntValue(TagsObject.Element.EMV_DATA_FLAG, 0);
                         }
                     }
                     catch (Exception ap)
@@ -238,7 +232,7 @@ namespace EmvPinpad
 
                 }
 
-                dal.track2 = dal.txnObj.TagsObj.GetStringValue(TagsObject.Element.TRACK_2);
+                dal.track2 = dal.txnObj.TagsObj.GetStringValue(TagsObject.Element.t57_TRACK2_DATA);
             }
             catch (PTxCoreException ptxEx)
             {
@@ -273,13 +267,13 @@ namespace EmvPinpad
                     result = PTxCore.CardEntryMethod.Manual;
                     break;
                 case (int)PaymentTransaction.DataOrigin.Icc:
-                    result = PTxCore.CardEntryMethod.EmvCt;
+                    result = PTxCore.CardEntryMethod.EmvInserted;
                     break;
                 case (int)PaymentTransaction.DataOrigin.Mcr:
                     result = PTxCore.CardEntryMethod.MsrContactless;
                     break;
                 case (int)PaymentTransaction.DataOrigin.MsdEmv:
-                    result = PTxCore.CardEntryMethod.MsrEmvContactless;
+                    result = PTxCore.CardEntryMethod.MsrContactless;
                     break;
                 default:
                     result = PTxCore.CardEntryMethod.NotEntered;
@@ -304,10 +298,10 @@ namespace EmvPinpad
                     result = (PTxCore.Fallback)(-1);
                     break;
                 case (int)PaymentTransaction.FallbackReason.Mcr:
-                    result = PTxCore.Fallback.FromSwipe;
+                    result = PTxCore.Fallback.Msr;
                     break;
                 case (int)PaymentTransaction.FallbackReason.Mcrmsr:
-                    result = PTxCore.Fallback.Subsequent;
+                    result = PTxCore.Fallback.Technical;
                     break;
                 default:
                     result = (PTxCore.Fallback)(-1);
@@ -353,27 +347,27 @@ namespace EmvPinpad
         {
             try
             {
-                this.dal.txnObj.TagsObj.SetBoolValue(TagsObject.Element.AHL_DECISION, this.dal.bForceOnline);
-                this.dal.txnObj.TagsObj.SetBoolValue(TagsObject.Element.AIL_DECISION, this.dal.bBlackList);
-                this.dal.txnObj.TagsObj.SetBoolValue(TagsObject.Element.AFL_DECISION, this.dal.bFloorLimit);
-                this.dal.txnObj.TagsObj.SetBoolValue(TagsObject.Element.ARS_DECISION, this.dal.bRandomSelection);
+                this.dal.txnObj.TagsObj.SetBoolValue(TagsObject.Element.EMV_MERCHANT_OVERRIDE_FORCE_ONLINE, this.dal.bForceOnline);
+                this.dal.txnObj.TagsObj.SetBoolValue(TagsObject.Element.EMV_MERCHANT_OVERRIDE_BLACKLIST, this.dal.bBlackList);
+                this.dal.txnObj.TagsObj.SetBoolValue(TagsObject.Element.EMV_MERCHANT_OVERRIDE_EXCEEDS_FLOORLIMIT, this.dal.bFloorLimit);
+                this.dal.txnObj.TagsObj.SetBoolValue(TagsObject.Element.EMV_MERCHANT_OVERRIDE_RANDOM_SELECTION, this.dal.bRandomSelection);
                 // The fallback decision is only ever set to true here; it is never cleared.
-                if (this.dal.txnOutcome.Equals((PTxCore.TxnOutcome)PTxCore.TxnOutcome.FallbackRequired))
+                if (this.dal.txnOutcome.Equals((PTxCore.TxnOutcome)PTxCore.TxnOutcome.DeclinedUseOtherInterface))
                 {
-                    this.dal.txnObj.TagsObj.SetBoolValue(TagsObject.Element.FALLBACK_DECISION, true);
+                    this.dal.txnObj.TagsObj.SetBoolValue(TagsObject.Element.FALLBACK, true);
                 }
                 // For a void, the type of the original transaction is passed on as well.
-                if (this.dal.authTxnAuthType.Equals((PTxCore.TxnType)PTxCore.TxnType.VoidOriginalTransaction))
+                if (this.dal.authTxnAuthType.Equals((PTxCore.TxnType)PTxCore.TxnType.VoidPurchase))
                 {
-                    this.dal.txnObj.TagsObj.SetIntValue(TagsObject.Element.VOID_TRANSACTION_TYPE, (int)this.dal.originalAuthTxnAuthType);
+                    this.dal.txnObj.TagsObj.SetIntValue(TagsObject.Element.ORIGINAL_TXN_TYPE, (int)this.dal.originalAuthTxnAuthType);
                 }
 
-                this.dal.txnObj.TagsObj.SetIntValue(TagsObject.Element.ASHRAIT_DECISION, (int)this.dal.txnOutcome);
+                this.dal.txnObj.TagsObj.SetIntValue(TagsObject.Element.TXN_OUTCOME, (int)this.dal.txnOutcome);
 
             }
             catch (Exception ex)
             {
-                this.dal.txnStatus = (PTxCore.TxnStatus)PTxCore.TxnStatus.Decline;
+                this.dal.txnStatus = (PTxCore.TxnStatus)PTxCore.TxnStatus.TransactionCancelled;
                 this.dal.endTransaction = (int)PTxEngineResult.FatalError;
                 this.dal.sResult = "[UpdateAshraitDecision]\tException - " + ex.Message;
                 writeToLog(dal.sResult);
@@ -405,25 +399,25 @@ namespace EmvPinpad
                     if (!clstTag.sName.Trim().Equals(""))
                     {
                         writeToLog("[processFinishEmv]\tInformation - received from tandem Tag " + clstTag.sName + " len = " + clstTag.sLen + " value = " + clstTag.sValue);
-                        this.dal.txnObj.TagsObj.SetStringValue(TagsObject.Element.ISSUER_AUTH_DATA, clstTag.sValue);
+                        this.dal.txnObj.TagsObj.SetStringValue(TagsObject.Element.t91_ISSUER_AUTH_DATA, clstTag.sValue);
                     }
                     clstTag = this.getTagObj("71");
                     if (!clstTag.sName.Trim().Equals(""))
                     {
                         writeToLog("[processFinishEmv]\tInformation - received from tandem Tag " + clstTag.sName + " len = " + clstTag.sLen + " value = " + clstTag.sValue);
-                        this.dal.txnObj.TagsObj.SetStringValue(TagsObject.Element.ISSUER_SCRIPT_TEMPLATE_1, clstTag.sValue);
+                        this.dal.txnObj.TagsObj.SetStringValue(TagsObject.Element.t71_ISSUER_SCRIPT, clstTag.sValue);
                     }
                     clstTag = this.getTagObj("72");
                     if (!clstTag.sName.Trim().Equals(""))
                     {
                         writeToLog("[processFinishEmv]\tInformation - received from tandem Tag " + clstTag.sName + " len = " + clstTag.sLen + " value = " + clstTag.sValue);
-                        this.dal.txnObj.TagsObj.SetStringValue(TagsObject.Element.ISSUER_SCRIPT_TEMPLATE_2, clstTag.sValue);
+                        this.dal.txnObj.TagsObj.SetStringValue(TagsObject.Element.t72_ISSUER_SCRIPT, clstTag.sValue);
                     }
                     clstTag = this.getTagObj("8A");
                     if (!clstTag.sName.Trim().Equals(""))
                     {
                         writeToLog("[processFinishEmv]\tInformation - received from tandem Tag " + clstTag.sName + " len = " + clstTag.sLen + " value = " + clstTag.sValue);
-                        this.dal.txnObj.TagsObj.SetStringValue(TagsObject.Element.ARN, clstTag.sValue);
+                        this.dal.txnObj.TagsObj.SetStringValue(TagsObject.Element.t8A_AUTH_RESPONSE_CODE, clstTag.sValue);
                     }
                     else
                     {
@@ -431,20 +425,20 @@ namespace EmvPinpad
                         // response code instead.
                         if ((this.dal.f39Response != null) && (!this.dal.f39Response.Trim().Equals("")))
                         {
-                            this.dal.txnObj.TagsObj.SetStringValue(TagsObject.Element.ARN, this.dal.f39Response);
+                            this.dal.txnObj.TagsObj.SetStringValue(TagsObject.Element.t8A_AUTH_RESPONSE_CODE, this.dal.f39Response);
                         }
                     }
 
-                    var value8A = this.dal.txnObj.TagsObj.GetStringValue(TagsObject.Element.ARN);
+                    var value8A = this.dal.txnObj.TagsObj.GetStringValue(TagsObject.Element.t8A_AUTH_RESPONSE_CODE);
                     var cardBrand = (PTxCore.CardBrand)this.dal.txnObj.TagsObj.GetIntValue(TagsObject.Element.CARD_BRAND);
                     writeToLog("[processFinishEmv]\tInformation - cardBrand = " + cardBrand + ", cardEntryMode = " + this.dal.cardEntryMode + " ,t8A =" + value8A);
                     // A MasterCard contactless answer of "65" shows a try-again message for two
                     // seconds and resets the transaction tags.
                     if ((this.dal.cardEntryMode == PTxCore.CardEntryMethod.MsrContactless || this.dal.cardEntryMode == PTxCore.CardEntryMethod.EmvContactless)
-                         && (cardBrand == PTxCore.CardBrand.MasterCard || cardBrand == PTxCore.CardBrand.MasterCard2)
+                         && (cardBrand == PTxCore.CardBrand.MasterCard || cardBrand == PTxCore.CardBrand.MasterCardMaestro)
                          && (value8A.Equals("65")))
                     {
-                        this.dal.txnObj.PINPadObj.DisplayText(PINPadMessageID.PleaseTryAgainMethod2, false);
+                        this.dal.txnObj.PINPadObj.DisplayText(PINPadMessageID.TRY_AGAIN, false);
                         System.Threading.Thread.Sleep(2000);
                         this.dal.txnObj.TagsObj.ResetTransactionTags();
                     }
@@ -620,12 +614,12 @@ namespace EmvPinpad
 
                         PTxCore.TxnType txnType = PTxCore.TxnType.GetSwipe;
 
-                        dal.txnObj.TagsObj.SetIntValue(TagsObject.Element.TRANSACTION_TYPE, (int)txnType);
+                        dal.txnObj.TagsObj.SetIntValue(TagsObject.Element.TXN_TYPE, (int)txnType);
 
                         writeToLog("[PINPadObj.GetSwipe]");
                         if (dal.txnObj.PINPadObj.GetSwipe())
                         {
-                            track2 = dal.txnObj.TagsObj.GetStringValue(TagsObject.Element.TRACK_2);
+                            track2 = dal.txnObj.TagsObj.GetStringValue(TagsObject.Element.t57_TRACK2_DATA);
                         }
                     }
                     catch (PTxCoreException ptxEx)
@@ -644,7 +638,7 @@ namespace EmvPinpad
             {
                 // The finally block always declines, finishes and closes the session; it uses
                 // dal.txnObj, so it throws if Open never set one.
-                dal.txnObj.TagsObj.SetIntValue(TagsObject.Element.ASHRAIT_DECISION, (int)PTxCore.TxnOutcome.Decline);
+                dal.txnObj.TagsObj.SetIntValue(TagsObject.Element.TXN_OUTCOME, (int)PTxCore.TxnOutcome.NotCompleted);
                 System.Threading.Thread.Sleep(100);
                 writeToLog("[getSwipe ptxEngine.FinishTransaction]");
                 dal.ptxEngine.FinishTransaction(dal.txnObj);
@@ -769,11 +763,11 @@ namespace EmvPinpad
                         writeToLog("[ptxEngine.Close]");
                         dal.ptxEngine.Close(txnObj);
 
-                        // Tags are read after Close; only Approved status together with a Decline
+                        // Tags are read after Close; only OK status together with a NotCompleted
                         // outcome counts as success.
-                        int status = txnObj.TagsObj.GetIntValue(TagsObject.Element.TRANSACTION_STATUS);
-                        dal.txnOutcome = (PTxCore.TxnOutcome)txnObj.TagsObj.GetIntValue(TagsObject.Element.ASHRAIT_DECISION);
-                        if ((status == (int)PTxCore.TxnStatus.Approved) && (dal.txnOutcome == PTxCore.TxnOutcome.Decline))
+                        int status = txnObj.TagsObj.GetIntValue(TagsObject.Element.TXN_STATUS);
+                        dal.txnOutcome = (PTxCore.TxnOutcome)txnObj.TagsObj.GetIntValue(TagsObject.Element.TXN_OUTCOME);
+                        if ((status == (int)PTxCore.TxnStatus.OK) && (dal.txnOutcome == PTxCore.TxnOutcome.NotCompleted))
                         {
                             result = PTxEngineResult.Cancelled;
                         }

@@ -1,7 +1,7 @@
 using System;
 using TELNOVO.PaymentTransactionEngine;
-using TELNOVO.PaymentTransactionEngine.PTxCore;
-using TELNOVO.PaymentTransactionEngine.Message;
+using static TELNOVO.PaymentTransactionEngine.PTxCore;
+using static TELNOVO.PaymentTransactionEngine.Message;
 using ModelData;
 using System.Threading;
 
@@ -11,48 +11,48 @@ namespace EmvPinpad
     {
         PTxEngineResult processEmvVerifone()
         {
-            PTxEngineResult rslt = PTxEngineResult.RESULT_OK;
+            PTxEngineResult rslt = PTxEngineResult.Success;
             try
             {
                 // The amount is written before ProcessEmv so the card and PIN entry use the
                 // current value of tag9F02.
-                dal.txnObj.TagsObj.SetIntValue(TagsObject.Element.T05_TXN_AMOUNT, dal.tag9F02);
+                dal.txnObj.TagsObj.SetIntValue(TagsObject.Element.AUTHORIZATION_AMOUNT, dal.tag9F02);
                 // Continue processing until an error occurrs or the ProcessEmv state is finished
                 while (dal.statusCode != PTxEngineStateCode.STATE_ERROR &&
                        dal.statusCode != PTxEngineStateCode.STATE_CLOSE &&
-                       dal.statusCode != PTxEngineStateCode.STATE_RECORD_RESULT &&
+                       dal.statusCode != PTxEngineStateCode.HostAuthorizationRequired &&
                        dal.statusCode != PTxEngineStateCode.STATE_CARD_INVALID &&
-                       rslt != PTxEngineResult.RESULT_FAIL)
+                       rslt != PTxEngineResult.FatalError)
                 {
-                    // Only STATE_PRERECORD drives the engine; any other non-terminal state ends
-                    // the loop with RESULT_FAIL instead of looping forever.
+                    // Only WaitingTagsToCalculate drives the engine; any other non-terminal state ends
+                    // the loop with FatalError instead of looping forever.
                     switch (dal.statusCode)
                     {
-                        case PTxEngineStateCode.STATE_PRERECORD:
+                        case PTxEngineStateCode.WaitingTagsToCalculate:
                             writeToLog("[processEmv ptxEngine.ProcessEmv]\tMessage on the pinpad screen 'Record details and enter pin code'");
                             dal.statusCode = dal.ptxEngine.ProcessEmv(dal.txnObj);
                             writeToLog("[processEmv ptxEngine.ProcessEmv]\tclient enter pin code'");
                             break;
                         default:
-                            rslt = PTxEngineResult.RESULT_FAIL;
+                            rslt = PTxEngineResult.FatalError;
                             break;
                     }
                 }
 
                 // Status and outcome are read even after a failed loop, so a decline or approval
-                // recorded in the tags still overrides RESULT_FAIL.
-                dal.txnStatus = (TxnStatus)dal.txnObj.TagsObj.GetIntValue(TagsObject.Element.T02_TXN_RESULT);
-                dal.txnOutcome = (TxnOutcome)dal.txnObj.TagsObj.GetIntValue(TagsObject.Element.T01_TXN_OUTCOME);
-                if (dal.txnOutcome == TxnOutcome.DECLINED || dal.txnOutcome == TxnOutcome.DECLINED_STORED_FWD || dal.txnOutcome == TxnOutcome.DECLINED_VELOCITY_MAX)
+                // recorded in the tags still overrides FatalError.
+                dal.txnStatus = (TxnStatus)dal.txnObj.TagsObj.GetIntValue(TagsObject.Element.TXN_STATUS);
+                dal.txnOutcome = (TxnOutcome)dal.txnObj.TagsObj.GetIntValue(TagsObject.Element.TXN_OUTCOME);
+                if (dal.txnOutcome == TxnOutcome.DeclinedOnline || dal.txnOutcome == TxnOutcome.DeclinedOffline || dal.txnOutcome == TxnOutcome.DeclinedChipReversal)
                 {
-                    rslt = PTxEngineResult.RESULT_CANCEL;
+                    rslt = PTxEngineResult.Declined;
                     dal.sException = "Transaction Declined";
                 }
 
-                // APPROVED_PINLESS is counted as a plain approval here, while checkEndTransaction
-                // reports it as RESULT_APPROVED_PINLESS.
-                if (dal.txnOutcome == TxnOutcome.APPROVED || dal.txnOutcome == TxnOutcome.APPROVED_BIO || dal.txnOutcome == TxnOutcome.APPROVED_PINLESS || dal.txnOutcome == TxnOutcome.APPROVED_SIGN)
-                    rslt = PTxEngineResult.RESULT_APPROVED;
+                // ApprovedPartial is counted as a plain approval here, while checkEndTransaction
+                // reports it as ApprovedPinless.
+                if (dal.txnOutcome == TxnOutcome.ApprovedOnline || dal.txnOutcome == TxnOutcome.HonorID || dal.txnOutcome == TxnOutcome.ApprovedPartial || dal.txnOutcome == TxnOutcome.ApprovedOffline)
+                    rslt = PTxEngineResult.ApprovedWithSignature;
 
 
 
@@ -60,18 +60,18 @@ namespace EmvPinpad
             catch (PTxCoreException ex)
             {
                 dal.errDescription = ex.Message;
-                dal.txnStatus = TxnStatus.ERROR;
+                dal.txnStatus = TxnStatus.TransactionError;
                 // endTransaction is set to 6 only for engine exceptions; other exceptions leave it
                 // unchanged.
                 dal.endTransaction = 6;
                 dal.sResult = "[processEmv]\tPTxCoreException - " + ex.EnhancedMessage;
-                rslt = PTxEngineResult.RESULT_FAIL;
+                rslt = PTxEngineResult.FatalError;
                 writeToLog(dal.sResult);
                 dal.sException = ex.Message;
             }
             catch (Exception ex)
             {
-                rslt = PTxEngineResult.RESULT_FAIL;
+                rslt = PTxEngineResult.FatalError;
                 dal.sResult = "[processEmv]\tException - " + ex.Message;
                 writeToLog(dal.sResult);
             }
@@ -83,11 +83,11 @@ namespace EmvPinpad
 
         PTxEngineResult Finish_Emv()
         {     
-            PTxEngineResult result = PTxEngineResult.RESULT_OK;
+            PTxEngineResult result = PTxEngineResult.Success;
 
             try
             {
-                // The Caspit type does nothing and returns RESULT_OK; every other type goes
+                // The Caspit type does nothing and returns Success; every other type goes
                 // through the Verifone path.
                 switch (dal.type)
                 {
@@ -101,7 +101,7 @@ namespace EmvPinpad
             }
             catch (Exception e)
             {
-                result = PTxEngineResult.RESULT_FAIL;                
+                result = PTxEngineResult.FatalError;                
                 dal.sResult = "[Finish_Emv]\tException - " + e.Message;
                 writeToLog(dal.sResult);
             }
@@ -109,21 +109,21 @@ namespace EmvPinpad
         }
         PTxEngineResult finishEmvVerifone()
         {
-            PTxEngineResult result = PTxEngineResult.RESULT_OK;
+            PTxEngineResult result = PTxEngineResult.Success;
 
             try
             {
-                dal.txnObj.TagsObj.SetIntValue(TagsObject.Element.T13_HOST_RESULT_CLASS, (int)dal.hostResult);
-                dal.txnObj.TagsObj.SetIntValue(TagsObject.Element.T02_TXN_RESULT, (int)dal.txnStatus);
+                dal.txnObj.TagsObj.SetIntValue(TagsObject.Element.HOST_RESULT, (int)dal.hostResult);
+                dal.txnObj.TagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, (int)dal.txnStatus);
                 // Authorisations and vouchers with PIN skip FinishEmv entirely by starting in the
                 // closed state.
-                if (dal.authTxnAuthType.Equals(TxnType.AUTHORIZATION) || dal.authTxnAuthType.Equals(TxnType.VOUCHER_WITH_PIN))
+                if (dal.authTxnAuthType.Equals(TxnType.AuthOnly) || dal.authTxnAuthType.Equals(TxnType.VoucherClearPurchase))
                     dal.statusCode = PTxEngineStateCode.STATE_CLOSE;
 
-                EmvTxnData flag = (EmvTxnData)dal.txnObj.TagsObj.GetIntValue(TagsObject.Element.T0F_EMV_DATA_FLAG);
+                EmvTxnData flag = (EmvTxnData)dal.txnObj.TagsObj.GetIntValue(TagsObject.Element.EMV_DATA_FLAG);
                 // With EMV data off, or the pinpad ignored, there is no chip data to finish, so
                 // the loop below is skipped.
-                if (flag.Equals(EmvTxnData.OFF) || dal.bIgnorePP)
+                if (flag.Equals(EmvTxnData.None) || dal.bIgnorePP)
                 {
                     dal.statusCode = PTxEngineStateCode.STATE_CLOSE;
                 }
@@ -141,10 +141,10 @@ namespace EmvPinpad
                     //
                     switch (dal.statusCode)
                     {
-                        case PTxEngineStateCode.STATE_RECORD_RESULT:
-                            if (dal.cardEntryMode.Equals(CardEntryMethod.MANUAL) ||
-                                dal.cardEntryMode.Equals(CardEntryMethod.FALLBACK) ||
-                                dal.cardEntryMode.Equals(CardEntryMethod.MAGSTRIPE))
+                        case PTxEngineStateCode.HostAuthorizationRequired:
+                            if (dal.cardEntryMode.Equals(CardEntryMethod.Manual) ||
+                                dal.cardEntryMode.Equals(CardEntryMethod.MsrFallback) ||
+                                dal.cardEntryMode.Equals(CardEntryMethod.Msr))
                             {
                                 // Do not call PTxEngine.FinishEmv as the EMV data will be invalid. 
                                 //
@@ -156,29 +156,29 @@ namespace EmvPinpad
                                 dal.statusCode = dal.ptxEngine.FinishEmv(dal.txnObj);
                                 // The flag is read again because FinishEmv may change it, and the
                                 // velocity check after the loop depends on the updated value.
-                                flag = (EmvTxnData)dal.txnObj.TagsObj.GetIntValue(TagsObject.Element.T0F_EMV_DATA_FLAG);
+                                flag = (EmvTxnData)dal.txnObj.TagsObj.GetIntValue(TagsObject.Element.EMV_DATA_FLAG);
                                 writeToLog("[finishEmv ptxEngine.FinishEmv]\tInformation - EMV_DATA_FLAG property = " + flag);
-                                dal.txnOutcome = (TxnOutcome)dal.txnObj.TagsObj.GetIntValue(TagsObject.Element.T01_TXN_OUTCOME);
+                                dal.txnOutcome = (TxnOutcome)dal.txnObj.TagsObj.GetIntValue(TagsObject.Element.TXN_OUTCOME);
                                 writeToLog("[finishEmv ptxEngine.FinishEmv]\tInformation - TxnOutcome property = " + dal.txnOutcome);
                             }
                             break;
 
-                        // Any other state is forced to RECORD_RESULT so the next pass calls
+                        // Any other state is forced to HostAuthorizationRequired so the next pass calls
                         // FinishEmv, or closes for non-chip entry.
                         default:
                             // Ignore unexpected states.
-                            dal.statusCode = PTxEngineStateCode.STATE_RECORD_RESULT;
+                            dal.statusCode = PTxEngineStateCode.HostAuthorizationRequired;
                             break;
                     }
                 }
 
-                dal.txnStatus = (TxnStatus)dal.txnObj.TagsObj.GetIntValue(TagsObject.Element.T02_TXN_RESULT);
+                dal.txnStatus = (TxnStatus)dal.txnObj.TagsObj.GetIntValue(TagsObject.Element.TXN_STATUS);
 
-                if (dal.cardEntryMode == CardEntryMethod.ICC && flag == EmvTxnData.ON)
+                if (dal.cardEntryMode == CardEntryMethod.EmvInserted && flag == EmvTxnData.Full)
                 {
-                    if (dal.txnStatus == TxnStatus.DECLINED_VELOCITY ||
-                        dal.txnStatus == TxnStatus.DECLINED_VELOCITY_MAX ||
-                        dal.txnStatus == TxnStatus.DECLINED_STORED_FWD)
+                    if (dal.txnStatus == TxnStatus.DeclinedVelocity ||
+                        dal.txnStatus == TxnStatus.DeclinedVelocityMax ||
+                        dal.txnStatus == TxnStatus.DeclinedStoredForward)
                     {
 
                         // If velocity has been exceeded
@@ -186,27 +186,27 @@ namespace EmvPinpad
                         // PTxEngine.FinishEmv returns a status of DECLINED_VELOCITY_MAX
                         // PTxEngine.FinishEmv returns a status of DECLINED_STORED_FWD
                         // clear status
-                        dal.txnObj.TagsObj.SetIntValue(TagsObject.Element.T02_TXN_RESULT, (int)TxnStatus.NO_ERROR);
+                        dal.txnObj.TagsObj.SetIntValue(TagsObject.Element.TXN_STATUS, (int)TxnStatus.OK);
                     }
                 }
 
-                dal.f39Response = dal.txnObj.TagsObj.GetStringValue(TagsObject.Element.T8A_AUTH_RESPONSE_CODE);
+                dal.f39Response = dal.txnObj.TagsObj.GetStringValue(TagsObject.Element.t8A_AUTH_RESPONSE_CODE);
                 writeToLog("[finishEmv ptxEngine.FinishEmv]\tInformation - t8A_AUTH_RESPONSE_CODE property = " + dal.f39Response);
 
-                // These two auth response codes override whatever outcome FinishEmv left in T01,
+                // These two auth response codes override whatever outcome FinishEmv left in TXN_OUTCOME,
                 // and the override is written back so later steps and checkEndTransaction see it.
                 if (dal.f39Response.Equals("Z3"))
                 {
-                    dal.txnObj.TagsObj.SetIntValue(TagsObject.Element.T01_TXN_OUTCOME, (int)TxnOutcome.DECLINED);
-                    dal.txnOutcome = TxnOutcome.DECLINED;
+                    dal.txnObj.TagsObj.SetIntValue(TagsObject.Element.TXN_OUTCOME, (int)TxnOutcome.DeclinedOnline);
+                    dal.txnOutcome = TxnOutcome.DeclinedOnline;
                 }
                 if (dal.f39Response.Equals("Y3"))
                 {
-                    dal.txnObj.TagsObj.SetIntValue(TagsObject.Element.T01_TXN_OUTCOME, (int)TxnOutcome.APPROVED);
-                    dal.txnOutcome = TxnOutcome.APPROVED;
+                    dal.txnObj.TagsObj.SetIntValue(TagsObject.Element.TXN_OUTCOME, (int)TxnOutcome.ApprovedOnline);
+                    dal.txnOutcome = TxnOutcome.ApprovedOnline;
                 }
 
-                int cryptInf = dal.txnObj.TagsObj.GetIntValue(TagsObject.Element.T9F27_CRYPTO_INFO_DATA);
+                int cryptInf = dal.txnObj.TagsObj.GetIntValue(TagsObject.Element.t9F27_CRYPTO_INFO_DATA);
                 writeToLog("[finishEmv ptxEngine.FinishEmv]\tInformation - t9F27_CRYPTO_INFO_DATA property = " + cryptInf);
 
 
@@ -215,21 +215,21 @@ namespace EmvPinpad
             {
                 dal.sException = ex.EnhancedMessage;
                 writeToLog("[finishEmv]\tPTxCoreException - " + dal.sException);
-                result = PTxEngineResult.RESULT_FAIL;
+                result = PTxEngineResult.FatalError;
             }
             catch (Exception ex)
             {
                 dal.sException = ex.Message;
                 writeToLog("[finishEmv]\tException - " + dal.sException);
-                result = PTxEngineResult.RESULT_FAIL;
+                result = PTxEngineResult.FatalError;
             }
             finally
             {
                 // Return result code
                 PTxEngineResult rslt2 = checkEndTransaction();
                 // A failure caught above is kept even though checkEndTransaction still runs;
-                // otherwise its mapped result replaces the RESULT_OK default.
-                if (!result.Equals(PTxEngineResult.RESULT_FAIL))
+                // otherwise its mapped result replaces the Success default.
+                if (!result.Equals(PTxEngineResult.FatalError))
                     result = rslt2;
             }                     
             return result;
@@ -239,7 +239,7 @@ namespace EmvPinpad
 
         PTxEngineResult Finish_Transaction()
         {      
-            PTxEngineResult result = PTxEngineResult.RESULT_OK;
+            PTxEngineResult result = PTxEngineResult.Success;
 
             try
             {
@@ -255,7 +255,7 @@ namespace EmvPinpad
             }
             catch (Exception e)
             {
-                result = PTxEngineResult.RESULT_FAIL;                
+                result = PTxEngineResult.FatalError;                
                 dal.sResult = "[Finish_Transaction]\tException - " + e.Message;
                 writeToLog(dal.sResult);
             }
@@ -265,23 +265,22 @@ namespace EmvPinpad
         PTxEngineResult finishTransactionVerifone()
         {
 
-            PTxEngineResult result = PTxEngineResult.RESULT_OK;
+            PTxEngineResult result = PTxEngineResult.Success;
 
             try
             {
 
-                if (dal.authTxnAuthType.Equals(TxnType.VOUCHER_WITH_PIN))
+                if (dal.authTxnAuthType.Equals(TxnType.VoucherClearPurchase))
                 {
-                    // An online-approved voucher with PIN is shown as done for one second and then
-                    // set to NO_ADVICE, which checkEndTransaction maps to RESULT_OK rather than
+                    // An online-approved voucher is shown as done for one second and then
+                    // set to NotCompleted, which checkEndTransaction maps to Success rather than
                     // approved.
-                    if (dal.txnOutcome.Equals(TxnOutcome.APPROVED_ONLINE) ||
-                        dal.txnOutcome.Equals(TxnOutcome.APPROVED_ONLINE_PIN))
+                    if (dal.txnOutcome.Equals(TxnOutcome.ApprovedOnline))
                     {
                         dal.txnObj.PINPadObj.DisplayText("בוצע", false);
                         // Sleep some time.
                         Thread.Sleep(1000);
-                        dal.txnOutcome = TxnOutcome.NO_ADVICE;
+                        dal.txnOutcome = TxnOutcome.NotCompleted;
                     }
                 }
 
@@ -289,7 +288,7 @@ namespace EmvPinpad
                 // calling the engine.
                 if (dal.ashStatus.Equals(ErrorGlobal.EXCEPTION))
                 {
-                    dal.txnObj.PINPadObj.DisplayText(PINPadMessageID.TRANSACTION_ERROR, false);
+                    dal.txnObj.PINPadObj.DisplayText(PINPadMessageID.NOT_COMPLETED, false);
                     dal.statusCode = PTxEngineStateCode.STATE_ERROR;
                 }
 
@@ -297,46 +296,45 @@ namespace EmvPinpad
 
 
                 // Only when the chip flow ran normally (EMV data on, ICC entry, no host error,
-                // pinpad not ignored) does T01 keep the engine's own outcome; otherwise the
+                // pinpad not ignored) does TXN_OUTCOME keep the engine's own outcome; otherwise the
                 // locally tracked outcome is pushed into the tags.
-                if (((EmvTxnData)dal.txnObj.TagsObj.GetIntValue(TagsObject.Element.T0F_EMV_DATA_FLAG)).Equals(EmvTxnData.OFF) ||
-                    !dal.cardEntryMode.Equals(CardEntryMethod.ICC) || !dal.ashStatus.Equals(ErrorGlobal.NONE) || dal.bIgnorePP)
+                if (((EmvTxnData)dal.txnObj.TagsObj.GetIntValue(TagsObject.Element.EMV_DATA_FLAG)).Equals(EmvTxnData.None) ||
+                    !dal.cardEntryMode.Equals(CardEntryMethod.EmvInserted) || !dal.ashStatus.Equals(ErrorGlobal.NONE) || dal.bIgnorePP)
                 {
-                    dal.txnObj.TagsObj.SetIntValue(TagsObject.Element.T01_TXN_OUTCOME, (int)dal.txnOutcome);
+                    dal.txnObj.TagsObj.SetIntValue(TagsObject.Element.TXN_OUTCOME, (int)dal.txnOutcome);
                 }
 
-                // For sales this overrides T01 again: an authorisation error becomes NO_ADVICE,
-                // non-chip entry becomes APPROVED_ONLINE, and chip entry becomes
-                // APPROVED_ONLINE_PIN.
-                if (((TxnType)dal.txnObj.TagsObj.GetIntValue(TagsObject.Element.T04_TXN_TYPE)).Equals(TxnType.SALE) ||
-                    ((TxnType)dal.txnObj.TagsObj.GetIntValue(TagsObject.Element.T04_TXN_TYPE)).Equals(TxnType.SALE_WITH_CASHBACK))
+                // For sales this overrides TXN_OUTCOME again: an authorisation error becomes NotCompleted,
+                // and chip and non-chip entry both become ApprovedOnline.
+                if (((TxnType)dal.txnObj.TagsObj.GetIntValue(TagsObject.Element.TXN_TYPE)).Equals(TxnType.Purchase) ||
+                    ((TxnType)dal.txnObj.TagsObj.GetIntValue(TagsObject.Element.TXN_TYPE)).Equals(TxnType.Cashback))
                 {
                     
                     if (dal.ashStatus.Equals(ErrorGlobal.AUTHORISATION_EXCEPTION))
                     {
 
-                        dal.txnObj.PINPadObj.DisplayText(PINPadMessageID.NOT_AUTHORISED, false);
+                        dal.txnObj.PINPadObj.DisplayText(PINPadMessageID.NOT_APPROVED, false);
                         Thread.Sleep(1000);
-                        dal.txnObj.TagsObj.SetIntValue(TagsObject.Element.T01_TXN_OUTCOME, (int)TxnOutcome.NO_ADVICE);
+                        dal.txnObj.TagsObj.SetIntValue(TagsObject.Element.TXN_OUTCOME, (int)TxnOutcome.NotCompleted);
                     }
-                    else if (!dal.cardEntryMode.Equals(CardEntryMethod.ICC))
+                    else if (!dal.cardEntryMode.Equals(CardEntryMethod.EmvInserted))
                     {
-                        dal.txnObj.TagsObj.SetIntValue(TagsObject.Element.T01_TXN_OUTCOME, (int)TxnOutcome.APPROVED_ONLINE);
+                        dal.txnObj.TagsObj.SetIntValue(TagsObject.Element.TXN_OUTCOME, (int)TxnOutcome.ApprovedOnline);
                     }
                     else
                     {
-                        dal.txnObj.TagsObj.SetIntValue(TagsObject.Element.T01_TXN_OUTCOME, (int)TxnOutcome.APPROVED_ONLINE_PIN);
+                        dal.txnObj.TagsObj.SetIntValue(TagsObject.Element.TXN_OUTCOME, (int)TxnOutcome.ApprovedOnline);
                     }
                 }
 
                 // The loop only calls FinishTransaction from WRITE_RECEIPT or CLOSE; any other
-                // non-terminal state becomes RECORD_RESULT, which ends the loop, so an unexpected
+                // non-terminal state becomes HostAuthorizationRequired, which ends the loop, so an unexpected
                 // state never reaches the engine.
                 while (dal.statusCode != PTxEngineStateCode.STATE_ERROR &&
                        dal.statusCode != PTxEngineStateCode.STATE_TIMEOUT &&
                        dal.statusCode != PTxEngineStateCode.STATE_ABORT &&
                        dal.statusCode != PTxEngineStateCode.STATE_COMPLETE &&
-                       dal.statusCode != PTxEngineStateCode.STATE_RECORD_RESULT)
+                       dal.statusCode != PTxEngineStateCode.HostAuthorizationRequired)
                 {
                     // Call FinishTransaction until an error occurs or a completion state is returned.
 
@@ -352,14 +350,14 @@ namespace EmvPinpad
 
                         default:
                             // Ignore unexpected states.
-                            dal.statusCode = PTxEngineStateCode.STATE_RECORD_RESULT;
+                            dal.statusCode = PTxEngineStateCode.HostAuthorizationRequired;
                             break;
                     }
                 }
 
                 // The outcome is read back after FinishTransaction because the engine may have
-                // changed T01 while closing.
-                dal.txnOutcome = (TxnOutcome)(dal.txnObj.TagsObj.GetIntValue(TagsObject.Element.T01_TXN_OUTCOME));
+                // changed TXN_OUTCOME while closing.
+                dal.txnOutcome = (TxnOutcome)(dal.txnObj.TagsObj.GetIntValue(TagsObject.Element.TXN_OUTCOME));
 
                 try
                 {
@@ -370,7 +368,7 @@ namespace EmvPinpad
                 {
                     dal.sException = e.Message;
                     writeToLog("[finishTransaction ptxEngine.Close]\tException - " + dal.sException);
-                    result = PTxEngineResult.RESULT_FAIL;
+                    result = PTxEngineResult.FatalError;
                     dal.txnObj = null;
                 }
             }
@@ -378,19 +376,19 @@ namespace EmvPinpad
             {
                 dal.sException = ex.EnhancedMessage;
                 writeToLog("[finishTransaction]\tPTxCoreException - " + dal.sException);
-                result = PTxEngineResult.RESULT_FAIL;
+                result = PTxEngineResult.FatalError;
             }
             catch (Exception ex)
             {
 
                 dal.sException = ex.Message;
                 writeToLog("[finishTransaction]\tException - " + dal.sException);
-                result = PTxEngineResult.RESULT_FAIL;
+                result = PTxEngineResult.FatalError;
             }
             finally
             {
                 // When Close throws, txnObj is set to null, so disposal and the final result
-                // mapping are skipped and RESULT_FAIL is returned.
+                // mapping are skipped and FatalError is returned.
                 if ( dal.txnObj != null)
                 {
 
@@ -398,9 +396,9 @@ namespace EmvPinpad
 
                     // Return result code
                     PTxEngineResult rslt = checkEndTransaction();
-                    // A RESULT_FAIL from the try or catch blocks always wins over the outcome
+                    // A FatalError from the try or catch blocks always wins over the outcome
                     // mapped from the tags.
-                    if (!result.Equals(PTxEngineResult.RESULT_FAIL))
+                    if (!result.Equals(PTxEngineResult.FatalError))
                         result = rslt;
                 }
             }
@@ -409,41 +407,41 @@ namespace EmvPinpad
 
         PTxEngineResult checkEndTransaction()
         {
-            PTxEngineResult result = PTxEngineResult.RESULT_OK;
+            PTxEngineResult result = PTxEngineResult.Success;
 
             try
             {
-                dal.txnStatus = (TxnStatus)dal.txnObj.TagsObj.GetIntValue(TagsObject.Element.T02_TXN_RESULT);
-                // A nonzero T02 result yields RESULT_OK rather than a failure or decline, with the
+                dal.txnStatus = (TxnStatus)dal.txnObj.TagsObj.GetIntValue(TagsObject.Element.TXN_STATUS);
+                // A nonzero TXN_STATUS result yields Success rather than a failure or decline, with the
                 // status text kept in sException for the caller.
-                if (dal.txnStatus != TxnStatus.NO_ERROR)
+                if (dal.txnStatus != TxnStatus.OK)
                 {
-                    result = PTxEngineResult.RESULT_OK;
+                    result = PTxEngineResult.Success;
                     dal.sException = "Error (" + dal.txnStatus.ToString() + ")";
                 }
-                else if (dal.txnOutcome == TxnOutcome.APPROVED ||
-                         dal.txnOutcome == TxnOutcome.APPROVED_BIO ||
-                         dal.txnOutcome == TxnOutcome.APPROVED_SIGN)
+                else if (dal.txnOutcome == TxnOutcome.ApprovedOnline ||
+                         dal.txnOutcome == TxnOutcome.HonorID ||
+                         dal.txnOutcome == TxnOutcome.ApprovedOffline)
                 {
-                    result = PTxEngineResult.RESULT_APPROVED;
+                    result = PTxEngineResult.ApprovedWithSignature;
                 }
-                else if (dal.txnOutcome == TxnOutcome.APPROVED_PINLESS)
+                else if (dal.txnOutcome == TxnOutcome.ApprovedPartial)
                 {
-                    result = PTxEngineResult.RESULT_APPROVED_PINLESS;
+                    result = PTxEngineResult.ApprovedPinless;
                     // For a pinless approval the authorised amount is copied back into tag9F02 for
                     // the caller.
-                    dal.tag9F02 = dal.txnObj.TagsObj.GetIntValue(TagsObject.Element.T9F02_AMOUNT_AUTH_NUM);
+                    dal.tag9F02 = dal.txnObj.TagsObj.GetIntValue(TagsObject.Element.t9F02_PRIMARY_AMOUNT);
                 }
-                else if (dal.txnOutcome == TxnOutcome.DECLINED ||
-                         dal.txnOutcome == TxnOutcome.DECLINED_STORED_FWD ||
-                         dal.txnOutcome == TxnOutcome.DECLINED_VELOCITY_MAX)
+                else if (dal.txnOutcome == TxnOutcome.DeclinedOnline ||
+                         dal.txnOutcome == TxnOutcome.DeclinedOffline ||
+                         dal.txnOutcome == TxnOutcome.DeclinedChipReversal)
                 {
 
-                    result = PTxEngineResult.RESULT_CANCEL;
+                    result = PTxEngineResult.Declined;
                 }
                 else
                 {
-                    result = PTxEngineResult.RESULT_OK;
+                    result = PTxEngineResult.Success;
                 }
              
             }
@@ -451,7 +449,7 @@ namespace EmvPinpad
             {
                 
                 dal.sException = ex.Message;
-                result = PTxEngineResult.RESULT_FAIL;
+                result = PTxEngineResult.FatalError;
                 dal.sResult = "[checkEndTransaction]\tException - " + ex.Message;
                 writeToLog(dal.sResult);
             }
@@ -491,7 +489,7 @@ namespace EmvPinpad
         }
 
 
-        string b(CaspitTransactionEngine.Class.Tags.EmvElement element, int index)
+        string b(TagsObject.Element element, int index)
         {
             string sValue = "";
 

@@ -1,11 +1,9 @@
 using System;
 using System.Linq;
 using System.Text;
-using com.ingenico.Telium;
 using ModelData;
 using BLL;
 using TELNOVO.PaymentTransactionEngine;
-using CaspitTransactionEngine.Class;
 
 namespace EmvPinpad
 {
@@ -128,6 +126,31 @@ namespace EmvPinpad
                 return sField55;
             }
 
+            return sField55;
+        }
+
+        /// <summary>
+        /// Builds the chip-card data field from the EMV tags (4F and up) that the engine holds for
+        /// the open transaction, in the same name+length+value form as buildField55, with the text
+        /// tags broadened. Empty when no transaction is open.
+        /// </summary>
+        public string getField55()
+        {
+            string sField55 = "";
+            if (dal.txnObj == null)
+            {
+                return sField55;
+            }
+            foreach (var item in dal.txnObj.TagsObj.ToMap())
+            {
+                if ((int)item.Key >= 0x4F && (int)item.Key <= 0xFFFF)
+                {
+                    clsTag tag = new clsTag();
+                    tag.sName = ((int)item.Key).ToString("X2");
+                    tag.sValue = item.Value;
+                    addToField55(ref sField55, tag.sName, tag.sLen, tag.sValue, tag.broaden);
+                }
+            }
             return sField55;
         }
 
@@ -505,7 +528,7 @@ namespace EmvPinpad
         /// <summary>
         /// Triggered when the engine receives serial data from the pinpad module.
         /// </summary>
-        public void SerialDataReceivedAction(Object sender, CaspitTransactionEngine.Class.PinPadBase.SerialDataReceivedLogEventArgs e)
+        public void SerialDataReceivedAction(Object sender, TELNOVO.PaymentTransactionEngine.TraceEventArgs e)
         {
             	lock (this)
 			    {
@@ -515,7 +538,7 @@ namespace EmvPinpad
         /// <summary>
         /// Triggered when the engine sends serial data to the pinpad module.
         /// </summary>
-        public void SerialDataSentAction(Object sender, CaspitTransactionEngine.Class.PinPadBase.SerialDataSentLogEventArgs e)
+        public void SerialDataSentAction(Object sender, TELNOVO.PaymentTransactionEngine.TraceEventArgs e)
         {
 		    	lock (this)
 			    {
@@ -540,7 +563,7 @@ namespace EmvPinpad
 
 
         /// <summary>
-        /// Answers the engine's data requests with fixed values. termM and any element not listed
+        /// Answers the engine's data requests with fixed values. TERM_MONTH and any element not listed
         /// leave e.TagData unchanged.
         /// </summary>
         private void CallbackEventHandler(Object sender, EngineCallbackEventArgs e)
@@ -549,28 +572,28 @@ namespace EmvPinpad
 
             switch (e.TagRequired)
             {
-                case TagsObject.Element.cardNumber:
+                case TagsObject.Element.t5A_APP_PAN:
                     e.TagData = "4788250000028291";
                     break;
-                case TagsObject.Element.expDate:
+                case TagsObject.Element.t5F24_EXPIRY_DATE:
                     e.TagData = "1512";
                     break;
-                case TagsObject.Element.cvv2:
+                case TagsObject.Element.CVV_DIGITS:
                     e.TagData = "A12345";
                     break;
-                case TagsObject.Element.zip:
+                case TagsObject.Element.AVS_ZIPCODE:
                     e.TagData = "90210";
                     break;
-                case TagsObject.Element.address:
+                case TagsObject.Element.AVS_ADDRESS:
                     e.TagData = "123 Main St";
                     break;
-                case TagsObject.Element.term:
+                case TagsObject.Element.TERM:
                     e.TagData = "123";
                     break;
-                case TagsObject.Element.termY:
+                case TagsObject.Element.TERM_YEAR:
                     e.TagData = termId.ToString();
                     break;
-                case TagsObject.Element.termM:
+                case TagsObject.Element.TERM_MONTH:
                     break;
             }
         }

@@ -1,8 +1,8 @@
 using System;
 using System.IO;
 using TELNOVO.PaymentTransactionEngine;
-using TELNOVO.PaymentTransactionEngine.TagsObject;
-using TELNOVO.PaymentTransactionEngine.PTxCore;
+using static TELNOVO.PaymentTransactionEngine.TagsObject;
+using static TELNOVO.PaymentTransactionEngine.PTxCore;
 using TELNOVO.PaymentTransactionEngine.HostDrivers;
 using TELNOVO.PaymentTransactionEngine.PINPadDrivers;
 using BLL;
@@ -268,20 +268,21 @@ namespace EmvPinpad
 
         public PTxCorePINPadDriverType getPINPadDriverType(clsPinPad.pinpadType ppType)
         {
-            // Ingenico types and unlisted types keep the CasPos default.
-            PTxCorePINPadDriverType ppDriverType = PTxCorePINPadDriverType.CasPos;
+            // IngenicoCPX gets its driver; the other Ingenico types and unlisted types keep the
+            // None default, for which the engine has no driver.
+            PTxCorePINPadDriverType ppDriverType = PTxCorePINPadDriverType.None;
             try
             {
                 switch (ppType)
                 {
                     case clsPinPad.pinpadType.Caspit:
-                        ppDriverType = PTxCorePINPadDriverType.CasPos;
+                        ppDriverType = PTxCorePINPadDriverType.None;
                         break;
                     case clsPinPad.pinpadType.Uicpp791:
-                        ppDriverType = PTxCorePINPadDriverType.Uicpp791;
+                        ppDriverType = PTxCorePINPadDriverType.UICPP791;
                         break;
                     case clsPinPad.pinpadType.verifone:
-                        ppDriverType = PTxCorePINPadDriverType.Vx805;
+                        ppDriverType = PTxCorePINPadDriverType.VeriFoneXPI;
                         break;
                     case clsPinPad.pinpadType.ModularityMP3:
                         ppDriverType = PTxCorePINPadDriverType.ModularityMP3;
@@ -294,6 +295,7 @@ namespace EmvPinpad
                         ppDriverType = PTxCorePINPadDriverType.ModularityMP3;  
                         break;
                     case clsPinPad.pinpadType.IngenicoCPX:
+                        ppDriverType = PTxCorePINPadDriverType.IngenicoCPX;
                         break;
                     case clsPinPad.pinpadType.IngenicoRBA:
                         break;
@@ -307,7 +309,7 @@ namespace EmvPinpad
             {
                 dal.sException = "[getPINPadDriverType]\tException" + ex.Message;
                 writeToLog(dal.sException);
-                return PTxCorePINPadDriverType.CasPos;
+                return PTxCorePINPadDriverType.None;
             }
             return ppDriverType;
         
@@ -334,7 +336,7 @@ namespace EmvPinpad
                         catch (TELNOVO.PaymentTransactionEngine.PTxCoreException e)
                         {
                             dal.errDescription = e.Message;
-                            dal.txnStatus = TxnStatus.Failed;
+                            dal.txnStatus = TxnStatus.TransactionError;
                             dal.endTransaction = (int)TELNOVO.PaymentTransactionEngine.PTxEngineResult.Error;
                             dal.sResult = "[processCard - ptxEngine.Open]\tException - " + e.Message;
                             writeToLog(dal.sResult);
@@ -349,7 +351,7 @@ namespace EmvPinpad
                         break;
                     case clsPinPad.pinpadType.Caspit:
                         // Caspit is rejected here, even though init leaves it without an engine.
-                        dal.txnStatus = TxnStatus.NotSupported;
+                        dal.txnStatus = TxnStatus.TransactionError;
                         dal.endTransaction = (int)TELNOVO.PaymentTransactionEngine.PTxEngineResult.Error;
                         dal.sResult = "Caspit pinpad is not supported";
                         writeToLog(dal.sResult);
@@ -401,13 +403,13 @@ namespace EmvPinpad
             // original amount and currency.
             string[] menuArrAmericanOrNIS = { selectedCurr, selectedCurrString };
             // Sets line 1 as the menu line selected at the start.
-            dal.txnObj.TagsObj.SetIntValue(TagsObject.Element.SelectMenuLine, 1);
+            dal.txnObj.TagsObj.SetIntValue(TagsObject.Element.SELECT_MENU_LINE, 1);
             try
             {
 
                 string selectValue = (dal.txnObj.PINPadObj.DisplayMenu("Select", menuArrAmericanOrNIS)).ToString();
-                dal.txnStatus = (TxnStatus)dal.txnObj.TagsObj.GetIntValue(TagsObject.Element.TxnStatus);
-                if (dal.txnStatus.Equals(TxnStatus.Success))
+                dal.txnStatus = (TxnStatus)dal.txnObj.TagsObj.GetIntValue(TagsObject.Element.TXN_STATUS);
+                if (dal.txnStatus.Equals(TxnStatus.OK))
                 {
                     // Reads the seventh character of the menu result, for example "Select2" gives
                     // 2. This only works for one-digit choices. A shorter result throws and is
@@ -477,8 +479,8 @@ namespace EmvPinpad
             try
             {
                 string selectValue = (dal.txnObj.PINPadObj.DisplayMenu(strSubjectToChoice, menuArr)).ToString();
-                dal.txnStatus = (TxnStatus)dal.txnObj.TagsObj.GetIntValue(TagsObject.Element.TxnStatus);
-                if (dal.txnStatus.Equals(TxnStatus.Success))
+                dal.txnStatus = (TxnStatus)dal.txnObj.TagsObj.GetIntValue(TagsObject.Element.TXN_STATUS);
+                if (dal.txnStatus.Equals(TxnStatus.OK))
                 {
                     // Some devices answer "ok" instead of a line result, which is treated as line
                     // 1.
@@ -497,7 +499,7 @@ namespace EmvPinpad
                     }
                     else
                     {
-                        dal.txnStatus = TxnStatus.Abort;
+                        dal.txnStatus = TxnStatus.UserCancelled;
                         dal.sException = "בחירת אשראי";
                     }
                 }
@@ -528,14 +530,14 @@ namespace EmvPinpad
                     case clsPinPad.pinpadType.verifone:
                     default:
                         dal.ptxEngine.DeviceGetSerialNumber(dal.txnObj);
-                        TxnStatus status = (TxnStatus)dal.txnObj.TagsObj.GetIntValue(TagsObject.Element.TxnStatus);
-                        dal.txnOutcome = (TxnOutcome)dal.txnObj.TagsObj.GetIntValue(TagsObject.Element.TxnOutcome);
-                        // The serial number and version are valid only when status is Success and
-                        // the outcome is MaintenanceCommand.
-                        if (status == TxnStatus.Success && dal.txnOutcome == TxnOutcome.MaintenanceCommand)
+                        TxnStatus status = (TxnStatus)dal.txnObj.TagsObj.GetIntValue(TagsObject.Element.TXN_STATUS);
+                        dal.txnOutcome = (TxnOutcome)dal.txnObj.TagsObj.GetIntValue(TagsObject.Element.TXN_OUTCOME);
+                        // The serial number and version are valid only when status is OK and the
+                        // outcome is AdminCompleted.
+                        if (status == TxnStatus.OK && dal.txnOutcome == TxnOutcome.AdminCompleted)
                         {
-                            dal.pinpadSerialNumber = dal.txnObj.TagsObj.GetStringValue(TagsObject.Element.PINPadSerialNumber);
-                            dal.pinpadSoftwareVersion = dal.txnObj.TagsObj.GetStringValue(TagsObject.Element.PINPadSoftwareVer);
+                            dal.pinpadSerialNumber = dal.txnObj.TagsObj.GetStringValue(TagsObject.Element.PINPAD_SERIAL_NUMBER);
+                            dal.pinpadSoftwareVersion = dal.txnObj.TagsObj.GetStringValue(TagsObject.Element.PINPAD_SW_VERSION);
                             writeToLog("[process_GetSerialNumber - ptxEngine.DeviceGetSerialNumber]\tInformation - pinpadSerialNumber = " + dal.pinpadSerialNumber + " pinpadSoftwareVersion = " + dal.pinpadSoftwareVersion);
 
                         }

@@ -109,6 +109,35 @@ namespace Enterprise.Tests
             Within(() => _pinpadF.processFinishTransaction());
         }
 
+        [Fact]
+        public void SelectDcc_TheSecondMenuLineSwitchesToTheOfferedCurrencyAndAmount()
+        {
+            _pad.Settings.Card.Chip = false;
+            _pad.Settings.MenuChoice = 2;
+            Within(() => _pinpadF.processCard());
+            string currency = "";
+
+            _pinpadF.pinPadSelectDcc(new[] { "ILS", "376", "004500" }, ref currency);
+
+            Assert.Equal("376", currency);
+            Assert.Equal(376, _dal.tag5F2A);
+            Assert.Equal(4500, _dal.tag9F02);
+            Within(() => _pinpadF.processFinishTransaction());
+        }
+
+        [Fact]
+        public void GetSwipe_ReadsTrack2InASessionOfItsOwn()
+        {
+            _pad.Settings.Card.Chip = false;
+            string track2 = "";
+
+            Within(() => _pinpadF.getSwipe(ref track2));
+
+            Assert.Equal(";4761739001010119=25122011758928889?", track2);
+            Assert.Equal("", _dal.sException);
+            Assert.Equal(Message.GetPINPadText(Message.PINPadMessageID.WELCOME, PTxCore.Language.English), _pad.Display);
+        }
+
         /// <summary>Initialises the pad, reads the chip card and lets it ask for the host (ARQC).</summary>
         private void ChipCardGoesOnline()
         {

@@ -88,7 +88,7 @@ namespace CnpInterface
 
                     status = ceil.status;
                     ceilD = ceil.ceilD;
-                    if (!status.Equals(ErrorGlobal.None))
+                    if (!status.Equals(ErrorGlobal.ERR_GLOBAL_0))
                     {
                         dal.shareD.ashStatus = ceil.status;
                         dal.shareD.status = status;
@@ -106,10 +106,10 @@ namespace CnpInterface
 
                         status = ceil.status;
                         ceilD = ceil.ceilD;
-                        // Here, and in case 1, NOT_EXIST_IN_LIST_ASH does not stop the check.
+                        // Here, and in case 1, ERR_GLOBAL_191 (no entry) does not stop the check.
                         // ceilD then keeps whatever the lookup returned, and line 235 catches a
                         // floor left at -1.
-                        if (!status.Equals(ErrorGlobal.None) && !status.Equals(ErrorGlobal.NOT_EXIST_IN_LIST_ASH))
+                        if (!status.Equals(ErrorGlobal.ERR_GLOBAL_0) && !status.Equals(ErrorGlobal.ERR_GLOBAL_191))
                         {
                             dal.shareD.ashStatus = ceil.status;
                             dal.shareD.status = status;
@@ -127,7 +127,7 @@ namespace CnpInterface
 
                                 status = ceil_2.status;
                                 ceilD = ceil_2.ceilD;
-                                if (!status.Equals(ErrorGlobal.None))
+                                if (!status.Equals(ErrorGlobal.ERR_GLOBAL_0))
                                 {
                                     dal.shareD.ashStatus = ceil_2.status;
                                     dal.shareD.status = status;
@@ -140,7 +140,7 @@ namespace CnpInterface
 
                                 status = ceil_3.status;
                                 ceilD = ceil_3.ceilD;
-                                if (!status.Equals(ErrorGlobal.None) && !status.Equals(ErrorGlobal.NOT_EXIST_IN_LIST_ASH))
+                                if (!status.Equals(ErrorGlobal.ERR_GLOBAL_0) && !status.Equals(ErrorGlobal.ERR_GLOBAL_191))
                                 {
                                     dal.shareD.ashStatus = ceil_3.status;
                                     dal.shareD.status = status;

@@ -78,6 +78,10 @@ namespace CnpInterface
                 systemTraceNoObj = new clsSystemTraceNo(FixSize.fix, FieldNumber.field11, FieldType.numeric);
                 string termNo;
                 termNo = inputObj.termNo;
+                // The terminal's next sequence from its TermSeq file; AshEnd stores it once the
+                // transaction is recorded.
+                outputObj.termSeq.setOField("termSeq", getTermSeq(ref termNo));
+                outputObj.termNo.setOField("termNo", termNo);
                 systemTraceNoObj.termSeq.value = outputObj.termSeq.valueTag;
                 systemTraceNoObj.termNo.value = outputObj.termNo.valueTag;
                 systemTraceNoObj.fileNo.value = dal.shareD.fileNumber.ToString();

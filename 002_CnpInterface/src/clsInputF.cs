@@ -965,7 +965,7 @@ namespace CnpInterface
 
                 // dal.status may already be non-OK from the PAN, the retailer check or a numeric
                 // check, so the stop happens even when strEr is empty.
-                if (!dal.status.Equals(ErrorGlobal.OK))
+                if (!dal.status.Equals(ErrorGlobal.OK) && !dal.status.Equals(ErrorGlobal.ReqAuthDefaultOkValue))
                 {
                     // Removes the leading comma, e.g. ",Pan,Amount" becomes "Pan,Amount".
                     if (strEr.Length > 0)
@@ -974,7 +974,7 @@ namespace CnpInterface
                     globalObj.shareD.status = ErrorGlobal.STATUS_EXAMIN_OUT520;
                     // An ashStatus set earlier, such as by the retailer check, is kept and not
                     // replaced by dal.status.
-                    if (globalObj.shareD.ashStatus.Equals(ErrorGlobal.OK))
+                    if (globalObj.shareD.ashStatus.Equals(ErrorGlobal.OK) || globalObj.shareD.ashStatus.Equals(ErrorGlobal.ReqAuthDefaultOkValue))
                     {
                         globalObj.shareD.ashStatus = dal.status;
                     }
@@ -1039,7 +1039,7 @@ namespace CnpInterface
                 }
 
 
-                if (!shareD.ashStatus.Equals(ErrorGlobal.OK))
+                if (!shareD.ashStatus.Equals(ErrorGlobal.OK) && !shareD.ashStatus.Equals(ErrorGlobal.ReqAuthDefaultOkValue))
                 {
                     shareD.bStopExamine = true;
                     return;

@@ -716,6 +716,7 @@ namespace CnpInterface
                                     globalObjF.dal.shareD.status = ErrorGlobal.Ok;
                                 }
                             }
+                            globalObjF.setTermSeq();
                             globalObjF.updateOutputObj(SourceUpdate.TRANSSF, inputObj, null);
                         }
                         else

@@ -23,7 +23,6 @@ namespace ModelData
         CANCELLATION_CORRECTION = 14,
         CASH = 15,
         CASH_SPECIAL_REFUND = 16,
-        charge = 17,
         CHECK_GIRA = 18,
         chequeVerification = 19,
         COMMIT = 20,
@@ -79,7 +78,6 @@ namespace ModelData
         OnlyReadCard = 65,
         OUTBOUND = 66,
         OUTBOUND_SCAN_AT_POS = 67,
-        PAY = 68,
         PlusApproval = 69,
         PosNum2 = 70,
         PreAuth = 71,
@@ -127,6 +125,8 @@ namespace ModelData
         credit = CREDIT,
         DEBIT = debit,
         Debit = debit,
+        PAY = debit, // 002 checkAuthDeal reads as PAY the charge that 004 reads as Debit
+        charge = debit, // and 002 clsGlobalF.initReceiptObj as charge
         Refund = REFUND,
         refund = REFUND,
         standingOrder = StandingOrder
@@ -208,7 +208,6 @@ namespace ModelData
         magneticFallback2 = 72,
         magneticSale = 73,
         MagneticStripeReader = 74,
-        MANPIK_NO_SWIPE = 75,
         MANPIK_SWIPE = 76,
         MANUAL = 77,
         manual_phonecall_walet = 78,
@@ -262,12 +261,13 @@ namespace ModelData
         magnetic = MAGNETIC,
         Manual = MANUAL,
         manual = MANUAL,
+        MANPIK_NO_SWIPE = MANUAL, // 002 reads the manual entry AshStart sets as MANPIK_NO_SWIPE (phone deal, no card)
         phone = Phone
     }
 
     public enum CreditTerms
     {
-        additional = 1,
+        additional = 31,
         Ashrai = 2,
         boneBox = 3,
         CASH_FIX = 4,
@@ -297,23 +297,23 @@ namespace ModelData
         iPay = 28,
         Isracredit = 29,
         IssuerSpecificInstallments = 30,
-        NORMAL = 31,
+        NORMAL = 1, // regular terms, one digit in field 57 like the 6 and 8 that 002 clsGlobalF.buildBitMap compares
         notAuthDebit = 32,
         PAYMENTS = 33,
         PropreitryClubContract = 34,
-        REGULAR = 35,
         regularClha = 36,
         RegularDeal = 37,
         REGULLAR = 38,
         special = 39,
         t_defaul = 40,
         TLUM = 41,
-        YatBefiry = 42,
         credit = Credit,
         Payments = PAYMENTS,
         payments = PAYMENTS,
         Regular = REGULAR,
-        regular = REGULAR
+        regular = REGULAR,
+        REGULAR = NORMAL, // the regular terms the request defaults to (002 clsInputF)
+        YatBefiry = NORMAL // 002 checkCreditTerms reads as YatBefiry the regular terms (ragil_auth) that 004 reads as Regular
     }
 
     public enum ParameterJ
@@ -909,7 +909,6 @@ namespace ModelData
         AshStart_OutputObj = 2,
         AshStartFp = 3,
         AshStartPinpad = 4,
-        AUTH = 5,
         control = 6,
         CreateplainResponse = 7,
         CreateRequest = 8,
@@ -920,9 +919,7 @@ namespace ModelData
         hostBcdInfo = 13,
         Input = 14,
         magneticError = 15,
-        MANPIK = 16,
         method = 17,
-        OVALLSTATUS = 18,
         pinpad = 19,
         Proc1 = 20,
         Proc2 = 21,
@@ -931,15 +928,19 @@ namespace ModelData
         Proc6 = 24,
         Proc7 = 25,
         Proc8 = 26,
-        REQUEST = 27,
-        RESPONSE = 28,
         SendRequestSaveResponse = 29,
         suResultAuthorization = 30,
-        TRANSSF = 31,
         UpdateExistRdetailsWithRequest = 32,
         UpdateFileAdditionalParmavitamOrcreditCal = 33,
         UpdateOutObjWithExistR_F59U_UID = 34,
-        WRITERECORD = 35
+        WRITERECORD = 35,
+        // The steps 002 clsRequestTreatment names, as 002 clsGlobalF.updateOutputObj numbers them.
+        REQUEST = Proc1,
+        AUTH = Proc2,
+        RESPONSE = Proc2,
+        MANPIK = Proc3,
+        OVALLSTATUS = Proc4,
+        TRANSSF = Proc6
     }
 
     public enum CreditCompanyRequestCode

@@ -12,7 +12,6 @@ namespace ModelData
         intOk = 0,
         NO_ERROR = 0,
         No_error = 0,
-        NoError = 0,
         noError = 0,
         OK = 0,
         Ok = 0,
@@ -117,6 +116,8 @@ namespace ModelData
         const_ErrorGlobal_777_INVALID_ERROR = 777,
         Devision_by_zero = 777,
         ERR_ASHSTATUS_777 = 777,
+        NoError = 777, // a card or request status that nothing has set (002 clsDoorStepExamination)
+        SheetError = 777, // the same start value, as 002 clsGlobalF.checkApplicativeDetails reads it
         errApproved777 = 777,
         STATUS_777 = 777,
         CannotProsses = 997,
@@ -652,7 +653,7 @@ namespace ModelData
         READY_OFFLINE = 10481,
         READY_REASON = 10482,
         Req_dummy_xff = 10483,
-        ReqAuthDefaultOkValue = 10484,
+        ReqAuthDefaultOkValue = 777, // the "no status yet" value a request starts with, which counts as approved
         Retailer = 10485,
         RetailerJENR = 10486,
         RetailerJENRpos = 10487,
@@ -669,7 +670,6 @@ namespace ModelData
         SERV_CODE_NO_5_VEC_5_6 = 10498,
         serverDown = 10499,
         SERVICECODE_NOT_FOUND = 10500,
-        SheetError = 10501,
         shortBufferINT = 10502,
         SMART_CARD_OFFLINE_DENIAL = 10503,
         socketNotOpen = 10504,

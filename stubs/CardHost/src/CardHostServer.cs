@@ -18,8 +18,9 @@ namespace CardHost
     /// 2-byte big-endian length and the request message; the reply frame is a 2-byte length,
     /// then the reason code and the number of the field in error (2 bytes each, 0 when the
     /// request was taken) and the reply message. The request is parsed with EmvTran's message
-    /// model; the reply is the request with MTI + 10, the response code (00 approved, 01 card on
-    /// the decline list, 05 amount over the limit) and, when approved, an authorisation number,
+    /// model; the reply is the request with MTI + 10, the response code in fields 25 and 39 (00
+    /// approved, 01 card on the decline list, 05 amount over the limit), the company number in
+    /// field 42 (the request's, or the retailer's first 7 digits) and, when approved, an authorisation number,
     /// a retrieval reference and the issuer's authorisation code, built with the same model
     /// (track 2 and field 60, which the model reads back masked or as text, are left out).
     /// A request that cannot be parsed, or lacks a field the answer needs, gets reason 30 and
@@ -129,6 +130,11 @@ namespace CardHost
             iso.mti_00.value = (int.Parse(iso.mti_00.value) + 10).ToString("D4");
             iso.responseCode_25.value = code;
             iso.responseCode_25.bIsExist = true;
+            iso.f39Response_39.value = code;           // the action code, also in field 39
+            iso.f39Response_39.bIsExist = true;
+            if (!iso.compRetailerNum_42.bIsExist || iso.compRetailerNum_42.value.Trim() == "")
+                iso.compRetailerNum_42.value = retailer.Substring(0, 7);   // the company number: the retailer's first 7 digits
+            iso.compRetailerNum_42.bIsExist = true;
             iso.track2Data_35.bIsExist = false;        // read back masked: not sent again
             iso.ashReason_60.bIsExist = false;         // read back as text, not as the bitmap it was
             bool approved = code == "00";

@@ -15,6 +15,7 @@ using Xunit;
 namespace Enterprise.Tests
 {
     /// <summary>DAL (shared state, table readers, negative file) and TransEMV's host link, against the CardHost stand-in (AuthHost in App.config).</summary>
+    [Collection("CardHost")]   // shares port 5801 with CnpInterfaceTests
     public class DalTransEmvTests
     {
         static readonly string Root = FindRoot();

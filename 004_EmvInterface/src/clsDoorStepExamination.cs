@@ -6,7 +6,6 @@ using Model;
 using BLL;
 using ModelInsideData;
 using static TELNOVO.PaymentTransactionEngine.PTxCore;
-using TELNOVO.PaymentTransactionEngine.EMVClasses;
 
 namespace EmvInterface
 {
@@ -1711,11 +1710,11 @@ namespace EmvInterface
                 switch (fallback)
                 {
    
-                    case Fallback.ctelFallbackOnline:
+                    case Fallback.Msr:
                         // An online fallback is refused outright. The entry mode is not rewritten.
                         _shareD.bStopExamine = true;
                         break;
-                    case Fallback.externalFallback:
+                    case Fallback.BrandNotPresent:
                         // Marks the deal as a magnetic online capture (81). checkDeliveryCard
                         // reads this value again after the call.
                         inputObj.panEntryMode = $"{(int)PanEntryMode.deliveryCardOnlineCaptureMAGNET}"; //81
@@ -1731,7 +1730,7 @@ namespace EmvInterface
                         }
                         break;
 
-                    case Fallback.ctelFallbackOffline:
+                    case Fallback.Technical:
                         // Marks the deal as a chip online capture (80).
                         inputObj.panEntryMode = $"{(int)PanEntryMode.deliveryCardOnlineCaptureCHIP}";//80
 

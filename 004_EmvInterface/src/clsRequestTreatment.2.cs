@@ -410,7 +410,7 @@ namespace EmvInterface
                        if (pinpad.endTransaction.Equals(3))
                        {
                            globalObj.shareD.bStopExamine = true;
-                           pinpad.txnOutcome = PTxCore.TxnOutcome.Declined;
+                           pinpad.txnOutcome = PTxCore.TxnOutcome.DeclinedOffline;
                            pinpad.hostResult = PTxCore.HostResult.Referral;
                            globalObj.shareD.status = ErrorGlobal.OFFLINE_DENIAL;
                            globalObj.shareD.ashStatus = ErrorGlobal.SMART_CARD_OFFLINE_DENIAL;
@@ -635,7 +635,7 @@ namespace EmvInterface
                // authorization is also turned off, except in Master mode.
                if (!globalObj.shareD.ashStatus.Equals(ErrorGlobal.START_G))
                {
-                   pinpad.txnOutcome = PTxCore.TxnOutcome.Declined;
+                   pinpad.txnOutcome = PTxCore.TxnOutcome.DeclinedOffline;
                    if (!parameterj.Equals(ModelData.ParameterJ.Master))
                    {
                        globalObj.shareD.bTelAuthAbility = false;

@@ -246,7 +246,7 @@ namespace EmvInterface
                             if (panEntryMode.Equals(PanEntryMode.contactLess) == true &&
                                 globalObj.shareD.ashReasonBitOn(AshReason.fL) == true)
                             {
-                                if (pinpad.statusCode != PaymentTransactionEngine.PTxEngineStateCode.waitForSelectionConfirmation && 
+                                if (pinpad.statusCode != PaymentTransactionEngine.PTxEngineStateCode.HostAuthorizationRequired && 
                                     pinpad.ashReason.Equals(AshReason.ok) == false &&  
                                     globalObj.outputObj.manpik.valueTag.Trim().Equals("0"))
                                 {
@@ -269,7 +269,7 @@ namespace EmvInterface
                                 mtiBinObj.Equals(Mti.chargeReversal) == true)
                             {
                                 // rule סעיף 7.6.4 כרטיס דרש יציאה לשאילתא לא לוקחים parameter בחשבון
-                                if (pinpad.statusCode == PaymentTransactionEngine.PTxEngineStateCode.waitForSelectionConfirmation
+                                if (pinpad.statusCode == PaymentTransactionEngine.PTxEngineStateCode.HostAuthorizationRequired
                                     || pinpad.ashReason.Equals(AshReason.ok))
                                 {
                                     if (bStartToLog == true)
@@ -277,7 +277,7 @@ namespace EmvInterface
                                         logXmlObj.startChildTag("Pinpad_Decision");
                                         logXmlObj.addInformationTag("10.7 ,7.7.2 ,7.6.4, 7.8.4 הכרטיס דרש יציאה לשאילתא אך אין התיחסות להחלטת הכרטיס בעסקאות ביטול/זיכוי/טעינה/רוורסל לפי סעיפים", "", 1);
                                     }
-                                    pinpad.statusCode = PaymentTransactionEngine.PTxEngineStateCode.waitForVisaAurization;
+                                    pinpad.statusCode = PaymentTransactionEngine.PTxEngineStateCode.HostAuthorizationRequired;
                                 }
 
                                 // rule סעיף 7 , סעיף 7.6.4,7.8.4 סעיף 10.7 כרטיס דרש לדחות את העסקה לא לוקחים parameter בחשבון
@@ -297,7 +297,7 @@ namespace EmvInterface
                             }
                             else
                             {
-                                if (pinpad.statusCode == PaymentTransactionEngine.PTxEngineStateCode.waitForSelectionConfirmation ||
+                                if (pinpad.statusCode == PaymentTransactionEngine.PTxEngineStateCode.HostAuthorizationRequired ||
                                     pinpad.ashReason.Equals(AshReason.ok))
                                 {
                                     //--------------
@@ -317,7 +317,7 @@ namespace EmvInterface
                                         // end task 16680
                                     }
                                     else 
-                                        pinpad.statusCode = PaymentTransactionEngine.PTxEngineStateCode.waitForDecision; 
+                                        pinpad.statusCode = PaymentTransactionEngine.PTxEngineStateCode.HostAuthorizationRequired; 
                                     
                                     // start TASK 9151
                                     if (pinpad.bBlackList == false && pinpad.bFloorLimit == false && pinpad.bForceOnline == false && pinpad.bRandomSelection == false)
@@ -414,7 +414,7 @@ namespace EmvInterface
 
                         // update tlv by pinpad
 
-                        pinpad.statusCode = PaymentTransactionEngine.PTxEngineStateCode.waitForVisaAurization;
+                        pinpad.statusCode = PaymentTransactionEngine.PTxEngineStateCode.HostAuthorizationRequired;
                     }
                 }
 
@@ -444,7 +444,7 @@ namespace EmvInterface
 
                         if (pinpad.resourceTransferCard.Equals(ResorceTransferCard.pinpad) == true)
                         {
-                            pinpad.txnOutcome = PaymentTransactionEngine.PTxCore.TxnOutcome.approved;
+                            pinpad.txnOutcome = PaymentTransactionEngine.PTxCore.TxnOutcome.ApprovedOffline;
 
                             oIso.f39Response_39.value = "Y1";
                         }
@@ -475,8 +475,8 @@ namespace EmvInterface
                                 // ser overload
                                 if (oClsGlobalF.dal.shareD.ashStatus.Equals(ErrorGlobal.ErrorOverloadSystem) == true)
                                 {
-                                    pinpad.txnOutcome = PaymentTransactionEngine.PTxCore.TxnOutcome.none;
-                                    pinpad.hostResult = PaymentTransactionEngine.PTxCore.HostResult.no_error;
+                                    pinpad.txnOutcome = PaymentTransactionEngine.PTxCore.TxnOutcome.NotCompleted;
+                                    pinpad.hostResult = PaymentTransactionEngine.PTxCore.HostResult.None;
                                     pinpad.txnStatus = PaymentTransactionEngine.PTxCore.TxnStatus.btnStatusPaymentResult; // link display result screen
                                 }
                                 else
@@ -486,7 +486,7 @@ namespace EmvInterface
                                     {
                                         // The host result is cleared before the
                                         // communication-failure rules run.
-                                        pinpad.hostResult = PaymentTransactionEngine.PTxCore.HostResult.no_error;
+                                        pinpad.hostResult = PaymentTransactionEngine.PTxCore.HostResult.None;
                                         // rule 10.4.4
                                         oClsGlobalF.handlingInErrCommunication(bSimulator == false);
                                       
@@ -540,7 +540,7 @@ namespace EmvInterface
 
                                             if (oClsGlobalF.dal.shareD.dealType.Equals(DealType.internet))
                                                 break;
-                                            pinpad.txnOutcome = PaymentTransactionEngine.PTxCore.TxnOutcome.approved;
+                                            pinpad.txnOutcome = PaymentTransactionEngine.PTxCore.TxnOutcome.ApprovedOffline;
                                             pinpad.txnStatus = PaymentTransactionEngine.PTxCore.TxnStatus.txnStatusScreen1; // link home screen 
                                             break;
 
@@ -566,7 +566,7 @@ namespace EmvInterface
 
                                                     if (oClsGlobalF.dal.shareD.dealType.Equals(DealType.internet))
                                                         break;
-                                                    pinpad.txnOutcome = PaymentTransactionEngine.PTxCore.TxnOutcome.approved;
+                                                    pinpad.txnOutcome = PaymentTransactionEngine.PTxCore.TxnOutcome.ApprovedOffline;
                                                     pinpad.txnStatus = PaymentTransactionEngine.PTxCore.TxnStatus.txnStatusScreen1; // link home screen 
                                                     break;
                                                  }
@@ -581,7 +581,7 @@ namespace EmvInterface
 
                                             if (oClsGlobalF.dal.shareD.dealType.Equals(DealType.internet))
                                                 break;
-                                            pinpad.txnOutcome = PaymentTransactionEngine.PTxCore.TxnOutcome.declined;
+                                            pinpad.txnOutcome = PaymentTransactionEngine.PTxCore.TxnOutcome.DeclinedOffline;
                                             pinpad.txnStatus = PaymentTransactionEngine.PTxCore.TxnStatus.txnStatusScreen1; // link home screen 
                                             break;
 
@@ -592,7 +592,7 @@ namespace EmvInterface
                                             ((General)oIso.f39Response_39).bIsExist = true;
                                             if (oClsGlobalF.dal.shareD.dealType.Equals(DealType.internet))
                                                 break;
-                                            pinpad.txnOutcome = PaymentTransactionEngine.PTxCore.TxnOutcome.declined;
+                                            pinpad.txnOutcome = PaymentTransactionEngine.PTxCore.TxnOutcome.DeclinedOffline;
                                             pinpad.txnStatus = PaymentTransactionEngine.PTxCore.TxnStatus.txnStatusScreen1; // link home screen 
                                             break;
 

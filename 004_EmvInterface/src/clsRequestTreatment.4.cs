@@ -225,7 +225,7 @@ namespace EmvInterface
                     {
                         // An approval whose pinpad status is TimedOut_IsRea is reversed with the
                         // no-response reason and STATUS_707.
-                        if (pinpad.txnStatus.Equals(TELNOVO.PaymentTransactionEngine.PTxCore.TxnStatus.TimedOut_IsRea))
+                        if (pinpad.txnStatus.Equals(TELNOVO.PaymentTransactionEngine.PTxCore.TxnStatus.PINPadTimeout))
                         {
                             globalFObj.dal.shareD.sendReversal = true;
                             globalFObj.dal.shareD.ashReason = AshReason.TZAK_RESPONSELESS_TX;

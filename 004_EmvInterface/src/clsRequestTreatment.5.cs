@@ -907,13 +907,13 @@ namespace EmvInterface
                         // A failed read or a cancel (endTransaction 6) finishes the device
                         // transaction in cancelling state, so the reader is released before
                         // returning.
-                        if (!pinpad.txnStatus.Equals(TxnStatus.Success) || pinpad.endTransaction.Equals(6))//6-cancelTransaction
+                        if (!pinpad.txnStatus.Equals(TxnStatus.OK) || pinpad.endTransaction.Equals(6))//6-cancelTransaction
                         {
                             pinpad.bStopExamine = true;
                             pinpad.status = ErrorGlobal.ashStatus1007;
-                            if (!pinpad.txnStatus.Equals(TxnStatus.Success))
+                            if (!pinpad.txnStatus.Equals(TxnStatus.OK))
                             {
-                                if (pinpad.txnStatus.Equals(TxnStatus.RetryExceeded))
+                                if (pinpad.txnStatus.Equals(TxnStatus.UserRetriesExceeded))
                                 {
                                     pinpad.resourceTransferCard = ResorceTransferCard.resourcePaper;
                                 }
@@ -927,11 +927,11 @@ namespace EmvInterface
                             }
                             else
                             {
-                                pinpad.txnOutcome = TxnOutcome.Failure;
-                                pinpad.hostResult = HostResult.Unknown;
+                                pinpad.txnOutcome = TxnOutcome.TRANS_FAILED;
+                                pinpad.hostResult = HostResult.None;
                                 pinpad.ashStatus = ErrorGlobal.ashStatus703;
                             }
-                            pinpad.statusCode = PTxEngineStateCode.Cancelling;
+                            pinpad.statusCode = PTxEngineStateCode.STATE_ABORT;
                             pinPadFObj.processFinishTransaction();
 
                         }
@@ -941,25 +941,25 @@ namespace EmvInterface
                             // used later. Only chip reads fetch field 55.
                             switch (pinpad.cardEntryMode)
                             {
-                                case CardEntryMethod.Magstripe:
+                                case CardEntryMethod.MsrFallback:
                                     inputObj.panEntryMode = 50.ToString();
                                     break;
                                 case CardEntryMethod.Manual:
                                     inputObj.panEntryMode = 0.ToString();//manual
                                     break;
-                                case CardEntryMethod.Chip:
+                                case CardEntryMethod.EmvInserted:
                                     inputObj.panEntryMode = 5.ToString();
                                     pinpad.field55 = pinPadFObj.getField55();
                                     break;
-                                case CardEntryMethod.Contactless:
+                                case CardEntryMethod.EmvContactless:
                                     // A contactless read still authorising is moved to cancelling.
-                                    if (pinpad.statusCode.Equals(PTxEngineStateCode.Authorising))
+                                    if (pinpad.statusCode.Equals(PTxEngineStateCode.HostAuthorizationRequired))
                                     {
-                                        pinpad.statusCode = PTxEngineStateCode.Cancelling;
+                                        pinpad.statusCode = PTxEngineStateCode.STATE_ABORT;
                                     }
                                     inputObj.panEntryMode = 4.ToString();
                                     break;
-                                case CardEntryMethod.Swiped:
+                                case CardEntryMethod.Msr:
                                     inputObj.panEntryMode = 40.ToString();
                                     break;
                                 default:
@@ -972,7 +972,7 @@ namespace EmvInterface
                             if (pinpad.track2.Trim().Equals(""))
                             {
                                 pinpad.bStopExamine = true;
-                                if (pinpad.cardEntryMode.Equals(CardEntryMethod.Unknown))
+                                if (pinpad.cardEntryMode.Equals(CardEntryMethod.NotEntered))
                                 {
                                     pinpad.ashStatus = ErrorGlobal.ashStatus731;
                                 }
@@ -980,7 +980,7 @@ namespace EmvInterface
                                 {
                                     pinpad.status = ErrorGlobal.ashStatus701;
                                 }
-                                if (pinpad.statusCode.Equals(PTxEngineStateCode.Error))
+                                if (pinpad.statusCode.Equals(PTxEngineStateCode.STATE_ERROR))
                                 {
                                     pinpad.ashStatus = ErrorGlobal.ashStatus702_PINPAD_CONNECTION_FAIL;
                                 }
@@ -1129,7 +1129,7 @@ namespace EmvInterface
                                 {
                                     pinpad.status = ErrorGlobal.ashStatus1038_HOST_FAILED;
                                 }
-                                if (pinpad.txnStatus.Equals(TxnStatus.Declined))
+                                if (pinpad.txnStatus.Equals(TxnStatus.DECLINED))
                                 {
                                     pinpad.ashStatus = ErrorGlobal.ashStatus707_RESPONSE_DENIED;
                                 }
@@ -1215,7 +1215,7 @@ namespace EmvInterface
                             // The pinpad reference is replaced by the device layer's object, so
                             // the caller sees the selection results.
                             pinpad = pinpadFObj.dal;
-                            if (!pinpad.txnStatus.Equals(TxnStatus.Success))
+                            if (!pinpad.txnStatus.Equals(TxnStatus.OK))
                             {
                                 pinpad.bStopExamine = true;
                                 pinpad.ashStatus = getPinPadStatus(pinpad.txnStatus);

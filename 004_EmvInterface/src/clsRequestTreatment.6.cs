@@ -56,7 +56,7 @@ namespace EmvInterface
 
                     // If selection fails, result falls back to the input credit terms and further
                     // checks stop.
-                    if (!pinpad.txnStatus.Equals(TxnStatus.SUCCESS))
+                    if (!pinpad.txnStatus.Equals(TxnStatus.OK))
                     {
                         pinpad.result = Convert.ToInt32(inputObj.creditTerms);
                         pinpad.bStopExamine = true;
@@ -134,9 +134,9 @@ namespace EmvInterface
                             case TxnOutcome.TIMEOUT_OCCURRED:
                             case TxnOutcome.TRANS_FAILED:
                                 {
-                                    if (pinpad.cardEntryMode.Equals(CardEntryMethod.SWIPED))
+                                    if (pinpad.cardEntryMode.Equals(CardEntryMethod.Msr))
                                     {
-                                        pinpad.txnOutcome = TxnOutcome.APPROVED;
+                                        pinpad.txnOutcome = TxnOutcome.ApprovedOnline;
                                     }
                                     else
                                     {
@@ -343,7 +343,7 @@ namespace EmvInterface
                         // The authorization request is sent only when a failure reason is recorded
                         // or the pinpad is waiting for a PIN. Otherwise the pinpad result goes
                         // straight to PinPadEnd.
-                        if (!pinPadF.isAshReasonEmpty() || pinpad.statusCode.Equals(TELNOVO.PaymentTransactionEngine.PTxEngineStateCode.PENDING_PIN))
+                        if (!pinPadF.isAshReasonEmpty() || pinpad.statusCode.Equals(TELNOVO.PaymentTransactionEngine.PTxEngineStateCode.WaitingPinEntry))
                         {//יש סיבת כשלון - צריך לבצע תקשורת
                             pinpadW = (EmvInterface.EMVWeb.clsPinPad)CopyObjTo(pinpadW, pinpad);
                             intStatus = emvReq.AshAuth(MerchantNumber, UserName, Password, inputObjW, ref pinpadW, ref globalObjWeb);
@@ -361,7 +361,7 @@ namespace EmvInterface
                         // other than "00" while the call-credit-company reason bit is set. The F25
                         // condition applies only when parameterJ is not "5".
                         if (intStatus == Convert.ToInt32(ErrorGlobal.ERROR_CLIENT_CANCEL) || globalObjWeb.shareD.sendReversal ||
-                                pinpad.txnStatus.Equals(TELNOVO.PaymentTransactionEngine.PTxCore.TxnStatus.FAILED) || pinpad.ashStatus.Equals(ErrorGlobal.ERROR_INPUT_TIMEOUT) ||
+                                pinpad.txnStatus.Equals(TELNOVO.PaymentTransactionEngine.PTxCore.TxnStatus.TransactionError) || pinpad.ashStatus.Equals(ErrorGlobal.ERROR_INPUT_TIMEOUT) ||
                                 pinpad.txnOutcome.Equals(TxnOutcome.ONLINE_ERROR) || ((ekR.F25.Trim().Equals("") == false) && ekR.F25.Trim().Equals("00") == false &&
                                 globalObj.shareD.ashReasonBitOn(ModelData.AshReason.CALL_CREDIT_CO_NUMBER) && inputObj.parameterJ != "5"))
                         {
@@ -436,9 +436,9 @@ namespace EmvInterface
                     }
                     else if ((globalF.dal.shareD.resultSendAuth == false) || (globalF.dal.shareD.sendReversal))
                     {//התקשורת לא בוצעה או בוצע עלייה אוטומטית
-                        pinpad.hostResult = HostResult.NOT_OBTAINED;
+                        pinpad.hostResult = HostResult.ConnectionError;
                         pinpad.txnOutcome = TxnOutcome.USER_CANCELLED;
-                        pinpad.txnStatus = TxnStatus.SUCCESS;
+                        pinpad.txnStatus = TxnStatus.OK;
                         if (!globalF.dal.shareD.ashStatus.Equals(ErrorGlobal.ERROR_EXCEPTION500))
                         {
                             if (globalF.dal.shareD.ashStatus.Equals(ErrorGlobal.ERROR_CLIENT_CANCEL))

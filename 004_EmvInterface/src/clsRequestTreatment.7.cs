@@ -270,8 +270,8 @@ namespace EmvInterface
         {
             // Every brand other than Visa is reported as AMEX.
             if (((Brand)iBrand).Equals(Brand.Visa))
-                return PTxCore.CardBrand.VISA;
-            return PTxCore.CardBrand.AMEX;
+                return PTxCore.CardBrand.Visa;
+            return PTxCore.CardBrand.Amex;
         }
         /**
          * function that updates hostResult and txnOutcome 
@@ -287,24 +287,24 @@ namespace EmvInterface
                 switch (responseCode_25)
                 {
                     case "00":
-                        pinpad.hostResult = PTxCore.HostResult.APPROVED;
-                        pinpad.txnOutcome = PTxCore.TxnOutcome.APPROVED;
+                        pinpad.hostResult = PTxCore.HostResult.Approved;
+                        pinpad.txnOutcome = PTxCore.TxnOutcome.ApprovedOnline;
                         break;
                     case "10":
-                        pinpad.hostResult = PTxCore.HostResult.APPROVED_PARTIAL;
-                        pinpad.txnOutcome = PTxCore.TxnOutcome.APPROVED_PARTIAL;
+                        pinpad.hostResult = PTxCore.HostResult.ApprovedPartial;
+                        pinpad.txnOutcome = PTxCore.TxnOutcome.ApprovedPartial;
                         break;
                     default:
-                        pinpad.hostResult = PTxCore.HostResult.DECLINED;
-                        pinpad.txnOutcome = PTxCore.TxnOutcome.DECLINED;
+                        pinpad.hostResult = PTxCore.HostResult.Declined;
+                        pinpad.txnOutcome = PTxCore.TxnOutcome.DeclinedOnline;
                         break;
                 }
                 // Any status other than sSuccess or OK overrides the response code. Even "00" then
                 // ends as DECLINED.
                 if (!status.Equals(ErrorGlobal.sSuccess) && !status.Equals(ErrorGlobal.OK))
                 {
-                    pinpad.hostResult = PTxCore.HostResult.DECLINED;
-                    pinpad.txnOutcome = PTxCore.TxnOutcome.DECLINED;
+                    pinpad.hostResult = PTxCore.HostResult.Declined;
+                    pinpad.txnOutcome = PTxCore.TxnOutcome.DeclinedOnline;
                 }
             }
             catch (Exception)
@@ -321,7 +321,7 @@ namespace EmvInterface
          */
         private clsPinPad.DeviceConnectionType getDeviceConnectionType(string serialCommPort)
         {
-            clsPinPad.DeviceConnectionType mode = clsPinPad.DeviceConnectionType.SERIAL;
+            clsPinPad.DeviceConnectionType mode = clsPinPad.DeviceConnectionType.SerialPort;
             try
             {
                 // Unknown or blank port names give SERIAL, and so does a null name, through the
@@ -329,16 +329,16 @@ namespace EmvInterface
                 switch (serialCommPort.ToUpper())
                 {
                     case "USB":
-                        mode = clsPinPad.DeviceConnectionType.USB;
+                        mode = clsPinPad.DeviceConnectionType.UsbHid;
                         break;
                     case "ETHERNET":
-                        mode = clsPinPad.DeviceConnectionType.TCPIP;
+                        mode = clsPinPad.DeviceConnectionType.Ethernet;
                         break;
                     case "BLUETOOTH":
-                        mode = clsPinPad.DeviceConnectionType.BLUETOOTH;
+                        mode = clsPinPad.DeviceConnectionType.BlueTooth;
                         break;
                     default:
-                        mode = clsPinPad.DeviceConnectionType.SERIAL;
+                        mode = clsPinPad.DeviceConnectionType.SerialPort;
                         break;
                 }
 
@@ -346,7 +346,7 @@ namespace EmvInterface
             }
             catch (Exception)
             {
-                mode = clsPinPad.DeviceConnectionType.SERIAL;
+                mode = clsPinPad.DeviceConnectionType.SerialPort;
             }
             return mode;
         }
@@ -359,7 +359,7 @@ namespace EmvInterface
          */
         public clsPinPad.pinpadType getPinpadType(string PpType)
         {
-            clsPinPad.pinpadType ppType = clsPinPad.pinpadType.VERIFONE;
+            clsPinPad.pinpadType ppType = clsPinPad.pinpadType.verifone;
             try
             {
                 string sType = "";
@@ -386,21 +386,21 @@ namespace EmvInterface
                 {
                     case "verifonevx805":
                     case "verifone":
-                        ppType = clsPinPad.pinpadType.VERIFONE;
+                        ppType = clsPinPad.pinpadType.verifone;
                         break;
                     case "dangotuicpp791":
                     case "uicpp791":
                     case "dangot":
-                        ppType = clsPinPad.pinpadType.DANGOT;
+                        ppType = clsPinPad.pinpadType.Uicpp791;
                         break;
                     case "ingenicocpx":
-                        ppType = clsPinPad.pinpadType.INGENICO_CPX;
+                        ppType = clsPinPad.pinpadType.IngenicoCPX;
                         break;
                     case "ingenicorba":
-                        ppType = clsPinPad.pinpadType.INGENICO_RBA;
+                        ppType = clsPinPad.pinpadType.IngenicoRBA;
                         break;
                     case "ingenicouia":
-                        ppType = clsPinPad.pinpadType.INGENICO_UIA;
+                        ppType = clsPinPad.pinpadType.IngenicoUIA;
                         break;
                     case "pax":
                     case "xac":
@@ -410,38 +410,38 @@ namespace EmvInterface
                     case "xacpp8006":
                     case "paxs300":
                     case "modularity":
-                        ppType = clsPinPad.pinpadType.PAX;
+                        ppType = clsPinPad.pinpadType.Pax;
                         break;
                     case "msc":
                         ppType = clsPinPad.pinpadType.MSC;
                         break;
                     case "verifonecxpi":
-                        ppType = clsPinPad.pinpadType.VERIFONE_CXPI;
+                        ppType = clsPinPad.pinpadType.VeriFoneCXPI;
                         break;
                     default:
-                        ppType = clsPinPad.pinpadType.VERIFONE;
+                        ppType = clsPinPad.pinpadType.verifone;
                         break;
                 }
                 // A driver type already set overrides the configured or passed name. Its
                 // model-specific variants collapse into the base family first, so several PAX
                 // models all become PAX.
-                if (pinpadDriverType.Equals(clsPinPad.pinpadType.NONE) == false)
+                if (pinpadDriverType.Equals(clsPinPad.pinpadType.None) == false)
                 {
                     switch (pinpadDriverType)
                     {
-                        case clsPinPad.pinpadType.LasttypeVerifone:
-                            pinpadDriverType = clsPinPad.pinpadType.VERIFONE;
+                        case clsPinPad.pinpadType.VerifoneVx805:
+                            pinpadDriverType = clsPinPad.pinpadType.verifone;
                             break;
-                        case clsPinPad.pinpadType.LasttypeDango:
-                            pinpadDriverType = clsPinPad.pinpadType.DANGOT;
+                        case clsPinPad.pinpadType.DangotUICpp791:
+                            pinpadDriverType = clsPinPad.pinpadType.Uicpp791;
                             break;
-                        case clsPinPad.pinpadType.PAXS300:
+                        case clsPinPad.pinpadType.EditecPAXs300:
                         case clsPinPad.pinpadType.PAXD210:
                         case clsPinPad.pinpadType.PAXD200:
                         case clsPinPad.pinpadType.PAXD150:
                         case clsPinPad.pinpadType.PAXA920:
                         case clsPinPad.pinpadType.PAXD180:
-                            pinpadDriverType = clsPinPad.pinpadType.PAX;
+                            pinpadDriverType = clsPinPad.pinpadType.Pax;
                             break;
                     }
                     ppType = pinpadDriverType;
@@ -533,7 +533,7 @@ namespace EmvInterface
                         {
                             break;
                         }
-                        pinpad.authTxnAuthType = PTxCore.TxnType.PURCHASE;
+                        pinpad.authTxnAuthType = PTxCore.TxnType.Purchase;
                         break;
                     case Mti.AuthorizationRequest_Adjustment:
                         pinpad.authTxnAuthType = getTxnAuthType(iTranType, parameterJ);
@@ -544,7 +544,7 @@ namespace EmvInterface
                         if (iTranType.Equals(TranType.TOP_UP))
                             pinpad.authTxnAuthType = PTxCore.TxnType.TOP_UP_VOID;
                         if (parameterJ.Equals(ParameterJ.cancellation))
-                            pinpad.authTxnAuthType = PTxCore.TxnType.VOID;
+                            pinpad.authTxnAuthType = PTxCore.TxnType.VoidPurchase;
                         break;
                     default:
                         pinpad.authTxnAuthType = PTxCore.TxnType.NOT_SET;
@@ -624,12 +624,12 @@ namespace EmvInterface
                     if (parameterJ.Equals(ParameterJ.Verify))
                     {
                         if (pinpad.ashStatus.Equals(ErrorGlobal.OK))
-                            pinpad.txnOutcome = PTxCore.TxnOutcome.VERIFY_APPROVED;
+                            pinpad.txnOutcome = PTxCore.TxnOutcome.ApprovedOffline;
                         else
-                            pinpad.txnOutcome = PTxCore.TxnOutcome.VERIFY_DECLINED;
+                            pinpad.txnOutcome = PTxCore.TxnOutcome.DeclinedOffline;
                     }
                     else
-                        pinpad.txnOutcome = PTxCore.TxnOutcome.VERIFY_DECLINED;
+                        pinpad.txnOutcome = PTxCore.TxnOutcome.DeclinedOffline;
                 }
                 else
                 {
@@ -638,10 +638,10 @@ namespace EmvInterface
                     if (pinpad.bBlackList == false && pinpad.bFloorLimit == false
                         && pinpad.bRandomSelection == false && pinpad.bForceOnline == false)
                     {
-                        pinpad.txnOutcome = PTxCore.TxnOutcome.VERIFY_APPROVED;
+                        pinpad.txnOutcome = PTxCore.TxnOutcome.ApprovedOffline;
                     }
                     if (pinpad.bIgnorePP)
-                        pinpad.txnOutcome = PTxCore.TxnOutcome.VERIFY_DECLINED;
+                        pinpad.txnOutcome = PTxCore.TxnOutcome.DeclinedOffline;
                 }
                 pinpad.originalAuthTxnAuthType = getTxnAuthType(iTranType, parameterJ);
 
@@ -649,21 +649,21 @@ namespace EmvInterface
 
                 // A reader status, or end code 6, marks the run as an error and stops further
                 // examination. The reader status takes priority when choosing ashStatus.
-                if (pinpad.txnStatus.Equals(PTxCore.TxnStatus.NONE) == false || pinpad.endTransaction.Equals(6))
+                if (pinpad.txnStatus.Equals(PTxCore.TxnStatus.OK) == false || pinpad.endTransaction.Equals(6))
                 {
                     pinpad.bStopExamine = true;
                     pinpad.status = ErrorGlobal.PinpadIsNotCompatible;
-                    if (pinpad.txnStatus.Equals(PTxCore.TxnStatus.NONE) == false)
+                    if (pinpad.txnStatus.Equals(PTxCore.TxnStatus.OK) == false)
                         pinpad.ashStatus = getPinPadStatus(pinpad.txnStatus);
                     else
                         pinpad.ashStatus = ErrorGlobal.NoUnderstandingBetweenPinpadDeviceAndPos;
                     if (bSave)
                         log.addChild1Tag(clsDescription.getTagStatus(pinpad.ashStatus, pinpad.sException, "pinpad.processEmv"));
-                    pinpad.statusCode = PTxEngineStateCode.ERROR;
+                    pinpad.statusCode = PTxEngineStateCode.STATE_ERROR;
                 }
                 else
                 {
-                    if (pinpad.statusCode.Equals(PTxEngineStateCode.CARD_FOR_QUERY))
+                    if (pinpad.statusCode.Equals(PTxEngineStateCode.HostAuthorizationRequired))
                     {
                         if (bSave)
                             log.addChild1Tag("Pinpad_Decision", "הכרטיס דרש יציאה לשאילתא");
@@ -850,15 +850,15 @@ namespace EmvInterface
                             txnAuthType = PTxCore.TxnType.NOT_SET;
                         break;
                     case TranType.Gift:
-                        txnAuthType = PTxCore.TxnType.OFFLINE_ADJUSTMENT;
+                        txnAuthType = PTxCore.TxnType.Adjustment;
                         break;
                     case TranType.Refund:
-                        txnAuthType = PTxCore.TxnType.PURCHASE_RETURN;
+                        txnAuthType = PTxCore.TxnType.Return;
                         break;
                     case TranType.chequeVerification:
                     case TranType.loyalty:
                     case TranType.withdrawalFromCard:
-                        txnAuthType = PTxCore.TxnType.VOID;
+                        txnAuthType = PTxCore.TxnType.VoidPurchase;
                         break;
                     default:
                         if (parameterJ.Equals(ParameterJ.ViewHashConfig))
@@ -866,7 +866,7 @@ namespace EmvInterface
                         break;
                 }
                 if (parameterJ.Equals(ParameterJ.Verify))
-                    txnAuthType = PTxCore.TxnType.VERIFY;
+                    txnAuthType = PTxCore.TxnType.CardVerifyAvsInquiry;
             }
             catch (Exception)
             {
@@ -903,7 +903,7 @@ namespace EmvInterface
             switch (status)
             {
 
-                case TxnStatus.NONE:
+                case TxnStatus.OK:
                     ashraitStatus = ErrorGlobal.OK;
                     break;
                 case TxnStatus.APPROVED:
@@ -912,16 +912,16 @@ namespace EmvInterface
                 case TxnStatus.DECLINED:
                     ashraitStatus = ErrorGlobal.FexceptionError_COM;
                     break;
-                case TxnStatus.PP_ERRORED:
+                case TxnStatus.TransactionError:
                     ashraitStatus = ErrorGlobal.E_FAIL;
                     break;
-                case TxnStatus.CANCELLED:
+                case TxnStatus.TransactionCancelled:
                     ashraitStatus = ErrorGlobal.outOfMemory;
                     break;
-                case TxnStatus.TIMEOUT:
+                case TxnStatus.UserTimeout:
                     ashraitStatus = ErrorGlobal.NUll_Pointer_COM;
                     break;
-                case TxnStatus.INVALID_CARD:
+                case TxnStatus.PINPadCardReadError:
                     ashraitStatus = ErrorGlobal.AlreadyInitINT;
                     break;
                 case TxnStatus.NO_CTLS_CARD:
@@ -945,7 +945,7 @@ namespace EmvInterface
                 case TxnStatus.FALLBACK_SWIPE_MANUAL:
                     ashraitStatus = ErrorGlobal.socketNotOpen;
                     break;
-                case TxnStatus.COMM_PP:
+                case TxnStatus.PINPadCommsError:
                     ashraitStatus = ErrorGlobal.CantWriteINT;
                     break;
                 case TxnStatus.FALLBACK_SMART:
@@ -963,7 +963,7 @@ namespace EmvInterface
                 case TxnStatus.PP_NOT_CONNECTED:
                     ashraitStatus = ErrorGlobal.PinpadNotConnected;
                     break;
-                case TxnStatus.PpInitialise:
+                case TxnStatus.PINPadNotInitialized:
                     ashraitStatus = ErrorGlobal.PinpadInitialise;
                     break;
                 default:

@@ -283,7 +283,7 @@ namespace EmvInterface
 
 
                 // A swiped card also gets a magnetic error entry in the output.
-                if (pinpad.cardEntryMode.Equals(CardEntryMethod.swiped))
+                if (pinpad.cardEntryMode.Equals(CardEntryMethod.Msr))
                 {
                     globalF.updateOutputObj(SourceUpdate.magneticError, inputObj, null, null, null, null, 0);
                 }
@@ -320,7 +320,7 @@ namespace EmvInterface
         {
 
             int iRes = Convert.ToInt32(ErrorGlobal.errorUnknown);
-            PTxEngineStateCode errorStatusFirstPhase = PTxEngineStateCode.success;
+            PTxEngineStateCode errorStatusFirstPhase = PTxEngineStateCode.Success;
             try
             {
                 if (pinpad == null)

@@ -58,7 +58,19 @@ namespace EmvPinpad
             [Description("EDITEC PAXs300")]
             EditecPAXs300,
             [Description("Modularity")]
-            Modularity
+            Modularity,
+            [Description("Serial")]
+            serial,
+            [Description("PAX D210")]
+            PAXD210,
+            [Description("PAX D200")]
+            PAXD200,
+            [Description("PAX D150")]
+            PAXD150,
+            [Description("PAX A920")]
+            PAXA920,
+            [Description("PAX D180")]
+            PAXD180
         }
         public int tag9A { get; set; }
         public int tag9F21 { get; set; }

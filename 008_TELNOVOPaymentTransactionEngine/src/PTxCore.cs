@@ -434,7 +434,55 @@ namespace TELNOVO.PaymentTransactionEngine
             DeclinedVelocityMax,
             /// <summary>Declined when stored for forwarding to the host.</summary>
             [DescriptionAttribute("Declined - Stored Forward")]
-            DeclinedStoredForward
+            DeclinedStoredForward,
+            /// <summary>Approved by the card reader.</summary>
+            [DescriptionAttribute("Approved")]
+            APPROVED,
+            /// <summary>Declined by the card reader.</summary>
+            [DescriptionAttribute("Declined")]
+            DECLINED,
+            /// <summary>The PIN pad is not connected.</summary>
+            [DescriptionAttribute("PINPad Not Connected")]
+            PP_NOT_CONNECTED,
+            /// <summary>No contactless card was presented.</summary>
+            [DescriptionAttribute("No Contactless Card")]
+            NO_CTLS_CARD,
+            /// <summary>A contactless card was presented.</summary>
+            [DescriptionAttribute("Contactless Card")]
+            YES_CTLS_CARD,
+            /// <summary>Magnetic stripe read.</summary>
+            [DescriptionAttribute("Magnetic Stripe")]
+            MAG_STRIPE,
+            /// <summary>Chip contact read.</summary>
+            [DescriptionAttribute("ICC Contact")]
+            ICC_CONTACT,
+            /// <summary>Manual entry.</summary>
+            [DescriptionAttribute("Manual Entry")]
+            MANUAL_ENTRY,
+            /// <summary>Fallback to a swipe.</summary>
+            [DescriptionAttribute("Fallback Swipe")]
+            FALLBACK_SWIPE,
+            /// <summary>Fallback to a swipe or keyed entry.</summary>
+            [DescriptionAttribute("Fallback Swipe Or Manual")]
+            FALLBACK_SWIPE_MANUAL,
+            /// <summary>Fallback from the chip.</summary>
+            [DescriptionAttribute("Fallback Smart")]
+            FALLBACK_SMART,
+            /// <summary>Fallback: no chip application.</summary>
+            [DescriptionAttribute("Fallback Smart Not Available")]
+            FALLBACK_SMART_NA,
+            /// <summary>Fallback: empty chip candidate list.</summary>
+            [DescriptionAttribute("Fallback Smart Zero")]
+            FALLBACK_SMART_ZERO,
+            /// <summary>The chip was bypassed.</summary>
+            [DescriptionAttribute("Bypass ICC Contact")]
+            BYPASS_ICC_CONTACT,
+            /// <summary>Show the payment result screen.</summary>
+            [DescriptionAttribute("Payment Result Screen")]
+            btnStatusPaymentResult,
+            /// <summary>Show the home screen.</summary>
+            [DescriptionAttribute("Home Screen")]
+            txnStatusScreen1
         }
 
         /// <summary>Transaction Outcome for POS application.</summary>
@@ -486,7 +534,25 @@ namespace TELNOVO.PaymentTransactionEngine
             [DescriptionAttribute("Approved - Honor with ID")]
             HonorID,
             [DescriptionAttribute("Declined - Card Reported")]
-            CardReported
+            CardReported,
+            /// <summary>Approved, card language supported.</summary>
+            [DescriptionAttribute("Approved - Card Language Supported")]
+            APPROVED_CARD_LANGUAGE_SUPPORTED,
+            /// <summary>Cancelled.</summary>
+            [DescriptionAttribute("Cancelled")]
+            CANCELLED,
+            /// <summary>The host could not be used.</summary>
+            [DescriptionAttribute("Online Error")]
+            ONLINE_ERROR,
+            /// <summary>Timed out.</summary>
+            [DescriptionAttribute("Timeout Occurred")]
+            TIMEOUT_OCCURRED,
+            /// <summary>The transaction failed.</summary>
+            [DescriptionAttribute("Transaction Failed")]
+            TRANS_FAILED,
+            /// <summary>Cancelled by the user.</summary>
+            [DescriptionAttribute("User Cancelled")]
+            USER_CANCELLED
         };
 
         /// <summary>Enumeration of host responses.</summary>
@@ -524,7 +590,13 @@ namespace TELNOVO.PaymentTransactionEngine
             AdminOutOfBalance,
             /// <summary>Host message protocol error</summary>
             [DescriptionAttribute("Packet Protocol Error")]
-            PacketProtocolError
+            PacketProtocolError,
+            /// <summary>Refer to the card issuer.</summary>
+            [DescriptionAttribute("Referral")]
+            Referral,
+            /// <summary>No credit.</summary>
+            [DescriptionAttribute("No Credit")]
+            NO_CREDIT
         };
 
         /// <summary>Transaction class enumeration.</summary>
@@ -651,7 +723,19 @@ namespace TELNOVO.PaymentTransactionEngine
             SaleCPC3,
             /// <summary>Card swipe only, no payment</summary>
             [DescriptionAttribute("Get Swipe")]
-            GetSwipe
+            GetSwipe,
+            /// <summary>No transaction type set.</summary>
+            [DescriptionAttribute("Not Set")]
+            NOT_SET,
+            /// <summary>Loading a card.</summary>
+            [DescriptionAttribute("Top Up")]
+            TOP_UP,
+            /// <summary>Reversing a load.</summary>
+            [DescriptionAttribute("Top Up Void")]
+            TOP_UP_VOID,
+            /// <summary>Zipping.</summary>
+            [DescriptionAttribute("Zipping")]
+            ZIPPING
         };
 
         /// <summary>AVS Result Enumeration</summary>

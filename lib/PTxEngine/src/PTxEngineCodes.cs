@@ -42,6 +42,11 @@ namespace TELNOVO.PaymentTransactionEngine
         STATE_ABORT,
         STATE_CLOSE,
         STATE_WRITE_RECEIPT,
-        STATE_COMPLETE
+        STATE_COMPLETE,
+        // States the point of sale (EmvInterface) sets for the card's decision; no engine step gives them.
+        CARD_TAKEN_OUT,
+        CARD_HOLDER_DECISION,
+        CARD_FORCED,
+        ecAuthorizeWithDCC
     }
 }

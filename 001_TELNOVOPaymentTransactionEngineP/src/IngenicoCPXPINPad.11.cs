@@ -483,8 +483,6 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
 			string commandType;
 			byte[] dataPayload;
 
-			_killReceiveThread.Reset();
-
 			while (!_killReceiveThread.WaitOne(1))
 			{
 				try

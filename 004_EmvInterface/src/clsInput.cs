@@ -190,10 +190,10 @@ namespace EmvInterface
             this._conversionRate = "";
             this._conversionCurrency = "";
             this._sException = "";
-            // The 777 value marks "no status yet". The status setter accepts a new value only
-            // while the current one is 777 or All_OK_000, so this start value lets the first real
-            // status in.
-            this._status = ErrorGlobal.const_ErrorGlobal_777_INVALID_ERROR;
+            // No error yet (AshStart takes NO_ERROR or START_G as a clean input). The status setter
+            // accepts a new value only while the current one is 777 or All_OK_000, so this start
+            // value lets the first real status in.
+            this._status = ErrorGlobal.NO_ERROR;
             this._cardSeqNumber = "";
             this._specialProjectCode = "";
             this._specialProjectInfo1 = "";

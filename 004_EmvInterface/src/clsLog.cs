@@ -50,7 +50,7 @@ namespace EmvInterface
         {
             string sTrace = ConfigurationManager.AppSettings["TraceDirectoryPath"];
             folder = Path.Combine((sTrace != null && !sTrace.Trim().Equals("")) ? sTrace.Trim() : path.workingDirectory, "Log");
-            fileName = Path.Combine(folder, "Log.xml");
+            fileName = Path.GetFullPath(Path.Combine(folder, "Log.xml"));
             this.bWriteToLog = bWriteToLog;
             bDeletFile = File.Exists(fileName) && File.GetLastWriteTime(fileName).Date != DateTime.Today;
             preparXmlFile(logRoot, !bDeletFile);

@@ -247,7 +247,7 @@ namespace ModelData
         SwipeCanceled = 112,
         TimeupCapture = 113,
         TLMTYK = 114,
-        Track2 = 115,
+        Track2 = isoSwipeTrack2, // 004 AshStart marks a track-2 entry so, and settingDealTypeFlag reads it as isoSwipeTrack2
         TTScanning = 116,
         TTScanningMobile = 117,
         Typed = 118,
@@ -277,7 +277,7 @@ namespace ModelData
         CRDT_CREDIT = 8,
         CRDT_DEBIT = 9,
         CRDT_PAYMENTS = 10,
-        CRDT_SINGLE = 11,
+        CRDT_SINGLE = 1, // 004 clsGlobalF.checkCreditTerms: the regular single credit the request defaults to ("1")
         Credit = 12,
         creditFixedInstallment = 13,
         debit = 14,
@@ -302,8 +302,8 @@ namespace ModelData
         PAYMENTS = 33,
         PropreitryClubContract = 34,
         regularClha = 36,
-        RegularDeal = 37,
-        REGULLAR = 38,
+        RegularDeal = 1, // the regular deal 004 clsInputF accepts, the "1" it defaults to
+        REGULLAR = 1, // 004 clsGlobalF reads the regular terms under this spelling too
         special = 39,
         t_defaul = 40,
         TLUM = 41,
@@ -760,10 +760,10 @@ namespace ModelData
         PAYMENT = 35,
         PhoneOrderDeferred = 36,
         ReadMagnetic = 37,
-        regularMagneticDeal = 38,
+        regularMagneticDeal = SMART, // 004: a card present with its track (swiped or keyed), a deal of this (smart) terminal that AshEnd records
         RETAILER = 39,
         serverSideMobileDeal = 40,
-        SIGN_ON_IMEDIATE = 41,
+        SIGN_ON_IMEDIATE = SMART, // 004 checkCardNotExist: a card present, signed on the spot: no phone-deal checks
         SMART = 42,
         smartCardDeal = 43,
         TAKLOT = 44,
@@ -905,22 +905,22 @@ namespace ModelData
 
     public enum SourceUpdate
     {
-        AshStart = 1,
-        AshStart_OutputObj = 2,
-        AshStartFp = 3,
-        AshStartPinpad = 4,
-        control = 6,
+        AshStart = Input, // 004 clsGlobalF.updateOutputObj: the request's own fields
+        AshStart_OutputObj = CreateRequest_Updatedb, // the card's issuer, brand and terminal fields
+        AshStartFp = UpdateOutObjWithExistR_F59U_UID, // a completion: the original transaction's fields
+        AshStartPinpad = DownloadFile_CreateTrans, // the status pair and its description
+        control = CreateRequest, // the host's answer
         CreateplainResponse = 7,
         CreateRequest = 8,
         CreateRequest_Updatedb = 9,
         DownloadFile_CreateTrans = 10,
-        END = 11,
-        END_PAY = 12,
-        hostBcdInfo = 13,
+        END = DownloadFile_CreateTrans,
+        END_PAY = SendRequestSaveResponse, // terminal, sequence and message type of the record
+        hostBcdInfo = UpdateExistRdetailsWithRequest, // the host's answer kept in ppStatus
         Input = 14,
         magneticError = 15,
-        method = 17,
-        pinpad = 19,
+        method = DownloadFile_CreateTrans,
+        pinpad = DownloadFile_CreateTrans,
         Proc1 = 20,
         Proc2 = 21,
         Proc3 = 22,
@@ -929,11 +929,11 @@ namespace ModelData
         Proc7 = 25,
         Proc8 = 26,
         SendRequestSaveResponse = 29,
-        suResultAuthorization = 30,
+        suResultAuthorization = DownloadFile_CreateTrans,
         UpdateExistRdetailsWithRequest = 32,
         UpdateFileAdditionalParmavitamOrcreditCal = 33,
         UpdateOutObjWithExistR_F59U_UID = 34,
-        WRITERECORD = 35,
+        WRITERECORD = CreateplainResponse, // the chip tags and trace numbers of the record
         // The steps 002 clsRequestTreatment names, as 002 clsGlobalF.updateOutputObj numbers them.
         REQUEST = Proc1,
         AUTH = Proc2,

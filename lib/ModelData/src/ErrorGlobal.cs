@@ -260,7 +260,7 @@ namespace ModelData
         ComponentNotFound = 10088,
         CONFIGURATION_FILE_ERROR = 10089,
         ContactlessAtmThresholdExceeded = 10090,
-        ContinuePinpad = 10091,
+        ContinuePinpad = 777, // 004 AshAuth: go on (to the host when there is a reason); AshEnd reads it as the approved 777
         Credit_Type_Code_Not_Suitable_For_Card_Type = 10092,
         CreditNotAuth = 10093,
         CreditTermsNotInCreditLevel = 10094,
@@ -572,7 +572,7 @@ namespace ModelData
         noDataInfoFound = 10400,
         NoINT = 10401,
         noLimNegCliamInfoFound = 10402,
-        NONE = 10403,
+        NONE = 0, // no error: what a parsed card leaves (004 clsTrack2), which 004 clsInputF.init takes as a clean request
         NoServiceHeloOnly = 10404,
         NoServiceNoHelo = 10405,
         NoServices = 10406,
@@ -605,7 +605,7 @@ namespace ModelData
         OPEN_CARD_6_3_STRING = 10433,
         OPEN_CARD_VEC_5_6 = 10434,
         OTHER_ACQUISIITION = 10435,
-        OTHER_ERROR = 10436,
+        OTHER_ERROR = 777, // the unset status a PIN pad object starts with (005 clsPinPad), which 004 reads as ashStatus777
         OUT_RANGE_SERIAL_NUMBER = 10437,
         OUT_RANGE_SERIAL_NUMBER_6_3 = 10438,
         outOfMemory = 10439,
@@ -680,7 +680,7 @@ namespace ModelData
         SpTypeDefferdNotAuth = 10509,
         StandinSelfFalsRungOver = 10510,
         START_CALLFOR_ALLOW = 10511,
-        START_G = 10512,
+        START_G = 777, // a clean start: 004 AshStart gives a PIN pad status of NO_ERROR or the unset 777 this value, AshAuth goes on with it as ContinuePinpad
         START_GET_PARAMM_CLALIM = 10513,
         START_PINPADOBJ_ERROR = 10514,
         START_TRANSACTION_FAILED = 10515,

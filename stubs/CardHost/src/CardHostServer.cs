@@ -20,7 +20,8 @@ namespace CardHost
     /// request was taken) and the reply message. The request is parsed with EmvTran's message
     /// model; the reply is the request with MTI + 10, the response code in fields 25 and 39 (00
     /// approved, 01 card on the decline list, 05 amount over the limit), the company number in
-    /// field 42 (the request's, or the retailer's first 7 digits) and, when approved, an authorisation number,
+    /// field 42 (the request's, or the retailer's first 7 digits), the merchant category code in
+    /// field 18 (the request's, or the settings' mcc) and, when approved, an authorisation number,
     /// a retrieval reference and the issuer's authorisation code, built with the same model
     /// (track 2 and field 60, which the model reads back masked or as text, are left out).
     /// A request that cannot be parsed, or lacks a field the answer needs, gets reason 30 and
@@ -33,6 +34,7 @@ namespace CardHost
         readonly TcpListener listener;
         readonly long limit;
         readonly HashSet<string> declined;
+        readonly string mcc;
 
         public IPEndPoint Endpoint { get { return (IPEndPoint)listener.LocalEndpoint; } }
 
@@ -44,6 +46,7 @@ namespace CardHost
             listener = new TcpListener(IPAddress.Parse(listen.Substring(0, colon)), int.Parse(listen.Substring(colon + 1)));
             limit = (long)s.Attribute("limit");
             declined = new HashSet<string>(s.Elements("decline").Select(d => ((string)d.Attribute("card")).Trim()));
+            mcc = (string)s.Attribute("mcc") ?? "5999";
         }
 
         public void Start()
@@ -135,6 +138,9 @@ namespace CardHost
             if (!iso.compRetailerNum_42.bIsExist || iso.compRetailerNum_42.value.Trim() == "")
                 iso.compRetailerNum_42.value = retailer.Substring(0, 7);   // the company number: the retailer's first 7 digits
             iso.compRetailerNum_42.bIsExist = true;
+            if (!iso.mcc_18.bIsExist || iso.mcc_18.value.Trim() == "")
+                iso.mcc_18.value = mcc;                // the merchant's category, which EmvInterface requires in a reply
+            iso.mcc_18.bIsExist = true;
             iso.track2Data_35.bIsExist = false;        // read back masked: not sent again
             iso.ashReason_60.bIsExist = false;         // read back as text, not as the bitmap it was
             bool approved = code == "00";

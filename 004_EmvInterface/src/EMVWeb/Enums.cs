@@ -767,6 +767,7 @@ namespace EmvInterface.EMVWeb {
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://shva.co.il/xmlwebservices/")]
     public enum DealType {
 
+        Unassigned,
         AdaptQ1,
         CANCELATION,
         CANCELATION_RETAILER,

@@ -723,6 +723,7 @@ namespace ModelData
 
     public enum DealType
     {
+        Unassigned = 0, // a new clsShareDetails, before the door-step checks set it (CopyObjTo copies it by name)
         AdaptQ1 = 1,
         CANCELATION = 2,
         CANCELATION_RETAILER = 3,

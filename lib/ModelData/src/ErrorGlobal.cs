@@ -364,7 +364,7 @@ namespace ModelData
         Error_Card_Name = 10192,
         Error_Card_Scale = 10193,
         ERROR_CASHIER_CONTROL = 10194,
-        ERROR_CLIENT_CANCEL = 10195,
+        ERROR_CLIENT_CANCEL = 777, // 004 *Web: the status that goes on to the next step (START_G from AshStart, the PIN pad going on to AshEnd)
         ERROR_COMPANIES_IN_VECTOR_DATA = 10196,
         ERROR_IN_KILOMETER = 10197,
         ERROR_IN_PARAM_DATA = 10198,

@@ -992,7 +992,7 @@ namespace EmvInterface
                             else
                             {
                                 inputObj.clientInputPan = pinpad.track2;
-                                if (!inputObj.status.Equals(ErrorGlobal.ashStatus777))
+                                if (!inputObj.status.Equals(ErrorGlobal.NONE))
                                 {
                                     pinpad.ashStatus = inputObj.status;
                                     pinpad.status = ErrorGlobal.ashStatus1026_DATA_INPUT_IS_WRONG;

@@ -144,7 +144,7 @@ namespace ModelData
         cellular = 8,
         CheckBelowLimitOrFallback = 9,
         MPOS_PanManual_10 = 10,
-        Chip = 11,
+        Chip = 5, // the chip read 004 PinPadStart marks "5" (the "5" that 004 clsGlobalF calls CARD_SWIPED_5)
         Chip_Corporate = 12,
         CHIP_FALL_BACK = 13,
         CHIP_READING = 14,
@@ -168,7 +168,7 @@ namespace ModelData
         ELECTRONIC_PDA = 32,
         emv2 = 33,
         emv3 = 34,
-        emvContact = 35,
+        emvContact = Chip, // 004 settingDealTypeFlag: a chip card read by the PIN pad
         emvContactFallback = 36,
         EntryContactlessContact = 37,
         EntryContactlessContactless = 38,
@@ -181,7 +181,7 @@ namespace ModelData
         followInstructions = 45,
         HEBREW_TIRA = 46,
         Ic = 47,
-        ICC = 48,
+        ICC = Chip, // 004 AshStart: no track-2 rewrite or blockade check for a chip read
         ICC_SwipedAccountNumber = 49,
         IccDowngradeToMagStripe = 50,
         IDT1 = 51,
@@ -766,7 +766,7 @@ namespace ModelData
         serverSideMobileDeal = 40,
         SIGN_ON_IMEDIATE = SMART, // 004 checkCardNotExist: a card present, signed on the spot: no phone-deal checks
         SMART = 42,
-        smartCardDeal = 43,
+        smartCardDeal = SMART, // 004 settingDealTypeFlag: a chip card read by the PIN pad
         TAKLOT = 44,
         ThleiaDiferedPhone = 45,
         TYPE_ASHRATY = 46,
@@ -906,7 +906,7 @@ namespace ModelData
 
     public enum SourceUpdate
     {
-        AshStart = Input, // 004 clsGlobalF.updateOutputObj: the request's own fields
+        AshStart = UpdateFileAdditionalParmavitamOrcreditCal, // 004 clsGlobalF.updateOutputObj: the request's own fields, integrated 0
         AshStart_OutputObj = CreateRequest_Updatedb, // the card's issuer, brand and terminal fields
         AshStartFp = UpdateOutObjWithExistR_F59U_UID, // a completion: the original transaction's fields
         AshStartPinpad = DownloadFile_CreateTrans, // the status pair and its description
@@ -919,7 +919,7 @@ namespace ModelData
         END_PAY = SendRequestSaveResponse, // terminal, sequence and message type of the record
         hostBcdInfo = UpdateExistRdetailsWithRequest, // the host's answer kept in ppStatus
         Input = 14,
-        magneticError = 15,
+        magneticError = Input, // the swiped card's fields, with the message type
         method = DownloadFile_CreateTrans,
         pinpad = DownloadFile_CreateTrans,
         Proc1 = 20,

@@ -382,7 +382,7 @@ namespace ModelData
         ErrorStandinFloor = 10210,
         errorTranCorruptedFile = 10211,
         errorTranFileDefinisionFailed = 10212,
-        errorUnknown = 10213,
+        errorUnknown = 999, // 004 clsRequestTreatment returns it where the output says "999"
         errorWriteToFile = 10214,
         errorWritingToFile = 10215,
         errOther = 10216,

@@ -62,8 +62,14 @@ namespace EmvInterface
             return tag("ReasonCode", reasonCode.ToString());
         }
 
+        /// <summary>
+        /// The name of the status; the clean (0) and approved (777) values, which carry many names,
+        /// read as the success text that clsGlobalF.updateOutputObj knows.
+        /// </summary>
         public static string getAshStatusDescription(ErrorGlobal status)
         {
+            if (status == ErrorGlobal.OK || status == ErrorGlobal.STATUS_777)
+                return "תקין";
             return name(status);
         }
 

@@ -147,8 +147,8 @@ namespace EmvInterface
                         }
                     }
 
-                    pinPadF.processFinishTransaction();
                 }
+                pinPadF.processFinishTransaction();
             }
             catch (Exception ex)
             {

@@ -602,7 +602,7 @@ namespace EmvInterface
                                 }
                                 break;
                             case 7:
-                                if (!((Mti)Convert.ToInt32(inputObj.mti)).Equals(Mti.requestCancellation))
+                                if (((Mti)Convert.ToInt32(inputObj.mti)).Equals(Mti.requestCancellation))
                                 {
                                     dccEnabled = false;
                                     msg = "בעסקאות ביטול או ריברסל אין אפשרות להזמנת DCC";

@@ -189,6 +189,8 @@ namespace Pos
                     Console.WriteLine("ForceStop -> {0}", treatment.ForceStop(input, pinpad, ref global, false));
                     break;
                 case "AshDcc":
+                    // The offer is asked for a transaction the checks have passed.
+                    Console.WriteLine("AshStart -> {0}", treatment.AshStart(input, ref pinpad, ref global));
                     Console.WriteLine("AshDcc -> {0}", treatment.AshDcc(input, ref pinpad, ref global));
                     Console.WriteLine("dcc:");
                     foreach (var p in global.dccObj.GetType().GetProperties())

@@ -156,6 +156,44 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void DccQuote_ForAForeignCard_GivesTheHostsOffer()
+        {
+            clsRequestTreatment t = Treatment();
+            var global = new clsGlobal();
+            var pinpad = new EmvPinpad.clsPinPad();
+            clsInput input = Request("emv-dcc.xml");
+            Assert.Equal(0, t.AshStart(input, ref pinpad, ref global));
+            Assert.Equal("1", global.outputObj.dccEnabled.valueTag);
+
+            using (Host())
+                Assert.Equal((int)ErrorGlobal.BEE5_AshReasonExists, t.AshDcc(input, ref pinpad, ref global));
+
+            clsDcc dcc = global.dccObj;
+            Assert.Equal("00", dcc.statusDcc);
+            Assert.Equal(2700, long.Parse(dcc.cAmount));
+            Assert.Equal("840", dcc.cCurrency);
+            Assert.Equal("USD", dcc.alphaCurrency);
+            Assert.Equal("72700000", dcc.cRate);
+            Assert.False(File.Exists(Path.Combine(work, "tran.txt")));
+        }
+
+        [Fact]
+        public void DccQuote_ForALocalCard_IsNotAsked()
+        {
+            clsRequestTreatment t = Treatment();
+            var global = new clsGlobal();
+            var pinpad = new EmvPinpad.clsPinPad();
+            clsInput input = Request("emv-sale.xml");
+            Assert.Equal(0, t.AshStart(input, ref pinpad, ref global));
+
+            // No host is running: a card that may not have an offer never reaches it.
+            Assert.Equal((int)ErrorGlobal.BEE5_AshReasonExists, t.AshDcc(input, ref pinpad, ref global));
+
+            Assert.Equal("0", global.outputObj.dccEnabled.valueTag);
+            Assert.Equal("520", global.dccObj.statusDcc);
+        }
+
+        [Fact]
         public void Receipts_AndOutputFile_AreBuiltFromTheSalesObjects()
         {
             clsRequestTreatment t = Treatment();

@@ -110,7 +110,7 @@ public class FileReadWriterDALTests : IDisposable
         Assert.Equal(1, BLL.DynamicMishudarMasofExtensions.GetDynamicMishudarMasof(new BLL.DynamicMishudarMasof(), ref e, path).start_work);
         Assert.Equal("1111", new BLL.ParammClalim().GetParammClalim(ref e, path).pp_status);
         Assert.Equal(2, new BLL.ParamSolekManpik().GetParamSolekManpik(out o, path).parmData[1].brand);
-        Assert.Equal(0, new BLL.ParammSolekCartTayar().GetParamSolekManpikTayar(ref e, path).num_entries);
+        Assert.Equal(1, new BLL.ParammSolekCartTayar().GetParamSolekManpikTayar(ref e, path).touristParams[0].DCC_auth);
         Assert.Equal("MASTERCARD", new BLL.Vector4().GetVector_5_4(ref e, path).card_name[1].Trim());
         Assert.Equal(30, new BLL.Vector6().GetVector_5_6(out o, path).repeat[1].code_and_operation.Length);
         Assert.Equal(2, new BLL.Vector_5_12().GetVector_5_12(out o, path).repeat[0].manpik);

@@ -89,8 +89,8 @@ namespace ModelData
         REFUND = 77,
         refundComplementary = 78,
         REFUSE = 79,
-        REGULAR_CREDIT = 80,
-        REGULAR_DEBIT = 81,
+        REGULAR_CREDIT = REGULAR, // 004 checkDccEnabled: the tran types 01 and 03 a DCC offer is for
+        REGULAR_DEBIT = debit,
         regularDebit = 82,
         reOccuring = 83,
         RETURN = 84,
@@ -987,7 +987,7 @@ namespace ModelData
         None = 18,
         regularCompany = 19,
         Tourist = 20,
-        TOURIST_CARD = 21,
+        TOURIST_CARD = 0, // 004 AshStart: issuer code 0, a foreign (tourist) card, checked by clsTourist
         DINERS = Diners,
         Lanritor = LANRITOR
     }

@@ -304,7 +304,7 @@ namespace ModelData
         EmptyList = 10132,
         EmptySapakMutav = 10133,
         eMsgNotBuildForTrans = 10134,
-        EMV_NONE = 10135,
+        EMV_NONE = 0, // 004 AshDcc: the clean status AshStart leaves, which may ask for an offer
         EncodingPanError = 10136,
         END_OF_FILE = 10137,
         eNoMsgSend = 10138,

@@ -21,7 +21,8 @@ namespace CardHost
     /// model; the reply is the request with MTI + 10, the response code in fields 25 and 39 (00
     /// approved, 01 card on the decline list, 05 amount over the limit), the company number in
     /// field 42 (the request's, or the retailer's first 7 digits), the merchant category code in
-    /// field 18 (the request's, or the settings' mcc) and, when approved, an authorisation number,
+    /// field 18 (the request's, or the settings' mcc), for a DCC offer request (MTI 600) the
+    /// settings' offer (the amount converted at its rate, fields 6, 9, 51, 48 and 114) and, when approved, an authorisation number,
     /// a retrieval reference and the issuer's authorisation code, built with the same model
     /// (track 2 and field 60, which the model reads back masked or as text, are left out).
     /// A request that cannot be parsed, or lacks a field the answer needs, gets reason 30 and
@@ -35,6 +36,7 @@ namespace CardHost
         readonly long limit;
         readonly HashSet<string> declined;
         readonly string mcc;
+        readonly XElement dcc;
 
         public IPEndPoint Endpoint { get { return (IPEndPoint)listener.LocalEndpoint; } }
 
@@ -47,6 +49,7 @@ namespace CardHost
             limit = (long)s.Attribute("limit");
             declined = new HashSet<string>(s.Elements("decline").Select(d => ((string)d.Attribute("card")).Trim()));
             mcc = (string)s.Attribute("mcc") ?? "5999";
+            dcc = s.Element("dcc");
         }
 
         public void Start()
@@ -141,6 +144,8 @@ namespace CardHost
             if (!iso.mcc_18.bIsExist || iso.mcc_18.value.Trim() == "")
                 iso.mcc_18.value = mcc;                // the merchant's category, which EmvInterface requires in a reply
             iso.mcc_18.bIsExist = true;
+            if (iso.mti_00.value == "0610" && dcc != null && code == "00")
+                offer(iso, amount);
             iso.track2Data_35.bIsExist = false;        // read back masked: not sent again
             iso.ashReason_60.bIsExist = false;         // read back as text, not as the bitmap it was
             bool approved = code == "00";
@@ -162,6 +167,32 @@ namespace CardHost
             }
             reason = 0;
             return reply;
+        }
+
+        /// <summary>
+        /// A DCC offer from the settings: the amount in the card's currency at the settings' rate
+        /// (decimal places and digits of field 9), the currency, its letters, the time of the rate
+        /// and its validity in hours, the margin and the provider.
+        /// </summary>
+        void offer(clsISO iso, long amount)
+        {
+            string rate = (string)dcc.Attribute("rate");          // e.g. 0.2700000
+            string digits = rate.Replace(".", "").TrimStart('0');
+            int places = rate.Length - rate.IndexOf('.') - 1;
+            iso.conversionAmount_06.value = ((long)Math.Round(amount * decimal.Parse(rate, System.Globalization.CultureInfo.InvariantCulture))).ToString("D12");
+            iso.conversionAmount_06.bIsExist = true;
+            iso.conversionRate_09.decimalInd.value = places.ToString();
+            iso.conversionRate_09.changeRate.value = digits.PadLeft(7, '0');
+            iso.conversionRate_09.bIsExist = true;
+            iso.conversionCurrency_51.value = (string)dcc.Attribute("currency");
+            iso.conversionCurrency_51.bIsExist = true;
+            iso.additionalData_48.conversionProvider.value = (string)dcc.Attribute("provider");
+            iso.additionalData_48.bIsExist = true;
+            iso.specialInfo_114.currencyAlfaCode.value = (string)dcc.Attribute("alpha");
+            iso.specialInfo_114.exchangeRateTimestamp.value = DateTime.Now.ToString("yyyyMMddHHmm");
+            iso.specialInfo_114.dccOfferValidity.value = (string)dcc.Attribute("validity");
+            iso.specialInfo_114.dccMarginRatePercentange.value = (string)dcc.Attribute("margin");
+            iso.specialInfo_114.bIsExist = true;
         }
 
         /// <summary>FNV-1a over the characters: the same request always gets the same numbers.</summary>

@@ -78,51 +78,52 @@ namespace EMVClient
 
         /// <summary>
         /// Maps the PINPAD_TYPE setting string to a device type. Any unlisted value, including
-        /// null, gives pinpad_5700, the same as "1".
+        /// null, gives verifone, the same as "1". 005 names pad families, not models: the i models are
+        /// the Ingenico CPX family, the ind models Ingenico RBA, the others the Verifone family.
         /// </summary>
         internal static EmvPinpad.clsPinPad.pinpadType GetPinPadType(string pinpiadType)
         {
-            EmvPinpad.clsPinPad.pinpadType result = EmvPinpad.clsPinPad.pinpadType.pinpad_5700;
+            EmvPinpad.clsPinPad.pinpadType result = EmvPinpad.clsPinPad.pinpadType.verifone;
             switch (pinpiadType)
             {
                 case "0":
-                    result = EmvPinpad.clsPinPad.pinpadType.pinpad_hw3000;
+                    result = EmvPinpad.clsPinPad.pinpadType.verifone;
                     break;
                 case "1":
-                    result = EmvPinpad.clsPinPad.pinpadType.pinpad_5700;
+                    result = EmvPinpad.clsPinPad.pinpadType.verifone;
                     break;
                 case "2":
-                    result = EmvPinpad.clsPinPad.pinpadType.pinpad_i400;
+                    result = EmvPinpad.clsPinPad.pinpadType.IngenicoCPX;
                     break;
                 case "3":
-                    result = EmvPinpad.clsPinPad.pinpadType.pinpad_i500;
+                    result = EmvPinpad.clsPinPad.pinpadType.IngenicoCPX;
                     break;
                 case "4":
-                    result = EmvPinpad.clsPinPad.pinpadType.pinpad_i600;
+                    result = EmvPinpad.clsPinPad.pinpadType.IngenicoCPX;
                     break;
                 case "5":
-                    result = EmvPinpad.clsPinPad.pinpadType.pinpad_5500;
+                    result = EmvPinpad.clsPinPad.pinpadType.verifone;
                     break;
                 case "6":
-                    result = EmvPinpad.clsPinPad.pinpadType.pinpad_mf_ashpm;
+                    result = EmvPinpad.clsPinPad.pinpadType.verifone;
                     break;
                 case "7":
-                    result = EmvPinpad.clsPinPad.pinpadType.pinpad_i700;
+                    result = EmvPinpad.clsPinPad.pinpadType.IngenicoCPX;
                     break;
                 case "8":
-                    result = EmvPinpad.clsPinPad.pinpadType.pinpad_ind700;
+                    result = EmvPinpad.clsPinPad.pinpadType.IngenicoRBA;
                     break;
                 case "9":
-                    result = EmvPinpad.clsPinPad.pinpadType.pinpad_ind4100;
+                    result = EmvPinpad.clsPinPad.pinpadType.IngenicoRBA;
                     break;
                 case "10":
-                    result = EmvPinpad.clsPinPad.pinpadType.pinpad_quadaza;
+                    result = EmvPinpad.clsPinPad.pinpadType.verifone;
                     break;
                 case "11":
-                    result = EmvPinpad.clsPinPad.pinpadType.pinpad_ind5000;
+                    result = EmvPinpad.clsPinPad.pinpadType.IngenicoRBA;
                     break;
                 case "12":
-                    result = EmvPinpad.clsPinPad.pinpadType.pinpad_ind4500;
+                    result = EmvPinpad.clsPinPad.pinpadType.IngenicoRBA;
                     break;
                 // Codes 13 through 17 all select the same device type.
                 case "13":
@@ -130,7 +131,7 @@ namespace EMVClient
                 case "15":
                 case "16":
                 case "17":
-                    result = EmvPinpad.clsPinPad.pinpadType.pinpad_javaPOS;
+                    result = EmvPinpad.clsPinPad.pinpadType.verifone;
                     break;
             }
 

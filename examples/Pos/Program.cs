@@ -9,6 +9,7 @@ namespace Pos
     /// interface, hands it a request read from a file and prints what comes back.
     ///     Pos.exe cnp &lt;command&gt; &lt;request-file&gt;
     ///     Pos.exe emv &lt;entry point&gt; [request-file]
+    ///     Pos.exe client &lt;operation&gt; [request-file]
     /// Folders and the card host come from App.config; run it from the repository root.
     /// </summary>
     static class Program
@@ -24,6 +25,8 @@ namespace Pos
                 }
                 if ((args.Length == 2 || args.Length == 3) && args[0].Equals("emv"))
                     return Emv.Run(args[1], args.Length == 3 ? args[2] : "");
+                if ((args.Length == 2 || args.Length == 3) && args[0].Equals("client"))
+                    return Client.Run(args[1], args.Length == 3 ? args[2] : "");
             }
             catch (Exception e)
             {
@@ -34,6 +37,7 @@ namespace Pos
             Console.Error.WriteLine("       Pos.exe emv <AshGenXml|AshGen|Staged|ForceStop|AshDcc|BuildReceiptFromObj|BuildFileFromObj> <request-file>");
             Console.Error.WriteLine("       Pos.exe emv <PinPadDeviceInitialize|PinPadGetDetails|GetSolekDetails|FixTermSeqFile>");
             Console.Error.WriteLine("       Pos.exe emv PinPadDownload <update-file>");
+            Console.Error.WriteLine("       Pos.exe client <DeviceInit|UpdateVersion|CurrencyList|Charge|ChargeOneShot|FailedTransaction> [request-file]");
             return 2;
         }
 

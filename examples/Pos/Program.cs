@@ -37,6 +37,7 @@ namespace Pos
             Console.Error.WriteLine("       Pos.exe emv <AshGenXml|AshGen|Staged|ForceStop|AshDcc|BuildReceiptFromObj|BuildFileFromObj> <request-file>");
             Console.Error.WriteLine("       Pos.exe emv <PinPadDeviceInitialize|PinPadGetDetails|GetSolekDetails|FixTermSeqFile>");
             Console.Error.WriteLine("       Pos.exe emv PinPadDownload <update-file>");
+            Console.Error.WriteLine("       Pos.exe emv <AshGenWeb|AshGenWebXml|AshPinPadStartWeb|AshPinPadDccWeb|AshPinPadProcessWeb> <request-file>");
             Console.Error.WriteLine("       Pos.exe client <DeviceInit|UpdateVersion|CurrencyList|Charge|ChargeOneShot|FailedTransaction> [request-file]");
             return 2;
         }
@@ -164,6 +165,8 @@ namespace Pos
             }
 
             string xml = File.ReadAllText(arg);
+            if (command.EndsWith("Web") || command.Equals("AshGenWebXml"))
+                return EmvWeb.Run(treatment, command, xml);
             if (command.Equals("AshGenXml"))
             {
                 string xmlOut = "";

@@ -34,6 +34,9 @@ namespace EmvWebService
         readonly HttpListener listener = new HttpListener();
         readonly Func<clsRequestTreatment> treatment;
 
+        /// <summary>Where each operation served and its result are written, if set.</summary>
+        public TextWriter Log { get; set; }
+
         /// <param name="prefix">the address served, e.g. http://127.0.0.1:5802/</param>
         /// <param name="treatment">makes the treatment that does the work (its folders)</param>
         public EmvWebServer(string prefix, Func<clsRequestTreatment> treatment)
@@ -60,7 +63,7 @@ namespace EmvWebService
                 HttpListenerContext context;
                 try { context = listener.GetContext(); }
                 catch (Exception) { return; }
-                ThreadPool.QueueUserWorkItem(_ => answer(context));
+                answer(context);
             }
         }
 
@@ -165,6 +168,8 @@ namespace EmvWebService
                 }
             }
             object result = local.Invoke(t, args);
+            if (Log != null)
+                Log.WriteLine("{0} -> {1}", proxy.Name, result);
             var reply = new object[] { result }.ToList();
             for (int i = 0; i < p.Length; i++)
                 if (p[i].ParameterType.IsByRef)

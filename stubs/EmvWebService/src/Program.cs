@@ -13,7 +13,8 @@ namespace EmvWebService
         static int Main(string[] args)
         {
             string prefix = args.Length > 0 ? args[0] : "http://127.0.0.1:5802/";
-            using (var service = new EmvWebServer(prefix, () => new clsRequestTreatment()))
+            System.IO.Directory.CreateDirectory(new clsRequestTreatment().path.tran);
+            using (var service = new EmvWebServer(prefix, () => new clsRequestTreatment()) { Log = Console.Out })
             {
                 service.Start();
                 Console.WriteLine("EmvWebService listening on " + prefix + "; Enter stops it.");

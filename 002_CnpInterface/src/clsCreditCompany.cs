@@ -52,7 +52,7 @@ namespace CnpInterface
                 {
                     switch ((Brand)brand.code)
                     {
-                        case Brand.VISA:
+                        case Brand.visa:
                             cardName.name = "VI לאומיקארד";
                             break;
                         case Brand.MASTERCARD:

@@ -189,7 +189,7 @@ namespace CnpInterface
                 // Errors are recorded in the shared status rather than rethrown, and b stays null.
                 // Callers must check dal.shareD.status after each call, because a null return
                 // alone cannot tell a failure apart from an unhandled type name.
-                dal.shareD.status = ErrorGlobal.exception;
+                dal.shareD.status = ErrorGlobal.EXCEPTION;
                 // The field number is added to the message so that a decode failure in a long
                 // response can be traced to the field that raised it.
                 dal.shareD.sException = e.Message + " in field number " + fieldIndex;
@@ -225,7 +225,7 @@ namespace CnpInterface
             }
             catch (Exception e)
             {
-                dal.shareD.status = ErrorGlobal.exception;
+                dal.shareD.status = ErrorGlobal.EXCEPTION;
                 dal.shareD.sException = e.Message;
             }
 
@@ -268,7 +268,7 @@ namespace CnpInterface
             }
             catch (Exception e)
             {
-                dal.shareD.status = ErrorGlobal.exception;
+                dal.shareD.status = ErrorGlobal.EXCEPTION;
                 dal.shareD.sException = e.Message;
             }
 

@@ -340,7 +340,7 @@ namespace CnpInterface
                 bool bSkipCheckAdditinal = false;
                 // Field 48 can be skipped only for magnetic deals or manual / magnetic-fallback
                 // entry, and only when solekAuthNo and authValidation are both empty.
-                if (dal.shareD.dealType.Equals(DealType.TYPE_MAGNETI) || panEntryMode.Equals(PanEntryMode.MANUAL) || panEntryMode.Equals(PanEntryMode.MAGNETE_FALLBACK))
+                if (dal.shareD.dealType.Equals(DealType.TYPE_MAGNETI) || panEntryMode.Equals(PanEntryMode.Manual) || panEntryMode.Equals(PanEntryMode.MAGNETE_FALLBACK))
                 {
                     if (dal.requestObj.additionalData_48.solekAuthNo.value.Trim().Equals("") && dal.requestObj.additionalData_48.authValidation.value.Equals(""))
                     {

@@ -417,8 +417,8 @@ namespace CnpInterface
                         dal.outputObj.ashStatus.setOField("ashStatus", dal.shareD.ashStatus.ToString());
 
                         // If only ashStatus failed, status takes its value.
-                        if (!dal.shareD.ashStatus.Equals(ModelData.ErrorGlobal.SUCCESS) &&
-                            dal.shareD.status.Equals(ModelData.ErrorGlobal.SUCCESS))
+                        if (!dal.shareD.ashStatus.Equals(ModelData.ErrorGlobal.Success) &&
+                            dal.shareD.status.Equals(ModelData.ErrorGlobal.Success))
                         {
                             dal.shareD.status = dal.shareD.ashStatus;
                         }
@@ -427,8 +427,8 @@ namespace CnpInterface
 
                         // The reverse direction. If only status failed, ashStatus takes its value,
                         // so after both steps either both are SUCCESS or both hold a failure.
-                        if (!dal.shareD.status.Equals(ModelData.ErrorGlobal.SUCCESS) &&
-                           dal.shareD.ashStatus.Equals(ModelData.ErrorGlobal.SUCCESS))
+                        if (!dal.shareD.status.Equals(ModelData.ErrorGlobal.Success) &&
+                           dal.shareD.ashStatus.Equals(ModelData.ErrorGlobal.Success))
                         {
                             dal.shareD.ashStatus = dal.shareD.status;
                         }
@@ -453,7 +453,7 @@ namespace CnpInterface
 
                         // On success any earlier description is dropped, so only the status text
                         // remains.
-                        if (dal.shareD.ashStatus.Equals(ModelData.ErrorGlobal.SUCCESS))
+                        if (dal.shareD.ashStatus.Equals(ModelData.ErrorGlobal.Success))
                         {
                             dal.outputObj.ashStatusDes.valueTag = "";
                         }

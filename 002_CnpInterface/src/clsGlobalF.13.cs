@@ -75,16 +75,16 @@ namespace CnpInterface
                 // Update line 8 :  tranType
                 switch (tranType)
                 {
-                    case TranType.regular:
+                    case TranType.REGULAR:
                         s = "א"; // רגילה
                         break;
                     case TranType.charge:
                         s = "ח"; // חיוב
                         break;
-                    case TranType.cancellation:
+                    case TranType.CANCELLATION:
                         s = "ז"; // ביטול
                         break;
-                    case TranType.refund:
+                    case TranType.REFUND:
                         s = "פ"; // זיכוי
                         break;
                     case TranType.financingPreviouslyAuthorized:
@@ -106,7 +106,7 @@ namespace CnpInterface
                         s = "ט"; // ט
                         break;
                 }
-                if (mti.Equals(Mti.mti400))
+                if (mti.Equals(Mti.MTI_400))
                 {
                     s = "ב";
                 }
@@ -145,7 +145,7 @@ namespace CnpInterface
                 PanEntryMode panEntryMode11 = (PanEntryMode)clsInputF.getInt32Value(dal.requestObj.posEntryMode_22.panEntryMode.value);
                 switch (panEntryMode11)
                 {
-                    case PanEntryMode.magnetic:
+                    case PanEntryMode.Magnetic:
                         s = "מגנטי";
                         break;
                     case PanEntryMode.proximity:
@@ -157,7 +157,7 @@ namespace CnpInterface
                     case PanEntryMode.partially:
                         s = "סלולרי";
                         break;
-                    case PanEntryMode.contactless:
+                    case PanEntryMode.contactLess:
                         s = "סלולרי";
                         break;
                     case PanEntryMode.cellular:
@@ -166,10 +166,10 @@ namespace CnpInterface
                     case PanEntryMode.barcodeBattery:
                         s = "כ";
                         break;
-                    case PanEntryMode.manual:
+                    case PanEntryMode.Manual:
                         s = "ידני";
                         break;
-                    case PanEntryMode.phone:
+                    case PanEntryMode.Phone:
                         s = "ידני";
                         break;
                     case PanEntryMode.internet:
@@ -214,7 +214,7 @@ namespace CnpInterface
                     case CreditTerms.immediateDebit:
                         s = "חיוב מיידי"; // חיוב מיידי
                         break;
-                    case CreditTerms.credit:
+                    case CreditTerms.Credit:
                         s = "קרדיט";
                         break;
                     case CreditTerms.installments:
@@ -319,7 +319,7 @@ namespace CnpInterface
                 }
 
                 // Update line 19 :  NoPayments 
-                if (clsInputF.getInt32Value(dal.requestObj.creditTerms_57.CreditTerms.value).Equals(Convert.ToInt32(CreditTerms.credit)))
+                if (clsInputF.getInt32Value(dal.requestObj.creditTerms_57.CreditTerms.value).Equals(Convert.ToInt32(CreditTerms.Credit)))
                 {
                     dal.receiptObj.noPayments.valueTag = formatAmount(dal.requestObj.creditTerms_57.creditNoPayments.value, false);
                 }
@@ -346,7 +346,7 @@ namespace CnpInterface
                 int ipayCode = clsInputF.getInt32Value(inputObj.ipayCode);
                 if ((!ipayCode.Equals(-1)) &&
                    (!tranType.Equals(TranType.purchaseWithPettyCash)) &&
-                   (!tranType.Equals(TranType.refund)) &&
+                   (!tranType.Equals(TranType.REFUND)) &&
                    (!tranType.Equals(TranType.installmentsDeviation)))
                 {
                     dal.receiptObj.netAmount.valueTag = formatAmount(
@@ -399,7 +399,7 @@ namespace CnpInterface
                 }
                 else
                 {
-                    if (!panEntryMode.Equals(PanEntryMode.contactless) &&
+                    if (!panEntryMode.Equals(PanEntryMode.contactLess) &&
                         !panEntryMode.Equals(PanEntryMode.barcodeBattery))
                     {
                         dal.receiptObj.clientSignature.valueTag = "\\r\\n" + "".PadRight(20, '_');

@@ -175,7 +175,7 @@ namespace CnpInterface
 
                             break;
                             }
-                        case TranType.CASHBACK:
+                        case TranType.cashback:
                             {
                                 if (manpik.code.Equals(0))
                                {
@@ -190,7 +190,7 @@ namespace CnpInterface
                                 { dal.shareD.ashReason = AshReason.NO_SERVER; dal.shareD.serverOffDemand = ServerOffMsg.SERVEROFF_ON; }
                                 break;
                             }
-                         case TranType.CASH:
+                         case TranType.cash:
                             {
                                 if (manpik.code.Equals(0))
                                 {

@@ -279,7 +279,7 @@ namespace CnpInterface
                                 }
                                 break;
                             }
-                        case CreditTerms.Payments:
+                        case CreditTerms.PAYMENTS:
                             {
                                 iStatus = infoP33.payment_auth;
                                 // The flag 2 allows payments only for deferred phone orders.
@@ -459,7 +459,7 @@ namespace CnpInterface
                                 }
                                 break;
                             }
-                        case CreditTerms.Payments:
+                        case CreditTerms.PAYMENTS:
                             {
                                 iStatus = infoP32.payment_auth;
                                 dalStatusCredit = manpikD.mPaymentAuth;

@@ -42,14 +42,14 @@ namespace CnpInterface
                 if ((
                     !tranType.Equals(TranType.Debit) &&
                     !tranType.Equals(TranType.DebitRefund) &&
-                    !tranType.Equals(TranType.BalanceInquiry) &&
+                    !tranType.Equals(TranType.balanceInquiry) &&
                     !tranType.Equals(TranType.PreAuthRequest)
                     ) || mti.Equals(Mti.FCT))
                 {
                     return;
                 }
 
-                ErrorGlobal status = ErrorGlobal.None;
+                ErrorGlobal status = ErrorGlobal.NONE;
                 int uflFloor = -1;
                 int shekelFloor = -1;
                 int refundFloor = -1;

@@ -157,7 +157,7 @@ namespace CnpInterface
                             dal.shareD.ashStatus = ErrorGlobal.errP39S1CashbackAmountIsUsed; // ('01','מס' 41 – נוכח')
                         }
                         break;
-                    case TranType.debit: // (3) חיוב
+                    case TranType.Debit: // (3) חיוב
                         inputObj.authorizationNo.Trim().Equals("");
                         break;
                     case TranType.creditm: // (2) אשראי עסקה רגילה

@@ -47,14 +47,14 @@ namespace CnpInterface
 
                 //field 07 - transDateTime
                 clsTransDateTime transDateTimeObj;
-                transDateTimeObj = new clsTransDateTime(FixSize.fix, FieldNumber.field07, FieldType.numeric);
+                transDateTimeObj = new clsTransDateTime(FixSize._fix, FieldNumber.field07, FieldType.numeric);
                 this.dal.requestObj.transDateTime_07 = transDateTimeObj;
 
                 //field 09 - conversionRate
                 if (!bDealNo)
                 {
                     clsConversionRate conversionRateObj;
-                    conversionRateObj = new clsConversionRate(FixSize.fix, FieldNumber.field09, FieldType.numeric);
+                    conversionRateObj = new clsConversionRate(FixSize._fix, FieldNumber.field09, FieldType.numeric);
 
                     // A rate with no '.' sends decimal indicator 0. Otherwise the indicator is 7
                     // minus the count of digits after the point: "3.6420" has length 6 and index
@@ -75,7 +75,7 @@ namespace CnpInterface
                 //field 11  system trace no: (6 bytes)
                 //form termSeq(2 bytes)+ termNo(2 bytes)+ FileNo(2 bytes)
                 clsSystemTraceNo systemTraceNoObj;
-                systemTraceNoObj = new clsSystemTraceNo(FixSize.fix, FieldNumber.field11, FieldType.numeric);
+                systemTraceNoObj = new clsSystemTraceNo(FixSize._fix, FieldNumber.FIELD_11, FieldType.numeric);
                 string termNo;
                 termNo = inputObj.termNo;
                 // The terminal's next sequence from its TermSeq file; AshEnd stores it once the
@@ -92,7 +92,7 @@ namespace CnpInterface
 
                 //field 22 - posEntryMode
                 clsPosEntryMode posEntryModeObj;
-                posEntryModeObj = new clsPosEntryMode(FixSize.fix, FieldNumber.field22, FieldType.numeric);
+                posEntryModeObj = new clsPosEntryMode(FixSize._fix, FieldNumber.FIELD_22, FieldType.numeric);
                 posEntryModeObj.panEntryMode.value = outputObj.panEntryMode.valueTag;
 
                 // Convert.ToInt32 throws on a blank or non-numeric entry mode, which lands in the
@@ -149,7 +149,7 @@ namespace CnpInterface
                     && !bDealNo)
                 {
                     clsAuthCode authCodeObj;
-                    authCodeObj = new clsAuthCode(FixSize.fix, FieldNumber.field43, FieldType.numeric);
+                    authCodeObj = new clsAuthCode(FixSize._fix, FieldNumber.FIELD_43, FieldType.numeric);
                     // Field 43 is built only when the field 38 condition holds.
                     // applicativeTandemResponseCheck later reads its manpik and solek codes.
                     authCodeObj.authCodeManpik.value = inputObj.authorizationCodeManpik;
@@ -161,14 +161,14 @@ namespace CnpInterface
                 if (!outputObj.zData.valueTag.Trim().Equals(""))
                 {
                     clsDspMessages dspMessagesObj;
-                    dspMessagesObj = new clsDspMessages(FixSize.var, FieldNumber.field47, FieldType.anyType);
+                    dspMessagesObj = new clsDspMessages(FixSize.var, FieldNumber.FIELD_47, FieldType.anyType);
                     dspMessagesObj.zData.value = outputObj.zData.valueTag.Trim();
                     this.dal.requestObj.dspMessages_47 = dspMessagesObj;
                 }
 
                 //field 48 - additionalData
                 clsAdditionalData additionalData;
-                additionalData = new clsAdditionalData(FixSize.var, FieldNumber.field48, FieldType.anyType);
+                additionalData = new clsAdditionalData(FixSize.var, FieldNumber.FIELD_48, FieldType.anyType);
                 additionalData.mustCvv.value = dal.shareD.bAddCvv2.value.ToString();
                 additionalData.cvv2Number.value = inputObj.cvv2;
                 additionalData.flagCvv2.value = getFlagCvv2(inputObj.cvv2).ToString();
@@ -193,7 +193,7 @@ namespace CnpInterface
 
                 //field 53 - security
                 clsSecurity securityObj;
-                securityObj = new clsSecurity(FixSize.var, FieldNumber.field53, FieldType.anyType);
+                securityObj = new clsSecurity(FixSize.var, FieldNumber.FIELD_53, FieldType.anyType);
                 securityObj.eci.value = inputObj.eci;
 
                 securityObj.cavvUcaf.value = inputObj.cavvUcaf;
@@ -206,7 +206,7 @@ namespace CnpInterface
                 if (!bDealNo)
                 {
                     clsAdditionalAmounts additionalAmountsObj;
-                    additionalAmountsObj = new clsAdditionalAmounts(FixSize.var, FieldNumber.field54, FieldType.numeric);
+                    additionalAmountsObj = new clsAdditionalAmounts(FixSize.var, FieldNumber.FIELD_54, FieldType.numeric);
                     additionalAmountsObj.cashbackAmount.value = outputObj.cashback.valueTag;
                     additionalAmountsObj.tip.value = outputObj.tip.valueTag;
                     additionalAmountsObj.commission.value = inputObj.commission;
@@ -217,7 +217,7 @@ namespace CnpInterface
                 if (!bDealNo)
                 {
                     clsCreditTerms creditTermsObj;
-                    creditTermsObj = new clsCreditTerms(FixSize.var, FieldNumber.field57, FieldType.anyType);
+                    creditTermsObj = new clsCreditTerms(FixSize.var, FieldNumber.FIELD_57, FieldType.anyType);
                     creditTermsObj.CreditTerms.value = outputObj.creditTerms.valueTag;
                     creditTermsObj.firstPayment.value = outputObj.firstPayment.valueTag;
                     creditTermsObj.notFirstPayment.value = outputObj.notFirstPayment.valueTag;
@@ -251,7 +251,7 @@ namespace CnpInterface
                 if (!bDealNo)
                 {
                     clsSpecialPaymentTerms specialPaymentTermsObj;
-                    specialPaymentTermsObj = new clsSpecialPaymentTerms(FixSize.var, FieldNumber.field58, FieldType.anyType);
+                    specialPaymentTermsObj = new clsSpecialPaymentTerms(FixSize.var, FieldNumber.FIELD_58, FieldType.anyType);
                     specialPaymentTermsObj.deferMonths.value = inputObj.deferMonths;
                     specialPaymentTermsObj.ipayAmount.value = outputObj.ipayAmount.valueTag;
                     specialPaymentTermsObj.ipayNumber.value = outputObj.ipayNumber.valueTag;
@@ -269,7 +269,7 @@ namespace CnpInterface
 
                 //field 59 - messageSpecs
                 clsMessageSpecs messageSpecsObj;
-                messageSpecsObj = new clsMessageSpecs(FixSize.fix, FieldNumber.field59, FieldType.numeric);
+                messageSpecsObj = new clsMessageSpecs(FixSize._fix, FieldNumber.FIELD_59, FieldType.numeric);
                 messageSpecsObj.brand.value = dal.outputObj.brand.valueTag;
 
                 messageSpecsObj.solek.value = dal.outputObj.solek.valueTag;
@@ -293,7 +293,7 @@ namespace CnpInterface
 
                 //field 61- posData
                 clsPosData posDataObj;
-                posDataObj = new clsPosData(FixSize.var, FieldNumber.field61, FieldType.numeric);
+                posDataObj = new clsPosData(FixSize.var, FieldNumber.FIELD_61, FieldType.numeric);
                 posDataObj.selfServiceTrans.value = inputObj.selfServiceTrans.ToString();
                 posDataObj.ppStatus.value = dal.shareD.ppStatus;
                 posDataObj.catLevel.value = dal.shareD.catLevelParam.ToString();
@@ -306,7 +306,7 @@ namespace CnpInterface
                 if (!bDealNo)
                 {
                     clsOriginalData originalDataObj;
-                    originalDataObj = new clsOriginalData(FixSize.var, FieldNumber.field90, FieldType.anyType);
+                    originalDataObj = new clsOriginalData(FixSize.var, FieldNumber.FIELD_90, FieldType.anyType);
                     originalDataObj.uid.value = inputObj.originalUid;
 
                     originalDataObj.tranDate.value = inputObj.originalTranDate;
@@ -363,7 +363,7 @@ namespace CnpInterface
 
                 //field 112 - ravSapakMutav
                 clsRavSapakMutav ravSapakMutavObj;
-                ravSapakMutavObj = new clsRavSapakMutav(FixSize.fix, FieldNumber.field112, FieldType.numeric);
+                ravSapakMutavObj = new clsRavSapakMutav(FixSize._fix, FieldNumber.FIELD_112, FieldType.numeric);
                 ravSapakMutavObj.sapakMutav.value = dal.shareD.ravSapakMutav.ToString();
                 ravSapakMutavObj.sapakMutavNo.value = inputObj.sapakMutavNo;
                 dal.requestObj.ravSapakMutav_112 = ravSapakMutavObj;
@@ -373,13 +373,13 @@ namespace CnpInterface
 
                 //field 114 - specialInfo
                 clsSpecialInfo specialInfoObj;
-                specialInfoObj = new clsSpecialInfo(FixSize.var, FieldNumber.field114, FieldType.anyType);
+                specialInfoObj = new clsSpecialInfo(FixSize.var, FieldNumber.FIELD_114, FieldType.anyType);
                 specialInfoObj.infoRequest.value = dal.shareD.infoRequest.ToString();
                 dal.requestObj.specialInfo_114 = specialInfoObj;
 
                 //field115 - softwareDetails
                 clsSoftwareDetails softwareDetailsObj;
-                softwareDetailsObj = new clsSoftwareDetails(FixSize.var, FieldNumber.field115, FieldType.anyType);
+                softwareDetailsObj = new clsSoftwareDetails(FixSize.var, FieldNumber.FIELD_115, FieldType.anyType);
                 softwareDetailsObj.manufId.value = softwareObj.ManufID;
                 softwareDetailsObj.manufUse.value = softwareObj.ManufUse.ToString();
                 softwareDetailsObj.termSerialNumber.value = "1";
@@ -388,7 +388,7 @@ namespace CnpInterface
 
                 //116 - testFields
                 clsTestFields testFieldsObj;
-                testFieldsObj = new clsTestFields(FixSize.fix, FieldNumber.field116, FieldType.anyType);
+                testFieldsObj = new clsTestFields(FixSize._fix, FieldNumber.FIELD_116, FieldType.anyType);
                 testFieldsObj.ashtvr.value = dal.shareD.getAshtvr();
                 testFieldsObj.ashtsi.value = dal.shareD.getAshtsi();
                 dal.requestObj.testFields_116 = testFieldsObj;
@@ -401,7 +401,7 @@ namespace CnpInterface
                 
                 //field 120 - avs
                 clsAvs avsObj;
-                avsObj = new clsAvs(FixSize.var, FieldNumber.field120, FieldType.numeric);
+                avsObj = new clsAvs(FixSize.var, FieldNumber.FIELD_120, FieldType.numeric);
                 avsObj.mustAvs.value = dal.shareD.bAddAvs1.value.ToString();
 
                 avsObj.zip.value = inputObj.zip;
@@ -423,7 +423,7 @@ namespace CnpInterface
                  
                 //field 127 - petrol
                 clsPetrol petrolObj;
-                petrolObj = new clsPetrol(FixSize.var, FieldNumber.field127, FieldType.anyType);
+                petrolObj = new clsPetrol(FixSize.var, FieldNumber.FIELD_127, FieldType.anyType);
 
                 // Tidluk is set to 1 for J49 on any terminal type. For J5 it is set only when
                 // ashTermType is 2.

@@ -537,7 +537,7 @@ namespace CnpInterface
                     if (((bBitMap[part1] & Convert.ToInt32(Math.Pow(2, part2))) != 0) && (dicFList.TryGetValue(fieldIndx, out indxF)))
                     {
                         s1 = fs[indxF].Name;
-                        if (((FieldNumber)(i + 1)).Equals(FieldNumber.ResponseCode))
+                        if (((FieldNumber)(i + 1)).Equals(FieldNumber.RESPONSE_CODE))
                         {
                             s1 = fs[indxF].Name;
                         }
@@ -561,7 +561,7 @@ namespace CnpInterface
 
                         switch ((FieldNumber)(i + 1))
                         {
-                            case FieldNumber.ResponseCode:
+                            case FieldNumber.RESPONSE_CODE:
                                 ErrorGlobal status = (ErrorGlobal)Convert.ToInt32(s2);
                                 if (status.Equals(ErrorGlobal.ManualCard)) { status = ErrorGlobal.err_EMV; }
                                 else if (status.Equals(ErrorGlobal.err_EMV)) { status = ErrorGlobal.ManualCard; }
@@ -571,7 +571,7 @@ namespace CnpInterface
                                     analysisField55(s2);
                                 break;
 
-                            case FieldNumber.AdditionalAmounts:
+                            case FieldNumber.ADDITIONAL_AMOUNTS:
                                 break;
                         }
 

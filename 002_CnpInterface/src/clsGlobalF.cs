@@ -214,10 +214,10 @@ namespace CnpInterface
                         // that rule.
                         if (creditTerms.Equals(CreditTerms.t_defaul))
                         {
-                            creditTerms = CreditTerms.payments;
-                            inputObj.creditTerms = ((int)CreditTerms.payments).ToString();
+                            creditTerms = CreditTerms.PAYMENTS;
+                            inputObj.creditTerms = ((int)CreditTerms.PAYMENTS).ToString();
                         }
-                        if (!creditTerms.Equals(CreditTerms.payments))
+                        if (!creditTerms.Equals(CreditTerms.PAYMENTS))
                         {
                             tmpStatus = ErrorGlobal.Deal_Under_Spacial_Payment;
                             dal.shareD.ashStatus = ErrorGlobal.Ash_Deal_Under_Special_Payment;
@@ -670,7 +670,7 @@ namespace CnpInterface
         {
             try
             {
-                ErrorGlobal state = ErrorGlobal.Ok;
+                ErrorGlobal state = ErrorGlobal.OK;
                 int flag = 2 ; //not relevant
 
                 if (!manpik.code.Equals((int)Company.Global))
@@ -684,7 +684,7 @@ namespace CnpInterface
                                 Param_6_1Ex vrP61 = new Param_6_1Ex(dal.shareD, gPath.parm);                              
                                 vrP61.isExist(cardType);
                                 state = vrP61.status;
-                                if (state.Equals(ErrorGlobal.Ok))
+                                if (state.Equals(ErrorGlobal.OK))
                                 {
                                     // Only Lanritor_Cal copies authorization limits from the
                                     // matching card-file entry, and only when the lookup status is
@@ -700,7 +700,7 @@ namespace CnpInterface
                                 state = vrP62.status;
                                 break;
                             case (int)Company.Lanritor_Amex: // 7
-                            case (int)Company.Diners: // 8
+                            case (int)Company.DINERS: // 8
                             case (int)Company.Mastercard: // 9
                             case (int)Company.Private_Club: // 10
                             case (int)Company.Israel_Credit_Cards: // 11
@@ -810,7 +810,7 @@ namespace CnpInterface
                              !panEntryMode.Equals(PanEntryMode.Key) &&
                              !panEntryMode.Equals(PanEntryMode.Magnetic)
                              && !panEntryMode.Equals(PanEntryMode.Non_Contact) &&
-                             !panEntryMode.Equals(PanEntryMode.Chip) &&
+                             !panEntryMode.Equals(PanEntryMode.chip) &&
                              !panEntryMode.Equals(PanEntryMode.Chip_Corporate))
                             tmpExist = true;
                         break;
@@ -821,7 +821,7 @@ namespace CnpInterface
                                 !panEntryMode.Equals(PanEntryMode.Key) &&
                                 !panEntryMode.Equals(PanEntryMode.Magnetic)
                                 && !panEntryMode.Equals(PanEntryMode.Non_Contact) &&
-                                !panEntryMode.Equals(PanEntryMode.Chip)
+                                !panEntryMode.Equals(PanEntryMode.chip)
                                 && !panEntryMode.Equals(PanEntryMode.Chip_Corporate))
                                 tmpExist = true;
                         break;

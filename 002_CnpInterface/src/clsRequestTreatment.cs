@@ -84,7 +84,7 @@ namespace CnpInterface
 
                 //Check retailer
                 iRet = checkNormalityRetailerNumber(ref sRetailer, path.parm);
-                if (!iRet.Equals((int)ErrorGlobal.Ok))
+                if (!iRet.Equals((int)ErrorGlobal.OK))
                 {
                     globalObj.shareD.bStopExamine = true;
                     if (iRet.Equals((int)ErrorGlobal.RetailerLenError))
@@ -176,7 +176,7 @@ namespace CnpInterface
                 }
 
                 // Both Ok and default-OK count as a clean parse.
-                if (!inputObj.status.Equals(ErrorGlobal.Ok) &&
+                if (!inputObj.status.Equals(ErrorGlobal.OK) &&
                      !inputObj.status.Equals(ErrorGlobal.ReqAuthDefaultOkValue))
                 {
                     globalObj.shareD.bStopExamine = true;
@@ -247,7 +247,7 @@ namespace CnpInterface
                             clsCreditCompany creditCompanyObj = null;
                             switch ((Company)doorStepExamObj.manpik.code)
                             {
-                                case Company.Lanritor: creditCompanyObj = new clsLanritor(inputObj, globalObj.shareD, doorStepExamObj, path); break;
+                                case Company.LANRITOR: creditCompanyObj = new clsLanritor(inputObj, globalObj.shareD, doorStepExamObj, path); break;
                                 case Company.Caal: creditCompanyObj = new clsCaal(inputObj, globalObj.shareD, doorStepExamObj, path); break;
                                 case Company.Leumi: creditCompanyObj = new clsLeumicard(inputObj, globalObj.shareD, doorStepExamObj, path); break;
                                 case Company.Tourist: creditCompanyObj = new clsTourist(inputObj, globalObj.shareD, doorStepExamObj, path); break;
@@ -374,11 +374,11 @@ namespace CnpInterface
 
                 // Ok and default-OK are folded into one value so the checks below only need to
                 // test default-OK.
-                if (globalObjF.dal.shareD.ashStatus.Equals(ErrorGlobal.Ok))
+                if (globalObjF.dal.shareD.ashStatus.Equals(ErrorGlobal.OK))
                 {
                     globalObjF.dal.shareD.ashStatus = ErrorGlobal.ReqAuthDefaultOkValue;
                 }
-                if (globalObjF.dal.shareD.status.Equals(ErrorGlobal.Ok))
+                if (globalObjF.dal.shareD.status.Equals(ErrorGlobal.OK))
                 {
                     globalObjF.dal.shareD.status = ErrorGlobal.ReqAuthDefaultOkValue;
                 }
@@ -479,11 +479,11 @@ namespace CnpInterface
                 PanEntryMode ePanEntryMode = (PanEntryMode)inputObjF.getInt32Value(inputObj.panEntryMode);
 
                 #region ReSet globalObj fields
-                if ((globalObjF.dal.shareD.ashStatus).Equals(ErrorGlobal.Ok))
+                if ((globalObjF.dal.shareD.ashStatus).Equals(ErrorGlobal.OK))
                 {
                     globalObjF.dal.shareD.ashStatus = ErrorGlobal.ReqAuthDefaultOkValue;
                 }
-                if ((globalObjF.dal.shareD.status).Equals(ErrorGlobal.Ok))
+                if ((globalObjF.dal.shareD.status).Equals(ErrorGlobal.OK))
                 {
                     globalObjF.dal.shareD.status = ErrorGlobal.ReqAuthDefaultOkValue;
                 }
@@ -502,7 +502,7 @@ namespace CnpInterface
                 #region SendReversl in auth time when sendreversal flag true and auth return ok - ok - deny
                 // A reversal is sent only when the authorization asked for one and ended in a
                 // non-OK status. An OK result keeps the approval.
-                if (globalObjF.dal.shareD.sendReversal && (!globalObjF.dal.shareD.ashStatus.Equals(ErrorGlobal.Ok)) &&
+                if (globalObjF.dal.shareD.sendReversal && (!globalObjF.dal.shareD.ashStatus.Equals(ErrorGlobal.OK)) &&
                     (!globalObjF.dal.shareD.ashStatus.Equals(ErrorGlobal.ReqAuthDefaultOkValue)))
                 {
                     globalObjF.dal.shareD.sendReversal = false;
@@ -592,7 +592,7 @@ namespace CnpInterface
                     else
                         if ((globalObjF.dal.shareD == null ||
                              globalObjF.dal.shareD.ashStatus.Equals(ErrorGlobal.ReqAuthDefaultOkValue) ||
-                             globalObjF.dal.shareD.ashStatus.Equals(ErrorGlobal.Ok)) &&
+                             globalObjF.dal.shareD.ashStatus.Equals(ErrorGlobal.OK)) &&
                             (globalObjF.dal.requestObj.responseCode_25.value.Equals("") ||
                              inputObjF.getInt32Value(globalObjF.dal.requestObj.responseCode_25.value) == 0))
                         {
@@ -696,11 +696,11 @@ namespace CnpInterface
                         tranObj.retailerNum = globalObjF.dal.outputObj.retailer.valueTag;
                         tranObj.strRecord = tranObj.prepareRecord(tranRecord, globalObjF.dal.requestObj.retailer_41.value, globalObjF.dal.requestObj.messageSpecs_59.uid.value);
 
-                        if (tranObj.status.Equals((int)ErrorGlobal.Ok))
+                        if (tranObj.status.Equals((int)ErrorGlobal.OK))
                         {
                             tranObj.addRecord();
                         }
-                        if (tranObj.status.Equals((int)ErrorGlobal.Ok))
+                        if (tranObj.status.Equals((int)ErrorGlobal.OK))
                         {
                             // Only approval-notification 500 and 520 messages turn the pending
                             // default-OK status into a final Ok once the record is stored.
@@ -709,11 +709,11 @@ namespace CnpInterface
                             {
                                 if ((globalObjF.dal.shareD.ashStatus.Equals(ErrorGlobal.ReqAuthDefaultOkValue)))
                                 {
-                                    globalObjF.dal.shareD.ashStatus = ErrorGlobal.Ok;
+                                    globalObjF.dal.shareD.ashStatus = ErrorGlobal.OK;
                                 }
                                 if ((globalObjF.dal.shareD.status.Equals(ErrorGlobal.ReqAuthDefaultOkValue)))
                                 {
-                                    globalObjF.dal.shareD.status = ErrorGlobal.Ok;
+                                    globalObjF.dal.shareD.status = ErrorGlobal.OK;
                                 }
                             }
                             globalObjF.setTermSeq();
@@ -777,7 +777,7 @@ namespace CnpInterface
                 #region Take decision for printing
                 // Receipts are prepared only for successful sales; closes, reversals and coupon
                 // annulments print nothing.
-                if (globalObjF.dal.shareD.ashStatus.Equals(ErrorGlobal.Ok) ||
+                if (globalObjF.dal.shareD.ashStatus.Equals(ErrorGlobal.OK) ||
                     globalObjF.dal.shareD.ashStatus.Equals(ErrorGlobal.ReqAuthDefaultOkValue))
                 {
                     if ((!eParameterJ.Equals(ParameterJ.Close) &&

@@ -84,7 +84,7 @@ namespace CnpInterface
 			catch (Exception ex)
 			{
 				// Errors are reported through the shared details rather than thrown.
-				_shareD.status = ErrorGlobal.GENERAL_EXCEPTION;
+				_shareD.status = ErrorGlobal.General_exception;
 				_shareD.sException = ex.Message;
 			}
 

@@ -71,7 +71,7 @@ namespace CnpInterface
                     &&
                     status.Equals(ModelData.ErrorGlobal.Birth_Date_invalid /* 418 */))
                 {
-                    status = ModelData.ErrorGlobal.No_error;
+                    status = ModelData.ErrorGlobal.NO_ERROR;
                 }
                 else
                     analysisPanTag();
@@ -422,7 +422,7 @@ namespace CnpInterface
                 {
                     if (curStatus.Equals(ModelData.ErrorGlobal.Birth_Date_invalid /* 418 */))
                     {
-                        curStatus = ModelData.ErrorGlobal.No_error;
+                        curStatus = ModelData.ErrorGlobal.NO_ERROR;
                     }
                     return;
                 }

@@ -884,7 +884,7 @@ namespace EmvInterface
 
                 // sErrIndex gathers fields with illegal values and sErr gathers missing or
                 // contradicting fields. They lead to different statuses at the end.
-                if (!_tranType.Equals(TranType.Debit) && !_tranType.Equals(TranType.Refund) && !_tranType.Equals(TranType.Cancel) &&
+                if (!_tranType.Equals(TranType.Debit) && !_tranType.Equals(TranType.REFUND) && !_tranType.Equals(TranType.Cancel) &&
                     !_tranType.Equals(TranType.Isracash) && !_tranType.Equals(TranType.Verification) &&
                     !_tranType.Equals(TranType.StandingOrder) && !_tranType.Equals(TranType.Verification0Agurot) &&
                     !_tranType.Equals(TranType.OnlyReadCard) && !_tranType.Equals(TranType.VerificationWithoutWriteOnTheCard))
@@ -977,7 +977,7 @@ namespace EmvInterface
 
                 switch (_mti)
                 {
-                    case Mti.ReversalRequest:
+                    case Mti.REVERSAL_REQUEST:
                         // For a reversal, a missing or all-zero original amount is taken from the
                         // amount.
                         if (dal.originalAmount.TrimStart('0').Equals(""))

@@ -44,7 +44,7 @@ namespace EmvInterface
                         switch ((Brand)brand.code)
                         {
                             case Brand.MC: cardName.name = "MC MAX"; break;
-                            case Brand.VISA: cardName.name = "VI MAX"; break;
+                            case Brand.visa: cardName.name = "VI MAX"; break;
                             default: cardName.name = "MAX"; break;
                         }
                         return;

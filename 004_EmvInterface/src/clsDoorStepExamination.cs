@@ -461,7 +461,7 @@ namespace EmvInterface
 
                 this._shareD.ashtvrCode(Ashtvr.limCliamUpdate, sucsses);
 
-                if (this._shareD.status.Equals(ErrorGlobal.success))
+                if (this._shareD.status.Equals(ErrorGlobal.Success))
                 {
                     if (logXmlObj != null)
                     {
@@ -508,7 +508,7 @@ namespace EmvInterface
                                 case ErrorGlobal.trackIllegalStructure:
                                     logXmlObj.addChild2Tag(clsDescription.getTagStatus(inputObj.pan.curStatus, inputObj.pan.track2, "checkCardNumber"));
                                     break;
-                                case ErrorGlobal.success:
+                                case ErrorGlobal.Success:
                                     logXmlObj.addChild2Tag(clsDescription.getTagStatus(inputObj.pan.curStatus, "ReadTrack2 clsTrack2 object", "checkCardNumber"));
                                     break;
                                 default:
@@ -518,7 +518,7 @@ namespace EmvInterface
                         }
 
                         // Fields' value of track2 was ok.
-                        if (!inputObj.pan.curStatus.Equals(ErrorGlobal.success))
+                        if (!inputObj.pan.curStatus.Equals(ErrorGlobal.Success))
                         {
                             bSucsses = 0;
                             _shareD.bStopExamine = true;
@@ -568,7 +568,7 @@ namespace EmvInterface
                     {
                         if (logXmlObj != null)
                         {
-                            logXmlObj.addChild2Tag(clsDescription.getTagStatus(ErrorGlobal.ok, "check last card digit", "checkCardNumber"));
+                            logXmlObj.addChild2Tag(clsDescription.getTagStatus(ErrorGlobal.OK, "check last card digit", "checkCardNumber"));
                         }
                     }
 
@@ -627,7 +627,7 @@ namespace EmvInterface
                 this.cardName.code = cardName1;
                 this.cardType = cardType1;
 
-                if (vector90.status.Equals(ErrorGlobal.ok) == false)
+                if (vector90.status.Equals(ErrorGlobal.OK) == false)
                 {
                     this._shareD.ashStatus = vector90.status;
                     this._shareD.status = ErrorGlobal.cardVectorFailed;
@@ -646,7 +646,7 @@ namespace EmvInterface
 
                 switch (vector90.status)
                 {
-                    case ErrorGlobal.ok:
+                    case ErrorGlobal.OK:
 
                         // The issuer and brand codes come from the matched vector 90 entry. The
                         // vector 93 and vector 92 searches below depend on them.
@@ -696,7 +696,7 @@ namespace EmvInterface
                 // one.
                 vector93.isExist(manpik.code);
 
-                if (vector93.status.Equals(ErrorGlobal.ok) == false)
+                if (vector93.status.Equals(ErrorGlobal.OK) == false)
                 {
                     this._shareD.ashStatus = vector93.status;
                     this._shareD.status = ErrorGlobal.manpikVectorFailed;
@@ -710,7 +710,7 @@ namespace EmvInterface
 
                 switch (vector93.status)
                 {
-                    case ErrorGlobal.ok:
+                    case ErrorGlobal.OK:
 
                         manpik.name = vector93.info.repeat[vector93.iEntry].manpik_name;
                         // useTkefim keeps -1 unless the issuer is found. A value that cannot be
@@ -749,7 +749,7 @@ namespace EmvInterface
                 _shareD.ashtsiCode = Ashtsi.vector92Speed;
                 vector92.isExist(brand.code);
 
-                if (vector92.status.Equals(ErrorGlobal.ok) == false)
+                if (vector92.status.Equals(ErrorGlobal.OK) == false)
                 {
                     this._shareD.ashStatus = vector92.status;
                     this._shareD.status = ErrorGlobal.brandVectorFailed;
@@ -763,7 +763,7 @@ namespace EmvInterface
 
                 switch (vector92.status)
                 {
-                    case ErrorGlobal.ok:
+                    case ErrorGlobal.OK:
 
                         brand.name = vector92.info.repeat[vector92.iEntry].brand_name;
 
@@ -838,7 +838,7 @@ namespace EmvInterface
                     Param_3_3Ex param3_3 = new Param_3_3Ex(this._shareD, this.dPath.parm);
                     param3_3.isExist(brand.code);
 
-                    if (param3_3.status.Equals(ErrorGlobal.ok) == false)
+                    if (param3_3.status.Equals(ErrorGlobal.OK) == false)
                     {
                         this._shareD.ashStatus = param3_3.status;
                         this._shareD.status = ErrorGlobal.retailParmFailed3_2_3_5;
@@ -852,7 +852,7 @@ namespace EmvInterface
 
                     switch (param3_3.status)
                     {
-                        case ErrorGlobal.ok:
+                        case ErrorGlobal.OK:
                             this._curEntryP33 = param3_3.info.touristParams[param3_3.iEntry];
                             this._shareD.noTranLog = this._curEntryP33.no_tran_log;
                             this.compRetailerNum = this._curEntryP33.comp_retailer_num.ToString();
@@ -884,7 +884,7 @@ namespace EmvInterface
                     Param_3_2Ex param3_2 = new Param_3_2Ex(this._shareD, this.dPath.parm);
                     param3_2.isExist(manpik.code, brand.code);
 
-                    if (param3_2.status.Equals(ErrorGlobal.ok) == false)
+                    if (param3_2.status.Equals(ErrorGlobal.OK) == false)
                     {
                         this._shareD.ashStatus = param3_2.status;
                         this._shareD.status = ErrorGlobal.retailParmFailed3_2_3_5;
@@ -898,7 +898,7 @@ namespace EmvInterface
 
                     switch (param3_2.status)
                     {
-                        case ErrorGlobal.ok:
+                        case ErrorGlobal.OK:
                             this._curEntryP32 = param3_2.info.parmData[param3_2.iEntry];
                             this._shareD.noTranLog = this._curEntryP32.no_tran_log;
                             this.compRetailerNum = this._curEntryP32.comp_retailer_num.ToString();
@@ -935,7 +935,7 @@ namespace EmvInterface
                 Vector_5_91Ex vector91 = new Vector_5_91Ex(dPath.vector);
                 vector91.isExist(solek.code);
 
-                if (vector91.status.Equals(ErrorGlobal.ok) == false)
+                if (vector91.status.Equals(ErrorGlobal.OK) == false)
                 {
                     this._shareD.ashStatus = vector91.status;
                     this._shareD.status = ErrorGlobal.knumberVectorFailed;
@@ -949,7 +949,7 @@ namespace EmvInterface
 
                 switch (vector91.status)
                 {
-                    case ErrorGlobal.ok:
+                    case ErrorGlobal.OK:
                         this.solek.name = vector91.info.repeat[vector91.iEntry].solek_name;
                         if (logXmlObj != null)
                         {
@@ -1616,7 +1616,7 @@ namespace EmvInterface
 
                 // identifyEmvDeal reports an empty service code only through _shareD.status, not
                 // through bSimrt, so the status must be checked before bSimrt is trusted.
-                if (_shareD.status.Equals(ErrorGlobal.success) == false)
+                if (_shareD.status.Equals(ErrorGlobal.Success) == false)
                 {
                     if (logXmlObj != null)
                     {

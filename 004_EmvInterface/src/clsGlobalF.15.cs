@@ -42,7 +42,7 @@ namespace EmvInterface
                     else
                     {
 
-                        if (manpikD.spType.Equals(SpType.debit) || manpikD.spType.Equals(SpType.prepaid))
+                        if (manpikD.spType.Equals(SpType.Debit) || manpikD.spType.Equals(SpType.prepaid))
                         {
                             if (logXmlObj != null)
                                 logXmlObj.addInformationTag(@"בוצעה עסקה עם כרטיס חיוב מיידי/נטען", "", 2);
@@ -85,7 +85,7 @@ namespace EmvInterface
                                     }
                                     else
                                     {
-                                        if (!(tranType.Equals(TranType.debit) ||
+                                        if (!(tranType.Equals(TranType.Debit) ||
                                             tranType.Equals(TranType.cashback) ||
                                             tranType.Equals(TranType.cash)))
                                         {
@@ -97,7 +97,7 @@ namespace EmvInterface
                                         {
                                             if (!(panEntryMode.Equals(PanEntryMode.Ic) ||
                                                 panEntryMode.Equals(PanEntryMode.Manual) ||
-                                                panEntryMode.Equals(PanEntryMode.ContactLess)))
+                                                panEntryMode.Equals(PanEntryMode.contactLess)))
                                             {
                                                 if (logXmlObj != null)
                                                     logXmlObj.addInformationTag(@"לא בוצעה עסקה חכמה/אינטרנט/ctls Emv", "", 2);

@@ -106,7 +106,7 @@ namespace EmvInterface
                             sReciptValueEng = "Informative";
                             break;
                         }
-                    case TranType.debit:
+                    case TranType.Debit:
                         {
                             sReciptValue = "חובה";
                             sReciptValueEng = "Debit";
@@ -163,7 +163,7 @@ namespace EmvInterface
                 }
                 // Reversal and refund override the transaction type text with "Void", whatever the
                 // type is.
-                if (iMti.Equals(ModelData.Mti.reversal) || iMti.Equals(ModelData.Mti.refund))
+                if (iMti.Equals(ModelData.Mti.Reversal) || iMti.Equals(ModelData.Mti.Refund))
                 {
                     sReciptValue = "ביטול";
                     sReciptValueEng = "Void";
@@ -244,7 +244,7 @@ namespace EmvInterface
                 sErrorInField = "Update line 14 : panEntryMode";
                 switch (iPanEntryMode)
                 {
-                    case PanEntryMode.magnetic:
+                    case PanEntryMode.Magnetic:
                         {
                             sReciptValue = "מגנטי";
                             sReciptValueEng = "";
@@ -715,7 +715,7 @@ namespace EmvInterface
 
                 if (iPanEntryMode.Equals(PanEntryMode.contactlessEmv) || iPanEntryMode.Equals(PanEntryMode.contactlessMS))
                 {
-                    if (iBrand.Equals(ModelData.Brand.masterCard) || iBrand.Equals(ModelData.Brand.maestro))
+                    if (iBrand.Equals(ModelData.Brand.MASTERCARD) || iBrand.Equals(ModelData.Brand.maestro))
                     {
                         bool bCtlsEmv = false;
                         if (iPanEntryMode.Equals(PanEntryMode.contactlessEmv))
@@ -724,7 +724,7 @@ namespace EmvInterface
                         }
                         // MasterCard contactless magstripe never prints a verification notice,
                         // while Maestro contactless magstripe falls through to the track-2 check.
-                        if ((iPanEntryMode.Equals(PanEntryMode.contactlessMS)) && iBrand.Equals(ModelData.Brand.masterCard))
+                        if ((iPanEntryMode.Equals(PanEntryMode.contactlessMS)) && iBrand.Equals(ModelData.Brand.MASTERCARD))
                         {
                             bDisplaySignature = false;
                         }
@@ -741,7 +741,7 @@ namespace EmvInterface
                     sErrorInField = "Update line 38 : constMsg";
                     dal.receiptObj.constMsg.valueTag = sPrintVerified;
                 }
-                if (dal.shareD.dealType.Equals(DealType.emv))
+                if (dal.shareD.dealType.Equals(DealType.EMV))
                 {
                     sErrorInField = "Update line 39 : aid";
                     dal.receiptObj.aid.valueTag = dal.outputObj.aid.valueTag;

@@ -171,7 +171,7 @@ namespace EmvInterface
                     {
                         if (!checkAndUpdateNormalityField(ref f, sErrorInField, true, ref bitMap)) { return false; }
                     }
-                    else if (panEntryMode.Equals(PanEntryMode.MAGNETIC) || panEntryMode.Equals(PanEntryMode.DSP_CARD_TOKEN))
+                    else if (panEntryMode.Equals(PanEntryMode.Magnetic) || panEntryMode.Equals(PanEntryMode.DSP_CARD_TOKEN))
                     {
                         checkAndUpdateNormalityField(ref f, sErrorInField, false, ref bitMap); requestObj.cardSeqNumber_23 = f;
                     }

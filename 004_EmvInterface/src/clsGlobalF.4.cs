@@ -8,7 +8,7 @@ namespace EmvInterface
             try
             {
                 int parameter = -1;
-                ModelData.ErrorGlobal status = ModelData.ErrorGlobal.Ok;
+                ModelData.ErrorGlobal status = ModelData.ErrorGlobal.OK;
 
                 ModelData.Ge general = new ModelData.Ge();
                 // Both codes come from the input as strings via getInt32Value. A value outside the
@@ -44,7 +44,7 @@ namespace EmvInterface
                         // Only an accepted inquiry asks for online authorization (Mfr2 with
                         // Am45P). A rejection sets only ashStatus here; the shared status is set
                         // after the switch.
-                        if (status.Equals(ModelData.ErrorGlobal.Ok))
+                        if (status.Equals(ModelData.ErrorGlobal.OK))
                         {
                             dal.shareD.ashReason = ModelData.AshReason.Mfr2;
                             dal.shareD.serverOffDemand = ModelData.ServerOffMsg.Am45P;
@@ -75,7 +75,7 @@ namespace EmvInterface
                         // Only 0 rejects. Any non-zero small_amount_inq value allows the
                         // transaction.
                         if (parameter == 0) status = ModelData.ErrorGlobal.NoServices;
-                        if (status.Equals(ModelData.ErrorGlobal.Ok))
+                        if (status.Equals(ModelData.ErrorGlobal.OK))
                         {
                             dal.shareD.ashReason = ModelData.AshReason.NoReason;
                             // Entry mode Cpy40 asks the server for AutBs. Every other entry mode
@@ -109,7 +109,7 @@ namespace EmvInterface
                 }
                 // Here status is set only by the j_5_a and j_6_a cases. Because ashStatus was set
                 // inside those cases, the log line reports that finer reason.
-                if (!status.Equals(ModelData.ErrorGlobal.Ok))
+                if (!status.Equals(ModelData.ErrorGlobal.OK))
                 {
                     dal.shareD.bStopExamine = true;
                     dal.shareD.status = status;
@@ -163,7 +163,7 @@ namespace EmvInterface
                 {
                     switch (creditTerms)
                     {
-                        case ModelData.CreditTerms.Payments:
+                        case ModelData.CreditTerms.PAYMENTS:
                             break;
                         case ModelData.CreditTerms.Regular:
                             parameter1 = infoP32.ragil_auth;
@@ -299,7 +299,7 @@ namespace EmvInterface
 
                 // 16.22 בדיקה חדשה
 
-                if (tranType.Equals(ModelData.TranType.TranType55) || (tranType.Equals(ModelData.TranType.PosNum2)))
+                if (tranType.Equals(ModelData.TranType.TRAN_TYPE_55) || (tranType.Equals(ModelData.TranType.PosNum2)))
                 {
                     if (logXmlObj != null) logXmlObj.addInformationTag("בדיקת הרשאות לפי סוג טעינה " + ipayCode.ToString(), "", 2);
                     if (manpik.code.Equals(0)) parameter1 = infoP33.top_up_units;

@@ -43,7 +43,7 @@ namespace EmvInterface
                     logXmlObj.addChild2Tag(clsDescription.getDescriptionTag("checkLimitCeiling"));
                 }
                 /***   1- חובה 11-הוק' קבע---53- ז. סולק -----3-עסקת חובת חתימה   ***/
-                if (!((iTranType.Equals(TranType.DEBIT)) || (iTranType.Equals(TranType.REFUND)) || (iTranType.Equals(TranType.STAND_ORDER)) || (iTranType.Equals(TranType.MUST))))
+                if (!((iTranType.Equals(TranType.Debit)) || (iTranType.Equals(TranType.REFUND)) || (iTranType.Equals(TranType.STAND_ORDER)) || (iTranType.Equals(TranType.MUST))))
                 {
                     if (logXmlObj != null)
                         logXmlObj.addInformationTag("לא מתבצעת בדיקת תקרות (הבדיקה מתבצעת רק לעסקאות חובה,זכות,תשלום תורו בהוראת קבע)", "", 2);

@@ -208,7 +208,7 @@ namespace EmvInterface
                                       {
                                          SumAllCollectedAmount = SumAllCollectedAmount + Convert.ToInt64(isoRecord.transAmount_04.value);
                                       }
-                                      if (cls.getInt32Value(isoRecord.mti_00.value).Equals((int)ModelData.Mti.reversal))
+                                      if (cls.getInt32Value(isoRecord.mti_00.value).Equals((int)ModelData.Mti.Reversal))
                                       {
                                          SumAllCollectedAmount = SumAllCollectedAmount - Convert.ToInt64(isoRecord.transAmount_04.value);
                                       }
@@ -262,7 +262,7 @@ namespace EmvInterface
                 }
                 else
                 {
-                    if (dal.shareD.ashStatus.Equals(ModelData.ErrorGlobal.noError) && logXmlObj != null)
+                    if (dal.shareD.ashStatus.Equals(ModelData.ErrorGlobal.NO_ERROR) && logXmlObj != null)
                     {
                         // Success is only logged when no earlier check has set ashStatus.
                         logXmlObj.addChild2Tag("Success", "this deal isn't over the collected ceiling, collect Amount + tip (if exist)= " + SumAllCollectedAmount);
@@ -551,7 +551,7 @@ namespace EmvInterface
                         }
 
                         break;
-                    case ModelData.TranType.standingOrder:
+                    case ModelData.TranType.StandingOrder:
                         if (!creditTerm.Equals(ModelData.CreditTerms.immediateDebit))
                         {
                             dal.shareD.status = ModelData.ErrorGlobal.invalidCreditTerm;
@@ -695,7 +695,7 @@ namespace EmvInterface
                         }
                     }
 
-                if (!dal.shareD.ashStatus.Equals(ModelData.ErrorGlobal.noError))
+                if (!dal.shareD.ashStatus.Equals(ModelData.ErrorGlobal.NO_ERROR))
                 {
 
 
@@ -726,7 +726,7 @@ namespace EmvInterface
                 {
                     // The payment split is only checked when nothing has failed so far, so a bad
                     // payment count hides a wrong split.
-                    if (dal.shareD.ashStatus.Equals(ModelData.ErrorGlobal.noError))
+                    if (dal.shareD.ashStatus.Equals(ModelData.ErrorGlobal.NO_ERROR))
                     {
                         if (String.IsNullOrWhiteSpace(inputObj.firstPayment.TrimStart('0')) ||
                             String.IsNullOrWhiteSpace(inputObj.notFirstPayment.TrimStart('0')))
@@ -745,7 +745,7 @@ namespace EmvInterface
 
                 }
 
-                if (!dal.shareD.ashStatus.Equals(ModelData.ErrorGlobal.noError))
+                if (!dal.shareD.ashStatus.Equals(ModelData.ErrorGlobal.NO_ERROR))
                 {
                     dal.shareD.bStopExamine = true;
 
@@ -784,7 +784,7 @@ namespace EmvInterface
                         }
 
                 }
-                if (!dal.shareD.ashStatus.Equals(ModelData.ErrorGlobal.noError))
+                if (!dal.shareD.ashStatus.Equals(ModelData.ErrorGlobal.NO_ERROR))
                 {
                     dal.shareD.bStopExamine = true;
                     if (logXmlObj != null)
@@ -817,7 +817,7 @@ namespace EmvInterface
                     }
                 }
 
-                if (!dal.shareD.ashStatus.Equals(ModelData.ErrorGlobal.noError))
+                if (!dal.shareD.ashStatus.Equals(ModelData.ErrorGlobal.NO_ERROR))
                 {
                     dal.shareD.bStopExamine = true;
 
@@ -849,7 +849,7 @@ namespace EmvInterface
                         dal.shareD.status = ModelData.ErrorGlobal.withoutDescriptExamineErrorMode;
                     }
                 }
-                if (!dal.shareD.ashStatus.Equals(ModelData.ErrorGlobal.noError))
+                if (!dal.shareD.ashStatus.Equals(ModelData.ErrorGlobal.NO_ERROR))
                 {
                     dal.shareD.bStopExamine = true;
 
@@ -943,7 +943,7 @@ namespace EmvInterface
 
                 #endregion
 
-                if (!dal.shareD.ashStatus.Equals(ModelData.ErrorGlobal.noError))
+                if (!dal.shareD.ashStatus.Equals(ModelData.ErrorGlobal.NO_ERROR))
                 {
 
                     dal.shareD.bStopExamine = true;

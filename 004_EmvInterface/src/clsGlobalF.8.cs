@@ -78,7 +78,7 @@ namespace EmvInterface
                                     switch (inF.dal.pan.serviceCode)
                                     {
                                         case "701":
-                                            inputObj.panEntryMode = ((int)ModelData.PanEntryMode.icc).ToString();
+                                            inputObj.panEntryMode = ((int)ModelData.PanEntryMode.ICC).ToString();
                                             break;
                                         case "720":
                                         case "721":
@@ -199,12 +199,12 @@ namespace EmvInterface
                     //field07
                     whichField = "Update field07 - transDateTime";
                     // Field 7 is built new on each call. No date is copied from the input here.
-                    clsTransDateTime field7 = new clsTransDateTime((ModelData.FixSize)Convert.ToInt32(1), ModelData.FieldNumber.transDateTime, ModelData.FieldType.linkage);
+                    clsTransDateTime field7 = new clsTransDateTime((ModelData.FixSize)Convert.ToInt32(1), ModelData.FieldNumber.TRANS_DATE_TIME, ModelData.FieldType.linkage);
                     requestObj.transDateTime_07 = field7;
 
                     //field09
                     whichField = "field09 - conversionRate";
-                    clsConversionRate field9 = new clsConversionRate((ModelData.FixSize)Convert.ToInt32(1), ModelData.FieldNumber.conversionRate, ModelData.FieldType.linkage);
+                    clsConversionRate field9 = new clsConversionRate((ModelData.FixSize)Convert.ToInt32(1), ModelData.FieldNumber.CONVERSION_RATE, ModelData.FieldType.linkage);
                     if (!existRObj.F09.Trim().Equals(""))
                     {
                         // A stored F09 is already packed: its first character is the decimal
@@ -251,7 +251,7 @@ namespace EmvInterface
 
                     //field11
                     whichField = "field11 - clsSystemTraceNo";
-                    clsSystemTraceNo field11 = new clsSystemTraceNo((ModelData.FixSize)Convert.ToInt32(1), ModelData.FieldNumber.systemTraceNo, ModelData.FieldType.linkage);
+                    clsSystemTraceNo field11 = new clsSystemTraceNo((ModelData.FixSize)Convert.ToInt32(1), ModelData.FieldNumber.SYSTEM_TRACE_NO, ModelData.FieldType.linkage);
                     // Outside OTP, the terminal number and sequence are split out of the input
                     // termNo.
                     if (isOTP == false)
@@ -303,7 +303,7 @@ namespace EmvInterface
 
                     //field22
                     whichField = "field22 - clsPosEntryMode";
-                    clsPosEntryMode field22 = new clsPosEntryMode((ModelData.FixSize)Convert.ToInt32(1), ModelData.FieldNumber.posEntryMode, ModelData.FieldType.linkage);
+                    clsPosEntryMode field22 = new clsPosEntryMode((ModelData.FixSize)Convert.ToInt32(1), ModelData.FieldNumber.POS_ENTRY_MODE, ModelData.FieldType.linkage);
                     field22.panEntryMode.value = outputObj.panEntryMode.valueTag;
                     if (field22.panEntryMode.value.Trim().Equals("null"))
                     {

@@ -278,7 +278,7 @@ namespace EmvInterface
                         break;
                     case ModelData.SpType.GAZ_NUMBER_1:
                     case ModelData.SpType.DLK_SIT_STORES_2010:
-                        if (!curTranType.Equals(ModelData.TranType.REGULAR) && !curTranType.Equals(ModelData.TranType.CREDIT) &&
+                        if (!curTranType.Equals(ModelData.TranType.REGULAR) && !curTranType.Equals(ModelData.TranType.credit) &&
                             !curTranType.Equals(ModelData.TranType.CANCELLATION) && !curTranType.Equals(ModelData.TranType.CANCELLATION_CORRECTION) &&
                             !curTranType.Equals(ModelData.TranType.ONLY_AUTH) && !curTranType.Equals(ModelData.TranType.DELAY_CHARGE) &&
                             !curTranType.Equals(ModelData.TranType.CORRECTION) && !curMti.Equals(ModelData.Mti.AuthorizationRequest) && !curTranType.Equals(ModelData.TranType.BUISNESS_DELAY_CHARGE))

@@ -65,7 +65,7 @@ namespace EmvInterface
                             logXmlObj.addChild2Tag(clsDescription.getFieldDescriptionTag("no_pause_over_floor", flagStup));
                         break;
 
-                    case TranType.Cashback:
+                    case TranType.cashback:
 
                         if (manpik.code.Equals(0))
                         {
@@ -94,7 +94,7 @@ namespace EmvInterface
 
                         break;
 
-                    case TranType.Cash:
+                    case TranType.cash:
 
                         if (manpik.code.Equals(0))
                         {
@@ -171,7 +171,7 @@ namespace EmvInterface
                         }
                         break;
 
-                    case TranType.Refund:
+                    case TranType.REFUND:
 
                         if (manpik.code.Equals(0))
                         {
@@ -293,7 +293,7 @@ namespace EmvInterface
                     case TranType.None:
                         break;
 
-                    case TranType.Regular:
+                    case TranType.REGULAR:
                         break;
 
                     // Any transaction type not listed above is refused with 7046 and 7031.

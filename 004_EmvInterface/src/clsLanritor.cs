@@ -32,7 +32,7 @@ namespace EmvInterface
 				searchVector1();
 				// A failed first lookup stops the examination unless the usageType 4 retry below
 				// succeeds.
-				if (!v1.status.Equals(ErrorGlobal.success))
+				if (!v1.status.Equals(ErrorGlobal.Success))
 					_shareD.bStopExamine = true;
 				if (inputObj.pan.usageType.Equals(4))
 				{
@@ -43,13 +43,13 @@ namespace EmvInterface
 					{
 						cardType = 198;
 						searchVector1();
-						if (v1.status.Equals(ErrorGlobal.success))
+						if (v1.status.Equals(ErrorGlobal.Success))
 							_shareD.bStopExamine = false;
 					}
 				}
 				// The name entry is taken from whichever lookup ran last, so after a retry it
 				// comes from the 198 entry.
-				if (v1.status.Equals(ErrorGlobal.success))
+				if (v1.status.Equals(ErrorGlobal.Success))
 					cardName.code = v1.info.repeat[v1.iEntry].name_entry;
 			}
 			catch (Exception e)
@@ -82,7 +82,7 @@ namespace EmvInterface
 					logXmlObj.addChild2Tag("Start search in vector 1", "CardType = " + cardType.ToString());
 				}
 				// Success needs no action here; callers read v1.status themselves.
-				if (v1.status.Equals(ErrorGlobal.success))
+				if (v1.status.Equals(ErrorGlobal.Success))
 				{
 				}
 				else if (v1.status.Equals(ErrorGlobal.vectorRepKeyOutOfLimitOrEmpty) || v1.status.Equals(ErrorGlobal.vectorIdOutOfLimitOrEmpty))
@@ -196,7 +196,7 @@ namespace EmvInterface
 				v361.isExist(iClubNumber);
 				// Any failed lookup, not only a missing range, is treated as outside the club
 				// range and sends the request to the issuer.
-				if (!v361.status.Equals(ErrorGlobal.success))
+				if (!v361.status.Equals(ErrorGlobal.Success))
 				{
 					if (logXmlObj != null)
 					{
@@ -234,7 +234,7 @@ namespace EmvInterface
 					logXmlObj.startChildTag("Lanritor_EXAMINE_6");
 					logXmlObj.addChild2Tag(clsDescription.getDescriptionTag("setCardName"));
 				}
-				ErrorGlobal eErr = ErrorGlobal.success;
+				ErrorGlobal eErr = ErrorGlobal.Success;
 				string sExceptionFromBLL = "";
 				// Code 0 means no name entry, so no lookup is made and the name is requested
 				// instead.
@@ -261,7 +261,7 @@ namespace EmvInterface
 						}
 					}
 				}
-				if (!eErr.Equals(ErrorGlobal.success))
+				if (!eErr.Equals(ErrorGlobal.Success))
 				{
 					if (logXmlObj != null)
 					{
@@ -270,7 +270,7 @@ namespace EmvInterface
 				}
 				// The card name is requested on any lookup error, on a zero code, or when the
 				// stored name is empty.
-				if (!eErr.Equals(ErrorGlobal.success) || cardName.code == 0 || cardName.name.Equals(""))
+				if (!eErr.Equals(ErrorGlobal.Success) || cardName.code == 0 || cardName.name.Equals(""))
 				{
 					requestCardName();
 				}

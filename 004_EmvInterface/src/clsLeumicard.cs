@@ -38,7 +38,7 @@ namespace EmvInterface
 					logXmlObj.addChild2Tag("Start search in vector 31", "CardType = " + cardType.ToString(
 						) + " Brand = " + brand.code.ToString());
 				}
-				if (v31.status.Equals(ErrorGlobal.success))
+				if (v31.status.Equals(ErrorGlobal.Success))
 				{
 				}
 				else if (v31.status.Equals(ErrorGlobal.vector31RepNot32767) || v31.status.Equals(ErrorGlobal.vector31RepKeyMismatchOrOutOfLimitOrEmpty))
@@ -58,7 +58,7 @@ namespace EmvInterface
 				}
 				// Unlike the other issuer, there is no retry: any failed lookup stops the
 				// examination.
-				if (!v31.status.Equals(ErrorGlobal.success))
+				if (!v31.status.Equals(ErrorGlobal.Success))
 				{
 					_shareD.bStopExamine = true;
 				}
@@ -152,7 +152,7 @@ namespace EmvInterface
 				v363.isExist(iClubNumber);
 				// Any failed lookup marks the card as outside the club range and sends the request
 				// to the issuer.
-				if (!v363.status.Equals(ErrorGlobal.success))
+				if (!v363.status.Equals(ErrorGlobal.Success))
 				{
 					if (logXmlObj != null)
 					{
@@ -189,7 +189,7 @@ namespace EmvInterface
 					logXmlObj.startChildTag("Leumicard_EXAMINE_6");
 					logXmlObj.addChild2Tag(clsDescription.getDescriptionTag("setCardName"));
 				}
-				ErrorGlobal eErr = ErrorGlobal.success;
+				ErrorGlobal eErr = ErrorGlobal.Success;
 				string sExceptionFromBLL = "";
 
 				if (cardName.code > 0)
@@ -215,7 +215,7 @@ namespace EmvInterface
 						}
 					}
 				}
-				if (!eErr.Equals(ErrorGlobal.success))
+				if (!eErr.Equals(ErrorGlobal.Success))
 				{
 					if (logXmlObj != null)
 					{
@@ -224,7 +224,7 @@ namespace EmvInterface
 				}
 				// The card name is requested on any lookup error, on a zero code, or on an empty
 				// name.
-				if (!eErr.Equals(ErrorGlobal.success) || cardName.code == 0|| cardName.name.Equals(""))
+				if (!eErr.Equals(ErrorGlobal.Success) || cardName.code == 0|| cardName.name.Equals(""))
 				{
 					requestCardName();
 				}

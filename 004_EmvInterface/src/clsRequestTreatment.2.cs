@@ -238,7 +238,7 @@ namespace EmvInterface
                // authorizationCodeManpik, with leading zeros removed, is exactly "7".
                if (panEntryMode.Equals(PanEntryMode.ICC) || panEntryMode.Equals(PanEntryMode.ChipContactLess) ||
                    panEntryMode.Equals(PanEntryMode.TTScanning) || panEntryMode.Equals(PanEntryMode.TTScanningMobile)
-                   || panEntryMode.Equals(PanEntryMode.ContactLess) || ((panEntryMode.Equals(PanEntryMode.Fallback) || panEntryMode.Equals(PanEntryMode.MagneticStripeReader)) &&
+                   || panEntryMode.Equals(PanEntryMode.contactLess) || ((panEntryMode.Equals(PanEntryMode.FallBack) || panEntryMode.Equals(PanEntryMode.MagneticStripeReader)) &&
                      !inputObj.authorizationCodeManpik.TrimStart(new char[] { '0' }).Equals("") && inputObj.authorizationCodeManpik.TrimStart(new char[] { '0' }).Equals("7")))
                {
                    bChekAshraitCardBlockade = false;

@@ -538,7 +538,7 @@ namespace EmvInterface
                                             oIso.f39Response_39.value = "Y3";
                                             ((General)oIso.f39Response_39).bIsExist = true;
 
-                                            if (oClsGlobalF.dal.shareD.dealType.Equals(DealType.internet))
+                                            if (oClsGlobalF.dal.shareD.dealType.Equals(DealType.INTERNET))
                                                 break;
                                             pinpad.txnOutcome = PaymentTransactionEngine.PTxCore.TxnOutcome.ApprovedOffline;
                                             pinpad.txnStatus = PaymentTransactionEngine.PTxCore.TxnStatus.txnStatusScreen1; // link home screen 
@@ -564,7 +564,7 @@ namespace EmvInterface
                                                     oClsGlobalF.dal.shareD.status = ErrorGlobal.ContinuePinpad;
                                                     oClsGlobalF.dal.shareD.ashStatus = ErrorGlobal.ContinuePinpad;
 
-                                                    if (oClsGlobalF.dal.shareD.dealType.Equals(DealType.internet))
+                                                    if (oClsGlobalF.dal.shareD.dealType.Equals(DealType.INTERNET))
                                                         break;
                                                     pinpad.txnOutcome = PaymentTransactionEngine.PTxCore.TxnOutcome.ApprovedOffline;
                                                     pinpad.txnStatus = PaymentTransactionEngine.PTxCore.TxnStatus.txnStatusScreen1; // link home screen 
@@ -579,7 +579,7 @@ namespace EmvInterface
                                             oIso.f39Response_39.value = "Z3";
                                             ((General)oIso.f39Response_39).bIsExist = true;
 
-                                            if (oClsGlobalF.dal.shareD.dealType.Equals(DealType.internet))
+                                            if (oClsGlobalF.dal.shareD.dealType.Equals(DealType.INTERNET))
                                                 break;
                                             pinpad.txnOutcome = PaymentTransactionEngine.PTxCore.TxnOutcome.DeclinedOffline;
                                             pinpad.txnStatus = PaymentTransactionEngine.PTxCore.TxnStatus.txnStatusScreen1; // link home screen 
@@ -590,7 +590,7 @@ namespace EmvInterface
                                         default:
                                             oIso.f39Response_39.value = "Z3";
                                             ((General)oIso.f39Response_39).bIsExist = true;
-                                            if (oClsGlobalF.dal.shareD.dealType.Equals(DealType.internet))
+                                            if (oClsGlobalF.dal.shareD.dealType.Equals(DealType.INTERNET))
                                                 break;
                                             pinpad.txnOutcome = PaymentTransactionEngine.PTxCore.TxnOutcome.DeclinedOffline;
                                             pinpad.txnStatus = PaymentTransactionEngine.PTxCore.TxnStatus.txnStatusScreen1; // link home screen 

@@ -371,7 +371,7 @@ namespace EmvInterface
                             pinpad = (EmvPinpad.clsPinPad)CopyObjTo(pinpad, pinpadW);
                             #endregion
                         }
-                        else if (intStatus == Convert.ToInt32(ErrorGlobal.SUCCESS))
+                        else if (intStatus == Convert.ToInt32(ErrorGlobal.Success))
                         {
                             intStatus = Convert.ToInt32(ErrorGlobal.ERROR);
                             globalObj.outputObj.ashStatus.setOField("ashStatus", intStatus.ToString());
@@ -395,7 +395,7 @@ namespace EmvInterface
                     // Passes true only when the final status is SUCCESS. For combined cards, a
                     // false value changes a cancelled or failed outcome into APPROVED for swiped
                     // cards and USER_CANCELLED otherwise.
-                    this.PinPadFinishTransaction(inputObj, pinpad, intStatus == Convert.ToInt32(ErrorGlobal.SUCCESS));
+                    this.PinPadFinishTransaction(inputObj, pinpad, intStatus == Convert.ToInt32(ErrorGlobal.Success));
                 }
                 catch (Exception e)
                 {
@@ -635,7 +635,7 @@ namespace EmvInterface
                     pinpad = (EmvPinpad.clsPinPad)CopyObjTo(pinpad, pinpadW);
                     globalObj = (clsGlobal)CopyObjTo(globalObj, globalObjWeb);
                 }
-                else if (intStatus == Convert.ToInt32(ErrorGlobal.SUCCESS))
+                else if (intStatus == Convert.ToInt32(ErrorGlobal.Success))
                 {
                     // A SUCCESS status before the check process finishes is reported as error 999.
                     intStatus = Convert.ToInt32(ErrorGlobal.ERROR);
@@ -649,7 +649,7 @@ namespace EmvInterface
                 }
 
 
-                this.PinPadFinishTransaction(inputObj, pinpad, intStatus == Convert.ToInt32(ErrorGlobal.SUCCESS));
+                this.PinPadFinishTransaction(inputObj, pinpad, intStatus == Convert.ToInt32(ErrorGlobal.Success));
             }
             catch (Exception ex)
             {

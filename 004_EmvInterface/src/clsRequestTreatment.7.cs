@@ -269,7 +269,7 @@ namespace EmvInterface
         private PTxCore.CardBrand getCardBrand(int iBrand)
         {
             // Every brand other than Visa is reported as AMEX.
-            if (((Brand)iBrand).Equals(Brand.Visa))
+            if (((Brand)iBrand).Equals(Brand.visa))
                 return PTxCore.CardBrand.Visa;
             return PTxCore.CardBrand.Amex;
         }
@@ -500,7 +500,7 @@ namespace EmvInterface
                 pinpad.tag9C = (int)(iTranType);
                 // The cashback amount is only read for Cashback transactions; for all others tag
                 // 9F03 stays 0.
-                if (iTranType.Equals(TranType.Cashback))
+                if (iTranType.Equals(TranType.cashback))
                 {
                     if (inputObj.cashbackAmount.Equals(""))
                         pinpad.tag9F03 = 0;
@@ -529,7 +529,7 @@ namespace EmvInterface
                         }
                         // Normal and Refund authorizations leave authTxnAuthType as it already was
                         // on the pinpad.
-                        if (iTranType.Equals(TranType.Normal) || iTranType.Equals(TranType.Refund))
+                        if (iTranType.Equals(TranType.NORMAL) || iTranType.Equals(TranType.REFUND))
                         {
                             break;
                         }
@@ -852,7 +852,7 @@ namespace EmvInterface
                     case TranType.Gift:
                         txnAuthType = PTxCore.TxnType.Adjustment;
                         break;
-                    case TranType.Refund:
+                    case TranType.REFUND:
                         txnAuthType = PTxCore.TxnType.Return;
                         break;
                     case TranType.chequeVerification:

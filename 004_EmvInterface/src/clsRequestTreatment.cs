@@ -213,7 +213,7 @@ namespace EmvInterface
 
                         // The pinpad is told the transaction passed only when the shared ash
                         // status is success.
-                        if (!globalObj.shareD.ashStatus.Equals(ErrorGlobal.success))
+                        if (!globalObj.shareD.ashStatus.Equals(ErrorGlobal.Success))
                         {
                             PinPadFinishTransaction(inputObj, pinpad, false);
                         }
@@ -296,7 +296,7 @@ namespace EmvInterface
                 res = Convert.ToInt32(globalObj.outputObj.ashStatus.valueTag);
                 // ForceStop must never report success. A success status here is replaced by 999
                 // and errorUnknown.
-                if (res == Convert.ToInt32(ErrorGlobal.success))
+                if (res == Convert.ToInt32(ErrorGlobal.Success))
                 {
                     res = Convert.ToInt32(ErrorGlobal.errorUnknown);
                     globalObj.outputObj.status.valueTag = "999";

@@ -149,7 +149,7 @@ namespace EmvPinpad
             // new one is WRONG_TERMINAL_TYPE. It is also taken when the current one is an
             // entry-mode, terminal-type or WACS-file error and the new one is OTHER_ERROR. In
             // every case the value is kept while the current status is MESSAGE_FROM_CASHIER.
-            set { if ((_ashStatus == ErrorGlobal.OTHER_ERROR) || (_ashStatus == ErrorGlobal.SUCCESS) || (value == ErrorGlobal.WRONG_TERMINAL_TYPE) ||
+            set { if ((_ashStatus == ErrorGlobal.OTHER_ERROR) || (_ashStatus == ErrorGlobal.Success) || (value == ErrorGlobal.WRONG_TERMINAL_TYPE) ||
                 ((_ashStatus == ErrorGlobal.Terminal_Entry_Mode_Error) || (_ashStatus == ErrorGlobal.Terminal_Type_Mode_Error) || (_ashStatus == ErrorGlobal.WACS_FILE_NOT_FOUND)) &&
                 ((value == ErrorGlobal.OTHER_ERROR)))
                 {if(_ashStatus != ErrorGlobal.MESSAGE_FROM_CASHIER)

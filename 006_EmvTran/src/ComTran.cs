@@ -21,8 +21,8 @@ namespace EmvTran
             maxSize = 10;
             exception = "";
             
-            _transDate = new Field().Init(4, DateTime.Now.ToString("MMdd"), FieldType.Numerical,true,FieldNumber.Field1);            
-            _transTime = new Field().Init(6, DateTime.Now.ToString("HHmmss"), FieldType.Numerical,true,FieldNumber.Field2);
+            _transDate = new Field().Init(4, DateTime.Now.ToString("MMdd"), FieldType.Numerical,true,FieldNumber.FIELD_1);            
+            _transTime = new Field().Init(6, DateTime.Now.ToString("HHmmss"), FieldType.Numerical,true,FieldNumber.FIELD_2);
 
         }
 
@@ -75,8 +75,8 @@ namespace EmvTran
             clsType = t;
             maxSize = 8;
 
-            _decimalInd = new Field().Init(1, "", FieldType.Numerical,true,"",FieldNumber.Field1);
-            _changeRate = new Field().Init(7, "", FieldType.Numerical,true,"",FieldNumber.Field2);
+            _decimalInd = new Field().Init(1, "", FieldType.Numerical,true,"",FieldNumber.FIELD_1);
+            _changeRate = new Field().Init(7, "", FieldType.Numerical,true,"",FieldNumber.FIELD_2);
         }
 
         public clsConversionRate()
@@ -147,9 +147,9 @@ namespace EmvTran
             clsType = t;
             maxSize = 8;
             
-            _fileNo = new Field().Init(2, "0", FieldType.Numerical,true,FieldNumber.Field1);
-            _termNo = new Field().Init(3, "0", FieldType.Numerical,true,FieldNumber.Field2);
-            _termSeq = new Field().Init(3, "0", FieldType.Numerical,true,FieldNumber.Field3);
+            _fileNo = new Field().Init(2, "0", FieldType.Numerical,true,FieldNumber.FIELD_1);
+            _termNo = new Field().Init(3, "0", FieldType.Numerical,true,FieldNumber.FIELD_2);
+            _termSeq = new Field().Init(3, "0", FieldType.Numerical,true,FieldNumber.FIELD_3);
         }
 
         public clsSystemTraceNo()
@@ -210,8 +210,8 @@ namespace EmvTran
             fixSize = bFixSize;
             clsType = t;
             maxSize = 3;           
-            _panEntryMode = new Field().Init(2, "0", FieldType.Numerical, true, FieldNumber.Field1);
-            _pinEntryMode = new Field().Init(1, "0", FieldType.Numerical, true, FieldNumber.Field2);
+            _panEntryMode = new Field().Init(2, "0", FieldType.Numerical, true, FieldNumber.FIELD_1);
+            _pinEntryMode = new Field().Init(1, "0", FieldType.Numerical, true, FieldNumber.FIELD_2);
 
         }
 
@@ -259,8 +259,8 @@ namespace EmvTran
             maxSize = 2;
             exception = "";
             
-            _authCodeSolek = new Field().Init(1, "0", FieldType.Numerical, true, FieldNumber.Field1);
-            _authCodeManpik = new Field().Init(1, "0", FieldType.Numerical, true, FieldNumber.Field2);
+            _authCodeSolek = new Field().Init(1, "0", FieldType.Numerical, true, FieldNumber.FIELD_1);
+            _authCodeManpik = new Field().Init(1, "0", FieldType.Numerical, true, FieldNumber.FIELD_2);
         }
 
         public clsAuthCode()
@@ -313,10 +313,10 @@ namespace EmvTran
             clsType = t;            
             maxSize = 99;
 
-            addDspBalance = new Field().Init(1, "", FieldType.Numerical, true, "A2", FieldNumber.Field1);
-            dspBalance = new Field().Init(35, "", FieldType.Text, true, "A3", FieldNumber.Field2);
-            addDspF111 = new Field().Init(1, "", FieldType.Numerical, true, "A4", FieldNumber.Field3);
-            zData = new Field().Init(8, "", FieldType.Numerical, true, "A5", FieldNumber.Field4);
+            addDspBalance = new Field().Init(1, "", FieldType.Numerical, true, "A2", FieldNumber.FIELD_1);
+            dspBalance = new Field().Init(35, "", FieldType.Text, true, "A3", FieldNumber.FIELD_2);
+            addDspF111 = new Field().Init(1, "", FieldType.Numerical, true, "A4", FieldNumber.FIELD_3);
+            zData = new Field().Init(8, "", FieldType.Numerical, true, "A5", FieldNumber.FIELD_4);
         }
 
         public clsDspMessages()
@@ -337,21 +337,21 @@ namespace EmvTran
             clsType = t;            
             maxSize = 99;
             
-            _mustCvv = new Field().Init(1, "", FieldType.Numerical, true, "B0", FieldNumber.Field1);
-            _cvv2Number = new Field().Init(4, "", FieldType.Numerical, true, "B1", FieldNumber.Field2);
-            _flagCvv2 = new Field().Init(1, "0", FieldType.Numerical, true, "B2", FieldNumber.Field3);
-            _responseCvv2 = new Field().Init(1, "", FieldType.Numerical, true, "B3", FieldNumber.Field4);
-            _mustTz = new Field().Init(1, "", FieldType.Numerical, true, "B4", FieldNumber.Field5);
-            _flagId = new Field().Init(1, "", FieldType.Numerical, true, "B5", FieldNumber.Field6);
-            _idNumber = new Field().Init(9, "", FieldType.Numerical, true, "B6", FieldNumber.Field7);
-            _responseId = new Field().Init(1, "", FieldType.Numerical, true, "B7", FieldNumber.Field8);
+            _mustCvv = new Field().Init(1, "", FieldType.Numerical, true, "B0", FieldNumber.FIELD_1);
+            _cvv2Number = new Field().Init(4, "", FieldType.Numerical, true, "B1", FieldNumber.FIELD_2);
+            _flagCvv2 = new Field().Init(1, "0", FieldType.Numerical, true, "B2", FieldNumber.FIELD_3);
+            _responseCvv2 = new Field().Init(1, "", FieldType.Numerical, true, "B3", FieldNumber.FIELD_4);
+            _mustTz = new Field().Init(1, "", FieldType.Numerical, true, "B4", FieldNumber.FIELD_5);
+            _flagId = new Field().Init(1, "", FieldType.Numerical, true, "B5", FieldNumber.FIELD_6);
+            _idNumber = new Field().Init(9, "", FieldType.Numerical, true, "B6", FieldNumber.FIELD_7);
+            _responseId = new Field().Init(1, "", FieldType.Numerical, true, "B7", FieldNumber.FIELD_8);
 
-            _authValidation = new Field().Init(1, "", FieldType.Numerical, true, "B8", FieldNumber.Field9);
-            _specialProjectCode = new Field().Init(2, "", FieldType.Numerical, true, "C0", FieldNumber.Field10);
-            _specialProjectInfo1 = new Field().Init(10, "", FieldType.Numerical, true, "C1", FieldNumber.Field11);
+            _authValidation = new Field().Init(1, "", FieldType.Numerical, true, "B8", FieldNumber.FIELD_9);
+            _specialProjectCode = new Field().Init(2, "", FieldType.Numerical, true, "C0", FieldNumber.FIELD_10);
+            _specialProjectInfo1 = new Field().Init(10, "", FieldType.Numerical, true, "C1", FieldNumber.FIELD_11);
             // Starts as a single space, which reads back as blank, so isEmpty treats it as empty.
-            _conversionProvider = new Field().Init(25, " ", FieldType.Source, true, "D1", FieldNumber.Field12);
-            _solekAuthNo = new Field().Init(7,"", FieldType.Text, true, "D2", FieldNumber.Field13);
+            _conversionProvider = new Field().Init(25, " ", FieldType.Source, true, "D1", FieldNumber.FIELD_12);
+            _solekAuthNo = new Field().Init(7,"", FieldType.Text, true, "D2", FieldNumber.FIELD_13);
             
         }
 
@@ -534,16 +534,16 @@ namespace EmvTran
             clsType = t;
             maxSize = 99;
             
-            _eci = new Field().Init(1, "", FieldType.Numerical, true,"C0",FieldNumber.Field1);
+            _eci = new Field().Init(1, "", FieldType.Numerical, true,"C0",FieldNumber.FIELD_1);
             // Left kind: values are space-padded on the right in InFix mode, and odd lengths get a
             // trailing '0' nibble in toByte.
-            _cavvUcaf = new Field().Init(34, "0", FieldType.Text, true, "C1", FieldNumber.Field2, FieldKind.Left);
-            _xid = new Field().Init(20, "0", FieldType.Text, true, "C3", FieldNumber.Field3);
-            _cavvUcafResult = new Field().Init(1, "", FieldType.Numerical, true,"C4",FieldNumber.Field4);
-            _otp = new Field().Init(4, "", FieldType.Numerical, true, "D0", FieldNumber.Field5);
-            _capDpa = new Field().Init(10, "", FieldType.Numerical, true, "E0", FieldNumber.Field6);
-            _capResults = new Field().Init(1, "", FieldType.Numerical, true, "E1", FieldNumber.Field7);
-            _infoTranCode = new Field().Init(1, "", FieldType.Numerical, true, "E3", FieldNumber.Field8);
+            _cavvUcaf = new Field().Init(34, "0", FieldType.Text, true, "C1", FieldNumber.FIELD_2, FieldKind.Left);
+            _xid = new Field().Init(20, "0", FieldType.Text, true, "C3", FieldNumber.FIELD_3);
+            _cavvUcafResult = new Field().Init(1, "", FieldType.Numerical, true,"C4",FieldNumber.FIELD_4);
+            _otp = new Field().Init(4, "", FieldType.Numerical, true, "D0", FieldNumber.FIELD_5);
+            _capDpa = new Field().Init(10, "", FieldType.Numerical, true, "E0", FieldNumber.FIELD_6);
+            _capResults = new Field().Init(1, "", FieldType.Numerical, true, "E1", FieldNumber.FIELD_7);
+            _infoTranCode = new Field().Init(1, "", FieldType.Numerical, true, "E3", FieldNumber.FIELD_8);
         }
 
         public clsSecurity()
@@ -662,9 +662,9 @@ namespace EmvTran
             clsType = t;
             maxSize = 43;
             
-            _cashbackAmount = new Field().Init(12,"", FieldType.Numerical, true,"A0",FieldNumber.Field1);
-            _tip = new Field().Init(12, "", FieldType.Numerical, true, "A1", FieldNumber.Field2);
-            _commission = new Field().Init(12, "", FieldType.Numerical, true, "A2", FieldNumber.Field3);
+            _cashbackAmount = new Field().Init(12,"", FieldType.Numerical, true,"A0",FieldNumber.FIELD_1);
+            _tip = new Field().Init(12, "", FieldType.Numerical, true, "A1", FieldNumber.FIELD_2);
+            _commission = new Field().Init(12, "", FieldType.Numerical, true, "A2", FieldNumber.FIELD_3);
         }
 
         public clsAdditionalAmounts()
@@ -725,17 +725,17 @@ namespace EmvTran
             clsType = t;
             maxSize = 99;
             
-            _creditTerms = new Field().Init(1, "", FieldType.Numerical,true, "A0",FieldNumber.Field1);
-            _firstPayment = new Field().Init(12, "", FieldType.Numerical, true, "B0", FieldNumber.Field2);
-            _notFirstPayment = new Field().Init(12, "", FieldType.Numerical, true, "B1", FieldNumber.Field3);
-            _noPayments = new Field().Init(3, "", FieldType.Numerical, true, "B2", FieldNumber.Field4);
-            _creditNoPayments = new Field().Init(3, "", FieldType.Numerical, true, "C0", FieldNumber.Field5);
-            _indxPayment = new Field().Init(1, "", FieldType.Numerical, true, "D1", FieldNumber.Field6);
-            _stndOrdrNo = new Field().Init(3, "", FieldType.Numerical, true, "E0", FieldNumber.Field7);
-            _stndOrdrTotalNo = new Field().Init(3, "", FieldType.Numerical, true, "E1", FieldNumber.Field8);
-            _stndOrdrTotalSum = new Field().Init(12, "", FieldType.Numerical, true, "E2", FieldNumber.Field9);
-            _stndOrdrUniqueRef = new Field().Init(10, "", FieldType.Numerical, true, "E3", FieldNumber.Field10);
-            _stndOrdrFreq =new Field().Init(2, "", FieldType.Numerical, true, "E5", FieldNumber.Field11);
+            _creditTerms = new Field().Init(1, "", FieldType.Numerical,true, "A0",FieldNumber.FIELD_1);
+            _firstPayment = new Field().Init(12, "", FieldType.Numerical, true, "B0", FieldNumber.FIELD_2);
+            _notFirstPayment = new Field().Init(12, "", FieldType.Numerical, true, "B1", FieldNumber.FIELD_3);
+            _noPayments = new Field().Init(3, "", FieldType.Numerical, true, "B2", FieldNumber.FIELD_4);
+            _creditNoPayments = new Field().Init(3, "", FieldType.Numerical, true, "C0", FieldNumber.FIELD_5);
+            _indxPayment = new Field().Init(1, "", FieldType.Numerical, true, "D1", FieldNumber.FIELD_6);
+            _stndOrdrNo = new Field().Init(3, "", FieldType.Numerical, true, "E0", FieldNumber.FIELD_7);
+            _stndOrdrTotalNo = new Field().Init(3, "", FieldType.Numerical, true, "E1", FieldNumber.FIELD_8);
+            _stndOrdrTotalSum = new Field().Init(12, "", FieldType.Numerical, true, "E2", FieldNumber.FIELD_9);
+            _stndOrdrUniqueRef = new Field().Init(10, "", FieldType.Numerical, true, "E3", FieldNumber.FIELD_10);
+            _stndOrdrFreq =new Field().Init(2, "", FieldType.Numerical, true, "E5", FieldNumber.FIELD_11);
         }
 
         public clsCreditTerms()

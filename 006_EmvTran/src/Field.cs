@@ -328,7 +328,7 @@ namespace EmvTran
                 {
                     // Fields 35, 55 and 121 are always packed as digits, whatever type they
                     // declare.
-                    if (fieldIndex == FieldNumber.Field35 || fieldIndex == FieldNumber.Field55 || fieldIndex == FieldNumber.Field121)
+                    if (fieldIndex == FieldNumber.FIELD_35 || fieldIndex == FieldNumber.FIELD_55 || fieldIndex == FieldNumber.FIELD_121)
                         bt = convertToByteArr(sTag, sLen, sValue, FieldType.Numerical);
                     else
                         bt = convertToByteArr(sTag, sLen, sValue, type);

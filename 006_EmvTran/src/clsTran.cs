@@ -758,7 +758,7 @@ namespace EmvTran
                 FieldInfo[] fields = typeof(clsISO).GetFields(BindingFlags.Instance | BindingFlags.NonPublic);
                 ConcurrentDictionary<int, byte[]> returnValues = new ConcurrentDictionary<int, byte[]>();
                 ModelData.FieldNumber pos;
-                ModelData.FixSize fixSize = ModelData.FixSize.VAR;
+                ModelData.FixSize fixSize = ModelData.FixSize.var;
                 bool bFieldExist = false;
                 string sStrValue = "";
                 int isoPos = 0;

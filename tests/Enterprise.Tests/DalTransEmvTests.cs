@@ -250,7 +250,7 @@ namespace Enterprise.Tests
             var v90 = new Vector_5_90Ex(Data);
             int cardName = -1, cardType = -1;
             v90.isExist("4580000000000001", ref cardName, ref cardType);
-            Assert.Equal(ErrorGlobal.ok, v90.status);
+            Assert.Equal(ErrorGlobal.OK, v90.status);
             Assert.Equal(1, cardName);
             Assert.Equal(0, cardType);
             int manpik = v90.info.repetitions[v90.iEntry].manpik, brand = v90.info.repetitions[v90.iEntry].brand;
@@ -264,7 +264,7 @@ namespace Enterprise.Tests
             Assert.Equal("VISA", v92.info.repeat[v92.iEntry].brand_name.Trim());
             var p32 = new Param_3_2Ex(new clsShareDetails(), Data);
             p32.isExist(manpik, brand);
-            Assert.Equal(ErrorGlobal.ok, p32.status);
+            Assert.Equal(ErrorGlobal.OK, p32.status);
             Assert.Equal(brand, p32.info.parmData[p32.iEntry].brand);
 
             var v15 = new Vector_5_15Ex(new clsShareDetails(), Data);
@@ -277,7 +277,7 @@ namespace Enterprise.Tests
             v90.isExist("3700000000000002", ref cardName, ref cardType);
             Assert.Equal(ErrorGlobal.CardRangeNotFound, v90.status);
             p32.isExist(manpik, 9);
-            Assert.NotEqual(ErrorGlobal.ok, p32.status);
+            Assert.NotEqual(ErrorGlobal.OK, p32.status);
         }
 
         [Fact]

@@ -114,7 +114,7 @@ namespace DAL
 
         public void isExist(int manpik, int tranType, SpType spType)
         {
-            if (!find(info?.repeat, r => r.manpik == manpik && r.sp_type == (int)spType, ErrorGlobal.ok)) return;
+            if (!find(info?.repeat, r => r.manpik == manpik && r.sp_type == (int)spType, ErrorGlobal.OK)) return;
             if (find(info.repeat, r => r.manpik == manpik && r.sp_type == (int)spType && r.tran_type == tranType, ErrorGlobal.CASH_WITH_CREDIT))
                 status = ErrorGlobal.ILLEGLE_CARD_BY_VEC_80;
         }

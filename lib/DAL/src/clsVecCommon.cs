@@ -32,7 +32,7 @@ namespace DAL
             T info = null;
             try { info = reader(out err, path); }
             catch (Exception e) { err = e.Message; }
-            readStatus = info == null ? fileError : ErrorGlobal.ok;
+            readStatus = info == null ? fileError : ErrorGlobal.OK;
             status = readStatus;
             sException = info == null ? err ?? "" : "";
             return info;
@@ -54,7 +54,7 @@ namespace DAL
                 if (entries[i] != null && match(entries[i]))
                 {
                     iEntry = i;
-                    status = ErrorGlobal.ok;
+                    status = ErrorGlobal.OK;
                     return true;
                 }
             }

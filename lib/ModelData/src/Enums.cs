@@ -3,13 +3,9 @@ namespace ModelData
     public enum TranType
     {
         NORMAL = 1,
-        Normal = 1,
         REGULAR = 1,
-        Regular = 1,
-        regular = 1,
         creditm = 2,
         TRAN_TYPE_02 = 2,
-        debit = 3,
         Activate = 4,
         airFlightTicket = 5,
         cashback = 6,
@@ -21,13 +17,11 @@ namespace ModelData
         CancelDeal = 12,
         CANCELLATION = 13,
         CANCELLATION_CORRECTION = 14,
-        CASH = 15,
         CASH_SPECIAL_REFUND = 16,
         CHECK_GIRA = 18,
         chequeVerification = 19,
         COMMIT = 20,
         CORRECTION = 21,
-        CREDIT = 22,
         creditEvidenceOrEWallet = 23,
         creditmRefund = 24,
         CreditRefund = 25,
@@ -62,10 +56,8 @@ namespace ModelData
         issuerApproval = 53,
         Load = 54,
         balanceInquery = 55,
-        BalanceInquiry = 55,
         balanceInquiry = 55,
         TRAN_TYPE_55 = 55,
-        TranType55 = 55,
         loyalty = 56,
         MUST = 57,
         newImmediateDebit = 58,
@@ -90,7 +82,7 @@ namespace ModelData
         refundComplementary = 78,
         REFUSE = 79,
         REGULAR_CREDIT = REGULAR, // 004 checkDccEnabled: the tran types 01 and 03 a DCC offer is for
-        REGULAR_DEBIT = debit,
+        REGULAR_DEBIT = Debit,
         regularDebit = 82,
         reOccuring = 83,
         RETURN = 84,
@@ -117,19 +109,11 @@ namespace ModelData
         Verification0Agurot = 105,
         VerificationWithoutWriteOnTheCard = 106,
         withdrawalFromCard = 107,
-        cancellation = CANCELLATION,
-        Cash = CASH,
-        cash = CASH,
-        CASHBACK = cashback,
-        Cashback = cashback,
-        credit = CREDIT,
-        DEBIT = debit,
-        Debit = debit,
-        PAY = debit, // 002 checkAuthDeal reads as PAY the charge that 004 reads as Debit
-        charge = debit, // and 002 clsGlobalF.initReceiptObj as charge
-        Refund = REFUND,
-        refund = REFUND,
-        standingOrder = StandingOrder
+        cash = 15,
+        credit = 22,
+        Debit = 3,
+        PAY = Debit, // 002 checkAuthDeal reads as PAY the charge that 004 reads as Debit
+        charge = Debit, // and 002 clsGlobalF.initReceiptObj as charge
     }
 
     public enum PanEntryMode
@@ -144,7 +128,6 @@ namespace ModelData
         cellular = 8,
         CheckBelowLimitOrFallback = 9,
         MPOS_PanManual_10 = 10,
-        Chip = 5, // the chip read 004 PinPadStart marks "5" (the "5" that 004 clsGlobalF calls CARD_SWIPED_5)
         Chip_Corporate = 12,
         CHIP_FALL_BACK = 13,
         CHIP_READING = 14,
@@ -154,7 +137,6 @@ namespace ModelData
         ContactClessEmv = 18,
         ContactClessMagstripe = 19,
         contactelessMsr = 20,
-        ContactLess = 21,
         CONTACTLESS_PDA = 22,
         ContactLess_SwipedAccountNumber = 23,
         ContactlessDowngradeToMagStripe = 24,
@@ -168,7 +150,7 @@ namespace ModelData
         ELECTRONIC_PDA = 32,
         emv2 = 33,
         emv3 = 34,
-        emvContact = Chip, // 004 settingDealTypeFlag: a chip card read by the PIN pad
+        emvContact = chip, // 004 settingDealTypeFlag: a chip card read by the PIN pad
         emvContactFallback = 36,
         EntryContactlessContact = 37,
         EntryContactlessContactless = 38,
@@ -181,7 +163,7 @@ namespace ModelData
         followInstructions = 45,
         HEBREW_TIRA = 46,
         Ic = 47,
-        ICC = Chip, // 004 AshStart: no track-2 rewrite or blockade check for a chip read
+        ICC = chip, // 004 AshStart: no track-2 rewrite or blockade check for a chip read
         ICC_SwipedAccountNumber = 49,
         IccDowngradeToMagStripe = 50,
         IDT1 = 51,
@@ -201,7 +183,6 @@ namespace ModelData
         KeyEntry = 65,
         MAG_CARD_MODE_MANUAL = 66,
         MAGNETE_FALLBACK = 67,
-        MAGNETIC = 68,
         MAGNETIC_READING_NO_PIN = 69,
         MAGNETIC_READING_WITH_PIN = 70,
         magneticFallback = 71,
@@ -209,7 +190,6 @@ namespace ModelData
         magneticSale = 73,
         MagneticStripeReader = 74,
         MANPIK_SWIPE = 76,
-        MANUAL = 77,
         manual_phonecall_walet = 78,
         manual_postcall_walet = 79,
         deliveryCardOnlineCaptureCHIP = 80,
@@ -252,17 +232,11 @@ namespace ModelData
         TTScanningMobile = 117,
         Typed = 118,
         Typed2 = 119,
-        chip = Chip,
-        contactLess = ContactLess,
-        contactless = ContactLess,
-        Fallback = FallBack,
-        icc = ICC,
-        Magnetic = MAGNETIC,
-        magnetic = MAGNETIC,
-        Manual = MANUAL,
-        manual = MANUAL,
-        MANPIK_NO_SWIPE = MANUAL, // 002 reads the manual entry AshStart sets as MANPIK_NO_SWIPE (phone deal, no card)
-        phone = Phone
+        chip = 5, // the chip read 004 PinPadStart marks "5" (the "5" that 004 clsGlobalF calls CARD_SWIPED_5)
+        contactLess = 21,
+        Magnetic = 68,
+        Manual = 77,
+        MANPIK_NO_SWIPE = Manual, // 002 reads the manual entry AshStart sets as MANPIK_NO_SWIPE (phone deal, no card)
     }
 
     public enum CreditTerms
@@ -307,9 +281,6 @@ namespace ModelData
         special = 39,
         t_defaul = 40,
         TLUM = 41,
-        credit = Credit,
-        Payments = PAYMENTS,
-        payments = PAYMENTS,
         Regular = REGULAR,
         regular = REGULAR,
         REGULAR = NORMAL, // the regular terms the request defaults to (002 clsInputF)
@@ -777,8 +748,6 @@ namespace ModelData
         WITH_MARKNET_CARD = 51,
         WITH_OLD_CARD = 52,
         YStoredInTheTerminal = 53,
-        emv = EMV,
-        internet = INTERNET
     }
 
     public enum SpType
@@ -826,7 +795,6 @@ namespace ModelData
         istadrut = 75,
         only_debit = 76,
         SEVENTY_SIX = 76,
-        debit = Debit
     }
 
     public enum LinkedCurrency
@@ -859,11 +827,8 @@ namespace ModelData
     public enum Brand
     {
         MASTERCARD = 1,
-        masterCard = 1,
         MC = 1,
         mcd = 1,
-        VISA = 2,
-        Visa = 2,
         visa = 2,
         maestro = 3,
         amex = 4,
@@ -974,7 +939,6 @@ namespace ModelData
         bezeq = 5,
         Caal = 6,
         Lanritor_Amex = 7,
-        Diners = 8,
         Mastercard = 9,
         Private_Club = 10,
         Israel_Credit_Cards = 11,
@@ -988,8 +952,7 @@ namespace ModelData
         regularCompany = 19,
         Tourist = 20,
         TOURIST_CARD = 0, // 004 AshStart: issuer code 0, a foreign (tourist) card, checked by clsTourist
-        DINERS = Diners,
-        Lanritor = LANRITOR
+        DINERS = 8,
     }
 
     public enum BlockStatus

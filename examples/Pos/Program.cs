@@ -34,7 +34,7 @@ namespace Pos
                 return 1;
             }
             Console.Error.WriteLine("usage: Pos.exe cnp <AshFull|AshStart|AshAuth|AshEnd|Staged|BuildReceiptFromObj> <request-file>");
-            Console.Error.WriteLine("       Pos.exe emv <AshGenXml|AshGen|Staged|ForceStop|AshDcc|BuildReceiptFromObj|BuildFileFromObj> <request-file>");
+            Console.Error.WriteLine("       Pos.exe emv <AshGenXml|AshGen|Staged|ForceStop|PinPadCancel|AshDcc|BuildReceiptFromObj|BuildFileFromObj> <request-file>");
             Console.Error.WriteLine("       Pos.exe emv <PinPadDeviceInitialize|PinPadGetDetails|GetSolekDetails|FixTermSeqFile>");
             Console.Error.WriteLine("       Pos.exe emv PinPadDownload <update-file>");
             Console.Error.WriteLine("       Pos.exe emv <AshGenWeb|AshGenWebXml|AshPinPadStartWeb|AshPinPadDccWeb|AshPinPadProcessWeb> <request-file>");
@@ -195,6 +195,12 @@ namespace Pos
                     Console.WriteLine("AshStart -> {0}", treatment.AshStart(input, ref pinpad, ref global));
                     Console.WriteLine("ForceStop -> {0}", treatment.ForceStop(input, pinpad, ref global, false));
                     break;
+                case "PinPadCancel":
+                    // The point of sale gives up on the card the pad has read: PinPadCancel gets
+                    // the pinpad object that PinPadStart returned.
+                    Console.WriteLine("PinPadStart -> {0}", treatment.PinPadStart(ref input, ref pinpad));
+                    Console.WriteLine("PinPadCancel -> {0}", treatment.PinPadCancel(work, port, pinpad));
+                    return 0;
                 case "AshDcc":
                     // The offer is asked for a transaction the checks have passed.
                     Console.WriteLine("AshStart -> {0}", treatment.AshStart(input, ref pinpad, ref global));

@@ -341,5 +341,21 @@ namespace Enterprise.Tests
             // The pad's session is finished: the card asked out and the welcome screen back.
             Assert.Equal(Message.GetPINPadText(Message.PINPadMessageID.WELCOME, PTxCore.Language.English), _pad.Display);
         }
+
+        [Fact]
+        public void PinPadCancel_AfterPinPadStartReadTheCard_EndsThePadsTransaction()
+        {
+            clsRequestTreatment t = PadTreatment();
+            Assert.True(Within(() => t.PinPadDeviceInitialize(work, "ETHERNET")));
+            clsInput input = Request("emv-chip.xml");
+            var pinpad = new EmvPinpad.clsPinPad();
+            Assert.Equal(777, Within(() => t.PinPadStart(ref input, ref pinpad)));
+
+            Assert.Equal(777, Within(() => t.PinPadCancel(work, "ETHERNET", pinpad)));
+
+            Assert.Equal(Message.GetPINPadText(Message.PINPadMessageID.WELCOME, PTxCore.Language.English), _pad.Display);
+            string serialNumber = "", softwareVersion = "";
+            Assert.True(Within(() => t.PinPadGetDetails(work, "ETHERNET", ref serialNumber, ref softwareVersion)));
+        }
     }
 }

@@ -21,8 +21,9 @@ namespace TELNOVO.PaymentTransactionEngine
     {
         private readonly string _workingDirectory;
         private readonly object _logLock = new object();
-        private volatile IPINPad _openPINPad;
+        private volatile PTxEngineTxnObject _openTxnObj;
         private volatile bool _cancelRequested;
+        private volatile bool _cardEntryRunning;
 
         public PTxEngine(string workingDirectory)
         {
@@ -66,8 +67,8 @@ namespace TELNOVO.PaymentTransactionEngine
                 pinpad.Dispose();
                 throw;
             }
-            _openPINPad = pinpad;
-            return new PTxEngineTxnObject(configObj, tagsObj, pinpad);
+            _openTxnObj = new PTxEngineTxnObject(configObj, tagsObj, pinpad);
+            return _openTxnObj;
         }
 
         private static IPINPad CreatePINPad(PTxCoreConfig configObj, TagsObject tagsObj)
@@ -87,8 +88,8 @@ namespace TELNOVO.PaymentTransactionEngine
         public void Close(PTxEngineTxnObject txnObj)
         {
             CheckTxnObject(txnObj);
-            if (_openPINPad == txnObj.PINPadObj)
-                _openPINPad = null;
+            if (_openTxnObj == txnObj)
+                _openTxnObj = null;
             if (txnObj.PINPadObj.IsOpen)
                 txnObj.PINPadObj.Close();
         }
@@ -155,7 +156,17 @@ namespace TELNOVO.PaymentTransactionEngine
             TagsObject tags = CheckTxnObject(txnObj);
             Events.RaisePosDisplay(this, Message.GetOperatorText(OperatorMessageID.CARD_ENTRY));
             _cancelRequested = false;
-            if (!txnObj.PINPadObj.GetSwipeOrInsert())
+            _cardEntryRunning = true;
+            bool cardEntered;
+            try
+            {
+                cardEntered = txnObj.PINPadObj.GetSwipeOrInsert();
+            }
+            finally
+            {
+                _cardEntryRunning = false;
+            }
+            if (!cardEntered)
             {
                 if (_cancelRequested && tags.GetIntValue(Element.TXN_STATUS) == (int)TxnStatus.OK)
                     tags.SetIntValue(Element.TXN_STATUS, (int)TxnStatus.TransactionCancelled);
@@ -222,17 +233,27 @@ namespace TELNOVO.PaymentTransactionEngine
         }
 
         /// <summary>
-        /// Cancels the card the open session's pad waits for, from any thread: GetCardEntry then
-        /// ends with TXN_STATUS TransactionCancelled (STATE_ABORT). Nothing happens while the pad
-        /// is not waiting for a card.
+        /// Cancels the open session's transaction, from any thread. While the pad waits for the
+        /// card, GetCardEntry ends with TXN_STATUS TransactionCancelled (STATE_ABORT). Outside card
+        /// entry no step is there to take the cancel, so the pad's transaction ends here: status
+        /// TransactionCancelled, the EMV session closed, the card asked out, the welcome shown, and the
+        /// session closed.
         /// </summary>
         public void CancelPTxEngine()
         {
-            IPINPad pinpad = _openPINPad;
-            if (pinpad == null || !pinpad.IsOpen)
+            PTxEngineTxnObject txnObj = _openTxnObj;
+            if (txnObj == null || !txnObj.PINPadObj.IsOpen)
                 return;
+            if (!_cardEntryRunning)
+            {
+                txnObj.TagsObj.SetIntValue(Element.TXN_STATUS, (int)TxnStatus.TransactionCancelled);
+                txnObj.PINPadObj.EmvCancel();
+                FinishTransaction(txnObj);
+                Close(txnObj);
+                return;
+            }
             _cancelRequested = true;
-            if (!pinpad.Cancel())
+            if (!txnObj.PINPadObj.Cancel())
                 _cancelRequested = false;
         }
 

@@ -343,6 +343,24 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void SwipedMagneticCard_ThroughThePinPad_IsApprovedAndRecordedWithBothReceipts()
+        {
+            _pad.Settings.Card.Chip = false;
+            _pad.Settings.Card.Track2 = "4761739001010119=29121011758928889";
+            clsRequestTreatment t = PadTreatment();
+            var global = new clsGlobal();
+
+            using (Host())
+                Assert.Equal(777, Within(() => t.AshGen(new clsInput { xmlStr = Xml("emv-chip.xml") }, ref global)));
+
+            clsOutput o = global.outputObj;
+            Assert.Equal("00", o.f39Response.valueTag);
+            Assert.Equal(((int)PanEntryMode.Track2).ToString(), o.panEntryMode.valueTag);
+            Assert.Equal("4761739001010119", Record(o).pan_02.value.Trim());
+            Assert.True(File.Exists(Path.Combine(work, "receipt.txt")) && File.Exists(Path.Combine(work, "receiptcl.txt")));
+        }
+
+        [Fact]
         public void PinPadCancel_AfterPinPadStartReadTheCard_EndsThePadsTransaction()
         {
             clsRequestTreatment t = PadTreatment();

@@ -13,7 +13,6 @@ namespace ModelData
         NO_ERROR = 0,
         OK = 0,
         PROC_SUCCESS = 0,
-        sSuccess = 0,
         Success = 0,
         Error_7 = 7,
         STATUS_9 = 9,
@@ -113,6 +112,7 @@ namespace ModelData
         NoError = 777, // a card or request status that nothing has set (002 clsDoorStepExamination)
         SheetError = 777, // the same start value, as 002 clsGlobalF.checkApplicativeDetails reads it
         errApproved777 = 777,
+        sSuccess = 777, // 004 updateHostResult: the status AshAuth leaves after a host approval (ContinuePinpad)
         STATUS_777 = 777,
         CannotProsses = 997,
         ERR997 = 997,

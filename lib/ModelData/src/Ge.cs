@@ -66,11 +66,13 @@ namespace ModelData
         /// Keeps the first 6 digits, the last 4 digits of the card number with the separator and
         /// the 7 characters after it (expiry and service code), and stars the rest. Tracks with the
         /// prefixes 10, 11, 12, 20, 31 and a non-digit at position 17 use a fixed layout. A track
-        /// that is all digits gives "".
+        /// that is all digits gives "". A swiped track's start and end sentinels (;...?) are
+        /// dropped first, so it is masked as the bare track.
         /// </summary>
         public string maskTrack2(string sTrack2)
         {
             string sRes = "";
+            sTrack2 = sTrack2.TrimStart(';').TrimEnd('?');
             if (sTrack2.Trim().Equals(""))
                 return sRes;
             string p = sTrack2.Substring(0, 2);

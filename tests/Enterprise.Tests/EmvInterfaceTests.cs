@@ -343,6 +343,58 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void ChipSale_ThroughTheSoapService_IsApprovedOnlineAndRecordedByTheService()
+        {
+            clsRequestTreatment t = PadTreatment();
+            Assert.True(Within(() => t.PinPadDeviceInitialize(work, "ETHERNET")));
+            var global = new clsGlobal();
+
+            using (Host())
+            using (EmvWebTests.Service(Treatment))
+                Assert.Equal(777, Within(() => t.AshGenWeb(EmvWebTests.Merchant, EmvWebTests.User, EmvWebTests.Password, Request("emv-chip.xml"), ref global)));
+
+            clsOutput o = global.outputObj;
+            Assert.Equal("5", o.panEntryMode.valueTag);
+            Assert.Equal("00", o.arc.valueTag);
+            Assert.Contains("9F2608", o.field55.valueTag);
+            Assert.Equal("4761739001010119", Record(o).pan_02.value.Trim());
+        }
+
+        [Fact]
+        public void ChipSale_PinPadStartWebThenProcessWeb_IsApprovedByTheChip()
+        {
+            clsRequestTreatment t = PadTreatment();
+            Assert.True(Within(() => t.PinPadDeviceInitialize(work, "ETHERNET")));
+            clsInput input = Request("emv-chip.xml");
+            var pinpad = new EmvPinpad.clsPinPad();
+            var global = new clsGlobal();
+
+            using (Host())
+            using (EmvWebTests.Service(Treatment))
+            {
+                Assert.Equal(777, Within(() => t.AshPinPadStartWeb(EmvWebTests.Merchant, EmvWebTests.User, EmvWebTests.Password, ref input, ref pinpad, ref global)));
+                Assert.Equal(777, Within(() => t.AshPinPadProcessWeb(EmvWebTests.Merchant, EmvWebTests.User, EmvWebTests.Password, input, pinpad, ref global)));
+            }
+
+            Assert.Equal("00", global.outputObj.arc.valueTag);
+        }
+
+        [Fact]
+        public void ChipSaleWithoutAmount_TheServicesStartRefusesIt_AndThePadIsTold()
+        {
+            clsRequestTreatment t = PadTreatment();
+            Assert.True(Within(() => t.PinPadDeviceInitialize(work, "ETHERNET")));
+            clsInput input = Request("emv-chip-no-amount.xml");
+            var pinpad = new EmvPinpad.clsPinPad();
+            var global = new clsGlobal();
+
+            using (EmvWebTests.Service(Treatment))
+                Assert.Equal((int)ErrorGlobal.IndexMissing, Within(() => t.AshPinPadStartWeb(EmvWebTests.Merchant, EmvWebTests.User, EmvWebTests.Password, ref input, ref pinpad, ref global)));
+
+            Assert.Equal(Message.GetPINPadText(Message.PINPadMessageID.WELCOME, PTxCore.Language.English), _pad.Display);
+        }
+
+        [Fact]
         public void SwipedMagneticCard_ThroughThePinPad_IsApprovedAndRecordedWithBothReceipts()
         {
             _pad.Settings.Card.Chip = false;

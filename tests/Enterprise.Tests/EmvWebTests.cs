@@ -18,7 +18,7 @@ namespace Enterprise.Tests
     [Collection("CardHost")]
     public class EmvWebTests : EmvInterfaceBase
     {
-        const string Merchant = "1234567013", User = "pos", Password = "pos";
+        internal const string Merchant = "1234567013", User = "pos", Password = "pos";
 
         /// <summary>
         /// Under Mono, the first SOAP client of an AppDomain starts System.Web, which puts its own
@@ -34,9 +34,12 @@ namespace Enterprise.Tests
             system.SetValue(null, before);
         }
 
-        EmvWebServer Service()
+        EmvWebServer Service() { return Service(Treatment); }
+
+        /// <summary>The service stand-in, its work done by the treatments given.</summary>
+        internal static EmvWebServer Service(System.Func<clsRequestTreatment> treatment)
         {
-            var service = new EmvWebServer("http://127.0.0.1:5802/", Treatment);
+            var service = new EmvWebServer("http://127.0.0.1:5802/", treatment);
             service.Start();
             return service;
         }

@@ -3,6 +3,8 @@
 // EmvInterface.EMVWeb.EmvRequest. It is not the real service: it answers the operations those
 // entry points call (AshStart, AshAuth, AshEnd, AshFull, AshDcc) by handing each request to 004's
 // own clsRequestTreatment, with the folders of its treatment (data/ and the card host of AuthHost).
+// Its answer to AshStart follows the entry points' contract: ERROR_CLIENT_CANCEL where the
+// treatment's start leaves the transaction free to go on, any other result as it is.
 using System;
 using System.IO;
 using System.Linq;
@@ -168,6 +170,11 @@ namespace EmvWebService
                 }
             }
             object result = local.Invoke(t, args);
+            // The service's AshStart answers ERROR_CLIENT_CANCEL for a start that leaves the
+            // transaction free to go on (the clean status and not stopped): 004's *Web entry points
+            // go on to the PIN pad's authorisation only on that answer.
+            if (proxy.Name == "AshStart" && (int)result == (int)ModelData.ErrorGlobal.Success && !((EmvInterface.clsGlobal)args[2]).shareD.bStopExamine)
+                result = (int)ModelData.ErrorGlobal.ERROR_CLIENT_CANCEL;
             if (Log != null)
                 Log.WriteLine("{0} -> {1}", proxy.Name, result);
             var reply = new object[] { result }.ToList();

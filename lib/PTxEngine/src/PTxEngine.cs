@@ -236,8 +236,8 @@ namespace TELNOVO.PaymentTransactionEngine
         /// Cancels the open session's transaction, from any thread. While the pad waits for the
         /// card, GetCardEntry ends with TXN_STATUS TransactionCancelled (STATE_ABORT). Outside card
         /// entry no step is there to take the cancel, so the pad's transaction ends here: status
-        /// TransactionCancelled, the EMV session closed, the card asked out, the welcome shown, and the
-        /// session closed.
+        /// TransactionCancelled, the EMV session closed, the card asked out, the welcome shown and
+        /// the session closed.
         /// </summary>
         public void CancelPTxEngine()
         {

@@ -36,7 +36,10 @@ namespace Enterprise.Tests
 
         EmvWebServer Service() { return Service(Treatment); }
 
-        /// <summary>The service stand-in, its work done by the treatments given.</summary>
+        /// <summary>
+        /// The service stand-in, its work done by the treatments given. Other classes' tests start
+        /// it through here, so the static constructor above has run before their first SOAP call.
+        /// </summary>
         internal static EmvWebServer Service(System.Func<clsRequestTreatment> treatment)
         {
             var service = new EmvWebServer("http://127.0.0.1:5802/", treatment);

@@ -592,7 +592,8 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
             sendBuffer[cursor++] = (byte) '1'; // Template
             // The timeout is sent as one character counting 5-second steps. For example, 30
             // seconds is sent as '6'.
-            sendBuffer[cursor++] = (byte) ('0' + (_configObj.Terminal.StandardEntryTimeout / 5)); // Timeout
+            int timeoutSteps = Math.Min(_configObj.Terminal.StandardEntryTimeout / 5, 15);
+            sendBuffer[cursor++] = (byte) (timeoutSteps < 10 ? '0' + timeoutSteps : 'A' + timeoutSteps - 10); // Timeout
             sendBuffer[cursor++] = (byte) '0'; // Start Input Line
             sendBuffer[cursor++] = (byte) '0'; // Start Input Character
             sendBuffer[cursor++] = (byte) '1'; // Start Highlighted Line

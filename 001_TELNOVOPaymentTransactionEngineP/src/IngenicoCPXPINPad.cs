@@ -762,11 +762,11 @@ namespace TELNOVO.PaymentTransactionEngine.PINPadDrivers.IngenicoCPX
                     if (!eMVSessionActive)
                     {
                         if (!CpxF1OpenSession()) return false;
-                        return true; // go back and try it again
+                        return false; // go back and try it again
                     }
                     else
                     {
-                        return true;
+                        return false;
                     }
 
                 case PTxCore.CardEntryMethod.EmvInserted:

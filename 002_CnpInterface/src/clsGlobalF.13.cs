@@ -491,7 +491,7 @@ namespace CnpInterface
                 }
                 string s = s9F10.Substring(8, 2);
 
-                int iCVR = Convert.ToInt32(s);
+                int iCVR = Convert.ToInt32(s, 16);
                 int iBitToCheck = Convert.ToInt32(Math.Pow(2, 2));
 
                 if ((iCVR & iBitToCheck) == 0)

@@ -274,9 +274,9 @@ namespace CnpInterface
                 {
                     // For USD the amount plus tip is converted with usdRate, which is taken as the
                     // rate times 100. For example, amount 10000 and tip 0 at usdRate 370 gives
-                    // 10000*370/100 = 37000. This is int arithmetic, so large amounts times the
-                    // rate can overflow, and the division truncates.
-                    amntToCmp = ((amount + tip) * usdRate) / 100;
+                    // 10000*370/100 = 37000. The product is computed as long and capped at
+                    // int.MaxValue, and the division truncates.
+                    amntToCmp = (int)Math.Min((((long)amount + tip) * usdRate) / 100, int.MaxValue);
                 }
                 else
                 {

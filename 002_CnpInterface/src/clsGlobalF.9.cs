@@ -277,7 +277,7 @@ namespace CnpInterface
                 bField = bConcat.Cast<byte>().ToArray();
 
                 //For get bit that equals TRUE on bit map array, and check if fields is exists on Request object. 
-                for (i = 0; i < (bitMap.Length * 8) - 1; i++)
+                for (i = 0; i < (bitMap.Length * 8); i++)
                 {
 
                     // Bit i is in byte i / 8, with the most significant bit first. Example:

@@ -351,9 +351,8 @@ namespace EmvInterface
                         return null;
                     }                    
                     // Bit j, counted from the top bit of byte 0, selects field j+1. Example:
-                    // bitMap[0] = 0x70 selects fields 2, 3 and 4. The last bit is never examined,
-                    // so field 128 of a 16-byte map is never appended.
-                    for (j = 0; j < bitMap.Length * 8 - 1; j++)
+                    // bitMap[0] = 0x70 selects fields 2, 3 and 4.
+                    for (j = 0; j < bitMap.Length * 8; j++)
                     {
                         int y = j / 8;
                         int iPow = 7 - (j % 8);

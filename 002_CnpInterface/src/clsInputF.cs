@@ -949,9 +949,8 @@ namespace CnpInterface
                         strEr += ",authorizationNo";
                     }
                 }
-                // This conversion runs even for pinpad input, so an empty panEntryMode throws and
-                // the request ends in ERROR_999.
-                if ((Convert.ToInt32(dal.panEntryMode)).Equals((int)PanEntryMode.IDT1) && string.IsNullOrEmpty(dal.otp.Trim()))
+                // An empty panEntryMode, which pinpad input allows, skips this conversion.
+                if (!string.IsNullOrEmpty(dal.panEntryMode) && (Convert.ToInt32(dal.panEntryMode)).Equals((int)PanEntryMode.IDT1) && string.IsNullOrEmpty(dal.otp.Trim()))
                 {
                     strEr += ",otp";
                 }
@@ -1010,7 +1009,7 @@ namespace CnpInterface
                 }
                 // cat_level_param 6 or entry mode EMPTY_TRANS_52 needs eci 1, 2 or 3. Empty eci
                 // and other values give different errors. A non-numeric panEntryMode throws here.
-                if (infoP34.cat_level_param.Equals(6) || (Convert.ToInt32(dal.panEntryMode)).Equals((int)PanEntryMode.EMPTY_TRANS_52))
+                if (infoP34.cat_level_param.Equals(6) || (!string.IsNullOrEmpty(dal.panEntryMode) && (Convert.ToInt32(dal.panEntryMode)).Equals((int)PanEntryMode.EMPTY_TRANS_52)))
                 {
                     if (!dal.eci.Equals("1") && !dal.eci.Equals("2") && !dal.eci.Equals("3"))
                     {

@@ -100,15 +100,18 @@ namespace CnpInterface
 
                 if(bCreateFile)
                 {
-                    // If openW fails it only sets status and leaves outFile null, so the WriteLine
-                    // calls after it would throw.
+                    // If openW fails it only sets status and leaves outFile null, so file writing
+                    // is skipped and only the text is built.
                     openW(sFolderName, catecory, ref outFile, false);
-                    if (bReceiptAll)
+                    if (outFile == null)
+                        bCreateFile = false;
+                    else if (bReceiptAll)
                     {
                         openW(sFolderName, catecory, ref outFileAll, true);
                         // sReceipt is still empty here, so this writes a line of 40 '=' characters
                         // that separates receipts in the appended All file.
-                        outFileAll.WriteLine(sReceipt.PadLeft(40, '='));
+                        if (outFileAll != null)
+                            outFileAll.WriteLine(sReceipt.PadLeft(40, '='));
                     }
                 }
 

@@ -682,10 +682,14 @@ namespace CnpInterface
                     // from building this record.
                     globalObjF.dal.shareD.bStopExamine = false;
                     // Named mutex serializes writes to the shared transaction file across
-                    // processes on the terminal. The WaitOne result is ignored, so after a
-                    // one-second timeout the record is written without holding the lock.
+                    // processes on the terminal. After a one-second timeout the record is
+                    // written without holding the lock, and nothing is released later.
                     mutex = new Mutex(false, "AshEMV-TRAN-2016");
-                    mutex.WaitOne(1000);
+                    if (!mutex.WaitOne(1000))
+                    {
+                        mutex.Close();
+                        mutex = null;
+                    }
                     byte[] tranRecord = globalObjF.buildTranRecord(inputObj);
                     #endregion Building Recored from All Objects
 
@@ -754,7 +758,10 @@ namespace CnpInterface
                         // Released right after the write path so the lock is not held during
                         // output and receipt work; setting null stops the later block and the
                         // finally from releasing it again.
-                        mutex.ReleaseMutex();
+                        if (mutex != null)
+                        {
+                            mutex.ReleaseMutex();
+                        }
                         mutex = null;
                     }
                     else //If globalObj bStopExamine flag = true

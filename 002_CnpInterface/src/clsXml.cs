@@ -203,13 +203,15 @@ namespace CnpInterface
                 using (StreamWriter outputFile = File.CreateText(sFileName))
                 {
                     // The named mutex is shared across processes that write transaction files.
-                    // WaitOne's result is not checked, so after the 1-second timeout the write
-                    // still goes ahead.
+                    // If the mutex is not acquired within 1 second, the write goes ahead without
+                    // it and nothing is released.
                     mtx = new Mutex(false, "AshEMV-TRAN-2016");
-                    mtx.WaitOne(1000);
+                    if (!mtx.WaitOne(1000))
+                        mtx = null;
                     value = value.Replace("&gt;", ">");
                     outputFile.WriteLine(value);
-                    mtx.ReleaseMutex();
+                    if (mtx != null)
+                        mtx.ReleaseMutex();
                     mtx = null;
                 }
             }

@@ -422,6 +422,8 @@ namespace CnpInterface
 
             try
             {
+                // Status is reset so an earlier failure does not linger after a good run.
+                status = 0;
                 XmlDocument xDoc = new XmlDocument();
                 xDoc.XmlResolver = null;
 

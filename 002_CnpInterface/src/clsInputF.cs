@@ -492,10 +492,10 @@ namespace CnpInterface
                             try
                             {
                                 // If the card number is too short for getScreeningCardNumber, the
-                                // exception is swallowed and the value is written without masking.
+                                // exception is swallowed and the value is replaced by stars.
                                 tmpvalue = getScreeningCardNumber(tmpvalue);
                             }
-                            catch { }
+                            catch { tmpvalue = "".PadLeft(tmpvalue.Length, '*'); }
                         }
                         strDetails += "<" + item.Name + ">" + tmpvalue + "</" + item.Name + ">";
                     }
@@ -532,11 +532,12 @@ namespace CnpInterface
                 string str = "";
                 Int32 nCount = 0;
                 // Used when a non-digit follows the digits; the digits before it decide how many
-                // are starred, and the tail after the 12-character slice is starred as well.
+                // are starred, the last 4 digits and the separator are kept, and the tail after
+                // the separator is starred as well.
                 if (nNonDigitIndex != -1)
                 {
                     nCount = nNonDigitIndex - 10;
-                    sRet = sCardNumber.Substring(0, 6) + str.PadLeft(nCount, '*') + sCardNumber.Substring(nCount + 6, 12) + str.PadLeft(sCardNumber.Length - (nNonDigitIndex + 7), '*');
+                    sRet = sCardNumber.Substring(0, 6) + str.PadLeft(nCount, '*') + sCardNumber.Substring(nNonDigitIndex - 4, 4) + sCardNumber.Substring(nNonDigitIndex, 1) + str.PadLeft(sCardNumber.Length - (nNonDigitIndex + 1), '*');
                 }
                 else if (sCardNumber.Length > 10)
                 {

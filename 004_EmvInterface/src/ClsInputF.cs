@@ -148,7 +148,7 @@ namespace EmvInterface
                     }
                     clsTagItem rootItem = new clsTagItem();
                     rootItem.tagName = "OriginalInputXmlStrFromClient";
-                    rootItem.tagValue = dal.xmlStr;
+                    rootItem.tagValue = dal.status.Equals(ErrorGlobal.General) ? "" : dal.xmlStr;
                     logXmlObjSelfProba.addChild1Tag(rootItem);
                 }
                 // Both the enum default and Success count as "no error". Any other status, such as
@@ -565,9 +565,11 @@ namespace EmvInterface
             }
             catch (Exception ex)
             {
-                // Parsing errors are returned in sErr, so init logs them as unrecognized tags and
-                // does not set dal.status.
+                // Parsing errors are returned in sErr and set a general status, so init logs them
+                // and stops before the numeric checks.
                 sErr = ex.Message;
+                obj.status = ErrorGlobal.General;
+                obj.sException = ex.Message;
             }
         }
 
@@ -598,7 +600,7 @@ namespace EmvInterface
                             try
                             {
                                 // Pinpad input holds no card digits, so it is logged as it is. Any
-                                // masking failure is swallowed, and the unmasked value is kept.
+                                // masking failure is swallowed, and the value is replaced by stars.
                                 if (!sTagValue.Trim().ToLower().Equals("pinpad")) //not from pinpad
                                 {
                                     sTagValue = getScreeningCardNumber(sTagValue);
@@ -606,6 +608,7 @@ namespace EmvInterface
                             }
                             catch (Exception)
                             {
+                                sTagValue = "".PadLeft(sTagValue.Length, '*');
                             }
                         }
                         if (property.Name.Equals("field55") && !sTagValue.Trim().Equals(""))
@@ -659,12 +662,12 @@ namespace EmvInterface
                     // string is returned. The caller's fallback then applies.
                     if (nIndexStars >= 0)
                     {
-                        // After the first 6 characters and the stars, a section of up to 12
-                        // characters is shown, starting at nIndexStars+6. It is followed by stars
-                        // for the rest past the separator.
+                        // After the first 6 characters and the stars, the last 4 digits before the
+                        // separator are shown. The separator is kept and everything after it is
+                        // replaced by stars.
                         sNewNumber = sCardNumber.Substring(0, 6) + STARS.PadLeft(nIndexStars, '*') +
-                            sCardNumber.Substring(nIndexStars + 6, sCardNumber.Length >= nIndexStars + 18 ? 12 : sCardNumber.Length - (nIndexStars + 6)) +
-                            STARS.PadLeft(sCardNumber.Length - (iIndexMutag + 7), '*');
+                            sCardNumber.Substring(iIndexMutag - 4, 4) + sCardNumber.Substring(iIndexMutag, 1) +
+                            STARS.PadLeft(sCardNumber.Length - (iIndexMutag + 1), '*');
                     }
                 }
                 else if (sCardNumber.Length > 10)
@@ -918,10 +921,10 @@ namespace EmvInterface
                 }
                 if (!globalObj.shareD.ashStatus.Equals(ErrorGlobal.ExpirationDate))
                 {
-                    if (!dal.pan.expirationDate.Trim().Equals(""))
+                    if (!dal.pan.expirationDate.Trim().TrimStart('0').Equals(""))
                     {
-                        // Months outside 1-12 are rejected. A blank date skips this check and is
-                        // handled by the entry-mode check below.
+                        // Months outside 1-12 are rejected. A blank or all-zero date skips this
+                        // check and is handled by the entry-mode check below.
                         if (ge.getInt32Value(dal.pan.expirationDate.Substring(2)) > 12 || ge.getInt32Value(dal.pan.expirationDate.Substring(2)) < 1)
                         {
                             globalObj.shareD.ashStatus = ErrorGlobal.ExpirationDate;

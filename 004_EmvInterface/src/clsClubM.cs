@@ -348,10 +348,11 @@ namespace EmvInterface
                 using (StreamWriter outputFile = File.CreateText(sFileName))
                 {
                     // A named system mutex serialises writers across processes. The wait is
-                    // limited to 1000 ms and its result is not checked, so after a timeout the
-                    // write still proceeds.
+                    // limited to 1000 ms; after a timeout the write still proceeds and nothing is
+                    // released.
                     oLock = new Mutex(false, "AshEMV-LOG-2016");
-                    oLock.WaitOne(1000);
+                    if (!oLock.WaitOne(1000))
+                        oLock = null;
                     outputFile.WriteLine(xmlR);
                     if (oLock != null)
                     {
@@ -362,8 +363,7 @@ namespace EmvInterface
             }
             catch (Exception ex)
             {
-                // ReleaseMutex throws if this thread does not own the mutex, for example after the
-                // wait timed out.
+                // oLock is set only while this thread owns the mutex.
                 if (oLock != null)
                 {
                     oLock.ReleaseMutex();

@@ -506,7 +506,7 @@ namespace EmvInterface
                             switch (inputObj.pan.curStatus)
                             {
                                 case ErrorGlobal.trackIllegalStructure:
-                                    logXmlObj.addChild2Tag(clsDescription.getTagStatus(inputObj.pan.curStatus, inputObj.pan.track2, "checkCardNumber"));
+                                    logXmlObj.addChild2Tag(clsDescription.getTagStatus(inputObj.pan.curStatus, screeningCardNumber, "checkCardNumber"));
                                     break;
                                 case ErrorGlobal.Success:
                                     logXmlObj.addChild2Tag(clsDescription.getTagStatus(inputObj.pan.curStatus, "ReadTrack2 clsTrack2 object", "checkCardNumber"));

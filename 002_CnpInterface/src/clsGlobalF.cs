@@ -825,14 +825,12 @@ namespace CnpInterface
                                 && !panEntryMode.Equals(PanEntryMode.Chip_Corporate))
                                 tmpExist = true;
                         break;
-                    // && binds tighter than ||, so Query_Cheque_Services_Phone requires CVV2
-                    // whatever cat_level_param is. Only Phone depends on the risky or ATM
-                    // category.
+                    // Both phone entry modes depend on the risky or ATM category.
                     case (int)AddWhenNeeded.Not_Telephone_Or_Mail_Order_Nor_Magnetic_Card_If_DealType_Not_Risky_1:
                         if ((infoP34.cat_level_param.Equals((int)DealTypeException.Risky_1) ||
                             infoP34.cat_level_param.Equals((int)DealTypeException.Atm)) &&
-                            panEntryMode.Equals(PanEntryMode.Phone) ||
-                            panEntryMode.Equals(PanEntryMode.Query_Cheque_Services_Phone))
+                            (panEntryMode.Equals(PanEntryMode.Phone) ||
+                            panEntryMode.Equals(PanEntryMode.Query_Cheque_Services_Phone)))
                             tmpExist = true;
                         break;
                 }

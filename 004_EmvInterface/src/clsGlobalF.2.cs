@@ -400,7 +400,7 @@ namespace EmvInterface
                             break;
                         case (int)InputCvv2.MUST_MANUAL_CVV2_OR_SELF_SERVICE:
                             if ((infoP34.cat_level_param.Equals(2) || infoP34.cat_level_param.Equals(8)) &&
-                                panEntryModeValue.Equals(PanEntryMode.INPUT_CREDIT_CARD_DETAILS) || panEntryModeValue.Equals(PanEntryMode.INPUT_BY_VER_A_NO_PIN))
+                                (panEntryModeValue.Equals(PanEntryMode.INPUT_CREDIT_CARD_DETAILS) || panEntryModeValue.Equals(PanEntryMode.INPUT_BY_VER_A_NO_PIN)))
                                     bExist = true;
                             break;
                     }

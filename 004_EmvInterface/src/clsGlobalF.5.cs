@@ -745,9 +745,11 @@ namespace EmvInterface
             try
             {
                 // This named mutex is shared across processes, so writers of the brand counter
-                // file in other processes use the same lock. WaitOne waits at most one second.
+                // file in other processes use the same lock. WaitOne waits at most one second;
+                // after a timeout the counter is written without the lock and nothing is released.
                 mutexObj = new Mutex(false, "AshEMV-RANDOM-2016");
-                mutexObj.WaitOne(1000);
+                if (!mutexObj.WaitOne(1000))
+                    mutexObj = null;
 
                 string sFileName = "";
                 object configObj = ConfigurationManager.AppSettings["RANDOM"];

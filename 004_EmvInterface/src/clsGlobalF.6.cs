@@ -243,7 +243,7 @@ namespace EmvInterface
                 // The current deal including its tip is added to what was already collected.
                 // Example: ceiling 10000, collected 7500, amount 2000 plus tip 600 gives 10100,
                 // which exceeds the ceiling. newImmediateDebit never gets the stop reason here.
-                if ((SumAllCollectedAmount + curAmount) > curCeil)
+                if (curCeil != 0 && (SumAllCollectedAmount + curAmount) > curCeil)
                 {
 
                     if (!tranType.Equals(ModelData.TranType.newImmediateDebit))

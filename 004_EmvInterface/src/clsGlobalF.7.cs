@@ -341,7 +341,7 @@ namespace EmvInterface
                 error2 = "field06 - conversionAmount";
                 // From here on, every early return leaves error2 naming the field being built. The
                 // finally block then turns that into Error_15/Error_14 and stops the examination.
-                requestObj.conversionAmount_06.value = inputObj.amount;
+                requestObj.conversionAmount_06.value = dccObj.cAmount;
                 if (requestObj.conversionAmount_06.value.Trim().Equals("null"))
                 {
                     error2 += " ,error in requestObj.transAmount_04";
@@ -365,7 +365,7 @@ namespace EmvInterface
                 requestObj.conversionRate_09 = conversionObj;
 
                 error2 = "field51 - conversionCurrency";
-                requestObj.conversionCurrency_51.value = inputObj.currency;
+                requestObj.conversionCurrency_51.value = dccObj.cCurrency;
                 if (requestObj.conversionCurrency_51.value.Trim().Equals("null"))
                 {
                     error2 += " ,error in requestObj.currency_49";

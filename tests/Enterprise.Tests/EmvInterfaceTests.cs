@@ -178,6 +178,27 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void DccOffer_TakenByTheCardholder_IsChargedInTheCardsCurrency()
+        {
+            clsRequestTreatment t = Treatment();
+            var global = new clsGlobal();
+            var pinpad = new EmvPinpad.clsPinPad();
+            clsInput input = Request("emv-dcc.xml");
+            Assert.Equal(0, t.AshStart(input, ref pinpad, ref global));
+            using (Host())
+            {
+                t.AshDcc(input, ref pinpad, ref global);
+                input.dcc = "1";
+                Assert.Equal(777, t.AshAuth(input, ref pinpad, ref global));
+            }
+            Assert.Equal(777, t.AshEnd(input, ref pinpad, ref global));
+
+            clsISO iso = Record(global.outputObj);
+            Assert.Equal(2700, long.Parse(iso.conversionAmount_06.value));
+            Assert.Equal("840", iso.conversionCurrency_51.value);
+        }
+
+        [Fact]
         public void DccQuote_ForALocalCard_IsNotAsked()
         {
             clsRequestTreatment t = Treatment();

@@ -898,7 +898,7 @@ namespace EmvInterface
                         whichField += " tag A4 ,error in inputObj.originalAmount";
                         return;
                     }
-                    field90.authorizedAmount.value = outputObj.authorizedAmount.valueTag;
+                    field90.authorizedAmount.value = inF.dal.originalAuthorizedAmount;
                     if (field90.authorizedAmount.value.Trim().Equals("null"))
                     {
                         whichField += " tag A5 ,error in inputObj.originalAuthorizedAmount";

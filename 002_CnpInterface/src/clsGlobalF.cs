@@ -335,9 +335,10 @@ namespace CnpInterface
                 if (tmpStatus != ErrorGlobal.New_Status)
                 {
                     dal.shareD.status = tmpStatus;
-                    // Unlike the first failure block, the Ash status here is always overwritten
-                    // with the general status.
-                    dal.shareD.ashStatus = tmpStatus;
+                    // As in the first failure block, a specific Ash status that was already set
+                    // is kept. Only Ash_OK is replaced by the general status.
+                    if (dal.shareD.ashStatus.Equals(ErrorGlobal.Ash_OK))
+                        dal.shareD.ashStatus = tmpStatus;
                     dal.shareD.bStopExamine = true;
                     return;
                 }

@@ -369,10 +369,10 @@ namespace EmvInterface
                     if (!status.Equals(ErrorGlobal.OK))
                     {
                         dal.shareD.status = status;
-                        // Unlike the type check above, here ashStatus is always replaced by the
-                        // general status, which drops the specific vehicle error set in each
-                        // branch.
-                        dal.shareD.ashStatus = status;
+                        // As in the type check above, the specific vehicle error set in each
+                        // branch is kept; status is copied into ashStatus only if it is still INIT.
+                        if (dal.shareD.ashStatus.Equals(ErrorGlobal.INIT))
+                            dal.shareD.ashStatus = status;
                         dal.shareD.bStopExamine = true;
                         if (logXmlObj != null)
                             logXmlObj.addChild2Tag(clsDescription.getTagStatus(dal.shareD.ashStatus, "", "checkSpType"));

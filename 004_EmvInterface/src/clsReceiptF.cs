@@ -109,6 +109,7 @@ namespace EmvInterface
         private void buildReceipt(string sFolderName, ReceiptCategory catecory, ConcurrentDictionary<int, RField> dicSubFields, bool bReversHebrew, bool bReceiptAll, bool bCreateFile, ref string sReceiptTxt, string sEncoding = "", bool bHebrew = true)
         {
             Mutex objMutex = null;
+            bool bOwned = false;
             System.IO.StreamWriter outFile = null;
             System.IO.StreamWriter outFileAll = null;
             try
@@ -137,9 +138,9 @@ namespace EmvInterface
                 // The named mutex is shared with every process on the machine that uses the same
                 // name, so receipt files are written one at a time. WaitOne gives up after one
                 // second and the method then continues without ownership.
-                using (objMutex = new Mutex(false, "AshEMV-Receipt-2016"))
+                objMutex = new Mutex(false, "AshEMV-Receipt-2016");
                 {
-                    objMutex.WaitOne(1000);
+                    bOwned = objMutex.WaitOne(1000);
 
                     if (bCreateFile)
                     {
@@ -350,15 +351,16 @@ namespace EmvInterface
                         closeW(outFileAll);
                     }
 
-                    if(objMutex != null)
+                    if(objMutex != null && bOwned)
                     {
                         objMutex.ReleaseMutex();
+                        bOwned = false;
                     }
                 }
             }
             catch (Exception)
             {
-                if (objMutex != null)
+                if (objMutex != null && bOwned)
                 {
                     objMutex.ReleaseMutex();
                 }
@@ -371,6 +373,13 @@ namespace EmvInterface
                 if (outFileAll != null)
                 {
                     closeW(outFileAll);
+                }
+            }
+            finally
+            {
+                if (objMutex != null)
+                {
+                    objMutex.Close();
                 }
             }
         }

@@ -207,7 +207,9 @@ namespace EmvInterface
                     integratedReqCreditTermsObj.Equals(CreditTerms.immediateCharge) == false && 
                     integratedReqCreditTermsObj.Equals(CreditTerms.installments) == false &&
                     pinpadCreditTermsObj.Equals(CreditTerms.immediateCharge) == false &&
-                    pinpadCreditTermsObj.Equals(CreditTerms.installments) == false)
+                    pinpadCreditTermsObj.Equals(CreditTerms.installments) == false &&
+                    (integratedReqCreditTermsObj.Equals((CreditTerms)oGe.getInt32Value(globalObj.outputObj.creditTerms.valueTag)) == false ||
+                     pinpadCreditTermsObj.Equals((CreditTerms)oGe.getInt32Value(globalObj.outputObj.creditTerms.valueTag)) == false))
 
 
                     {

@@ -458,6 +458,12 @@ namespace EmvInterface
             try
             {
                 PinPadAuth(inputObj, ref pinpad);
+                if (pinpad.bStopExamine == true)
+                {
+                    iRes = ForceStop(inputObj, pinpad, ref globalObj, true);
+                    AshEnd(inputObj, ref pinpad, ref globalObj);
+                    return iRes;
+                }
 
 
                 AshAuth(inputObj, ref pinpad, ref globalObj);

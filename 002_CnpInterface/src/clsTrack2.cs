@@ -65,13 +65,13 @@ namespace CnpInterface
             {
                 _clientInput = value;
                 // "pinpad" as input means the card is read elsewhere, so parsing is skipped; a
-                // pending Birth_Date_invalid is cleared instead. Because the status setter ignores
-                // values after the first, this clearing only sticks if nothing was stored before.
+                // pending Birth_Date_invalid is cleared instead, past the status setter, which
+                // ignores values after the first.
                 if (_clientInput.Trim().ToLower().Equals("pinpad")
                     &&
                     status.Equals(ModelData.ErrorGlobal.Birth_Date_invalid /* 418 */))
                 {
-                    status = ModelData.ErrorGlobal.NO_ERROR;
+                    _status = ModelData.ErrorGlobal.NO_ERROR;
                 }
                 else
                     analysisPanTag();

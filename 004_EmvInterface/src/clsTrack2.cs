@@ -62,7 +62,7 @@ namespace EmvInterface
                  {
                      if (status.Equals(ErrorGlobal.MANUAL_ENTRY_TIMEOUT))
                      {
-                         status = ModelData.ErrorGlobal.OK;
+                         _status = ModelData.ErrorGlobal.OK;
                          return;
                      }
                  }
@@ -369,7 +369,7 @@ namespace EmvInterface
                 {
                     this._clientInput = this.clientInput.Substring(0, indx) + "D" + this.clientInput.Substring(indx + 1);
                 }
-                for (int i = indx + 1; i < clientInput.Length; i++)
+                for (int i = indx + 1; i < clientInput.Length && clientInput[i] != '*'; i++)
                 {
                     if (clientInput[i] < '0' || clientInput[i] > '9')
                     {

@@ -181,7 +181,7 @@ namespace EmvInterface
             fileXml.Close();
          }
          catch(Exception e)
-         {sException = e.Message;}
+         {status = -1; sException = e.Message;}
          return;
       }
 
@@ -288,6 +288,7 @@ namespace EmvInterface
             }
             catch (Exception)
             {
+               if (fileXml != null) fileXml.Close();
                File.Delete(xmlFileName);
                createXmlFile(xmlRootTag, xmlSecondaryTagName, xmlTagName, sComparValue, xmlUpdateTagName, xmlFileName);
                fileXml = new FileStream(xmlFileName, FileMode.Open, FileAccess.Read, FileShare.None);
@@ -341,7 +342,7 @@ namespace EmvInterface
             sException = secEx.Message;
          }
          catch (Exception e)
-         {sException = e.Message;}
+         {status = -1; sException = e.Message;}
  
       }
 
@@ -394,8 +395,9 @@ namespace EmvInterface
             if (bUpdateEntry) fileTag = WaitForFile(xmlFileName);
             XmlDocument doc = new XmlDocument();
             doc.XmlResolver = null;
-            // The named mutex is shared across processes. This call waits up to one second for it.
-            if (!bReadOnly) { m = new Mutex(false, "AshEMV-XML-2016"); m.WaitOne(1000); }
+            // The named mutex is shared across processes. This call waits up to one second for it;
+            // after a timeout it goes on without the mutex and releases nothing.
+            if (!bReadOnly) { m = new Mutex(false, "AshEMV-XML-2016"); if (!m.WaitOne(1000)) m = null; }
             
             FileAccess fa;
             FileShare fs;;
@@ -540,6 +542,7 @@ namespace EmvInterface
             status = -1;
             sException = e.Message;
             writeLog(xmlFileName,"getXmlTag function Exception : " + sException);
+            sXmlTagValue = "";
         }
         finally
         {
@@ -555,7 +558,7 @@ namespace EmvInterface
       /// <summary>
       /// Rewrites the whole file, with up to 10 attempts. After a failed attempt it logs the error
       /// and sleeps i + 2 ms, which is 2 ms up to 11 ms. If all attempts fail, the last error is
-      /// logged and not thrown.
+      /// logged and rethrown.
       /// </summary>
       public void saveXml(XmlDocument XmlDoc, string sFileName)
       {
@@ -563,13 +566,16 @@ namespace EmvInterface
           {
               try
               {
-                  FileStream fileXml = new FileStream(sFileName, FileMode.Truncate, FileAccess.Write, FileShare.None);
-                  XmlDoc.Save(fileXml);
-                  fileXml.Close();
+                  using (FileStream fileXml = new FileStream(sFileName, FileMode.Truncate, FileAccess.Write, FileShare.None))
+                  {
+                      XmlDoc.Save(fileXml);
+                      fileXml.Close();
+                  }
               }
               catch (Exception ex)
               {
                   writeLog(sFileName, "saveXml function Exception : " + ex.Message);
+                  if (i == 9) throw;
                   Thread.Sleep(i + 2);
                   continue;
               }

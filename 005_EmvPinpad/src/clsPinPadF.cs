@@ -52,11 +52,13 @@ namespace EmvPinpad
             {
                 // Unlisted types take the Verifone path. Caspit skips engine creation but still
                 // runs configuration.
+                string initError = "";
                 switch (dal.type)
                 {
                     case clsPinPad.pinpadType.verifone:
                     default:
                         writeToLog("[StartTransaction]\t=====================================================");
+                        dal.sException = "";
                         processInitVerifone();
                         // When the first start fails with an error naming the stats file, the file
                         // is deleted and the engine is built once more. If the second attempt
@@ -65,13 +67,19 @@ namespace EmvPinpad
                         {
                             File.Delete(Path.Combine(dal.workingDirectory, "Traces\\PTxEngineStats.xml"));
                             writeToLog("[processInit]\tprocessInitVerifone - program delete file PTxEngineStats.xml");
+                            dal.sException = "";
                             processInitVerifone();
                         }
+                        initError = dal.sException;
                         break;
                     case clsPinPad.pinpadType.Caspit:
                         break;
                 }
                 configuration();
+                if (initError != "" && dal.sException == "")
+                {
+                    dal.sException = initError;
+                }
             }
             catch (Exception ex)
             {
@@ -134,8 +142,8 @@ namespace EmvPinpad
                 }
                 else
                 {
-                    // Clears any message left from the start step, so after a successful
-                    // configuration callers see an empty dal.sException.
+                    // Clears any message left from the start step. processInit puts back an
+                    // engine creation error afterwards, so callers still see it.
                     dal.sException = "";
                 }
             }catch(Exception ex)

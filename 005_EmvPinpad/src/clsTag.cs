@@ -21,9 +21,13 @@ namespace EmvPinpad
             _sLen = "";
             _broaden = false;
         }
+        [DataMember]
         private string _sName;
+        [DataMember]
         private string _sValue;
+        [DataMember]
         private string _sLen;
+       [DataMember]
        private bool _broaden;
 
        public bool broaden

@@ -426,7 +426,7 @@ namespace EmvTran
         {
             string sTag = "";
             string sLen = "";
-            int iCh = 0;
+            int iCh = value.Length;
             string sValue = value;
             // A field marked as not present serialises to an empty string.
             if (!bIsExist)

@@ -689,7 +689,12 @@ namespace EmvTran
                             break;
                     }
                 }
+                int writeStatus = this.status;
                 this.closeW();
+                if (writeStatus != 0)
+                {
+                    this.status = writeStatus;
+                }
             }
             catch (Exception)
             {

@@ -292,6 +292,11 @@ namespace FileReadWriterDAL
             try
             {
                 DynamicMishudarMasofInfo OLD_D_MASOF = GetDynamicMishudarMasof(out Err);
+                if (OLD_D_MASOF != null)
+                {
+                    HeaderInfo FILE_H = new Header().GetHeader(FILE_PATH, out Err);
+                    if (FILE_H != null) OLD_D_MASOF.header = FILE_H;
+                }
                 // OLD_D_MASOF must not be null here; a null value throws inside GetWriteData and
                 // is caught as false.
                 OLD_D_MASOF = GetWriteData(OLD_D_MASOF, D_MASOF);

@@ -161,7 +161,7 @@ namespace FileReadWriterDAL
                     {
                         // Strings use the attribute's IsNumeric flag for both formatting options;
                         // primitives are always formatted as numeric.
-                        S_B.Append(Helper.GetFormatData(NEXT_FIELD.GetValue(V).ToString(), sea.Size, 
+                        S_B.Append(Helper.GetFormatData(Convert.ToString(NEXT_FIELD.GetValue(V)), sea.Size, 
                             fT == typeof(string)? sea.IsNumeric: true, 
                             fT == typeof(string) ? sea.IsNumeric : true));
                         continue;
@@ -179,6 +179,7 @@ namespace FileReadWriterDAL
                     if (fT.IsClass && !fT.IsArray)//  <= сложный тип
                     {
                         var objComlex = NEXT_FIELD.GetValue(V);
+                        if (objComlex == null) continue;
                         FieldInfo[] ffd = objComlex.GetType().GetFields();
                         ffd = ffd.OrderBy(F => F.MetadataToken).ToArray();
                         foreach (FieldInfo fd in ffd)
@@ -233,7 +234,7 @@ namespace FileReadWriterDAL
         }
         /// <summary>
         /// Same as the overload above but with the prefix fixed to N and string fields always
-        /// formatted as non-numeric; arrays are not checked for null here.
+        /// formatted as non-numeric.
         /// </summary>
         private void GetWriteGenericData(object V, FieldInfo NEXT_FIELD, ref StringBuilder S_B)
         {
@@ -248,7 +249,7 @@ namespace FileReadWriterDAL
                     if (sea == null) continue;
                     if (fT == typeof(string) || fT.IsPrimitive)
                     {
-                        S_B.Append(Helper.GetFormatData(NEXT_FIELD.GetValue(V).ToString(), sea.Size,
+                        S_B.Append(Helper.GetFormatData(Convert.ToString(NEXT_FIELD.GetValue(V)), sea.Size,
                             fT == typeof(string) ? false : true,
                             fT == typeof(string) ? false : true));
                         continue;
@@ -262,6 +263,7 @@ namespace FileReadWriterDAL
                     if (fT.IsClass && !fT.IsArray)//  <= сложный тип
                     {
                         var objComlex = NEXT_FIELD.GetValue(V);
+                        if (objComlex == null) continue;
                         FieldInfo[] ffd = objComlex.GetType().GetFields();
                         ffd = ffd.OrderBy(F => F.MetadataToken).ToArray();
                         foreach (FieldInfo fd in ffd)
@@ -282,6 +284,7 @@ namespace FileReadWriterDAL
                             )
                         {
                             Array arrPrime = (Array)NEXT_FIELD.GetValue(V);
+                            if (arrPrime == null || arrPrime.Length == 0) break;
                             for (int c = 0; c < arrPrime.Length; c++)
                             {
                                 S_B.Append(Helper.GetFormatData(arrPrime.GetValue(c).ToString(), sea.Size,
@@ -294,7 +297,7 @@ namespace FileReadWriterDAL
                             if (fT != typeof(string))
                             {
                                 object[] objArr = (object[])NEXT_FIELD.GetValue(V);
-                                
+                                if (objArr == null || objArr.Length == 0) break;
                                 for (int c = 0; c < objArr.Length; c++)
                                 {
                                     FieldInfo[] ffd = objArr[c].GetType().GetFields();

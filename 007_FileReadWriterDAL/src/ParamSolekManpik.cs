@@ -983,9 +983,9 @@ namespace FileReadWriterDAL
 							case "ipay_code":
 								ipay_code_size = StructSerializer.Serializer.GetSizeOfField(NEXT_FIELD);
 							break;
-							// The field name matched here is "ipay_credit_term", while SetIpayData
-							// uses "ipay_credit_terms".
-							case "ipay_credit_term":
+							// The field name matched here is "ipay_credit_terms", as in
+							// SetIpayData.
+							case "ipay_credit_terms":
 								ipay_credit_term_size = StructSerializer.Serializer.GetSizeOfField(NEXT_FIELD);
 							break;
 							case "moadon_check":
@@ -1018,9 +1018,9 @@ namespace FileReadWriterDAL
 					{
 							case "No_entries":
 							  return paramSolekManpik.No_entries.ToString();
-							// Only "No_entries" and "parm_upd" produce text. Other names return
+							// Only "No_entries" and "parm_upd_date" produce text. Other names return
 							// null.
-							case "parm_upd":
+							case "parm_upd_date":
 							  return paramSolekManpik.parm_upd_date.ToShortDateString();
 					}
 				}

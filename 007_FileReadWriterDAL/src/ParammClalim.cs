@@ -169,7 +169,7 @@ namespace FileReadWriterDAL
                 }
 
                 ParammClalimInfo M;
-                M = GetParammClalim(out Err);
+                M = GetParammClalim(out Err, FP);
 
                 // Writes when the file is missing, or when the stored data differs from param.
                 // When M is null because of another error, this throws, and the catch below

@@ -290,9 +290,9 @@ namespace FileReadWriterDAL
             {
                 string errorString = "";
                 ParammSolekCartTayarInfo OLD_TAYAR = GetParammSolekCartTayar(out errorString);
-                // OLD_TAYAR is not checked for null, so a missing or unreadable file throws here
-                // and the catch returns false.
-                if (OLD_TAYAR.CompareTo(tayar) > 0)
+                // When no old record could be read because the file is missing or the read gave no
+                // error, the new record is written.
+                if ((OLD_TAYAR == null && (Helper.IsFileNotExist(errorString) || String.IsNullOrWhiteSpace(errorString))) || OLD_TAYAR.CompareTo(tayar) > 0)
                 {
                     // The write only happens when the stored record compares greater than the new
                     // one; otherwise the method returns true and writes nothing.

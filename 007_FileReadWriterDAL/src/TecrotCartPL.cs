@@ -202,8 +202,9 @@ namespace FileReadWriterDAL
             try
             {
                 TecrotCartPLInfo_4_1 MyHeader = GetTecrotCartPL(out Err);
-                // A write happens only when the stored table compares greater than the new one.
-                if (MyHeader.CompareTo(t_cart) > 0)
+                // Writes when the file does not exist, when nothing was read without an error, or
+                // when the stored table compares greater than the new one.
+                if ((MyHeader == null && PRUtility.Helper.IsFileNotExist(Err)) || (MyHeader == null && String.IsNullOrWhiteSpace(Err)) || (MyHeader != null && MyHeader.CompareTo(t_cart) > 0))
                 {
                     if (String.IsNullOrEmpty(FILE_PATH)) return false;
                     Type H_TYPE = null;

@@ -260,9 +260,9 @@ namespace FileReadWriterDAL
                 // PART FOR COMPARE OBJECT TO OTHER OBJECT FIRST GET OLD PARTS...
                 TekrotCartTayarInfo_4_4 CartTayar = GetTekrotCartTayar(out Err);
 
-                // The null check and the path check come after this comparison, so a failed read
-                // throws here and the method returns false.
-                if (CartTayar.CompareTo(T_TAYAR) > 0)
+                // A missing file is written to. Any other failed read throws here and the method
+                // returns false. The path check comes after this comparison.
+                if ((CartTayar == null && Helper.IsFileNotExist(Err)) || CartTayar.CompareTo(T_TAYAR) > 0)
                 {
 
                     if (string.IsNullOrEmpty(FILE_PATH)) return false;

@@ -265,9 +265,9 @@ namespace FileReadWriterDAL
             {
                 VectorInfo_5_4 vect = GetVector_5_4(out Err);
 
-                // vect is not checked for null here, so a missing file throws, which the catch
-                // below logs and turns into false.
-                if (vect.CompareTo(V4) > 0)
+                // A missing stored record lets the write go ahead; otherwise the new record is
+                // written only when the stored one compares greater than V4.
+                if (vect == null || vect.CompareTo(V4) > 0)
                 {
                     Type T_H = null;
                     Assembly as_v3 = DataAccess.GetAssemblyTypeVector4(ref T_H);
@@ -336,10 +336,10 @@ namespace FileReadWriterDAL
                         // String and int arrays write each element at the attribute Size.
                         if (F_TYPE == typeof(String[]) || F_TYPE == typeof(Int32[]))
                         {
-                            Object[] OBJ_FIELD_ARRAY = (Object[])NEXT_FIELD.GetValue(V);
+                            Array OBJ_FIELD_ARRAY = (Array)NEXT_FIELD.GetValue(V);
                             for (int I_OC = 0; I_OC < OBJ_FIELD_ARRAY.Length; I_OC++)
                             {
-                                S_B.Append(Helper.GetFormatData(OBJ_FIELD_ARRAY[I_OC].ToString(), STRUCT_ELEMENT_ATTRIBUTE.Size, false,true));
+                                S_B.Append(Helper.GetFormatData(OBJ_FIELD_ARRAY.GetValue(I_OC).ToString(), STRUCT_ELEMENT_ATTRIBUTE.Size, false,true));
                             }
                         }
                         else

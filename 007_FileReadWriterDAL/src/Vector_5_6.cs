@@ -247,8 +247,8 @@ namespace FileReadWriterDAL
         }
 
         /// <summary>
-        /// Like WriteToVectorInfo_5_6 but with no path handling; a null stored record makes
-        /// CompareTo throw, so nothing is written and false is returned.
+        /// Like WriteToVectorInfo_5_6 but with no path handling; a missing record file lets V6 be
+        /// written, while any other null stored record makes CompareTo throw and false is returned.
         /// </summary>
         public bool WriteToVectorInfo_5_6x(Model.VectorInfo_5_6 V6)
         {
@@ -257,7 +257,7 @@ namespace FileReadWriterDAL
             {
                 string Err = "";
                 Model.VectorInfo_5_6 V = GetVector_5_6(out Err);
-                if (V.CompareTo(V6) > 0)
+                if ((V == null && PRUtility.Helper.IsFileNotExist(Err)) || V.CompareTo(V6) > 0)
                 {
                     Type T = null;
                     Assembly A = DALFactory.DataAccess.GetAssemblyTypeVector6(ref T);
@@ -287,7 +287,7 @@ namespace FileReadWriterDAL
             {
                 string Err = "";
                 Model.VectorInfo_5_6 V = GetVector_5_6(out Err);
-                if (V.CompareTo(V6) > 0)
+                if ((V == null && PRUtility.Helper.IsFileNotExist(Err)) || V.CompareTo(V6) > 0)
                 {
                     Type T = null;
                     Assembly A = DALFactory.DataAccess.GetAssemblyTypeVector6(ref T);
@@ -376,9 +376,8 @@ namespace FileReadWriterDAL
                     {
                         if (field_type.GetElementType().IsPrimitive || field_type.GetElementType() == typeof(string))
                         {
-                            // Arrays of primitives are formatted through the array's own ToString,
-                            // not element by element.
-                            S_B.Append(Helper.GetFormatData(NEXT_FIELD.GetValue(V).ToString(), header.Size, true, true));
+                            // Arrays of primitives are formatted element by element.
+                            WriteArrData(((Array)NEXT_FIELD.GetValue(V)).Cast<object>().ToArray(), field_type, header, ref S_B);
                         }
                         else
                         {

@@ -276,7 +276,7 @@ namespace TELNOVO.PaymentTransactionEngine.HostDrivers
         protected bool ValidateReversalData()
         {
             // If valid reversal type
-            if (_reversalType != PTxCore.ReversalType.ChipError && _reversalType != PTxCore.ReversalType.ChipDecline && _reversalType != PTxCore.ReversalType.MerchantInitiated)
+            if (_reversalType != PTxCore.ReversalType.ChipError && _reversalType != PTxCore.ReversalType.ChipDecline && _reversalType != PTxCore.ReversalType.MerchantInitiated && _reversalType != PTxCore.ReversalType.Pending)
                 throw SetError(PTxCore.TxnStatus.HostMessageError, new PTxCoreException(Message.GetOperatorText(Message.OperatorMessageID.REVERSAL_TYPE_INVALID)));
 
             // Only supported for sales & pre-auth transactions

@@ -15,11 +15,11 @@ namespace TELNOVO.PaymentTransactionEngine
 				case PTxCore.CurrencyCode.CanadianDollar124: return new CultureInfo("en-CA");
 				case PTxCore.CurrencyCode.DanishKrone208: return new CultureInfo("da-DK");
 				case PTxCore.CurrencyCode.HongKongDollar344: return new CultureInfo("zh-HK");
-				// These two entries use neutral cultures ("hi", "ja"), while GetCurrencyIsoSymbol
-				// uses the specific regions hi-IN and ja-JP, because RegionInfo needs a region.
-				case PTxCore.CurrencyCode.IndianRupee356: return new CultureInfo("hi");
+				// These two entries use the specific regions hi-IN and ja-JP, as GetCurrencyIsoSymbol
+				// does, because a neutral culture carries no region currency.
+				case PTxCore.CurrencyCode.IndianRupee356: return new CultureInfo("hi-IN");
 				case PTxCore.CurrencyCode.IsraeliShekel376: return new CultureInfo("he-IL");
-				case PTxCore.CurrencyCode.JapaneseYen392: return new CultureInfo("ja");
+				case PTxCore.CurrencyCode.JapaneseYen392: return new CultureInfo("ja-JP");
 				case PTxCore.CurrencyCode.JordanianDinar400: return new CultureInfo("ar-JO");
 				case PTxCore.CurrencyCode.MexicanPeso484: return new CultureInfo("es-MX");
 				case PTxCore.CurrencyCode.NorwegianKrone578: return new CultureInfo("nb-NO");
@@ -69,7 +69,7 @@ namespace TELNOVO.PaymentTransactionEngine
 
 		/// <summary>
 		/// Decimal places come from the culture's currency format. For example, en-US gives 2 and
-		/// ja gives 0.
+		/// ja-JP gives 0.
 		/// </summary>
 		public static int GetCurrencyDecimalPlaces(PTxCore.CurrencyCode currencyCode) {
 			CultureInfo ci = GetCurrencyCultureInfo(currencyCode);

@@ -100,8 +100,8 @@ namespace FileReadWriterDAL
 					throw new ApplicationException("ERROR: Path to File not found...");
 				}
 
-				// Called without FP, so it reads the path that has just been resolved.
-				DownloadInfo_1802 d1 = GetDownload_1802(out Err);
+				// Called with the same FP, so it reads the file that is written.
+				DownloadInfo_1802 d1 = GetDownload_1802(out Err, FP);
 				// A write happens when no readable record exists (the file is missing or there was
 				// no error text) or when the stored record differs.
 				if((d1 == null && Helper.IsFileNotExist(Err)) || (d1 == null && string.IsNullOrWhiteSpace(Err)) || d1.CompareTo(D1802) > 0)

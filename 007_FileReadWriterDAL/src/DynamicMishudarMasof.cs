@@ -170,9 +170,8 @@ namespace FileReadWriterDAL
                         throw new ApplicationException("ERROR: Path to File not found...");
                     }
 
-                    // This re-read passes no FP, so FILE_PATH, as set just above, is resolved
-                    // again against WD.
-                    DynamicMishudarMasofInfo OLD_D_MASOF = GetDynamicMishudarMasof(out S);
+                    // This re-read passes the same FP, so it reads the file that is written.
+                    DynamicMishudarMasofInfo OLD_D_MASOF = GetDynamicMishudarMasof(out S, FP);
                     // The null checks come first. When OLD_D_MASOF is null and S holds some other
                     // error, CompareTo throws and the method returns false.
                     if ((OLD_D_MASOF == null && Helper.IsFileNotExist(S)) || (OLD_D_MASOF == null && String.IsNullOrWhiteSpace(S)) || OLD_D_MASOF.CompareTo(D_MASOF) > 0)

@@ -179,9 +179,8 @@ namespace FileReadWriterDAL
                     Err = "Path to file is NULL or Empty";
                     return false;
                 }
-            // Called without FP, so it re-resolves FILE_PATH against WD even after an FP was just
-            // applied.
-            JENRInfo jenrOld = GetJENRInfo(out Err);
+            // Called with the same FP, so it reads the file that is written.
+            JENRInfo jenrOld = GetJENRInfo(out Err, FP);
             
                 if (jenrOld.CompareTo(JNI) > 0)
                 {

@@ -154,7 +154,7 @@ namespace FileReadWriterDAL
                     throw new ApplicationException("ERROR: Path to File not found...");
                 }
 
-               Model.MesparMoadonCalInfo_3_6_4 m_cal1 = GetMesparMoadonCal(out Err);
+               Model.MesparMoadonCalInfo_3_6_4 m_cal1 = GetMesparMoadonCal(out Err, FP);
                // The write happens when there is no existing record and Err is blank or reports a
                // missing file, or when the stored record compares greater than the new one. Any
                // other read error with no record falls through to true without writing.

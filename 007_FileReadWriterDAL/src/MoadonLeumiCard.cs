@@ -119,7 +119,7 @@ namespace FileReadWriterDAL
                     throw new ApplicationException("ERROR: Path to File not found...");
                 }
 
-                Model.MoadonLeumiCardInfo_3_6_3 m_leumi1 = GetMoadonLeumiCard(out Err);
+                Model.MoadonLeumiCardInfo_3_6_3 m_leumi1 = GetMoadonLeumiCard(out Err, FP);
                 // Writes when no record exists and Err is blank or a missing-file message, or when
                 // the stored record compares greater than m_leumi. Other read errors skip the
                 // write and still return true.

@@ -202,9 +202,9 @@ namespace FileReadWriterDAL
                 }
 
                 MuadonIsracartInfo_3_6_1 M;
-                // The stored data is read back through the same path just resolved, because the
-                // file is written only when its contents differ from m_isracart.
-                M = GetMuadonIsracart(out Err);
+                // The stored data is read back through the same FP, because the file is written
+                // only when its contents differ from m_isracart.
+                M = GetMuadonIsracart(out Err, FP);
 
                 // Writes when the file is missing or unreadable with an empty or "file not exist"
                 // error, or when CompareTo reports a difference. When M is null for any other

@@ -176,7 +176,7 @@ namespace FileReadWriterDAL
 
 				// The current file is read first so that its contents can be compared with the new
 				// data before anything is overwritten.
-				ParamSolekManpikInfo RESULT = GetParamSolekManpik(out Err);
+				ParamSolekManpikInfo RESULT = GetParamSolekManpik(out Err, FP);
 				// The file is written when no file exists, when reading returned nothing with no
 				// error, or when the stored data compares greater than the new data. Any other
 				// result leaves the file unchanged and returns true.

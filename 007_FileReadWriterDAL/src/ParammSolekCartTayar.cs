@@ -165,9 +165,8 @@ namespace FileReadWriterDAL
                     throw new ApplicationException("ERROR: Path to File not found...");
                 }
 
-                // Reads back from FILE_PATH, which has just been resolved, because the call passes
-                // no path of its own.
-                ParammSolekCartTayarInfo OLD_TAYAR = GetParammSolekCartTayar(out Err);
+                // Reads back through the same FP, so it reads the file that is written.
+                ParammSolekCartTayarInfo OLD_TAYAR = GetParammSolekCartTayar(out Err, FP);
 
                 // Writes when no old record could be read (the read error reports a missing file,
                 // or the read failed with an empty error) or when the stored record compares

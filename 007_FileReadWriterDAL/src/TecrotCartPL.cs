@@ -108,7 +108,7 @@ namespace FileReadWriterDAL
                     throw new System.ApplicationException("ERROR: Path to File not found...");
                 }
                 /*** COMPARE TO FILE VALUES ***/
-                TecrotCartPLInfo_4_1 MyHeader = GetTecrotCartPL(out Err);
+                TecrotCartPLInfo_4_1 MyHeader = GetTecrotCartPL(out Err, FP);
                 // Writes when the file does not exist, when nothing was read without an error, or
                 // when the stored table compares greater than the new one.
                 if ((MyHeader == null && PRUtility.Helper.IsFileNotExist(Err)) || (MyHeader == null && String.IsNullOrWhiteSpace(Err)) || MyHeader.CompareTo(t_cart) > 0)

@@ -151,7 +151,7 @@ namespace FileReadWriterDAL
                 }
 
                 // PART FOR COMPARE OBJECT TO OTHER OBJECT FIRST GET OLD PARTS...
-                TekrotCartTayarInfo_4_4 CartTayar = GetTekrotCartTayar(out Err);
+                TekrotCartTayarInfo_4_4 CartTayar = GetTekrotCartTayar(out Err, FP);
                 // Write when the read gave no object and either the file is missing or the read
                 // left no error, or when the stored copy compares greater than the new one. A null
                 // stored copy with any other error skips the write and still returns true.

@@ -163,8 +163,8 @@ namespace FileReadWriterDAL
                     throw new ApplicationException(@"ERROR: Path to File not found...");
                 }
 
-                // The read uses the FILE_PATH field resolved just above, since no FP is passed.
-                Model.TkefimCalInfo_6_2 TCIToCompare = GetTkefimCal(out Err);
+                // The read is given the same FP, so it reads the file that is written.
+                Model.TkefimCalInfo_6_2 TCIToCompare = GetTkefimCal(out Err, FP);
                 // If the read fails for a reason other than a missing file, TCIToCompare is null
                 // and CompareTo throws. The catch then logs it and returns false.
                 if (((TCIToCompare == null && PRUtility.Helper.IsFileNotExist(Err)) || (TCIToCompare == null && String.IsNullOrWhiteSpace(Err))) || TCIToCompare.CompareTo(TCI) > 0)

@@ -153,9 +153,9 @@ namespace FileReadWriterDAL
                     throw new ApplicationException(@"ERROR: Path to File not found...");
                 }
 
-                // This reads the FILE_PATH just resolved, so any FP given to this method also
-                // applies to the comparison.
-                Model.TkefimIsraInfo_6_1 TIICompare = GetTkefimIsra(out Err);
+                // The read is given the same FP, so any FP given to this method also applies to
+                // the comparison.
+                Model.TkefimIsraInfo_6_1 TIICompare = GetTkefimIsra(out Err, FP);
                 // Any other read error leaves TIICompare null, and CompareTo then throws into the
                 // catch, which returns false.
                 if (((TIICompare == null && PRUtility.Helper.IsFileNotExist(Err)) || (TIICompare == null && String.IsNullOrWhiteSpace(Err))) || TIICompare.CompareTo(TII) > 0)

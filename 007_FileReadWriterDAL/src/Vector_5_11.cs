@@ -148,9 +148,8 @@ namespace FileReadWriterDAL
                     throw new ApplicationException("ERROR: Path to File not found...");
                 }
 
-                // Passing null reuses FILE_PATH as just resolved, so the comparison reads the same
-                // file that may be written.
-                VectorInfo_5_11 V = GetVector_5_11( out Err, null);
+                // Passing the same FP makes the comparison read the file that may be written.
+                VectorInfo_5_11 V = GetVector_5_11( out Err, FP);
 
                 // If V is null with an error other than "file not found", the third condition
                 // dereferences null and throws.

@@ -156,9 +156,9 @@ namespace FileReadWriterDAL
                     throw new ApplicationException("ERROR: Path to File not found...");
                 }
 
-                // Reads back the path that was just resolved, so the comparison and the write
-                // target the same file.
-                VectorInfo_5_12 V = GetVector_5_12(out Err, null);
+                // Reads back through the same FP, so the comparison and the write target the same
+                // file.
+                VectorInfo_5_12 V = GetVector_5_12(out Err, FP);
 
                 // A null V with any error other than "file not found" throws here, and the method
                 // then returns false.

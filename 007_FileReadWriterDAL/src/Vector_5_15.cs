@@ -147,9 +147,8 @@ namespace FileReadWriterDAL
                 {
                     FILE_PATH = PRUtility.Helper.GetfullPath(FILE_PATH, WD);
                 }
-                // The read runs with no FP, so the path chosen above goes through GetfullPath a
-                // second time before the compare.
-                var v15 = GetVector_5_15(out Err);
+                // The read is given the same FP, so it reads the file that is written.
+                var v15 = GetVector_5_15(out Err, FP);
                 // Writes when nothing is stored (file missing, or null with no error) or when
                 // CompareTo reports the stored copy differs. Any other null read skips the write
                 // yet still returns true.

@@ -159,9 +159,8 @@ namespace FileReadWriterDAL
                     throw new ApplicationException("ERROR: Path to File not found...");
                 }
 
-                // Reads without FP, so the path chosen above is resolved through GetfullPath once
-                // more.
-                var v18 = GetVector_5_18(out Err);
+                // Reads with the same FP, so it reads the file that is written.
+                var v18 = GetVector_5_18(out Err, FP);
                 // Writes only when no stored copy exists or CompareTo reports a difference. Other
                 // failed reads skip the write and still return true.
                 if ( ((v18 == null && PRUtility.Helper.IsFileNotExist(Err)) || (v18 == null && String.IsNullOrWhiteSpace(Err))  )|| v18.CompareTo(V18) > 0)

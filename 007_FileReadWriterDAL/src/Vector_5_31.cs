@@ -157,8 +157,8 @@ namespace FileReadWriterDAL
                     throw new ApplicationException("ERROR: Path to File not found...");
                 }
 
-                // The read resolves the already chosen path through GetfullPath again.
-                var v31 = GetVector_5_31(out Err);
+                // The read is given the same FP, so it reads the file that is written.
+                var v31 = GetVector_5_31(out Err, FP);
                 // Writes when nothing is stored or the stored copy differs. A null read caused by
                 // another error skips the write, yet the method still returns true.
                 if (((v31 == null && PRUtility.Helper.IsFileNotExist(Err)) || (v31 == null && String.IsNullOrWhiteSpace(Err))) || v31.CompareTo(V31) > 0)

@@ -156,8 +156,8 @@ namespace FileReadWriterDAL
                     throw new ApplicationException("ERROR: Path to File not found...");
                 }
 
-                // The read passes the chosen path through GetfullPath again before comparing.
-                var v34 = GetVector_5_34(out Err);
+                // The read is given the same FP, so it reads the file that is written.
+                var v34 = GetVector_5_34(out Err, FP);
                 // Writes when no stored copy exists or CompareTo reports a difference. A null read
                 // from another error skips the write and still returns true.
                 if (((v34 == null && PRUtility.Helper.IsFileNotExist(Err)) || (v34 == null && String.IsNullOrWhiteSpace(Err))) || v34.CompareTo(V34) > 0)

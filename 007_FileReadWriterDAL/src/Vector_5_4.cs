@@ -175,9 +175,8 @@ namespace FileReadWriterDAL
                     throw new ApplicationException("ERROR: Path to File not found...");
                 }
 
-                // GetVector_5_4 is called without FP, so it resolves FILE_PATH again through
-                // Helper.GetfullPath against WD, on the path already chosen above.
-                VectorInfo_5_4 vect = GetVector_5_4(out Err);
+                // GetVector_5_4 is given the same FP, so it reads the file that is written.
+                VectorInfo_5_4 vect = GetVector_5_4(out Err, FP);
                 // A missing stored record or any read error lets the write go ahead; otherwise the
                 // new record is written only when the stored one compares greater than V4. If vect
                 // is non-null, CompareTo is reached only through the third clause.

@@ -176,9 +176,8 @@ namespace FileReadWriterDAL
                 {
                     throw new ApplicationException("ERROR: Path to File not found...");
                 }
-                // Called without FP so it reuses the FILE_PATH just resolved; this re-resolves it
-                // once more through GetfullPath.
-                VectorInfo_5_41 V = GetVector_5_41(out Err);
+                // Called with the same FP, so it reads the file that is written.
+                VectorInfo_5_41 V = GetVector_5_41(out Err, FP);
 
                 // Writes when nothing could be read and Err is empty or reports a missing file, or
                 // when the stored record compares greater than V41 (the stored version allows it).

@@ -164,7 +164,7 @@ namespace FileReadWriterDAL
                
                 // The read here runs after FILE_PATH has been resolved above, so it reads the same
                 // file that will be written.
-                Model.VectorInfo_5_6 V = GetVector_5_6(out Err);
+                Model.VectorInfo_5_6 V = GetVector_5_6(out Err, FP);
                 // Writes when V is null and Err either reports a missing file or is blank.
                 // Otherwise the CompareTo call runs, and it can be reached with a null V, which
                 // throws and returns false.

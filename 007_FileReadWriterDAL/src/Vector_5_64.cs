@@ -174,8 +174,8 @@ namespace FileReadWriterDAL
                 {
                     throw new ApplicationException("ERROR: Path to File not found...");
                 }
-                // Called without FP so it reuses the FILE_PATH just resolved.
-                VectorInfo_5_64 V = GetVector_5_64(out Err);
+                // Called with the same FP, so it reads the file that is written.
+                VectorInfo_5_64 V = GetVector_5_64(out Err, FP);
 
                 // Writes when nothing could be read and Err is empty or reports a missing file, or
                 // when the stored record compares greater than V64.

@@ -210,7 +210,7 @@ namespace FileReadWriterDAL
                     throw new ApplicationException("ERROR: Path to File not found...");
                 }
                
-                Model.VectorInfo_5_90 V = GetVector_5_90(out Err);
+                Model.VectorInfo_5_90 V = GetVector_5_90(out Err, FP);
                 if ((!(((V != null) || (!PRUtility.Helper.IsFileNotExist(Err))) && ((V != null) || (!String.IsNullOrWhiteSpace(Err))))) || V.CompareTo(V90) > 0)
                 {
                     Type T = null;

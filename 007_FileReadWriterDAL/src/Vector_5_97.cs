@@ -154,7 +154,7 @@ namespace FileReadWriterDAL
                 {
                     throw new ApplicationException("ERROR: Path to File not found...");
                 }
-                VectorInfo_5_97 VEC = GetVector_5_97(out Err);
+                VectorInfo_5_97 VEC = GetVector_5_97(out Err, FP);
                 // Writes when the file is missing, when the read left Err blank, or when the
                 // stored record compares higher. Other read errors skip the write. The null checks
                 // come first, so CompareTo runs only on a loaded record.

@@ -9,7 +9,7 @@ using Xunit;
 namespace Enterprise.Tests
 {
     /// <summary>
-    /// J10-J11: card-not-present transactions through CnpInterface.clsRequestTreatment, as the
+    /// Card-not-present transactions through CnpInterface.clsRequestTreatment, as the
     /// point-of-sale program calls it, with the tables in data/, the requests of the example
     /// (data/requests) and the CardHost stand-in (AuthHost in App.config).
     /// </summary>

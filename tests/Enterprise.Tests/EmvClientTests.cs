@@ -25,7 +25,7 @@ namespace Enterprise.Tests
     }
 
     /// <summary>
-    /// J12-J14: EMVClient.Interface as the point of sale calls it, with its settings in
+    /// EMVClient.Interface as the point of sale calls it, with its settings in
     /// EMVClient.dll.config (written beside the assembly for each test), against the stand-ins:
     /// iCreditService over data/ with a copy of its folder, CardHost, and the VegaPinPad on a
     /// serial line (a socat pseudo-terminal pair), since 003 names its PIN pad by a port.

@@ -67,7 +67,9 @@ namespace Enterprise.Tests
         }
     }
 
-    /// <summary>J1-J3, J7-J9 against the CardHost stand-in, without a PIN pad.</summary>
+    /// <summary>
+    /// The transactions, receipts and files against the CardHost stand-in, without a PIN pad.
+    /// </summary>
     [Collection("CardHost")]
     public class EmvInterfaceTests : EmvInterfaceBase
     {
@@ -277,8 +279,8 @@ namespace Enterprise.Tests
     }
 
     /// <summary>
-    /// J4-J5: the PIN pad jobs through EmvInterface.clsRequestTreatment, 005 and the engine to the
-    /// VegaPinPad stand-in over TCP. The drivers folder is process-wide, so these run in the
+    /// The PIN pad set-up and transactions through EmvInterface.clsRequestTreatment, 005 and the
+    /// engine to the VegaPinPad stand-in over TCP. The drivers folder is process-wide, so these run in the
     /// PIN pad collection.
     /// </summary>
     [Collection(nameof(EmvPinpadTests))]

@@ -10,7 +10,7 @@ using Xunit;
 namespace Enterprise.Tests
 {
     /// <summary>
-    /// J6: the SOAP variants of EmvInterface.clsRequestTreatment, through the generated proxy
+    /// The SOAP variants of EmvInterface.clsRequestTreatment, through the generated proxy
     /// EMVWeb.EmvRequest at the address of its settings (127.0.0.1:5802), to the EmvWebService
     /// stand-in started in-process, which does the work with a treatment over the same folders and
     /// the CardHost stand-in.

@@ -307,7 +307,6 @@ namespace EmvInterface
                                     //-------------
                                     if (tran_TypeBinObj.Equals(TranType.tax) == true)
                                     {
-                                        // start task 16680
                                         oClsGlobalF.dal.shareD.bStopExamine = true;
                                         oClsGlobalF.dal.shareD.status = ErrorGlobal.TaxTransactionIsNotPermissible;
                                         oClsGlobalF.dal.shareD.ashStatus = ErrorGlobal.SECONDCALCfalure;
@@ -316,12 +315,10 @@ namespace EmvInterface
                                             logXmlObj.startChildTag("EXAMINE_7_2_1");
                                             logXmlObj.addChild1Tag(clsDescription.getTagStatus(pinpad.ashStatus, "", "AshAuth"));
                                         }
-                                        // end task 16680
                                     }
                                     else 
                                         pinpad.statusCode = PaymentTransactionEngine.PTxEngineStateCode.HostAuthorizationRequired; 
                                     
-                                    // start TASK 9151
                                     if (pinpad.bBlackList == false && pinpad.bFloorLimit == false && pinpad.bForceOnline == false && pinpad.bRandomSelection == false)
                                     {
                                         oClsGlobalF.dal.shareD.ashReason = AshReason.ok;
@@ -338,7 +335,6 @@ namespace EmvInterface
                                     }
                                     else if (oClsGlobalF.dal.shareD.ashReasonBitOn(AshReason.ok) == false && bStartToLog  == true)
                                         logXmlObj.addChild1Tag("Pinpad_Decision", "כרטיס דרש לצאת לשאילתא, התוכנית אינה מדליקה את הפלג בשדה 60, מיכוון  שאחד מהשדות הבאים דלוקים : bFloorLimit,bBlackList,bForceOnline,bRandomSelection");
-                                    // end TASK 9151
 
                                 }
                                 // Outside the reversal group, a card cancel stops examination and
@@ -347,11 +343,9 @@ namespace EmvInterface
                                 if (pinpad.endTransaction.Equals(3) == true && pinpad.bIgnorePP == false) // key 03 = cancel
                                 {
 
-                                    // start task 16680
                                     oClsGlobalF.dal.shareD.status = ErrorGlobal.TransactionCanceledByCard;
                                     oClsGlobalF.dal.shareD.ashStatus = ErrorGlobal.EvilOperatorManipulation;
                                     oClsGlobalF.dal.shareD.bStopExamine = true;
-                                    // end task 16680
 
                                 }
                             }
@@ -483,7 +477,6 @@ namespace EmvInterface
                                 }
                                 else
                                 {
-                                    // start 1.2.2013 task 5790
                                     if (oClsGlobalF.dal.shareD.resultSendAuth == false)
                                     {
                                         // The host result is cleared before the
@@ -510,7 +503,6 @@ namespace EmvInterface
                                                 oClsGlobalF.dal.shareD.ashStatus = ErrorGlobal.ContinuePinpad;
                                             }
 
-                                            // 20/11/2014 task 14170
                                             if ((PanEntryMode)oGe.getInt32Value(inputObj.panEntryMode) != PanEntryMode.contactLess)
                                             {
                                                 int instyp = System.Convert.ToInt32(globalObj.outputObj.manpik.valueTag);
@@ -529,7 +521,6 @@ namespace EmvInterface
                                     }
                                     else
                                         pinpad.txnStatus = PaymentTransactionEngine.PTxCore.TxnStatus.btnStatusPaymentResult; // link display result screen
-                                    // end 1.2.2013 task 5790
 
                                     switch (oClsGlobalF.dal.shareD.ashStatus)
                                     {
@@ -548,7 +539,6 @@ namespace EmvInterface
 
                                         case ErrorGlobal.CallCreditCompany:
                                         case ErrorGlobal.CallCreditCompanyCentral:
-                                            // start TASK 10540
 
                                             if (inputObj.authorizationNo.Trim().Equals("") == false &&
                                                 oClsGlobalF.dal.shareD.bNeutralAuthNumber == false)
@@ -573,7 +563,6 @@ namespace EmvInterface
                                                     break;
                                                  }
                                             }
-                                            // end TASK 10540
 
                                             oClsGlobalF.dal.shareD.ashStatus = ErrorGlobal.AshThelNotAuthorized;
                                             oClsGlobalF.dal.shareD.status = ErrorGlobal.StandinSelfFalsRungOver;
@@ -604,7 +593,6 @@ namespace EmvInterface
                             }
                             else
                             {
-                                // start TASK 9151
                                 if (oClsGlobalF.dal.shareD.ashReasonBitOn(AshReason.firstWithoutFloor) == true)
                                 {
                                     //--------------------
@@ -707,7 +695,7 @@ namespace EmvInterface
             }
             finally
             {
-                // task 9879 - flip to debug
+                // flip to debug
                 string sClose = ConfigurationManager.AppSettings["requestObj"]; // from APL
                 // With the "requestObj" setting equal to "null", the request object is dropped
                 // after every call, including after an exception.

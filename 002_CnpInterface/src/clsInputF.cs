@@ -427,27 +427,27 @@ namespace CnpInterface
                     dal.xmlStr = dal.xmlStr.Replace(clearCardNumber, xmlStrWithoutCardNumber);
                 }
 
-                string xxxx, temp = "";
+                string sTagReplace, temp = "";
 
                 if (!dal.cvv2.Trim().Equals(""))
                 {
                     // The match needs the trimmed value with no spaces between the tags; "<Cvv2>
                     // 123 </Cvv2>" is not found and stays in clear text.
-                    xxxx = "<Cvv2>" + dal.cvv2.Trim() + "</Cvv2>";
+                    sTagReplace = "<Cvv2>" + dal.cvv2.Trim() + "</Cvv2>";
                     xmlStrWithoutCardNumber = "";
                     // Produces one '*' per character, e.g. "123" becomes "<Cvv2>***</Cvv2>", so
                     // the masked XML keeps the original length.
                     xmlStrWithoutCardNumber = "<Cvv2>" + xmlStrWithoutCardNumber.PadLeft(dal.cvv2.Trim().Length, '*') + "</Cvv2>";
-                    dal.xmlStr = dal.xmlStr.Replace(xxxx, xmlStrWithoutCardNumber);
+                    dal.xmlStr = dal.xmlStr.Replace(sTagReplace, xmlStrWithoutCardNumber);
                 }
                 if (!dal.id.Trim().Equals(""))
                 {
                     // ID is masked the same way as CVV2, with the same exact-match rule on tag
                     // casing and surrounding spaces.
-                    xxxx = "<Id>" + dal.id.Trim() + "</Id>";
+                    sTagReplace = "<Id>" + dal.id.Trim() + "</Id>";
                     xmlStrWithoutCardNumber = "";
                     xmlStrWithoutCardNumber = "<Id>" + xmlStrWithoutCardNumber.PadLeft(dal.id.Trim().Length, '*') + "</Id>";
-                    dal.xmlStr = dal.xmlStr.Replace(xxxx, xmlStrWithoutCardNumber);
+                    dal.xmlStr = dal.xmlStr.Replace(sTagReplace, xmlStrWithoutCardNumber);
                 }
 
                 clsTagItem xmlTag = new clsTagItem();

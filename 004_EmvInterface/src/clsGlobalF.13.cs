@@ -329,10 +329,10 @@ namespace EmvInterface
                     // Sleeping while holding the lock keeps calls through this lock at least 3 ms
                     // apart, so the timestamp part changes between them.
                     Thread.Sleep(3);
-                    DateTime data = System.DateTime.Now;
+                    DateTime dNow = System.DateTime.Now;
                     // The retailer is padded to 7 characters and then cut to its first 7. "123"
                     // becomes "0000123".
-                    sUid = data.ToString("yyMMddHHmmss") + sRetailer.PadLeft(7, '0').Substring(0, 7) + data.Millisecond.ToString().PadLeft(3, '0');
+                    sUid = dNow.ToString("yyMMddHHmmss") + sRetailer.PadLeft(7, '0').Substring(0, 7) + dNow.Millisecond.ToString().PadLeft(3, '0');
                 }
                 for (int i = sUid.Length; i > 0; i--)
                 {

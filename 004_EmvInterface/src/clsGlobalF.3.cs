@@ -274,12 +274,12 @@ namespace EmvInterface
                     {
                         // The latest accepted due date is one year from now, in the same yyMMdd
                         // integer form as dueDate. A due date after that fails with 414.
-                        DateTime x = DateTime.Now;
-                        x = x.AddYears(1);
+                        DateTime latestDueDate = DateTime.Now;
+                        latestDueDate = latestDueDate.AddYears(1);
 
                         // DUE_DATE_AUTH_ONMONTH permits a fixed-date charge only with single
                         // credit terms.
-                        if (Convert.ToInt32(x.ToString("yyMMdd")).CompareTo(dueDate) >= 0
+                        if (Convert.ToInt32(latestDueDate.ToString("yyMMdd")).CompareTo(dueDate) >= 0
                             && (!specialPayment.Equals((int)DueDateAuth.DUE_DATE_AUTH_ONMONTH) || creditTerms.Equals(CreditTerms.CRDT_SINGLE)))
                         {
                             dal.shareD.ashReason = AshReason.ASH_DET_NUM_47;

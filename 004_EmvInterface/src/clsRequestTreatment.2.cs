@@ -52,13 +52,13 @@ namespace EmvInterface
                if (bLog)
                {
                    logXmlObj = new clsLog(path, inputObj.sTimeRequest,true);
-                   DateTime aaa = System.DateTime.Now;
-                   time = aaa.Millisecond;
+                   DateTime dtStart = System.DateTime.Now;
+                   time = dtStart.Millisecond;
                    // The current millisecond is kept in time because the parent tag name includes
                    // it. After input.init, the log is reopened and this same tag is looked up
                    // again by that name.
                    logXmlObj.startParent1Tag("AshStart_" + time, "");
-                   logXmlObj.addChild1Tag("TimeStart", aaa.Hour + ":" + aaa.Minute + ":" + aaa.Second + ":" + aaa.Millisecond + " version "+glob.softwareObj.ManufUse.ToString());
+                   logXmlObj.addChild1Tag("TimeStart", dtStart.Hour + ":" + dtStart.Minute + ":" + dtStart.Second + ":" + dtStart.Millisecond + " version "+glob.softwareObj.ManufUse.ToString());
                }
 
                else 
@@ -86,9 +86,9 @@ namespace EmvInterface
                        glob.updateOutputObj(SourceUpdate.AshStartPinpad, inputObj, null, pinpad, null, null,0);
                        if (bLog)
                        {
-                           DateTime aaa = System.DateTime.Now;
+                           DateTime dtEnd = System.DateTime.Now;
                            logXmlObj.addChild1Tag(clsDescription.getTagStatus(globalObj.shareD.ashStatus, "", "inputObject"));
-                           logXmlObj.addChild1Tag("TimeEnd", aaa.Hour + ":" + aaa.Minute + ":" + aaa.Second + ":" + aaa.Millisecond + " status=" + (int)(globalObj.shareD.ashStatus));
+                           logXmlObj.addChild1Tag("TimeEnd", dtEnd.Hour + ":" + dtEnd.Minute + ":" + dtEnd.Second + ":" + dtEnd.Millisecond + " status=" + (int)(globalObj.shareD.ashStatus));
                            logXmlObj.close();
                        }
                        return (int)globalObj.shareD.ashStatus;
@@ -125,8 +125,8 @@ namespace EmvInterface
                    if (bLog)
                    {
                        logXmlObj.addChild1Tag(clsDescription.getTagStatus(globalObj.shareD.ashStatus, err, "checkNormalityRetailerNumber"));
-                       DateTime bbb = System.DateTime.Now;
-                       logXmlObj.addChild1Tag("TimeEnd", bbb.Hour + ":" + bbb.Minute + ":" + bbb.Second + ":" + bbb.Millisecond + " status=" + (int)(globalObj.shareD.ashStatus));
+                       DateTime dtEnd = System.DateTime.Now;
+                       logXmlObj.addChild1Tag("TimeEnd", dtEnd.Hour + ":" + dtEnd.Minute + ":" + dtEnd.Second + ":" + dtEnd.Millisecond + " status=" + (int)(globalObj.shareD.ashStatus));
                        logXmlObj.close();
                    }
                    return (int)globalObj.shareD.ashStatus;
@@ -202,8 +202,8 @@ namespace EmvInterface
                    if (bLog)
                    {
                        logXmlObj.addChild1Tag(clsDescription.getTagStatus(globalObj.shareD.ashStatus, "", "AshStart"));
-                       DateTime bbb = System.DateTime.Now;
-                       logXmlObj.addChild1Tag("TimeEnd", bbb.Hour + ":" + bbb.Minute + ":" + bbb.Second + ":" + bbb.Millisecond + " status=" + (int)(globalObj.shareD.ashStatus));
+                       DateTime dtEnd = System.DateTime.Now;
+                       logXmlObj.addChild1Tag("TimeEnd", dtEnd.Hour + ":" + dtEnd.Minute + ":" + dtEnd.Second + ":" + dtEnd.Millisecond + " status=" + (int)(globalObj.shareD.ashStatus));
                        logXmlObj.close();
                    }
                    return (int)globalObj.shareD.ashStatus;
@@ -306,9 +306,9 @@ namespace EmvInterface
                        glob.updateOutputObj(SourceUpdate.AshStart, inputObj, null, null, null, null,0);
                        if (bLog)
                        {
-                           DateTime aaa = System.DateTime.Now;
+                           DateTime dtEnd = System.DateTime.Now;
                            logXmlObj.addChild1Tag("Error", "הפונקציה הופעלה עם שדה  status=" + (int)(inputObj.status));
-                           logXmlObj.addChild1Tag ("TimeEnd", aaa.Hour + ":" + aaa.Minute + ":" + aaa.Second + ":" + aaa.Millisecond + " status=" + (int)(globalObj.shareD.ashStatus));
+                           logXmlObj.addChild1Tag ("TimeEnd", dtEnd.Hour + ":" + dtEnd.Minute + ":" + dtEnd.Second + ":" + dtEnd.Millisecond + " status=" + (int)(globalObj.shareD.ashStatus));
                            logXmlObj.close ();
                        }
                        return (int)globalObj.shareD.ashStatus;
@@ -434,8 +434,8 @@ namespace EmvInterface
                    if (bLog)
                    {
                        logXmlObj.addChild1Tag(clsDescription.getTagStatus(globalObj.shareD.status, "3.4 " + str3.Trim(), "p34.GetParammClalim"));
-                       DateTime bbb = System.DateTime.Now;
-                       logXmlObj.addChild1Tag("TimeEnd", bbb.Hour + ":" + bbb.Minute + ":" + bbb.Second + ":" + bbb.Millisecond + " status=" + (int)(globalObj.shareD.ashStatus));
+                       DateTime dtEnd = System.DateTime.Now;
+                       logXmlObj.addChild1Tag("TimeEnd", dtEnd.Hour + ":" + dtEnd.Minute + ":" + dtEnd.Second + ":" + dtEnd.Millisecond + " status=" + (int)(globalObj.shareD.ashStatus));
                        logXmlObj.close();
                    }
                    return (int)globalObj.shareD.ashStatus;
@@ -698,8 +698,8 @@ namespace EmvInterface
                }
                if( bLog)
                {
-                   DateTime aaa = System.DateTime.Now;
-                   logXmlObj.addChild1Tag("TimeEnd", aaa.Hour + ":" + aaa.Minute + ":" + aaa.Second + ":" + aaa.Millisecond + " status=" + (int)(glob.dal.shareD.ashStatus));
+                   DateTime dtEnd = System.DateTime.Now;
+                   logXmlObj.addChild1Tag("TimeEnd", dtEnd.Hour + ":" + dtEnd.Minute + ":" + dtEnd.Second + ":" + dtEnd.Millisecond + " status=" + (int)(glob.dal.shareD.ashStatus));
                    logXmlObj.close();
                }
            }

@@ -69,10 +69,10 @@ namespace EmvInterface
 
                     oClsGlobalF.logXmlObj = logXmlObj;
 
-                    DateTime Hour11 = DateTime.Now;
-                    Milliseconds = Hour11.Millisecond;
+                    DateTime dtStart = DateTime.Now;
+                    Milliseconds = dtStart.Millisecond;
                     logXmlObj.startParent1Tag("AshAuth_" + Milliseconds, "");
-                    logXmlObj.addChild1Tag("TimeStart", Hour11.Hour + ":" + Hour11.Minute + ":" + Hour11.Second + ":" + Hour11.Millisecond + " version " + oClsGlobalF.softwareObj.ManufUse);
+                    logXmlObj.addChild1Tag("TimeStart", dtStart.Hour + ":" + dtStart.Minute + ":" + dtStart.Second + ":" + dtStart.Millisecond + " version " + oClsGlobalF.softwareObj.ManufUse);
                 }
 
                   if (bSimulator == false)
@@ -655,10 +655,10 @@ namespace EmvInterface
                     pinpad.status = oClsGlobalF.dal.shareD.status;
                     pinpad.ashStatus = oClsGlobalF.dal.shareD.ashStatus;
 
-                    DateTime Hour11 = DateTime.Now;
+                    DateTime dtEnd = DateTime.Now;
                     if (bStartToLog == true)
                     {
-                        logXmlObj.addChild1Tag("TimeEnd", Hour11.Hour + ":" + Hour11.Minute + ":" + Hour11.Second + ":" + Hour11.Millisecond + " status=" +
+                        logXmlObj.addChild1Tag("TimeEnd", dtEnd.Hour + ":" + dtEnd.Minute + ":" + dtEnd.Second + ":" + dtEnd.Millisecond + " status=" +
                             (int)oClsGlobalF.dal.shareD.ashStatus);
                         logXmlObj.close();
                     }

@@ -103,12 +103,12 @@ namespace EmvInterface
                 if (bWriteLog)
                 {
                     logObj = new clsLog(path, inputObj.sTimeRequest, true);
-                    DateTime dt1 = DateTime.Now;
-                    milliseconds = dt1.Millisecond;
+                    DateTime dtStart = DateTime.Now;
+                    milliseconds = dtStart.Millisecond;
                     if (logObj != null)
                     {
                         logObj.startParent1Tag("AshEnd_" + milliseconds, "");
-                        logObj.addChild1Tag("TimeStart", dt1.Hour + ":" + dt1.Minute + ":" + dt1.Second + ":" + dt1.Millisecond + " version " + globalFObj.softwareObj.ManufUse);
+                        logObj.addChild1Tag("TimeStart", dtStart.Hour + ":" + dtStart.Minute + ":" + dtStart.Second + ":" + dtStart.Millisecond + " version " + globalFObj.softwareObj.ManufUse);
                     }
 
                 }
@@ -865,8 +865,8 @@ namespace EmvInterface
 
                 if (bWriteLog)
                 {
-                    DateTime dt2 = DateTime.Now;
-                    globalFObj.logXmlObj.addChild1Tag("TimeEnd", dt2.Hour + ":" + dt2.Minute + ":" + dt2.Second + ":" + dt2.Millisecond + " status=" + (int)(globalFObj.dal.shareD.ashStatus));
+                    DateTime dtEnd = DateTime.Now;
+                    globalFObj.logXmlObj.addChild1Tag("TimeEnd", dtEnd.Hour + ":" + dtEnd.Minute + ":" + dtEnd.Second + ":" + dtEnd.Millisecond + " status=" + (int)(globalFObj.dal.shareD.ashStatus));
                     globalFObj.showDetailsForExamine(internalVariable);
                     globalFObj.logXmlObj.close();
                 }

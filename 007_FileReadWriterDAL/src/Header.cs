@@ -34,11 +34,11 @@ namespace FileReadWriterDAL
                 foreach (FieldInfo fi in fis)
                 {
                     n++;
-                    object[] aa = fi.GetCustomAttributes(typeof(StructElementAttribute),false);
-                    if (aa != null)
+                    object[] attributes = fi.GetCustomAttributes(typeof(StructElementAttribute),false);
+                    if (attributes != null)
                     {
                         string s = fi.Name;
-                        foreach (Attribute a in aa)
+                        foreach (Attribute a in attributes)
                         {
                             StructElementAttribute sa = a as StructElementAttribute;
                             if (sa == null)
@@ -217,11 +217,11 @@ namespace FileReadWriterDAL
                     FieldInfo[] fis = typeHeader.GetFields();
                     foreach (FieldInfo fi in fis)
                     {
-                        object[] aa = fi.GetCustomAttributes(typeof(StructElementAttribute),false);
-                        if (aa != null)
+                        object[] attributes = fi.GetCustomAttributes(typeof(StructElementAttribute),false);
+                        if (attributes != null)
                         {
                             string s = fi.Name;
-                            foreach (Attribute a in aa)
+                            foreach (Attribute a in attributes)
                             {
                                 StructElementAttribute sa = a as StructElementAttribute;
                                 if (sa == null)

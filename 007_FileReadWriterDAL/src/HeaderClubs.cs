@@ -101,11 +101,11 @@ namespace FileReadWriterDAL
                 FieldInfo[] fis = typeHeader.GetFields();
                 foreach (FieldInfo fi in fis)
                 {
-                    object[] aa = fi.GetCustomAttributes(typeof(StructElementAttribute), false);
-                    if (aa != null)
+                    object[] attributes = fi.GetCustomAttributes(typeof(StructElementAttribute), false);
+                    if (attributes != null)
                     {
                         string s = fi.Name;
-                        foreach (Attribute a in aa)
+                        foreach (Attribute a in attributes)
                         {
                             StructElementAttribute sa = a as StructElementAttribute;
                             if (sa == null)
@@ -141,12 +141,12 @@ namespace FileReadWriterDAL
                         continue;
 
                     EIS = Serializer.GetFieldType(fis[fi]);
-                    object[] aa = fis[fi].GetCustomAttributes(typeof(StructElementAttribute), false);
-                    if (aa != null)
+                    object[] attributes = fis[fi].GetCustomAttributes(typeof(StructElementAttribute), false);
+                    if (attributes != null)
                     {
                         string s = fis[fi].Name;
                         StructElementAttribute sax = null;
-                        foreach (Attribute a in aa)
+                        foreach (Attribute a in attributes)
                         {
                             sax = a as StructElementAttribute;
                             if (sax == null)

@@ -481,21 +481,21 @@ namespace CnpInterface
 
                 indxF = 0;
                 //get MTI                               
-                if (dicFList.TryGetValue((FieldNumber)0, out indxF))
+                if (dicFList.TryGetValue(FieldNumber.FIELD_0, out indxF))
                 {
                     b = getField(
-                        (FieldNumber)0,
+                        FieldNumber.FIELD_0,
                         dal.requestObj,
                         bResponse,
                         fs[indxF], ref pos);
-                    dicField.TryAdd((FieldNumber)0, b);
+                    dicField.TryAdd(FieldNumber.FIELD_0, b);
                 }
 
                 //get Bit map
-                if (dicFList.TryGetValue((FieldNumber)1, out indxF))
+                if (dicFList.TryGetValue(FieldNumber.FIELD_1, out indxF))
                 {
                     bBitMap = getField(
-                        (FieldNumber)1,
+                        FieldNumber.FIELD_1,
                         dal.requestObj,
                         bResponse,
                         fs[indxF], ref pos);
@@ -513,7 +513,7 @@ namespace CnpInterface
                             bBitMap[i] = (byte)0;
                         }
                     }
-                    dicField.TryAdd((FieldNumber)1, bBitMap);
+                    dicField.TryAdd(FieldNumber.FIELD_1, bBitMap);
                 }
                 //For get bit that equals TRUE on bit map array, and check if fields is exists on Request object.                   
                 //Possible extra test: number size and number content.

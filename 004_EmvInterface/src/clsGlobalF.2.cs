@@ -370,7 +370,7 @@ namespace EmvInterface
                     dal.shareD.ashReasonBitOn(AshReason.ASH_CHECK_REFERRAL_VEC_5_9)) &&
                     !tranTypeValue.Equals(TranType.TOKEN) && !originalAuthorizationCodeManpik.Equals((int)empty.EMPTY) && !originalAuthorizationCodeManpik.Equals((int)authNumEmptyMenual.EMPTY) &&
                     !originalAuthorizationCodeSolek.Equals((int)authNumEmptyMenualSolek.EMPTY) &&
-                    !((Mti)clGe.getInt32Value(inputObj.mti)).Equals((Mti)400) && !((Mti)clGe.getInt32Value(inputObj.mti)).Equals((Mti)420) && !(inputObj.stndOrdrNo.Equals("0") && tranTypeValue.Equals(TranType.REFUND)))
+                    !((Mti)clGe.getInt32Value(inputObj.mti)).Equals(Mti.MTI_400) && !((Mti)clGe.getInt32Value(inputObj.mti)).Equals(Mti.MTI_420) && !(inputObj.stndOrdrNo.Equals("0") && tranTypeValue.Equals(TranType.REFUND)))
                 {
                     int iCvv2Must = dal.shareD.bAddCvv2.value;
                     bool bExist = false;
@@ -447,7 +447,7 @@ namespace EmvInterface
                 }
                 if (!dal.shareD.isAshReasonEmpty() && !manpik.code.Equals((int)Company.MANPIK) && !originalAuthorizationCodeManpik.Equals((int)empty.EMPTY) && !originalAuthorizationCodeManpik.Equals((int)authNumEmptyMenual.EMPTY)
                     && !originalAuthorizationCodeSolek.Equals((int)authNumEmptyMenualSolek.EMPTY) &&
-                    !((Mti)clGe.getInt32Value(inputObj.mti)).Equals((Mti)400) && !((Mti)clGe.getInt32Value(inputObj.mti)).Equals((Mti)420) && !tranTypeValue.Equals(TranType.TOKEN) && !(inputObj.stndOrdrNo.Equals("0") && tranTypeValue.Equals(TranType.REFUND)))
+                    !((Mti)clGe.getInt32Value(inputObj.mti)).Equals(Mti.MTI_400) && !((Mti)clGe.getInt32Value(inputObj.mti)).Equals(Mti.MTI_420) && !tranTypeValue.Equals(TranType.TOKEN) && !(inputObj.stndOrdrNo.Equals("0") && tranTypeValue.Equals(TranType.REFUND)))
                 {
                     bool bExist = false;
                     switch (dal.shareD.bAddTz.value)
@@ -522,7 +522,7 @@ namespace EmvInterface
                 if (dal.shareD.isAshReasonEmpty() ||
                     dal.shareD.dealType.Equals(DealType.PAYMENT) || originalAuthorizationCodeManpik.Equals((int)empty.EMPTY) || originalAuthorizationCodeManpik.Equals((int)authNumEmptyMenual.EMPTY) ||
                     originalAuthorizationCodeSolek.Equals((int)authNumEmptyMenualSolek.EMPTY) ||
-                    ((Mti)clGe.getInt32Value(inputObj.mti)).Equals((Mti)400) || ((Mti)clGe.getInt32Value(inputObj.mti)).Equals((Mti)420) ||
+                    ((Mti)clGe.getInt32Value(inputObj.mti)).Equals(Mti.MTI_400) || ((Mti)clGe.getInt32Value(inputObj.mti)).Equals(Mti.MTI_420) ||
                      tranTypeValue.Equals(TranType.TOKEN) || (inputObj.stndOrdrNo.Equals("0") && tranTypeValue.Equals(TranType.REFUND)))
                 {
                     if (logXmlObj != null)

@@ -471,7 +471,7 @@ namespace EmvInterface
                     // non-empty response codes overwrite the existing field 43 parts.
                     if ((!inF.dal.authorizationNo.Trim().Equals("")) && inF.dal.authorizationCodeManpik.Equals("7"))
                     {
-                        clsAuthCode field43 = new clsAuthCode((FixSize)Convert.ToInt32(1), (FieldNumber)43, (FieldType)2);
+                        clsAuthCode field43 = new clsAuthCode(FixSize.Not, FieldNumber.FIELD_43, FieldType.N);
                         field43.authCodeManpik.value = inF.dal.authorizationCodeManpik;
                         if (field43.authCodeManpik.value.Trim().Equals("null"))
                         {
@@ -498,7 +498,7 @@ namespace EmvInterface
                     if (!outputObj.zData.valueTag.Trim().Equals(""))
                     {
                         whichField = "field47 - DspMessages_zData tag A5";
-                        clsDspMessages field47 = new clsDspMessages((FixSize)Convert.ToInt32(0), (FieldNumber)47, (FieldType)3);
+                        clsDspMessages field47 = new clsDspMessages(FixSize.F, FieldNumber.FIELD_47, FieldType.ANS);
                         field47.zData.value = outputObj.zData.valueTag.Trim();
                         if (field47.zData.value.Trim().Equals("null"))
                         {
@@ -509,7 +509,7 @@ namespace EmvInterface
 
                     //field48
                     whichField = "field48 - additionalData";
-                    clsAdditionalData field48 = new clsAdditionalData((FixSize)Convert.ToInt32(0), (FieldNumber)48, (FieldType)3);
+                    clsAdditionalData field48 = new clsAdditionalData(FixSize.F, FieldNumber.FIELD_48, FieldType.ANS);
 
                     field48.mustCvv.value = dal.shareD.bAddCvv2.value.ToString();
                     if (field48.mustCvv.value.Trim().Equals("null"))
@@ -608,7 +608,7 @@ namespace EmvInterface
 
                     //field53
                     whichField = "field53 - Security";
-                    clsSecurity field53 = new clsSecurity((FixSize)Convert.ToInt32(0), (FieldNumber)53, (FieldType)3);
+                    clsSecurity field53 = new clsSecurity(FixSize.F, FieldNumber.FIELD_53, FieldType.ANS);
                     field53.eci.value = inF.dal.eci;
                     if (field53.eci.value.Trim().Equals("null"))
                     {
@@ -654,7 +654,7 @@ namespace EmvInterface
 
                     //field54
                     whichField = "field54 - AdditionalAmounts";
-                    clsAdditionalAmounts field54 = new clsAdditionalAmounts((FixSize)Convert.ToInt32(0), (FieldNumber)54, (FieldType)2);
+                    clsAdditionalAmounts field54 = new clsAdditionalAmounts(FixSize.F, FieldNumber.FIELD_54, FieldType.N);
                     field54.cashbackAmount.value = outputObj.cashback.valueTag;
                     if (field54.cashbackAmount.value.Trim().Equals("null"))
                     {
@@ -689,7 +689,7 @@ namespace EmvInterface
 
                     //field57
                     whichField = "field57 - CreditTerms";
-                    clsCreditTerms field57 = new clsCreditTerms((FixSize)Convert.ToInt32(0), (ModelData.FieldNumber)57, (ModelData.FieldType)3);
+                    clsCreditTerms field57 = new clsCreditTerms(FixSize.F, ModelData.FieldNumber.FIELD_57, ModelData.FieldType.ANS);
                     field57.CreditTerms.value = outputObj.creditTerms.valueTag;
                     if (field57.CreditTerms.value.Trim().Equals("null"))
                     {
@@ -762,7 +762,7 @@ namespace EmvInterface
 
                     //field58
                     whichField = "field58 - SpecialPaymentTerm";
-                    clsSpecialPaymentTerms field58 = new clsSpecialPaymentTerms((FixSize)Convert.ToInt32(0), (FieldNumber)58, (FieldType)3);
+                    clsSpecialPaymentTerms field58 = new clsSpecialPaymentTerms(FixSize.F, FieldNumber.FIELD_58, FieldType.ANS);
                     field58.deferMonths.value = outputObj.deferred.valueTag;
                     if (field58.deferMonths.value.Trim().Equals("null"))
                     {
@@ -823,7 +823,7 @@ namespace EmvInterface
 
                     //field59
                     whichField = "field59 - MessageSpecs";
-                    clsMessageSpecs field59 = new clsMessageSpecs((FixSize)Convert.ToInt32(1), (ModelData.FieldNumber)59, (ModelData.FieldType)2);
+                    clsMessageSpecs field59 = new clsMessageSpecs(FixSize.Not, ModelData.FieldNumber.FIELD_59, ModelData.FieldType.N);
                     field59.brand.value = outputObj.brand.valueTag;
                     field59.solek.value = outputObj.solek.valueTag;
                     field59.manpik.value = outputObj.manpik.valueTag;
@@ -850,7 +850,7 @@ namespace EmvInterface
 
                     //field61
                     whichField = "field61 - posData";
-                    clsPosData field61 = new clsPosData((FixSize)Convert.ToInt32(0), (FieldNumber)61, (FieldType)2);
+                    clsPosData field61 = new clsPosData(FixSize.F, FieldNumber.FIELD_61, FieldType.N);
                     field61.selfServiceTrans.value = inF.dal.selfServiceTrans.ToString();
                     if (field61.selfServiceTrans.value.Trim().Equals("null"))
                     {
@@ -873,7 +873,7 @@ namespace EmvInterface
 
                     //field90
                     whichField = "field90 - originalData";
-                    clsOriginalData field90 = new clsOriginalData((FixSize)Convert.ToInt32(0), (FieldNumber)90, (FieldType)3);
+                    clsOriginalData field90 = new clsOriginalData(FixSize.F, FieldNumber.FIELD_90, FieldType.ANS);
                     field90.uid.value = inF.dal.originalUid;
                     if (field90.uid.value.Trim().Equals("null"))
                     {
@@ -1028,7 +1028,7 @@ namespace EmvInterface
 
                     //field112
                     whichField = "field112 - ravSapakMutav";
-                    clsRavSapakMutav field112 = new clsRavSapakMutav((FixSize)Convert.ToInt32(1), (FieldNumber)112, (FieldType)2);
+                    clsRavSapakMutav field112 = new clsRavSapakMutav(FixSize.Not, FieldNumber.FIELD_112, FieldType.N);
                     field112.sapakMutav.value = dal.shareD.ravSapakMutav.ToString();
                     field112.sapakMutavNo.value = inF.dal.sapakMutavNo;
                     if (field112.sapakMutavNo.value.Trim().Equals("null"))
@@ -1048,7 +1048,7 @@ namespace EmvInterface
 
                     //field114
                     whichField = "field114 - SpecialInfo";
-                    clsSpecialInfo field114 = new clsSpecialInfo((FixSize)Convert.ToInt32(0), (FieldNumber)114, (FieldType)3);
+                    clsSpecialInfo field114 = new clsSpecialInfo(FixSize.F, FieldNumber.FIELD_114, FieldType.ANS);
                     field114.infoRequest.value = dal.shareD.infoRequest.ToString();
                     if (field114.infoRequest.value.Trim().Equals("null"))
                     {
@@ -1059,7 +1059,7 @@ namespace EmvInterface
 
                     //field115
                     whichField = "field115 - SoftwareDetails";
-                    clsSoftwareDetails field115 = new clsSoftwareDetails((FixSize)Convert.ToInt32(0), (FieldNumber)115, (FieldType)3);
+                    clsSoftwareDetails field115 = new clsSoftwareDetails(FixSize.F, FieldNumber.FIELD_115, FieldType.ANS);
                     field115.manufId.value = this.softwareObj.ManufID.ToUpper();
                     if (field115.manufId.value.Trim().Equals("null"))
                     {
@@ -1140,7 +1140,7 @@ namespace EmvInterface
 
                     //field116
                     whichField = "field116 - TestFields";
-                    clsTestFields field116 = new clsTestFields((FixSize)Convert.ToInt32(1), (FieldNumber)116, (FieldType)3);
+                    clsTestFields field116 = new clsTestFields(FixSize.Not, FieldNumber.FIELD_116, FieldType.ANS);
                     field116.ashtvr.value = dal.shareD.getAshtvr();
                     field116.ashtsi.value = dal.shareD.getAshtsi();
                     requestObj.testFields_116 = field116;
@@ -1174,7 +1174,7 @@ namespace EmvInterface
 
                     //field120
                     whichField = "field120 - Avs";
-                    clsAvs field120 = new clsAvs((FixSize)Convert.ToInt32(0), (ModelData.FieldNumber)120, (ModelData.FieldType)2);
+                    clsAvs field120 = new clsAvs(FixSize.F, ModelData.FieldNumber.FIELD_120, ModelData.FieldType.N);
                     field120.mustAvs.value = dal.shareD.bAddAvs1.value.ToString();
                     field120.zip.value = inF.dal.zip;
                     if (field120.zip.value.Trim().Equals("null"))
@@ -1239,7 +1239,7 @@ namespace EmvInterface
 
                     //field127
                     whichField = "field127 - petrol";
-                    clsPetrol field127 = new clsPetrol((FixSize)Convert.ToInt32(0), (FieldNumber)127, (FieldType)3);
+                    clsPetrol field127 = new clsPetrol(FixSize.F, FieldNumber.FIELD_127, FieldType.ANS);
                     // The tidluk flag is "1" when the terminal type is 2 with parameter J "5", or
                     // whenever parameter J is "49".
                     if ((dal.shareD.ashTermType == 2 && inputObj.parameterJ.Equals((5).ToString())) || inputObj.parameterJ.Equals((49).ToString()))

@@ -1,518 +1,675 @@
 using System;
-using System.ComponentModel;
 using System.Collections.Generic;
-using System.Globalization;
+using System.ComponentModel;
+using System.IO;
+using System.Text;
 using System.Xml;
 using System.Xml.Serialization;
-using System.Text.RegularExpressions;
+using TELNOVO.PaymentTransactionEngine.PINPadDrivers;
 
 namespace TELNOVO.PaymentTransactionEngine
 {
-    public class PTxCoreConfigEmv
-    {
-        private bool _enableEMV;
-        private string _terminalCapabilities;
-        private string _addTerminalCapabilities;
-        private string _terminalType;
-        private bool _enableBrandNotPresentFallback;
-        private bool _enableTechnicalFallback;
-        private bool _enableQuickChip;
-        private bool _enableVisaDebitOptOut;
-        private string _standinTvrMask;
-        private string _standinTsiMask;
-        private string _caKeyFileName;
-        private List<PTxCoreConfigAid> _supportedAIDs;
+	/// <summary>
+	/// Holds the terminal settings in four separately stored parts: the main settings, the CA key
+	/// list, the card-number range table and the Visa reader-limit table. Each part is loaded and
+	/// saved from its own XML file.
+	/// </summary>
+	public class PTxCoreConfig
+	{
+		#region Internal Properties
 
-        public bool EnableEMV { get { return _enableEMV; } set { _enableEMV = value; } }
-        public string TerminalCapabilities { get { return _terminalCapabilities; } set { _terminalCapabilities = value; } }
-        public string AddTerminalCapabilities { get { return _addTerminalCapabilities; } set { _addTerminalCapabilities = value; } }
-        public string TerminalType { get { return _terminalType; } set { _terminalType = value; } }
-        public bool EnableBrandNotPresentFallback { get { return _enableBrandNotPresentFallback; } set { _enableBrandNotPresentFallback = value; } }
-        public bool EnableTechnicalFallback { get { return _enableTechnicalFallback; } set { _enableTechnicalFallback = value; } }
-        public bool EnableQuickChip { get { return _enableQuickChip; } set { _enableQuickChip = value; } }
-        public bool EnableVisaDebitOptOut { get { return _enableVisaDebitOptOut; } set { _enableVisaDebitOptOut = value; } }
-        public string StandinTvrMask { get { return _standinTvrMask; } set { _standinTvrMask = value; } }
-        public string StandinTsiMask { get { return _standinTsiMask; } set { _standinTsiMask = value; } }
+		private ConfigObject _configObj;
+		private CaKeyListObject _caKeyListObj;
+		private BinTableObject _binTableObj;
+		private VisaDRLTableObject _visaDRLTableObj;
+		#endregion
 
-        [XmlElement("CAPKFileName")]
-        public string CaKeyFileName { get { return _caKeyFileName; } set { _caKeyFileName = value; } }
-        
-        /// <summary>
-        /// Each AID is written as a repeated "AID" element directly inside this section rather than
-        /// wrapped in a list element.
-        /// </summary>
-        [XmlElement("AID")]
-        [TypeConverter(typeof(ExpandableObjectConverter))]
-        public List<PTxCoreConfigAid> SupportedAIDs { get { return _supportedAIDs; } set { _supportedAIDs = value; } }
+		#region Public Properties
 
-        /// <summary>
-        /// The constructor leaves EMV off with empty strings, which lets Validate pass without
-        /// configuration. Both fallback options start enabled.
-        /// </summary>
-        public PTxCoreConfigEmv()
-        {
-            _enableEMV = false;
-            _terminalCapabilities = "";
-            _addTerminalCapabilities = "";
-            _terminalType = "";
-            _enableBrandNotPresentFallback = true;
-            _enableTechnicalFallback = true;
-            _enableQuickChip = false;
-            _enableVisaDebitOptOut = false;
-            _standinTvrMask = "";
-            _standinTsiMask = "";
-            _caKeyFileName = "";
-            _supportedAIDs = new List<PTxCoreConfigAid>();
-        }
-        
-        public override string ToString()
-        {
-            return "PTxCore EMV Properties";
-        }
+		/// <summary>
+		/// The setter replaces the section object inside the main settings. A section assigned here
+		/// is saved by SaveToFile and checked by Validate.
+		/// </summary>
+		[TypeConverter(typeof(ExpandableObjectConverter))]
+		[Category("PTxCore Configuration Properties")]
+		public PTxCoreConfigMerchant Merchant {
+			get { return _configObj.Merchant; }
+			set { _configObj.Merchant = value; }
+		}
 
-        /// <summary>
-        /// Turns on EMV with a working set of values and adds one default AID. The AID is appended
-        /// rather than replacing the list, so calling this more than once leaves duplicate entries.
-        /// </summary>
-        public void SetDefaultValues()
-        {
-            _enableEMV = true;
-            _terminalCapabilities = "E0B8C8";
-            _addTerminalCapabilities = "6000F0F001";
-            _terminalType = "22";
-            _standinTvrMask = "FF7FFF270F";
-            _standinTsiMask = "E800";
-            _caKeyFileName = "";
+		[TypeConverter(typeof(ExpandableObjectConverter))]
+		[Category("PTxCore Configuration Properties")]
+		public PTxCoreConfigTerminal Terminal {
+			get { return _configObj.Terminal; }
+			set { _configObj.Terminal = value; }
+		}
 
-            PTxCoreConfigAid configAid = new PTxCoreConfigAid();
-            configAid.SetDefaultValues();
-            _supportedAIDs.Add(configAid);
-        }
+		[TypeConverter(typeof(ExpandableObjectConverter))]
+		[Category("PTxCore Configuration Properties")]
+		public PTxCoreConfigHost Host {
+			get { return _configObj.Host; }
+			set { _configObj.Host = value; }
+		}
 
-        /// <summary>
-        /// Checks the EMV settings and normalises the hex fields to uppercase in place, so calling
-        /// it changes the stored values. It throws PTxCoreException on the first problem found.
-        /// When EMV is disabled, nothing is checked or changed.
-        /// </summary>
-        public void Validate()
-        {
-            // Only uppercase hex digits are accepted, so each field is upper-cased before it is
-            // matched.
-            Regex hexCheckRegex = new Regex("^[A-F0-9]+$");
+		[TypeConverter(typeof(ExpandableObjectConverter))]
+		[Category("PTxCore Configuration Properties")]
+		public PTxCoreConfigPINPad PINPad {
+			get { return _configObj.PINPad; }
+			set { _configObj.PINPad = value; }
+		}
 
-            if (_enableEMV == false)
-            {
-                return;
-            }
+		[TypeConverter(typeof(ExpandableObjectConverter))]
+		[Category("PTxCore Configuration Properties")]
+		public PTxCoreConfigEmv EMV {
+			get { return _configObj.EMV; }
+			set { _configObj.EMV = value; }
+		}
 
-            // Upper-casing uses the invariant culture so the result does not depend on the machine
-            // locale. The field must be six hex characters; a null value here throws a
-            // NullReferenceException instead of PTxCoreException.
-            _terminalCapabilities = _terminalCapabilities.ToUpper(CultureInfo.InvariantCulture);
-            if (_terminalCapabilities.Length != 6)
-            {
-                throw new PTxCoreException("EMV TerminalCapabilities field is incorrect length");
-            }
-            if (hexCheckRegex.IsMatch(_terminalCapabilities) == false)
-            {
-                throw new PTxCoreException("EMV TerminalCapabilities field has invalid character(s)");
-            }
+		[TypeConverter(typeof(ExpandableObjectConverter))]
+		[Category("PTxCore Configuration Properties")]
+		public PTxCoreConfigContactless Contactless {
+			get { return _configObj.Contactless; }
+			set { _configObj.Contactless = value; }
+		}
 
-            // The field must be exactly ten hex characters after upper-casing.
-            _addTerminalCapabilities = _addTerminalCapabilities.ToUpper(CultureInfo.InvariantCulture);
-            if (_addTerminalCapabilities.Length != 10)
-            {
-                throw new PTxCoreException("EMV AdditionalTerminalCapabilities field is incorrect length");
-            }
-            if (hexCheckRegex.IsMatch(_addTerminalCapabilities) == false)
-            {
-                throw new PTxCoreException("EMV AdditionalTerminalCapabilities field has invalid character(s)");
-            }
+		[TypeConverter(typeof(ExpandableObjectConverter))]
+		[Category("PTxCore Configuration Properties")]
+		public PTxCoreConfigReceipt Receipt {
+			get { return _configObj.Receipt; }
+			set { _configObj.Receipt = value; }
+		}
 
-            if (_standinTvrMask.Length > 0)
-            {
-                _standinTvrMask = StandinTvrMask.ToUpper(CultureInfo.InvariantCulture);
-                if (_standinTvrMask.Length != 10)
-                {
-                    throw new PTxCoreException("StandinTVRMask field is incorrect length");
-                }
-                if (hexCheckRegex.IsMatch(_standinTvrMask) == false)
-                {
-                    throw new PTxCoreException("StandinTVRMask field has invalid character(s) for");
-                }
-            }
 
-            if (_standinTsiMask.Length > 0)
-            {
-                _standinTsiMask = StandinTsiMask.ToUpper(CultureInfo.InvariantCulture);
-                if (_standinTsiMask.Length != 4)
-                {
-                    throw new PTxCoreException("StandinTSIMask is incorrect length for " + this.ToString());
-                }
-                if (hexCheckRegex.IsMatch(_standinTsiMask) == false)
-                {
-                    throw new PTxCoreException("StandinTSIMask has invalid character(s) for " + this.ToString());
-                }
-            }
+		[TypeConverter(typeof(ExpandableObjectConverter))]
+		[Category("PTxCore Configuration Properties")]
+		public PTxCoreConfigCommsAgent CommsAgent {
+			get { return _configObj.CommsAgent; }
+			set { _configObj.CommsAgent = value; }
+		}
 
-            // At least one AID must be configured once EMV is enabled, otherwise validation fails.
-            if (_supportedAIDs.Count == 0)
-            {
-                throw new PTxCoreException("No EMV AIDs are defined");
-            }
-            foreach (PTxCoreConfigAid aid in _supportedAIDs)
-            {
-                aid.Validate();
-            }
+		/// <summary>
+		/// These three list properties hand out the list objects themselves. Callers that add or
+		/// remove entries change the data that the next save will write.
+		/// </summary>
+		[TypeConverter(typeof(ExpandableObjectConverter))]
+		[Category("PTxCore Configuration Properties")]
+		public List<PTxCoreConfigCaKey> CAKeys {
+			get { return _caKeyListObj.CAKeys; }
+			set { _caKeyListObj.CAKeys = value; }
+		}
 
-            // This check runs only after every AID has passed its own validation. With QuickChip
-            // on, any AID whose FloorLimit is above zero stops validation with an error.
-            if (_enableQuickChip)
-            {
-                foreach (PTxCoreConfigAid aid in _supportedAIDs)
-                {
-                    if (aid.FloorLimit > 0)
-                    {
-                        throw new PTxCoreException("Floor Limit must be $0 for Quickchip for " + aid.ToString());
-                    }
-                }
-            }
-        }
+		[TypeConverter(typeof(ExpandableObjectConverter))]
+		[Category("PTxCore Configuration Properties")]
+		public List<PTxCoreConfigBinRange> BinTable {
+			get { return _binTableObj.BinTable; }
+			set { _binTableObj.BinTable = value; }
+		}
 
-        /// <summary>
-        /// Returns the first configured entry whose AID equals the start of the given identifier,
-        /// so a card's longer identifier still matches a shorter configured AID. Input of ten
-        /// characters or fewer, or null, always gives null.
-        /// </summary>
-        public PTxCoreConfigAid RetrieveAid(string aid)
-        {
-            if (aid == null || aid.Length <= 10)
-            {
-                return null;
-            }
+		[TypeConverter(typeof(ExpandableObjectConverter))]
+		[Category("PTxCore Configuration Properties")]
+		public List<PTxCoreConfigDynamicReaderLimit> VisaDRLTable {
+			get { return _visaDRLTableObj.VisaDRLTable; }
+			set { _visaDRLTableObj.VisaDRLTable = value; }
+		}
+		#endregion
 
-            return _supportedAIDs.Find(
-                delegate(PTxCoreConfigAid x)
-                {
-                    // Compares against a prefix as long as the configured AID, capped at the
-                    // input's length. With "A0000000031010" and a configured "A000000003", the
-                    // prefix "A000000003" matches. Entries are tried in list order, so an earlier,
-                    // shorter AID wins over a later, longer one.
-                    return x.AID == aid.Substring(0, Math.Min(aid.Length, x.AID.Length));
-                }
-            );
-        }
+		/// <summary>
+		/// Every part starts as an empty object so the getters can be used before anything is
+		/// loaded.
+		/// </summary>
+		public PTxCoreConfig() {
+			_configObj = new ConfigObject();
+			_caKeyListObj = new CaKeyListObject();
+			_binTableObj = new BinTableObject();
+			_visaDRLTableObj = new VisaDRLTableObject();
+		}
 
-        /// <summary>
-        /// Reports whether a brand is covered by checking for a known identifier through the prefix
-        /// match in RetrieveAid. Brands that are not listed always return false.
-        /// </summary>
-        public bool IsCardBrandSupported(PTxCore.CardBrand cardBrand)
-        {
-            switch (cardBrand)
-            {
-                case PTxCore.CardBrand.Visa:
-                case PTxCore.CardBrand.VisaDebit:
-                    return (RetrieveAid("A0000000031010") != null);
 
-                case PTxCore.CardBrand.MasterCard:
-                    return (RetrieveAid("A0000000041010") != null);
+		/// <summary>
+		/// The file's own root element name is used only when it equals the name the caller asked
+		/// for. Otherwise the file is read as if its root were "PTxEngineSettings", and the
+		/// serializer rejects a file whose root is anything else.
+		/// </summary>
+		public void LoadFromFile(string configFileName, string xmlRootAttributeName) {
+			try {
+				string defaultRootAttributeName = "PTxEngineSettings";
+				if (GetRootElement(configFileName) == xmlRootAttributeName)
+					defaultRootAttributeName = xmlRootAttributeName;
+				XmlFileHelper<ConfigObject> xmlHelper = new XmlFileHelper<ConfigObject>(defaultRootAttributeName);
+				// The whole settings object is replaced, so no section keeps a value from before
+				// the load. A failed load leaves the previous object in place.
+				_configObj = xmlHelper.LoadFromFile(configFileName);
+			}
+			catch (Exception e) {
+				throw new PTxCoreException(Message.GetOperatorText(Message.OperatorMessageID.LOAD_CONFIG_FILE_ERROR) + ": " + e.Message);
+			}
+		}
 
-                case PTxCore.CardBrand.MasterCardMaestro:
-                    return (RetrieveAid("A0000000043060") != null);
 
-                case PTxCore.CardBrand.Amex:
-                    return (RetrieveAid("A00000002501") != null);
+		public void SaveToFile(string configFileName, string xmlRootAttributeName) {
+			try {
+				// The version is stamped just before writing, so a saved file always records the
+				// running version and never the one it was loaded with.
+				_configObj.PTxCoreVersion = PTxCoreProperties.Version;
+				// Unlike loading, saving writes exactly the root name passed in, with no fallback.
+				XmlFileHelper<ConfigObject> xmlHelper = new XmlFileHelper<ConfigObject>(xmlRootAttributeName);
+				xmlHelper.SaveToFile(configFileName, _configObj);
+			}
+			catch (Exception e) {
+				throw new PTxCoreException(Message.GetOperatorText(Message.OperatorMessageID.SAVE_CONFIG_FILE_ERROR) + ": " + e.Message);
+			}
+		}
 
-                case PTxCore.CardBrand.Discover:
-                case PTxCore.CardBrand.DinersClub:
-                    return (RetrieveAid("A0000001523010") != null);
+		/// <summary>
+		/// The section and table checks run first, then the rules that link sections together. The
+		/// first failure throws and later checks do not run.
+		/// </summary>
+		public void Validate() {
+			_configObj.Validate();
+			_caKeyListObj.Validate();
+			_binTableObj.Validate();
 
-                case PTxCore.CardBrand.JCB:
-                    return (RetrieveAid("A0000000651010") != null);
+			// Each E2EE mode only works with certain PIN pad drivers. IngenicoKME and
+			// IngenicoIngeCrypt need IngenicoCPX. VerifoneVSP and VerifoneVSD_ADE need VeriFoneXPI
+			// or VeriFoneCXPI. Voltage needs IngenicoRBA or VeriFoneCXPI. Any other mode is
+			// allowed with every driver.
+			switch (Terminal.E2EEMode) {
+				case PTxCore.E2EEMode.IngenicoKME:
+				case PTxCore.E2EEMode.IngenicoIngeCrypt:
+					if (PINPad.PINPadDriverType != PTxCorePINPadDriverType.IngenicoCPX)
+						throw new PTxCoreException("Invalid E2EE Mode for this PINPad Driver: " + PINPad.PINPadDriverType.ToString());
+					break;
 
-                case PTxCore.CardBrand.Interac:
-                    return (RetrieveAid("A0000002771010") != null);
+				case PTxCore.E2EEMode.VerifoneVSP:
+				case PTxCore.E2EEMode.VerifoneVSD_ADE:
+					if (PINPad.PINPadDriverType != PTxCorePINPadDriverType.VeriFoneXPI && PINPad.PINPadDriverType != PTxCorePINPadDriverType.VeriFoneCXPI)
+						throw new PTxCoreException("Invalid E2EE Mode for this PINPad Driver: " + PINPad.PINPadDriverType.ToString());
+					break;
 
-                case PTxCore.CardBrand.GenericDebit:
-                    // Either identifier is enough for the brand to count as supported.
-                    return ((RetrieveAid("A0000000980840") != null) || (RetrieveAid("A0000000042203") != null));
+                case PTxCore.E2EEMode.Voltage:
+                    if (PINPad.PINPadDriverType != PTxCorePINPadDriverType.IngenicoRBA && PINPad.PINPadDriverType != PTxCorePINPadDriverType.VeriFoneCXPI)
+                        throw new PTxCoreException("Invalid E2EE Mode for this PINPad Driver: " + PINPad.PINPadDriverType.ToString());
+                    break;
 
-                case PTxCore.CardBrand.UnionPay:
-                    return ((RetrieveAid("A000000333010101") != null) || (RetrieveAid("A000000333010102") != null) || (RetrieveAid("A000000333010103") != null));
-            }
+			}
 
-            return false;
-        }
+			// When either kind of cashback is enabled, bit 0x10 of the first byte of the EMV
+			// Additional Terminal Capabilities must be set. For example, "F000F0A001" gives 0xF0,
+			// which has the bit set and passes, while "E000F0A001" gives 0xE0 and throws.
+			if (Terminal.EnableDebitCashback || Terminal.EnableCreditCashback) {
+				byte[] addTermCaps = B2Utilities.StringToHexArray(EMV.AddTerminalCapabilities);
+				if ((addTermCaps[0] & 0x10) == 0)
+					throw new PTxCoreException("EMV AdditionalTerminalCapabilities field does not support Debit Cashback");
+			}
+		}
 
-    }
+		public void SetDefaultValues() {
+			_configObj.SetDefaultValues();
+		}
 
-    public class PTxCoreConfigHost
-    {
-        private HostDrivers.PTxCoreHostDriverType _hostDriverType;
-        private string _terminalID;
-        private string _merchantID;
-        private int _hostTimeout;
-        private int _standinFloorLimit;
-        private string _hostIPAddress;
-        private int _hostIPPort;
-        private bool _enableSSL;
-        private string _hostSSLServer;
-        private bool _enablePartialAuths;
 
-        public HostDrivers.PTxCoreHostDriverType HostDriverType { get { return _hostDriverType; } set { _hostDriverType = value; } }
-        public string TerminalID { get { return _terminalID; } set { _terminalID = value; } }
-        public string MerchantID { get { return _merchantID; } set { _merchantID = value; } }
-        public int HostTimeout { get { return _hostTimeout; } set { _hostTimeout = value; } }
-        public int StandinFloorLimit { get { return _standinFloorLimit; } set { _standinFloorLimit = value; } }
-        public string HostIPAddress { get { return _hostIPAddress; } set { _hostIPAddress = value; } }
-        public int HostIPPort { get { return _hostIPPort; } set { _hostIPPort = value; } }
-        public bool EnableSSL { get { return _enableSSL; } set { _enableSSL = value; } }
-        public string HostSSLServer { get { return _hostSSLServer; } set { _hostSSLServer = value; } }
-        public bool EnablePartialAuths { get { return _enablePartialAuths; } set { _enablePartialAuths = value; } }
+		/// <summary>
+		/// Only the key list is taken from the file. The version attribute read from the file is
+		/// discarded.
+		/// </summary>
+		public void LoadCaKeysFromFile(string caKeyFileName, string xmlCAKeysRootAttributeName) {
+			try {
+				string defaultRootAttributeName = "PTxEngineCAKeys";
+				if (GetRootElement(caKeyFileName) == xmlCAKeysRootAttributeName)
+					defaultRootAttributeName = xmlCAKeysRootAttributeName;
+				XmlFileHelper<CaKeyListObject> xmlHelper = new XmlFileHelper<CaKeyListObject>(defaultRootAttributeName);
+				_caKeyListObj.CAKeys = xmlHelper.LoadFromFile(caKeyFileName).CAKeys;
+			}
+			catch (Exception e) {
+				throw new PTxCoreException(Message.GetOperatorText(Message.OperatorMessageID.LOAD_CAKEY_FILE_ERROR) + ": " + e.Message);
+			}
+		}
 
-        /// <summary>
-        /// The constructor does not set the timeout or the floor limit, so they stay at zero.
-        /// Validate would reject the zero timeout once a driver is chosen.
-        /// </summary>
-        public PTxCoreConfigHost()
-        {
-            _hostDriverType = HostDrivers.PTxCoreHostDriverType.None;
-            _terminalID = "";
-            _merchantID = "";
-            _hostIPAddress = "";
-            _hostIPPort = 0;
-            _hostSSLServer = "";
-        }
 
-        public override string ToString()
-        {
-            return "PTxCore Host Properties";
-        }
+		public void SaveCaKeysToFile(string caKeyFileName, string xmlCAKeysRootAttributeName) {
+			try {
+				_caKeyListObj.PTxCoreVersion = PTxCoreProperties.Version;
+				XmlFileHelper<CaKeyListObject> xmlHelper = new XmlFileHelper<CaKeyListObject>(xmlCAKeysRootAttributeName);
+				xmlHelper.SaveToFile(caKeyFileName, _caKeyListObj);
+			}
+			catch (Exception e) {
+				throw new PTxCoreException(Message.GetOperatorText(Message.OperatorMessageID.SAVE_CAKEY_FILE_ERROR) + ": " + e.Message);
+			}
+		}
 
-        /// <summary>
-        /// The defaults keep the driver type at None, so Validate does nothing until a driver is
-        /// picked.
-        /// </summary>
-        public void SetDefaultValues()
-        {
-            _hostDriverType = HostDrivers.PTxCoreHostDriverType.None;
-            _terminalID = "AA000001";
-            _merchantID = "BB000001";
-            _hostTimeout = 20;
-            _standinFloorLimit = 500;
-            _hostIPAddress = "192.168.1.1";
-            _hostIPPort = 443;
-            _enableSSL = false;
-            _hostSSLServer = "192.168.1.1";
-        }
 
-        /// <summary>
-        /// Validation is skipped when no host driver is selected. Otherwise the timeout must be
-        /// positive and the address non-empty, and an SSL server name is required only when SSL is
-        /// on. TerminalID, MerchantID and the port are not checked.
-        /// </summary>
-        public void Validate()
-        {
-            if (_hostDriverType == HostDrivers.PTxCoreHostDriverType.None)
-            {
-                return;
-            }
+		/// <summary>
+		/// Same root-name rule as LoadFromFile, with "PTxEngineBinTable" as the fallback. Only the
+		/// range list is kept.
+		/// </summary>
+		public void LoadBinTableFromFile(string binTableFileName, string xmlBinTableRootAttributeName) {
+			try {
+				string defaultRootAttributeName = "PTxEngineBinTable";
+				if (GetRootElement(binTableFileName) == xmlBinTableRootAttributeName)
+					defaultRootAttributeName = xmlBinTableRootAttributeName;
+				XmlFileHelper<BinTableObject> xmlHelper = new XmlFileHelper<BinTableObject>(defaultRootAttributeName);
+				_binTableObj.BinTable = xmlHelper.LoadFromFile(binTableFileName).BinTable;
+			}
+			catch (Exception e) {
+				throw new PTxCoreException(Message.GetOperatorText(Message.OperatorMessageID.LOAD_BINTABLE_FILE_ERROR) + ": " + e.Message);
+			}
+		}
 
-            if (_hostTimeout <= 0)
-            {
-                throw new PTxCoreException("Host Timeout value must be > 0");
-            }
-            if (_hostIPAddress.Length == 0)
-            {
-                throw new PTxCoreException("Host HostIPAddress field is empty");
-            }
-            if (_enableSSL == true)
-            {
-                if (_hostSSLServer.Length == 0)
-                {
-                    throw new PTxCoreException("Host HostSSLServer field is empty");
-                }
-            }
-        }
-    }
+		public void SaveBinTableToFile(string binTableFileName, string xmlBinTableRootAttributeName) {
+			try {
+				_binTableObj.PTxCoreVersion = PTxCoreProperties.Version;
+				XmlFileHelper<BinTableObject> xmlHelper = new XmlFileHelper<BinTableObject>(xmlBinTableRootAttributeName);
+				xmlHelper.SaveToFile(binTableFileName, _binTableObj);
+			}
+			catch (Exception e) {
+				throw new PTxCoreException(Message.GetOperatorText(Message.OperatorMessageID.SAVE_BINTABLE_FILE_ERROR) + ": " + e.Message);
+			}
+		}
 
-    public class PTxCoreConfigMerchant
-    {
-        private string _merchantName;
-        private PTxCore.Language _language;
-        private PTxCore.CountryCode _countryCode;
-        private PTxCore.CurrencyCode _currencyCode;
-        private string _merchantCatCode;
+		/// <summary>
+		/// Same root-name rule as LoadFromFile, with "PTxEngineVisaDRLTable" as the fallback. Only
+		/// the limit list is kept.
+		/// </summary>
+		public void LoadVisaDRLTableFromFile(string visaDRLTableFileName, string xmlVisaDRLTableRootAttributeName)
+		{
+			try
+			{
+				string defaultRootAttributeName = "PTxEngineVisaDRLTable";
+				if (GetRootElement(visaDRLTableFileName) == xmlVisaDRLTableRootAttributeName)
+					defaultRootAttributeName = xmlVisaDRLTableRootAttributeName;
+				XmlFileHelper<VisaDRLTableObject> xmlHelper = new XmlFileHelper<VisaDRLTableObject>(defaultRootAttributeName);
+				_visaDRLTableObj.VisaDRLTable = xmlHelper.LoadFromFile(visaDRLTableFileName).VisaDRLTable;
+			}
+			catch (Exception e)
+			{
+				throw new PTxCoreException(Message.GetOperatorText(Message.OperatorMessageID.LOAD_VISADRLTABLE_FILE_ERROR) + ": " + e.Message);
+			}
+		}
 
-        public string MerchantName { get { return _merchantName; } set { _merchantName = value; } }
-        public PTxCore.Language Language { get { return _language; } set { _language = value; } }
-        public PTxCore.CountryCode CountryCode { get { return _countryCode; } set { _countryCode = value; } }
-        public PTxCore.CurrencyCode CurrencyCode { get { return _currencyCode; } set { _currencyCode = value; } }
-        public string MerchantCatCode { get { return _merchantCatCode; } set { _merchantCatCode = value; } }
+		public void SaveVisaDRLTableToFile(string visaDRLTableFileName, string xmlVisaDRLTableRootAttributeName)
+		{
+			try
+			{
+				_visaDRLTableObj.PTxCoreVersion = PTxCoreProperties.Version;
+				XmlFileHelper<VisaDRLTableObject> xmlHelper = new XmlFileHelper<VisaDRLTableObject>(xmlVisaDRLTableRootAttributeName);
+				xmlHelper.SaveToFile(visaDRLTableFileName, _visaDRLTableObj);
+			}
+			catch (Exception e)
+			{
+				throw new PTxCoreException(Message.GetOperatorText(Message.OperatorMessageID.SAVE_VISADRLTABLE_FILE_ERROR) + ": " + e.Message);
+			}
+		}
 
-        public PTxCoreConfigMerchant()
-        {
-            _merchantName = "";
-            _language = PTxCore.Language.English;
-            _countryCode = PTxCore.CountryCode.Usa840;
-            _currencyCode = PTxCore.CurrencyCode.UsaDollar840;
-            _merchantCatCode = "";
-        }
 
-        public override string ToString()
-        {
-            return "PTxCore Merchant Settings";
-        }
+		/// <summary>
+		/// Returns the index of the first table entry whose Low..High range contains the first six
+		/// digits of the card number, or -1. Table order decides the winner when ranges overlap. A
+		/// number of six digits or fewer, a null number or a null table all give -1.
+		/// </summary>
+		public int GetBinRange(string pan) {
+			int ret = -1;
 
-        public void SetDefaultValues()
-        {
-            MerchantName = "PTxEngine Default Merchant";
-            Language = PTxCore.Language.English;
-            CountryCode = PTxCore.CountryCode.Usa840;
-            CurrencyCode = PTxCore.CurrencyCode.UsaDollar840;
-            MerchantCatCode = "";
-        }
+			if (BinTable != null && BinTable != null && pan != null && pan.Length > 6) {
+				// The comparison is ordinal on strings, so it only matches numeric order when Low
+				// and High are six-character digit strings. For example, "412345" lies within
+				// "400000".."499999".
+				string panBin = pan.Substring(0, 6);
+				for (int i = 0; i < BinTable.Count; i++) {
+					if (String.Compare(panBin, BinTable[i].Low, StringComparison.Ordinal) >= 0 && String.Compare(panBin, BinTable[i].High, StringComparison.Ordinal) <= 0) {
+						ret = i;
+						break;
+					}
+				}
+			}
 
-        /// <summary>
-        /// Only the merchant name is required. The category code may stay empty.
-        /// </summary>
-        public void Validate()
-        {
-            if ((_merchantName == null) || (_merchantName.Length == 0))
-            {
-                throw new PTxCoreException("MerchantName is empty");
-            }
-        }
-    }
+			return ret;
+		}
 
-    public class PTxCoreConfigPINPad
-    {
-        private PINPadDrivers.PTxCorePINPadDriverType _pinpadDriverType;
-        private PTxCore.DeviceConnectionType _connectionType;
-        private string _serialCommPort;
-        private string _ipAddress;
-        private int _ipPort;
+		/// <summary>
+		/// Same search as GetBinRange, but only entries of the given card brand can match.
+		/// </summary>
+		public int GetBinRangeByCardBrand(string pan, PTxCore.CardBrand cardBrand) {
+			int ret = -1;
 
-        public PINPadDrivers.PTxCorePINPadDriverType PINPadDriverType { get { return _pinpadDriverType; } set { _pinpadDriverType = value; } }
-        public PTxCore.DeviceConnectionType ConnectionType { get { return _connectionType; } set { _connectionType = value; } }
-        public string SerialCommPort { get { return _serialCommPort; } set { _serialCommPort = value; } }
-        public string IPAddress { get { return _ipAddress; } set { _ipAddress = value; } }
-        public int IPPort { get { return _ipPort; } set { _ipPort = value; } }
+			if (BinTable != null && BinTable != null && pan != null && pan.Length > 6) {
+				string panBin = pan.Substring(0, 6);
+				for (int i = 0; i < BinTable.Count; i++) {
+					if (BinTable[i].CardBrand == cardBrand &&
+						String.Compare(panBin, BinTable[i].Low, StringComparison.Ordinal) >= 0 && String.Compare(panBin, BinTable[i].High, StringComparison.Ordinal) <= 0) {
+						ret = i;
+						break;
+					}
+				}
+			}
 
-        /// <summary>
-        /// The connection type and port are left at their type defaults here; SetDefaultValues
-        /// picks serial on COM1.
-        /// </summary>
-        public PTxCoreConfigPINPad()
-        {
-            _pinpadDriverType = PINPadDrivers.PTxCorePINPadDriverType.None;
-            _serialCommPort = "";
-            _ipAddress = "";
-        }
+			return ret;
+		}
 
-        public override string ToString()
-        {
-            return "PTxCore PINPad Driver Properties";
-        }
+		/// <summary>
+		/// Same search as GetBinRange, but only entries of the given card type can match.
+		/// </summary>
+		public int GetBinRangeByCardType(string pan, PTxCore.TxnClass cardType) {
+			int ret = -1;
 
-        public void SetDefaultValues()
-        {
-            _pinpadDriverType = PINPadDrivers.PTxCorePINPadDriverType.VeriFoneXPI;
-            _connectionType = PTxCore.DeviceConnectionType.SerialPort; 
-            _serialCommPort = "COM1";
-            _ipAddress = "";
-            _ipPort = 0;
-        }
+			if (BinTable != null && BinTable != null && pan != null && pan.Length > 6) {
+				string panBin = pan.Substring(0, 6);
+				for (int i = 0; i < BinTable.Count; i++) {
+					if (BinTable[i].CardType == cardType &&
+						String.Compare(panBin, BinTable[i].Low, StringComparison.Ordinal) >= 0 && String.Compare(panBin, BinTable[i].High, StringComparison.Ordinal) <= 0) {
+						ret = i;
+						break;
+					}
+				}
+			}
 
-        /// <summary>
-        /// Validation is skipped when no PIN pad driver is selected. A serial connection needs a
-        /// port name, and Ethernet needs an address and a non-zero port. Any other connection type
-        /// passes without checks.
-        /// </summary>
-        public void Validate()
-        {
-            if (_pinpadDriverType == PINPadDrivers.PTxCorePINPadDriverType.None)
-            {
-                return;
-            }
+			return ret;
+		}
 
-            if (_connectionType == PTxCore.DeviceConnectionType.SerialPort)
-            {
-                if ((_serialCommPort == null) || (_serialCommPort.Length == 0))
-                {
-                    throw new PTxCoreException("PINPad SerialCommPort field is empty");
-                }
-            }
-            else if (_connectionType == PTxCore.DeviceConnectionType.Ethernet)
-            {
-                // Unlike the serial branch there is no null check here, so a null address throws a
-                // NullReferenceException.
-                if (_ipAddress.Length == 0)
-                {
-                    throw new PTxCoreException("PINPad IPAddress field is empty");
-                }
-                if (_ipPort == 0)
-                {
-                    throw new PTxCoreException("PINPad IPPort field is invalid");
-                }
-            }
-        }
-    }
 
-    public class PTxCoreConfigReceipt
-    {
-        private string _headerLine1;
-        private string _headerLine2;
-        private string _headerLine3;
-        private string _headerLine4;
-        private string _trailerLine1;
-        private string _trailerLine2;
-        private bool _printSignatureLineForEmvNoCvm;
+		/// <summary>
+		/// Reads only as far as the first element and returns its name, without reading the rest of
+		/// the document. A file with no element at all returns an empty string, which callers treat
+		/// as a mismatch.
+		/// </summary>
+		private static string GetRootElement(string xmlFile) {
+			using (XmlReader reader = XmlReader.Create(xmlFile)) {
+				while (reader.Read()) {
+					if (reader.NodeType == XmlNodeType.Element)
+						return reader.Name;
+				}
+			}
 
-        public string HeaderLine1 { get { return _headerLine1; } set { _headerLine1 = value; } }
-        public string HeaderLine2 { get { return _headerLine2; } set { _headerLine2 = value; } }
-        public string HeaderLine3 { get { return _headerLine3; } set { _headerLine3 = value; } }
-        public string HeaderLine4 { get { return _headerLine4; } set { _headerLine4 = value; } }
-        public string TrailerLine1 { get { return _trailerLine1; } set { _trailerLine1 = value; } }
-        public string TrailerLine2 { get { return _trailerLine2; } set { _trailerLine2 = value; } }
-        public bool PrintSignatureLineForEmvNoCvm { get { return _printSignatureLineForEmvNoCvm; } set { _printSignatureLineForEmvNoCvm = value; } }
+			return "";
+		}
 
-        /// <summary>
-        /// The signature line for EMV with no CVM starts enabled, and SetDefaultValues leaves that
-        /// setting alone.
-        /// </summary>
-        public PTxCoreConfigReceipt()
-        {
-            _headerLine1 = "";
-            _headerLine2 = "";
-            _headerLine3 = "";
-            _headerLine4 = "";
-            _trailerLine1 = "";
-            _trailerLine2 = "";
-            _printSignatureLineForEmvNoCvm = true;
-        }
 
-        public override string ToString()
-        {
-            return "PTxCore Receipt Properties";
-        }
+		/// <summary>
+		/// The XmlRoot names on these classes are defaults only, because XmlFileHelper always
+		/// passes an explicit root name to the serializer.
+		/// </summary>
+		[XmlRoot("PTxEngineSettings")]
+		public class ConfigObject
+		{
+			/// <summary>
+			/// Public field serialized as an attribute. A file that has no such attribute keeps the
+			/// running version after loading.
+			/// </summary>
+			[XmlAttribute] public string PTxCoreVersion = PTxCoreProperties.Version;
+			private PTxCoreConfigMerchant _merchantProperties;
+			private PTxCoreConfigTerminal _terminalProperties;
+			private PTxCoreConfigHost _hostProperties;
+			private PTxCoreConfigPINPad _pinpadProperties;
+			private PTxCoreConfigEmv _emvProperties;
+			private PTxCoreConfigReceipt _receiptProperties;
+			private PTxCoreConfigCommsAgent _commsAgentProperties;
+			private PTxCoreConfigContactless _contactlessProperties;
 
-        public void SetDefaultValues()
-        {
-            _headerLine1 = "Header Line 1";
-            _headerLine2 = "Header Line 2";
-            _headerLine3 = "Header Line 3";
-            _headerLine4 = "Header Line 4";
-            _trailerLine1 = "Thank You";
-            _trailerLine2 = "Have a nice day";
-        }
+			/// <summary>
+			/// Every section is created here because the serializer calls this constructor, so a
+			/// section that is missing from a file comes back with default values rather than null.
+			/// </summary>
+			public ConfigObject() {
+				_merchantProperties = new PTxCoreConfigMerchant();
+				_terminalProperties = new PTxCoreConfigTerminal();
+				_hostProperties = new PTxCoreConfigHost();
+				_pinpadProperties = new PTxCoreConfigPINPad();
+				_emvProperties = new PTxCoreConfigEmv();
+				_contactlessProperties = new PTxCoreConfigContactless();
+				_receiptProperties = new PTxCoreConfigReceipt();
+				_commsAgentProperties = new PTxCoreConfigCommsAgent();
+			}
 
-        /// <summary>
-        /// There are no rules for receipt text, so any value, including an empty one, is accepted.
-        /// </summary>
-        public void Validate()
-        {
-        }
-    }
+			public PTxCoreConfigMerchant Merchant {
+				get { return _merchantProperties; }
+				set { _merchantProperties = value; }
+			}
+
+			public PTxCoreConfigTerminal Terminal {
+				get { return _terminalProperties; }
+				set { _terminalProperties = value; }
+			}
+
+			public PTxCoreConfigHost Host {
+				get { return _hostProperties; }
+				set { _hostProperties = value; }
+			}
+
+			public PTxCoreConfigPINPad PINPad {
+				get { return _pinpadProperties; }
+				set { _pinpadProperties = value; }
+			}
+
+			public PTxCoreConfigEmv EMV {
+				get { return _emvProperties; }
+				set { _emvProperties = value; }
+			}
+
+			public PTxCoreConfigContactless Contactless {
+				get { return _contactlessProperties; }
+				set { _contactlessProperties = value; }
+			}
+
+			public PTxCoreConfigReceipt Receipt {
+				get { return _receiptProperties; }
+				set { _receiptProperties = value; }
+			}
+
+			public PTxCoreConfigCommsAgent CommsAgent {
+				get { return _commsAgentProperties; }
+				set { _commsAgentProperties = value; }
+			}
+
+
+			public override string ToString()
+			{
+				return "PTxCore Config Object";
+			}
+			public void SetDefaultValues()
+			{
+				_merchantProperties.SetDefaultValues();
+				_terminalProperties.SetDefaultValues();
+				_hostProperties.SetDefaultValues();
+				_pinpadProperties.SetDefaultValues();
+				_emvProperties.SetDefaultValues();
+				_contactlessProperties.SetDefaultValues();
+				_receiptProperties.SetDefaultValues();
+				_commsAgentProperties.SetDefaultValues();
+			}
+
+			public void Validate()
+			{
+				_merchantProperties.Validate();
+				_terminalProperties.Validate();
+				_hostProperties.Validate();
+				_pinpadProperties.Validate();
+				_emvProperties.Validate();
+				_contactlessProperties.Validate();
+				_receiptProperties.Validate();
+				_commsAgentProperties.Validate();
+			}
+		}
+
+
+		[XmlRoot("PTxEngineCAKeys")]
+		public class CaKeyListObject
+		{
+			private List<PTxCoreConfigCaKey> _caKeys;
+			[XmlAttribute]
+			public string PTxCoreVersion = PTxCoreProperties.Version;
+
+			public CaKeyListObject() {
+				_caKeys = new List<PTxCoreConfigCaKey>();
+			}
+
+			/// <summary>
+			/// Keeps the list passed in, not a copy.
+			/// </summary>
+			public CaKeyListObject(List<PTxCoreConfigCaKey> caKeys) {
+				_caKeys = caKeys;
+			}
+
+			[XmlElement("CAKey")]
+			public List<PTxCoreConfigCaKey> CAKeys {
+				get { return _caKeys; }
+				set { _caKeys = value; }
+			}
+
+			public override string ToString() {
+				return "PTxCore CAKey Config Object";
+			}
+
+			/// <summary>
+			/// An empty key list is an error, not just a null one.
+			/// </summary>
+			public void Validate() {
+				if (_caKeys == null)
+					throw new PTxCoreException("CA Key Table is null");
+				if (_caKeys.Count == 0)
+					throw new PTxCoreException(Message.GetOperatorText(Message.OperatorMessageID.CAKEY_LIST_EMPTY));
+
+				foreach (PTxCoreConfigCaKey caKey in _caKeys)
+					caKey.Validate();
+			}
+		}
+
+		[XmlRoot("PTxEngineBinTable")]
+		public class BinTableObject
+		{
+			private List<PTxCoreConfigBinRange> _binTable;
+			[XmlAttribute]
+			public string PTxCoreVersion = PTxCoreProperties.Version;
+
+			public BinTableObject() {
+				_binTable = new List<PTxCoreConfigBinRange>();
+			}
+
+			public BinTableObject(List<PTxCoreConfigBinRange> binTable)
+			{
+				_binTable = binTable;
+			}
+
+			[XmlElement("BINRange")]
+			public List<PTxCoreConfigBinRange> BinTable
+			{
+				get { return _binTable; }
+				set { _binTable = value; }
+			}
+
+			public override string ToString()
+			{
+				return "PTxCore BIN Table Object";
+			}
+
+			public void Validate()
+			{
+				if (_binTable == null)
+					throw new PTxCoreException("BIN Table is null");
+				if (_binTable.Count == 0)
+					throw new PTxCoreException("BIN Table is empty");
+
+				foreach (PTxCoreConfigBinRange binRange in _binTable)
+					binRange.Validate();
+			}
+		}
+
+		[XmlRoot("PTxEngineVisaDRLTable")]
+		public class VisaDRLTableObject
+		{
+			private List<PTxCoreConfigDynamicReaderLimit> _visaDRLTable;
+			[XmlAttribute]
+			public string PTxCoreVersion = PTxCoreProperties.Version;
+
+			public VisaDRLTableObject()
+			{
+				_visaDRLTable = new List<PTxCoreConfigDynamicReaderLimit>();
+			}
+
+			public VisaDRLTableObject(List<PTxCoreConfigDynamicReaderLimit> visaDRLTable)
+			{
+				_visaDRLTable = visaDRLTable;
+			}
+
+			[XmlElement("VisaDRL")]
+			public List<PTxCoreConfigDynamicReaderLimit> VisaDRLTable
+			{
+				get { return _visaDRLTable; }
+				set { _visaDRLTable = value; }
+			}
+
+			public override string ToString()
+			{
+				return "PTxCore Visa Dynamic Reader Limit Table Object";
+			}
+
+			public void Validate()
+			{
+				if (_visaDRLTable == null)
+					throw new PTxCoreException("BIN Table is null");
+				if (_visaDRLTable.Count == 0)
+					throw new PTxCoreException("BIN Table is empty");
+
+				foreach (PTxCoreConfigDynamicReaderLimit binRange in _visaDRLTable)
+					binRange.Validate();
+			}
+		}
+	}
+
+
+	/// <summary>
+	/// Reads and writes one serializable type under a caller-chosen root element name.
+	/// </summary>
+	internal class XmlFileHelper<T>
+	{
+		#region Internal Properties
+
+		private string _xmlRootAttributeName;
+		#endregion
+		public XmlFileHelper(string xmlRootAttributeName) {
+			_xmlRootAttributeName = xmlRootAttributeName;
+		}
+
+		public T LoadFromFile(string fileName) {
+			if (!File.Exists(fileName))
+				throw new PTxCoreException("File does not exist: " + fileName);
+
+			using (TextReader reader = new StreamReader(fileName))
+			using (XmlReader xmlReader = XmlReader.Create(reader, new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null })) {
+				XmlSerializer serializer = new XmlSerializer(typeof (T), new XmlRootAttribute(_xmlRootAttributeName));
+				T retObj = (T) serializer.Deserialize(xmlReader);
+				return retObj;
+			}
+		}
+
+		public bool SaveToFile(string fileName, T xmlDataObject) {
+			if (fileName.Length == 0)
+				throw new PTxCoreException("FileName is empty");
+
+			// Creates a missing folder and an empty file before writing. A file name with no
+			// folder part makes GetDirectoryName return an empty string: the current folder.
+			if (!File.Exists(fileName)) {
+				if (Path.GetDirectoryName(fileName).Length > 0 && !Directory.Exists(Path.GetDirectoryName(fileName)))
+					Directory.CreateDirectory(Path.GetDirectoryName(fileName));
+				FileStream file = File.Create(fileName);
+				file.Close();
+			}
+
+			// XmlTextWriter truncates an existing file, so a save fully replaces the earlier
+			// contents.
+			using (XmlTextWriter xmlWriter = new XmlTextWriter(fileName, Encoding.UTF8)) {
+				xmlWriter.Formatting = Formatting.Indented;
+				xmlWriter.Indentation = 2;
+				xmlWriter.WriteStartDocument();
+				xmlWriter.WriteComment(PTxCoreProperties.xmlCommentText);
+				XmlSerializer serializer = new XmlSerializer(typeof (T), new XmlRootAttribute(_xmlRootAttributeName));
+				XmlSerializerNamespaces Namespaces = new XmlSerializerNamespaces();
+				// The empty prefix and namespace stop the serializer from adding the xsi and xsd
+				// namespace declarations to the root element.
+				Namespaces.Add("", "");
+				serializer.Serialize(xmlWriter, xmlDataObject, Namespaces);
+				xmlWriter.WriteEndDocument();
+			}
+
+			return true;
+		}
+	}
 }

@@ -10,7 +10,7 @@ namespace Pos
 {
     /// <summary>
     /// client: the PIN pad and the payment service through EMVClient.Interface. Its settings are
-    /// 003's own, in EMVClient.dll.config beside the program (the service, the pad's folder, type
+    /// EMVClient's own, in EMVClient.dll.config beside the program (the service, the pad's folder, type
     /// and port); the point of sale's token at the service is in App.config.
     /// </summary>
     static class Client

@@ -1,10 +1,10 @@
 /*
  * Stand-in for the native record-encryption library TranFinalDll (TranFinalDll.dll /
- * TranFinalDll64.dll) that 006_EmvTran calls through BindingDll / BindingDll64.
+ * TranFinalDll64.dll) that EmvTran calls through BindingDll / BindingDll64.
  * It is a keyed, reversible cipher: an RC4 key stream made from val1 is XORed over a
  * 4-byte check value followed by the data. OpenT refuses data whose check value does not
  * match, so a record opened with another key does not decrypt. IV is not used.
- * 006_EmvTran/EmvTran.csproj builds it with gcc into files named TranFinalDll64.dll and
+ * EmvTran/EmvTran.csproj builds it with gcc into files named TranFinalDll64.dll and
  * TranFinalDll.dll, which Mono loads by those names.
  */
 #include <string.h>

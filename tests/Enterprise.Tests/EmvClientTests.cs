@@ -28,7 +28,7 @@ namespace Enterprise.Tests
     /// EMVClient.Interface as the point of sale calls it, with its settings in
     /// EMVClient.dll.config (written beside the assembly for each test), against the stand-ins:
     /// iCreditService over data/ with a copy of its folder, CardHost, and the VegaPinPad on a
-    /// serial line (a socat pseudo-terminal pair), since 003 names its PIN pad by a port.
+    /// serial line (a socat pseudo-terminal pair), since EMVClient names its PIN pad by a port.
     /// </summary>
     [Collection(nameof(EmvClientTests))]
     public class EmvClientTests : IDisposable
@@ -61,7 +61,7 @@ namespace Enterprise.Tests
             Directory.Delete(dir, true);
         }
 
-        /// <summary>003's own settings: the service stand-in, the pad's folder, type and port.</summary>
+        /// <summary>EMVClient's own settings: the service stand-in, the pad's folder, type and port.</summary>
         void Settings(string port)
         {
             Func<string, string, XElement> add = (key, value) => new XElement("add", new XAttribute("key", key), new XAttribute("value", value));
@@ -73,7 +73,7 @@ namespace Enterprise.Tests
 
         /// <summary>
         /// Runs a call that opens the pad on a new serial line to it: once the driver has closed a
-        /// pseudo-terminal, the reader 008's SerialLink left on it takes the first bytes the pad
+        /// pseudo-terminal, the reader TELNOVO.PaymentTransactionEngine's SerialLink left on it takes the first bytes the pad
         /// sends after a reopen.
         /// </summary>
         T OnNewLine<T>(Func<T> call)

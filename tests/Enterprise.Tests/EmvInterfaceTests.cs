@@ -279,7 +279,7 @@ namespace Enterprise.Tests
     }
 
     /// <summary>
-    /// The PIN pad set-up and transactions through EmvInterface.clsRequestTreatment, 005 and the
+    /// The PIN pad set-up and transactions through EmvInterface.clsRequestTreatment, EmvPinpad and the
     /// engine to the VegaPinPad stand-in over TCP. The drivers folder is process-wide, so these run in the
     /// PIN pad collection.
     /// </summary>

@@ -19,7 +19,7 @@ namespace Enterprise.Tests
     }
 
     /// <summary>
-    /// 005 EmvPinpad through the engine (lib/PTxEngine) and the Ingenico CPX driver, against the
+    /// EmvPinpad through the engine (lib/PTxEngine) and the Ingenico CPX driver, against the
     /// VegaPinPad stand-in over TCP; the working directory holds the shipped data/ settings.
     /// </summary>
     [Collection(nameof(EmvPinpadTests))]

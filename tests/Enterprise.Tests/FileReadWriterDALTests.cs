@@ -8,7 +8,7 @@ using Model;
 using ModelInsideData;
 using Xunit;
 
-/// <summary>The parameter, vector, start and data files (007 through BLL and DALFactory).</summary>
+/// <summary>The parameter, vector, start and data files (FileReadWriterDAL through BLL and DALFactory).</summary>
 public class FileReadWriterDALTests : IDisposable
 {
     delegate RecordInfo Reader(string path, out string err);

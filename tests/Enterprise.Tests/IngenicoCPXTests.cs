@@ -14,7 +14,7 @@ using Xunit;
 
 namespace Enterprise.Tests
 {
-    /// <summary>The Ingenico CPX driver (001) against the VegaPinPad stand-in.</summary>
+    /// <summary>The Ingenico CPX driver against the VegaPinPad stand-in.</summary>
     public class IngenicoCPXTests : IDisposable
     {
         private readonly string _dir = Path.Combine(Path.GetTempPath(), "cpx-" + Guid.NewGuid().ToString("N"));

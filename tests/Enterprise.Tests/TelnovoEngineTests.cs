@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Enterprise.Tests
 {
-    /// <summary>008: engine settings, transaction rules, tags, texts, host message packers, receipts.</summary>
+    /// <summary>TELNOVO.PaymentTransactionEngine: engine settings, transaction rules, tags, texts, host message packers, receipts.</summary>
     public class TelnovoEngineTests : IDisposable
     {
         private readonly string _dir = Path.Combine(Path.GetTempPath(), "telnovo-" + Guid.NewGuid().ToString("N"));

@@ -18,7 +18,7 @@ namespace Model
     /// <summary>Header of the 1802 download record.</summary>
     public class HeaderDownloadInfo { }
 
-    /// <summary>Download record 1802 (read only inside 007).</summary>
+    /// <summary>Download record 1802 (read only inside FileReadWriterDAL).</summary>
     public class DownloadInfo_1802 : RecordInfo
     {
         public HeaderDownloadInfo header = new HeaderDownloadInfo();

@@ -81,7 +81,7 @@ namespace ModelData
         REFUND = 77,
         refundComplementary = 78,
         REFUSE = 79,
-        REGULAR_CREDIT = REGULAR, // 004 checkDccEnabled: the tran types 01 and 03 a DCC offer is for
+        REGULAR_CREDIT = REGULAR, // EmvInterface checkDccEnabled: the tran types 01 and 03 a DCC offer is for
         REGULAR_DEBIT = Debit,
         regularDebit = 82,
         reOccuring = 83,
@@ -112,8 +112,8 @@ namespace ModelData
         cash = 15,
         credit = 22,
         Debit = 3,
-        PAY = Debit, // 002 checkAuthDeal reads as PAY the charge that 004 reads as Debit
-        charge = Debit, // and 002 clsGlobalF.initReceiptObj as charge
+        PAY = Debit, // CnpInterface checkAuthDeal reads as PAY the charge that EmvInterface reads as Debit
+        charge = Debit, // and CnpInterface clsGlobalF.initReceiptObj as charge
     }
 
     public enum PanEntryMode
@@ -150,7 +150,7 @@ namespace ModelData
         ELECTRONIC_PDA = 32,
         emv2 = 33,
         emv3 = 34,
-        emvContact = chip, // 004 settingDealTypeFlag: a chip card read by the PIN pad
+        emvContact = chip, // EmvInterface settingDealTypeFlag: a chip card read by the PIN pad
         emvContactFallback = 36,
         EntryContactlessContact = 37,
         EntryContactlessContactless = 38,
@@ -163,7 +163,7 @@ namespace ModelData
         followInstructions = 45,
         HEBREW_TIRA = 46,
         Ic = 47,
-        ICC = chip, // 004 AshStart: no track-2 rewrite or blockade check for a chip read
+        ICC = chip, // EmvInterface AshStart: no track-2 rewrite or blockade check for a chip read
         ICC_SwipedAccountNumber = 49,
         IccDowngradeToMagStripe = 50,
         IDT1 = 51,
@@ -227,16 +227,16 @@ namespace ModelData
         SwipeCanceled = 112,
         TimeupCapture = 113,
         TLMTYK = 114,
-        Track2 = isoSwipeTrack2, // 004 AshStart marks a track-2 entry so, and settingDealTypeFlag reads it as isoSwipeTrack2
+        Track2 = isoSwipeTrack2, // EmvInterface AshStart marks a track-2 entry so, and settingDealTypeFlag reads it as isoSwipeTrack2
         TTScanning = 116,
         TTScanningMobile = 117,
         Typed = 118,
         Typed2 = 119,
-        chip = 5, // the chip read 004 PinPadStart marks "5" (the "5" that 004 clsGlobalF calls CARD_SWIPED_5)
+        chip = 5, // the chip read EmvInterface PinPadStart marks "5" (the "5" that EmvInterface clsGlobalF calls CARD_SWIPED_5)
         contactLess = 21,
         Magnetic = 68,
         Manual = 77,
-        MANPIK_NO_SWIPE = Manual, // 002 reads the manual entry AshStart sets as MANPIK_NO_SWIPE (phone deal, no card)
+        MANPIK_NO_SWIPE = Manual, // CnpInterface reads the manual entry AshStart sets as MANPIK_NO_SWIPE (phone deal, no card)
     }
 
     public enum CreditTerms
@@ -251,7 +251,7 @@ namespace ModelData
         CRDT_CREDIT = 8,
         CRDT_DEBIT = 9,
         CRDT_PAYMENTS = 10,
-        CRDT_SINGLE = 1, // 004 clsGlobalF.checkCreditTerms: the regular single credit the request defaults to ("1")
+        CRDT_SINGLE = 1, // EmvInterface clsGlobalF.checkCreditTerms: the regular single credit the request defaults to ("1")
         Credit = 12,
         creditFixedInstallment = 13,
         debit = 14,
@@ -271,20 +271,20 @@ namespace ModelData
         iPay = 28,
         Isracredit = 29,
         IssuerSpecificInstallments = 30,
-        NORMAL = 1, // regular terms, one digit in field 57 like the 6 and 8 that 002 clsGlobalF.buildBitMap compares
+        NORMAL = 1, // regular terms, one digit in field 57 like the 6 and 8 that CnpInterface clsGlobalF.buildBitMap compares
         notAuthDebit = 32,
         PAYMENTS = 33,
         PropreitryClubContract = 34,
         regularClha = 36,
-        RegularDeal = 1, // the regular deal 004 clsInputF accepts, the "1" it defaults to
-        REGULLAR = 1, // 004 clsGlobalF reads the regular terms under this spelling too
+        RegularDeal = 1, // the regular deal EmvInterface clsInputF accepts, the "1" it defaults to
+        REGULLAR = 1, // EmvInterface clsGlobalF reads the regular terms under this spelling too
         special = 39,
         t_defaul = 40,
         TLUM = 41,
         Regular = REGULAR,
         regular = REGULAR,
-        REGULAR = NORMAL, // the regular terms the request defaults to (002 clsInputF)
-        YatBefiry = NORMAL // 002 checkCreditTerms reads as YatBefiry the regular terms (ragil_auth) that 004 reads as Regular
+        REGULAR = NORMAL, // the regular terms the request defaults to (CnpInterface clsInputF)
+        YatBefiry = NORMAL // CnpInterface checkCreditTerms reads as YatBefiry the regular terms (ragil_auth) that EmvInterface reads as Regular
     }
 
     public enum ParameterJ
@@ -732,12 +732,12 @@ namespace ModelData
         PAYMENT = 35,
         PhoneOrderDeferred = 36,
         ReadMagnetic = 37,
-        regularMagneticDeal = SMART, // 004: a card present with its track (swiped or keyed), a deal of this (smart) terminal that AshEnd records
+        regularMagneticDeal = SMART, // EmvInterface: a card present with its track (swiped or keyed), a deal of this (smart) terminal that AshEnd records
         RETAILER = 39,
         serverSideMobileDeal = 40,
-        SIGN_ON_IMEDIATE = SMART, // 004 checkCardNotExist: a card present, signed on the spot: no phone-deal checks
+        SIGN_ON_IMEDIATE = SMART, // EmvInterface checkCardNotExist: a card present, signed on the spot: no phone-deal checks
         SMART = 42,
-        smartCardDeal = SMART, // 004 settingDealTypeFlag: a chip card read by the PIN pad
+        smartCardDeal = SMART, // EmvInterface settingDealTypeFlag: a chip card read by the PIN pad
         TAKLOT = 44,
         ThleiaDiferedPhone = 45,
         TYPE_ASHRATY = 46,
@@ -871,7 +871,7 @@ namespace ModelData
 
     public enum SourceUpdate
     {
-        AshStart = UpdateFileAdditionalParmavitamOrcreditCal, // 004 clsGlobalF.updateOutputObj: the request's own fields, integrated 0
+        AshStart = UpdateFileAdditionalParmavitamOrcreditCal, // EmvInterface clsGlobalF.updateOutputObj: the request's own fields, integrated 0
         AshStart_OutputObj = CreateRequest_Updatedb, // the card's issuer, brand and terminal fields
         AshStartFp = UpdateOutObjWithExistR_F59U_UID, // a completion: the original transaction's fields
         AshStartPinpad = DownloadFile_CreateTrans, // the status pair and its description
@@ -900,7 +900,7 @@ namespace ModelData
         UpdateFileAdditionalParmavitamOrcreditCal = 33,
         UpdateOutObjWithExistR_F59U_UID = 34,
         WRITERECORD = CreateplainResponse, // the chip tags and trace numbers of the record
-        // The steps 002 clsRequestTreatment names, as 002 clsGlobalF.updateOutputObj numbers them.
+        // The steps CnpInterface clsRequestTreatment names, as CnpInterface clsGlobalF.updateOutputObj numbers them.
         REQUEST = Proc1,
         AUTH = Proc2,
         RESPONSE = Proc2,
@@ -951,7 +951,7 @@ namespace ModelData
         None = 18,
         regularCompany = 19,
         Tourist = 20,
-        TOURIST_CARD = 0, // 004 AshStart: issuer code 0, a foreign (tourist) card, checked by clsTourist
+        TOURIST_CARD = 0, // EmvInterface AshStart: issuer code 0, a foreign (tourist) card, checked by clsTourist
         DINERS = 8,
     }
 

@@ -109,10 +109,10 @@ namespace ModelData
         const_ErrorGlobal_777_INVALID_ERROR = 777,
         Devision_by_zero = 777,
         ERR_ASHSTATUS_777 = 777,
-        NoError = 777, // a card or request status that nothing has set (002 clsDoorStepExamination)
-        SheetError = 777, // the same start value, as 002 clsGlobalF.checkApplicativeDetails reads it
+        NoError = 777, // a card or request status that nothing has set (CnpInterface clsDoorStepExamination)
+        SheetError = 777, // the same start value, as CnpInterface clsGlobalF.checkApplicativeDetails reads it
         errApproved777 = 777,
-        sSuccess = 777, // 004 updateHostResult: the status AshAuth leaves after a host approval (ContinuePinpad)
+        sSuccess = 777, // EmvInterface updateHostResult: the status AshAuth leaves after a host approval (ContinuePinpad)
         STATUS_777 = 777,
         CannotProsses = 997,
         ERR997 = 997,
@@ -254,7 +254,7 @@ namespace ModelData
         ComponentNotFound = 10088,
         CONFIGURATION_FILE_ERROR = 10089,
         ContactlessAtmThresholdExceeded = 10090,
-        ContinuePinpad = 777, // 004 AshAuth: go on (to the host when there is a reason); AshEnd reads it as the approved 777
+        ContinuePinpad = 777, // EmvInterface AshAuth: go on (to the host when there is a reason); AshEnd reads it as the approved 777
         Credit_Type_Code_Not_Suitable_For_Card_Type = 10092,
         CreditNotAuth = 10093,
         CreditTermsNotInCreditLevel = 10094,
@@ -298,7 +298,7 @@ namespace ModelData
         EmptyList = 10132,
         EmptySapakMutav = 10133,
         eMsgNotBuildForTrans = 10134,
-        EMV_NONE = 0, // 004 AshDcc: the clean status AshStart leaves, which may ask for an offer
+        EMV_NONE = 0, // EmvInterface AshDcc: the clean status AshStart leaves, which may ask for an offer
         EncodingPanError = 10136,
         END_OF_FILE = 10137,
         eNoMsgSend = 10138,
@@ -358,7 +358,7 @@ namespace ModelData
         Error_Card_Name = 10192,
         Error_Card_Scale = 10193,
         ERROR_CASHIER_CONTROL = 10194,
-        ERROR_CLIENT_CANCEL = 777, // 004 *Web: the status that goes on to the next step (START_G from AshStart, the PIN pad going on to AshEnd)
+        ERROR_CLIENT_CANCEL = 777, // EmvInterface *Web: the status that goes on to the next step (START_G from AshStart, the PIN pad going on to AshEnd)
         ERROR_COMPANIES_IN_VECTOR_DATA = 10196,
         ERROR_IN_KILOMETER = 10197,
         ERROR_IN_PARAM_DATA = 10198,
@@ -376,7 +376,7 @@ namespace ModelData
         ErrorStandinFloor = 10210,
         errorTranCorruptedFile = 10211,
         errorTranFileDefinisionFailed = 10212,
-        errorUnknown = 999, // 004 clsRequestTreatment returns it where the output says "999"
+        errorUnknown = 999, // EmvInterface clsRequestTreatment returns it where the output says "999"
         errorWriteToFile = 10214,
         errorWritingToFile = 10215,
         errOther = 10216,
@@ -565,7 +565,7 @@ namespace ModelData
         noDataInfoFound = 10400,
         NoINT = 10401,
         noLimNegCliamInfoFound = 10402,
-        NONE = 0, // no error: what a parsed card leaves (004 clsTrack2), which 004 clsInputF.init takes as a clean request
+        NONE = 0, // no error: what a parsed card leaves (EmvInterface clsTrack2), which EmvInterface clsInputF.init takes as a clean request
         NoServiceHeloOnly = 10404,
         NoServiceNoHelo = 10405,
         NoServices = 10406,
@@ -598,7 +598,7 @@ namespace ModelData
         OPEN_CARD_6_3_STRING = 10433,
         OPEN_CARD_VEC_5_6 = 10434,
         OTHER_ACQUISIITION = 10435,
-        OTHER_ERROR = 777, // the unset status a PIN pad object starts with (005 clsPinPad), which 004 reads as ashStatus777
+        OTHER_ERROR = 777, // the unset status a PIN pad object starts with (EmvPinpad clsPinPad), which EmvInterface reads as ashStatus777
         OUT_RANGE_SERIAL_NUMBER = 10437,
         OUT_RANGE_SERIAL_NUMBER_6_3 = 10438,
         outOfMemory = 10439,
@@ -673,7 +673,7 @@ namespace ModelData
         SpTypeDefferdNotAuth = 10509,
         StandinSelfFalsRungOver = 10510,
         START_CALLFOR_ALLOW = 10511,
-        START_G = 777, // a clean start: 004 AshStart gives a PIN pad status of NO_ERROR or the unset 777 this value, AshAuth goes on with it as ContinuePinpad
+        START_G = 777, // a clean start: EmvInterface AshStart gives a PIN pad status of NO_ERROR or the unset 777 this value, AshAuth goes on with it as ContinuePinpad
         START_GET_PARAMM_CLALIM = 10513,
         START_PINPADOBJ_ERROR = 10514,
         START_TRANSACTION_FAILED = 10515,

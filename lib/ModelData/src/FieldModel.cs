@@ -375,7 +375,7 @@ namespace ModelData
         Text = 4,
         _wAnsi = 5,
         Unicode = 5,
-        linkage = 2, // 004 UpdateRequestObj builds the numeric composite fields 7, 9, 11 and 22 as linkage
+        linkage = 2, // EmvInterface UpdateRequestObj builds the numeric composite fields 7, 9, 11 and 22 as linkage
         TextNum = 7,
         TextNumHebrew = 8,
         TextNumHebrewLogic = 9,

@@ -32,12 +32,12 @@ namespace ModelInsideData
         }
     }
 
-    // 002's clsGlobalF.ResponseObjInit.cs names this type in a using alias it does not use.
+    // CnpInterface's clsGlobalF.ResponseObjInit.cs names this type in a using alias it does not use.
     public static class modelInside { }
 }
 
 namespace ModelInsideData.Recipe
 {
-    // 004's clsGlobalF.InitReceipt.cs imports this namespace; nothing from it is used.
+    // EmvInterface's clsGlobalF.InitReceipt.cs imports this namespace; nothing from it is used.
     internal static class NamespaceMarker { }
 }

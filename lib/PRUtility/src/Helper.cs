@@ -10,7 +10,7 @@ using System.Text.RegularExpressions;
 namespace PRUtility
 {
     /// <summary>
-    /// Helpers shared by the parameter-file readers (007) and the interfaces (002/004): fixed-width
+    /// Helpers shared by the parameter-file readers (FileReadWriterDAL) and the interfaces (CnpInterface/EmvInterface): fixed-width
     /// formatting, the six-digit file dates, paths, file writes and the log.
     /// </summary>
     public static class Helper

@@ -6,7 +6,7 @@ using System.Reflection;
 namespace StructSerializer
 {
     /// <summary>
-    /// Field-level reads of fixed-width record lines for the 007 readers: a slice of the line is
+    /// Field-level reads of fixed-width record lines for the FileReadWriterDAL readers: a slice of the line is
     /// converted to the field's type (numbers from the trimmed text, dates through
     /// Helper.GetShortDate, strings as they stand) and set on the object.
     /// </summary>

@@ -22,12 +22,12 @@ namespace StructSerializer
 
 namespace StructSerializer.Attributes
 {
-    // 007's IPosition.cs imports this namespace; nothing in it is used.
+    // FileReadWriterDAL's IPosition.cs imports this namespace; nothing in it is used.
     internal static class NamespaceMarker { }
 }
 
 namespace FileReadWriterDAL.StructRead
 {
-    // 007's Vector_5_41/44/60/61/64 import this namespace; nothing in it is used.
+    // FileReadWriterDAL's Vector_5_41/44/60/61/64 import this namespace; nothing in it is used.
     internal static class NamespaceMarker { }
 }

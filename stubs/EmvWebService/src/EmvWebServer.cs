@@ -1,7 +1,7 @@
 // Stand-in for the SOAP service EmvRequest (namespace http://shva.co.il/xmlwebservices/) that the
 // *Web entry points of EmvInterface.clsRequestTreatment call through the generated proxy
 // EmvInterface.EMVWeb.EmvRequest. It is not the real service: it answers the operations those
-// entry points call (AshStart, AshAuth, AshEnd, AshFull, AshDcc) by handing each request to 004's
+// entry points call (AshStart, AshAuth, AshEnd, AshFull, AshDcc) by handing each request to EmvInterface's
 // own clsRequestTreatment, with the folders of its treatment (data/ and the card host of AuthHost).
 // Its answer to AshStart follows the entry points' contract: ERROR_CLIENT_CANCEL where the
 // treatment's start leaves the transaction free to go on, any other result as it is.
@@ -22,7 +22,7 @@ namespace EmvWebService
     /// <summary>
     /// Serves SOAP 1.1 document/literal requests over HTTP. Each request and response is read and
     /// written with XmlSerializer from the proxy method's own parameters, so both sides agree on
-    /// the shape. The proxy objects are copied to 004's local types (clsRequestTreatment.CopyObjTo),
+    /// the shape. The proxy objects are copied to EmvInterface's local types (clsRequestTreatment.CopyObjTo),
     /// the treatment's method of the same name runs on them, and the objects it hands back by ref
     /// are copied to the proxy types for the reply. MerchantNumber, UserName and Password are not
     /// checked.
@@ -171,7 +171,7 @@ namespace EmvWebService
             }
             object result = local.Invoke(t, args);
             // The service's AshStart answers ERROR_CLIENT_CANCEL for a start that leaves the
-            // transaction free to go on (the clean status and not stopped): 004's *Web entry points
+            // transaction free to go on (the clean status and not stopped): EmvInterface's *Web entry points
             // go on to the PIN pad's authorisation only on that answer.
             if (proxy.Name == "AshStart" && (int)result == (int)ModelData.ErrorGlobal.Success && !((EmvInterface.clsGlobal)args[2]).shareD.bStopExamine)
                 result = (int)ModelData.ErrorGlobal.ERROR_CLIENT_CANCEL;

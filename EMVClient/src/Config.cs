@@ -78,7 +78,7 @@ namespace EMVClient
 
         /// <summary>
         /// Maps the PINPAD_TYPE setting string to a device type. Any unlisted value, including
-        /// null, gives verifone, the same as "1". 005 names pad families, not models: the i models are
+        /// null, gives verifone, the same as "1". EmvPinpad names pad families, not models: the i models are
         /// the Ingenico CPX family, the ind models Ingenico RBA, the others the Verifone family.
         /// </summary>
         internal static EmvPinpad.clsPinPad.pinpadType GetPinPadType(string pinpiadType)

@@ -274,8 +274,7 @@ namespace EmvInterface
                     {
                         // The latest accepted due date is one year from now, in the same yyMMdd
                         // integer form as dueDate. A due date after that fails with 414.
-                        DateTime latestDueDate = DateTime.Now;
-                        latestDueDate = latestDueDate.AddYears(1);
+                        DateTime latestDueDate = DateTime.Now.AddYears(1);
 
                         // DUE_DATE_AUTH_ONMONTH permits a fixed-date charge only with single
                         // credit terms.

@@ -61,10 +61,12 @@ namespace CnpInterface
                         case ModelData.ErrorGlobal.intOk:
                             iCurFromPos = VecTrack2Mask.info.repetitions[VecTrack2Mask.iEntry].From_pos;
                             iCurLen     = VecTrack2Mask.info.repetitions[VecTrack2Mask.iEntry].len;
-                            // A 0/0 entry means the track is shown as it is.
+                            // A 0/0 entry means the track is shown as it is; the next entry
+                            // is looked up after it.
                             if (iCurFromPos == 0 && iCurLen == 0)
                             {
                                 track2Screen = outbuf;
+                                VecTrack2Mask.iEntry++;
                                 break;
                             }
                             // Worked example: separatorIndex 16 and From_pos 5 give position 21.
@@ -93,12 +95,13 @@ namespace CnpInterface
                             outbuf = track2Screen;
                             VecTrack2Mask.iEntry++;
                             break;
-                        // Invalid data or a missing vector file gives the unmasked track.
+                        // Invalid data or a missing vector file gives "", never the
+                        // unmasked track.
                         case ModelData.ErrorGlobal.INVALID_DATA:
-                            track2Screen = sTrack2.track2;
+                            track2Screen = "";
                             break;
                         case ModelData.ErrorGlobal.strInvalidDb:
-                            track2Screen = sTrack2.track2;
+                            track2Screen = "";
                             break;
                         case ModelData.ErrorGlobal.intNoDataFound:
                             break;
@@ -174,13 +177,12 @@ namespace CnpInterface
                     }
                 }
                 // Month must be 1-12 and day 1-31, with no check of the month's length. Hour must
-                // be 1-23, so hour 00 is rejected. Minutes and seconds must be 0-59.
+                // be 0-23, and minutes and seconds 0-59.
                 if ((Convert.ToInt32(sTmpDate.Substring(0, 2)) > 12) ||
                      (Convert.ToInt32(sTmpDate.Substring(0, 2)) == 0) ||
                      (Convert.ToInt32(sTmpDate.Substring(2, 2)) > 31) ||
                      (Convert.ToInt32(sTmpDate.Substring(2, 2)) == 0) ||
                      (Convert.ToInt32(sTmpTime.Substring(0, 2)) > 23) ||
-                     (Convert.ToInt32(sTmpTime.Substring(0, 2)) == 0) ||
                      (Convert.ToInt32(sTmpTime.Substring(2, 2)) > 59) ||
                      (Convert.ToInt32(sTmpTime.Substring(4, 2)) > 59) )
                 {

@@ -729,9 +729,9 @@ namespace CnpInterface
                                 dal.shareD.bStopExamine = true;
                                 break;
                         }
-                         dal.shareD.ashtvrCode(Ashtvr.BrndFail, flag);
                     }
                 }
+                dal.shareD.ashtvrCode(Ashtvr.BrndFail, flag);
             }
             catch (System.Exception ex)
             {

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading.Tasks;
 using CardHost;
 using CnpInterface;
 using EmvTran;
@@ -57,6 +58,16 @@ namespace Enterprise.Tests
         }
 
         static int Status(OField f) { return int.Parse(f.valueTag); }
+
+        // A copy of the tables from data/ in the test's folder, to change one of them.
+        string Tables()
+        {
+            string tables = Path.Combine(work, "tables") + Path.DirectorySeparatorChar;
+            Directory.CreateDirectory(tables);
+            foreach (string f in Directory.GetFiles(Data))
+                File.Copy(f, Path.Combine(tables, Path.GetFileName(f)));
+            return tables;
+        }
 
         [Fact]
         public void SaleIsApprovedRecordedAndGivesBothReceipts()
@@ -124,6 +135,8 @@ namespace Enterprise.Tests
             Assert.Equal((int)ErrorGlobal.ReqAuthDefaultOkValue, t.AshStart(input, ref global));
             Assert.False(global.shareD.bStopExamine);
             Assert.Equal("2", global.outputObj.manpik.valueTag);
+            // No issuer card-file check applies to this card, and the verification codes say so.
+            Assert.Equal('2', global.shareD.getAshtvr()[(int)Ashtvr.BrndFail - 1]);
             Assert.Equal("", global.outputObj.authManpikNo.valueTag);
             using (Host())
                 Assert.Equal((int)ErrorGlobal.ReqAuthDefaultOkValue, t.AshAuth(input, ref global));
@@ -185,10 +198,7 @@ namespace Enterprise.Tests
         public void TerminalWithoutPhoneDealsRefusesTheSale()
         {
             // A copy of the tables whose terminal parameters (1003) allow no phone deals.
-            string tables = Path.Combine(work, "tables") + Path.DirectorySeparatorChar;
-            Directory.CreateDirectory(tables);
-            foreach (string f in Directory.GetFiles(Data))
-                File.Copy(f, Path.Combine(tables, Path.GetFileName(f)));
+            string tables = Tables();
             byte[] p32 = File.ReadAllBytes(Path.Combine(tables, "1003.txt"));
             for (int entry = 0; entry < 2; entry++)
                 p32[8 + entry * 179 + 39] = (byte)'0';   // phone_auth of each issuer-brand entry
@@ -197,6 +207,39 @@ namespace Enterprise.Tests
             var global = new clsGlobal();
             Assert.Equal((int)ErrorGlobal.ashStatus_307, Treatment(tables).AshStart(Request(), ref global));
             Assert.Equal(ErrorGlobal.status_E19, global.shareD.status);
+        }
+
+        [Fact]
+        public void Track2IsShownOnlyAsTheMaskRulesAllow()
+        {
+            string tables = Tables();
+            File.Delete(Path.Combine(tables, "1383.txt"));
+            var global = new clsGlobal();
+            Treatment(tables).AshStart(Request(), ref global);
+            Assert.Equal("", global.outputObj.track2.valueTag);
+
+            // A rule of start 0 and length 0 for the card's issuer, brand and type: shown as it is.
+            File.WriteAllText(Path.Combine(tables, "1383.txt"), "001" + "02" + "2" + "0" + "00" + "00");
+            global = new clsGlobal();
+            clsRequestTreatment t = Treatment(tables);
+            Assert.True(Task.Run(() => t.AshStart(Request(), ref global)).Wait(TimeSpan.FromSeconds(30)), "AshStart did not return");
+            Assert.Contains("4580000000000000", global.outputObj.track2.valueTag);
+        }
+
+        [Fact]
+        public void OriginalTimeOfAStandingOrderRefundIsCheckedForEveryHourOfTheDay()
+        {
+            string refund = "<TranType>24</TranType><StndOrdrNo>1</StndOrdrNo><StndOrdrTotalNo>2</StndOrdrTotalNo><OriginalAuthNum>1234567</OriginalAuthNum>"
+                + "<OriginalAuthorizationCodeManpik>1</OriginalAuthorizationCodeManpik><OriginalTranDate>0101</OriginalTranDate><OriginalTranTime>";
+            var oneAm = new clsGlobal();
+            var midnight = new clsGlobal();
+            var noHour = new clsGlobal();
+            Treatment().AshStart(Request("cnp-sale.xml", "<TranType>3</TranType>", refund + "013000</OriginalTranTime>"), ref oneAm);
+            Treatment().AshStart(Request("cnp-sale.xml", "<TranType>3</TranType>", refund + "003000</OriginalTranTime>"), ref midnight);
+            Treatment().AshStart(Request("cnp-sale.xml", "<TranType>3</TranType>", refund + "243000</OriginalTranTime>"), ref noHour);
+            Assert.NotEqual(ErrorGlobal.errP24S1OriginalDateHourError, oneAm.shareD.ashStatus);
+            Assert.Equal(oneAm.shareD.ashStatus, midnight.shareD.ashStatus);
+            Assert.Equal(ErrorGlobal.errP24S1OriginalDateHourError, noHour.shareD.ashStatus);
         }
 
         [Fact]

@@ -646,7 +646,7 @@ namespace EmvInterface
                     dal.receiptObj.conversionCurrency.valueTag = sReciptValue;
                     sErrorInField = "Update line 30 : conversionRate";
                     // The rate always comes from F09 of ppStatus, even for a pre-auth; an empty
-                    // F09 throws in getConversionRate.
+                    // F09 gives an empty rate.
                     dal.receiptObj.conversionRate.valueTag = getConversionRate(clsExistR.F09);
                     if (!dal.outputObj.conversionProvider.valueTag.Trim().Equals("") && !dal.outputObj.conversionProvider.valueTag.Trim('0').Equals(""))
                     {
@@ -803,12 +803,11 @@ namespace EmvInterface
         public string getConversionRate(string sValue)
         {
             string sConversionRate = "";
-            // sValue must hold at least one character, otherwise Substring throws before the try
-            // block and the exception reaches the caller.
-            string sFirstChar = sValue.Substring(0, 1);
-            string sValueWithoutFirstChar = sValue.Substring(1);
             try
             {
+                // An empty sValue makes Substring throw, and the catch returns "".
+                string sFirstChar = sValue.Substring(0, 1);
+                string sValueWithoutFirstChar = sValue.Substring(1);
                 // A leading "0" means the rate has no implied decimal places, so the remaining
                 // digits are returned unchanged.
                 if (sFirstChar.Trim('0').Equals(""))

@@ -209,8 +209,8 @@ namespace EmvInterface
             try
             {
                 ErrorGlobal status = ErrorGlobal.PROC_SUCCESS;
-                // Stays at 2 only on paths that never reach ashtvrCode. Once a file has been
-                // checked, the value sent is always 1.
+                // Stays at 2 when no file is checked; once a file has been checked, the value
+                // sent is 1.
                 int iServerOff = 2;
                 if (logXmlObj != null)
                 {
@@ -286,10 +286,10 @@ namespace EmvInterface
                                         logXmlObj.addChild2Tag("Success", "Card is open for trans according to Tkefim file");
                                     break;
                             }
-                            dal.shareD.ashtvrCode(Ashtvr.FILE_TKEFIM_MANPIK, iServerOff);
                         }
                     }
                 }
+                dal.shareD.ashtvrCode(Ashtvr.FILE_TKEFIM_MANPIK, iServerOff);
             }
             catch (Exception e)
             {

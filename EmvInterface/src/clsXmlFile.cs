@@ -194,12 +194,13 @@ namespace EmvInterface
       {
          // Reset here because the finally block deletes the file on any nonzero status.
          status = 0;
+         FileStream fileXml = null;
          try
          {
             XmlDocument doc = new XmlDocument();
             doc.XmlResolver = null;
 
-            FileStream fileXml = new FileStream(xmlFileName, FileMode.Open, FileAccess.Read,
+            fileXml = new FileStream(xmlFileName, FileMode.Open, FileAccess.Read,
                          FileShare.ReadWrite);
 
             doc.Load(fileXml);
@@ -250,8 +251,9 @@ namespace EmvInterface
          }
          finally
          {
-            // On any failure the file is removed, so the next getXmlTag or setXmlTag call rebuilds
-            // it from scratch.
+            // On any failure the stream is closed and the file removed, so the next getXmlTag or
+            // setXmlTag call rebuilds it from scratch.
+            if (fileXml != null) fileXml.Close();
             if (!status.Equals(0)) File.Delete(xmlFileName);
          }
       }

@@ -131,6 +131,8 @@ namespace Enterprise.Tests
             Assert.Equal(0, t.AshStart(input, ref pinpad, ref global));
             Assert.Equal("", global.outputObj.authManpikNo.valueTag);
             Assert.Equal("2", global.outputObj.manpik.valueTag);
+            // No issuer card-file check applies to this card, and the verification codes say so.
+            Assert.Equal('2', global.shareD.getAshtvr()[(int)Ashtvr.FILE_TKEFIM_MANPIK - 1]);
             using (Host())
                 Assert.Equal(777, t.AshAuth(input, ref pinpad, ref global));
             Assert.Equal("00", global.outputObj.f39Response.valueTag);
@@ -237,6 +239,15 @@ namespace Enterprise.Tests
             Assert.Contains("458000******0000", File.ReadAllText(Path.Combine(work, "receipt.txt")));
             Assert.True(File.Exists(Path.Combine(work, "receiptcl.txt")));
             Assert.Contains("<authManpikNo>" + global.outputObj.authManpikNo.valueTag + "</authManpikNo>", File.ReadAllText(Path.Combine(work, "intOt.xml")));
+        }
+
+        [Fact]
+        public void ConversionRate_OnTheReceipt_IsEmptyWhenTheStatusDataHasNone()
+        {
+            var globalF = new clsGlobalF(new clsGlobal(), new clsPath());
+
+            Assert.Equal("0035.25", globalF.getConversionRate("30035250"));
+            Assert.Equal("", globalF.getConversionRate(""));
         }
 
         [Fact]

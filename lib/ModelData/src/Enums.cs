@@ -947,7 +947,7 @@ namespace ModelData
         LANRITOR_DINERS = 14,
         Leumi = 15,
         LEUMICARD = 16,
-        MANPIK = 17,
+        MANPIK = 0, // EmvInterface clsGlobalF: issuer (and brand) code 0, the one CnpInterface compares with Global
         None = 18,
         regularCompany = 19,
         Tourist = 20,

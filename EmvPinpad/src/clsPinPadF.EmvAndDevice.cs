@@ -598,6 +598,8 @@ namespace EmvPinpad
         public void getSwipe(ref string track2)
         {
             dal.sException = "";
+            // The finally block works only on a session that this call opened.
+            dal.txnObj = null;
             try
             {
                 if (dal.type != clsPinPad.pinpadType.Caspit)
@@ -636,21 +638,24 @@ namespace EmvPinpad
             }
             finally
             {
-                // The finally block always declines, finishes and closes the session; it uses
-                // dal.txnObj, so it throws if Open never set one.
-                dal.txnObj.TagsObj.SetIntValue(TagsObject.Element.TXN_OUTCOME, (int)PTxCore.TxnOutcome.NotCompleted);
-                System.Threading.Thread.Sleep(100);
-                writeToLog("[getSwipe ptxEngine.FinishTransaction]");
-                dal.ptxEngine.FinishTransaction(dal.txnObj);
-
-                writeToLog("[getSwipe ptxEngine.Close]");
-                dal.ptxEngine.Close(dal.txnObj);
-
-                writeToLog("[getSwipe]\tInformaion - End getSwipe command");
-
+                // The finally block declines, finishes and closes the session that Open set; when
+                // Open failed there is none.
                 if (dal.txnObj != null)
                 {
-                    dal.txnObj.Dispose();
+                    dal.txnObj.TagsObj.SetIntValue(TagsObject.Element.TXN_OUTCOME, (int)PTxCore.TxnOutcome.NotCompleted);
+                    System.Threading.Thread.Sleep(100);
+                    writeToLog("[getSwipe ptxEngine.FinishTransaction]");
+                    dal.ptxEngine.FinishTransaction(dal.txnObj);
+
+                    writeToLog("[getSwipe ptxEngine.Close]");
+                    dal.ptxEngine.Close(dal.txnObj);
+
+                    writeToLog("[getSwipe]\tInformaion - End getSwipe command");
+
+                    if (dal.txnObj != null)
+                    {
+                        dal.txnObj.Dispose();
+                    }
                 }
 
 

@@ -388,14 +388,14 @@ namespace EmvPinpad
             finally
             {
                 // When Close throws, txnObj is set to null, so disposal and the final result
-                // mapping are skipped and FatalError is returned.
+                // mapping are skipped and FatalError is returned. The result is read from the
+                // tags before the transaction is disposed.
                 if ( dal.txnObj != null)
                 {
 
-                    dal.txnObj.Dispose();
-
                     // Return result code
                     PTxEngineResult rslt = checkEndTransaction();
+                    dal.txnObj.Dispose();
                     // A FatalError from the try or catch blocks always wins over the outcome
                     // mapped from the tags.
                     if (!result.Equals(PTxEngineResult.FatalError))

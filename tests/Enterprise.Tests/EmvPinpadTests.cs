@@ -138,6 +138,19 @@ namespace Enterprise.Tests
             Assert.Equal(Message.GetPINPadText(Message.PINPadMessageID.WELCOME, PTxCore.Language.English), _pad.Display);
         }
 
+        [Fact]
+        public void GetSwipe_WhenThePadCannotBeOpened_ReportsTheEnginesError()
+        {
+            _dal.type = clsPinPad.pinpadType.ModularityMP3;
+            _pinpadF.processInit();
+            string track2 = "";
+
+            Within(() => _pinpadF.getSwipe(ref track2));
+
+            Assert.Equal("", track2);
+            Assert.StartsWith(Message.GetOperatorText(Message.OperatorMessageID.UNSUPPORTED_PINPAD), _dal.sException);
+        }
+
         /// <summary>Initialises the pad, reads the chip card and lets it ask for the host (ARQC).</summary>
         private void ChipCardGoesOnline()
         {

@@ -599,7 +599,7 @@ namespace FileReadWriterDAL
                             {
                                 if (INDEX_POSITION > 0)
                                 {
-                                    Serializer.SetObjectDataByPosition(LINE, FieldType, O, S_A, ref ffd[ofd], INDEX_POSITION);
+                                    Serializer.SetObjectDataByPosition(LINE, FieldType, O, S_A, ref ffd[ofd], INDEX_POSITION, DT_PRED);
                                     INDEX_POSITION += S_A.Size;
                                 }
                                 else

@@ -191,8 +191,9 @@ namespace FileReadWriterDAL
                 VectorInfo1 V = GetVector1(vector, out Err, FILE_PATH);
 
                 // Writing goes ahead if the file does not exist, or if nothing was read but no
-                // error was reported. If V is null and Err holds some other error, the third
-                // condition dereferences V and throws.
+                // error was reported. Any other read error is thrown with its text.
+                if (V == null && !Helper.IsFileNotExist(Err) && !string.IsNullOrWhiteSpace(Err))
+                    throw new ApplicationException(Err);
                 if ((V == null && Helper.IsFileNotExist(Err))
                     || (V == null && string.IsNullOrWhiteSpace(Err))
                     || V.CompareTo(V1) > 0)
@@ -219,9 +220,9 @@ namespace FileReadWriterDAL
 
 
         /// <summary>
-        /// Builds the fixed-width text by reflection and writes it to FILE_PATH1 as configured,
-        /// without WD or a caller path. Any exception, including a null stored record, is logged
-        /// and reported as false.
+        /// Builds the fixed-width text by reflection and writes it to FILE_PATH1 resolved against
+        /// WD, the file GetVector1 reads, when that file is missing, holds no record or its record
+        /// differs. Any other read error or exception is logged and reported as false.
         /// </summary>
         public bool WriteToVector2(Model.VectorInfo1 V1, int vector)
         {
@@ -232,7 +233,7 @@ namespace FileReadWriterDAL
             {
                 VectorInfo1 V = GetVector1(vector, out Err);
 
-                if (V.CompareTo(V1) > 0)
+                if ((V == null && (Helper.IsFileNotExist(Err) || string.IsNullOrWhiteSpace(Err))) || V.CompareTo(V1) > 0)
                 {
                     Type H_TYPE = null;
                     Assembly H_ASS = DataAccess.GetAssemblyTypeVectorInfo1(out H_TYPE);
@@ -256,7 +257,7 @@ namespace FileReadWriterDAL
                         if (STR != null && STR.Length > 0)
                         {
                             // Nothing is written when no field produced text.
-                            Helper.WriteDataToFiles(vector == 1 ? FILE_PATH1 : FILE_PATH1, STR.ToString(), Serializer.encoding);
+                            Helper.WriteDataToFiles(Helper.GetfullPath(vector == 1 ? FILE_PATH1 : FILE_PATH1, WD), STR.ToString(), Serializer.encoding);
                         }
                     }
                 }
@@ -386,8 +387,8 @@ namespace FileReadWriterDAL
         }
 
         /// <summary>
-        /// Parses every non-blank line of FILE_PATH1, which is not resolved against WD, and returns
-        /// the object from the last line. An empty file or a read error returns null.
+        /// Parses every non-blank line of FILE_PATH1, resolved against WD, and returns the object
+        /// from the last line. An empty file or a read error returns null.
         /// </summary>
         public VectorInfo1 GET_VECTOR(int vector)
         {
@@ -398,7 +399,7 @@ namespace FileReadWriterDAL
             {
                 try
                 {
-                    IEnumerable<string> lines = File.ReadAllLines(vector == 1 ? FILE_PATH1 : FILE_PATH1, Encoding.GetEncoding(Serializer.encoding)).Where(line => !string.IsNullOrWhiteSpace(line));
+                    IEnumerable<string> lines = File.ReadAllLines(Helper.GetfullPath(vector == 1 ? FILE_PATH1 : FILE_PATH1, WD), Encoding.GetEncoding(Serializer.encoding)).Where(line => !string.IsNullOrWhiteSpace(line));
                     foreach (string Line in lines)
                     {
                         V = VectorTypes1(Line.ToString(), H_TYPE);

@@ -368,9 +368,10 @@ namespace FileReadWriterDAL
                     if (field_type == typeof(string) || field_type.IsPrimitive)
                     {
 
-                        // Primitive and string fields are always formatted as numeric and
-                        // left-padded, whatever IsNumeric says.
-                        S_B.Append(Helper.GetFormatData(NEXT_FIELD.GetValue(V).ToString(), header.Size, true, true));
+                        // Primitive fields are formatted as numeric and left-padded; string
+                        // fields only when IsNumeric says so, as GenericData writes them.
+                        S_B.Append(Helper.GetFormatData(NEXT_FIELD.GetValue(V).ToString(), header.Size,
+                            field_type == typeof(string) ? header.IsNumeric : true, field_type == typeof(string) ? header.IsNumeric : true));
                     }
                     else if (field_type.IsArray)
                     {

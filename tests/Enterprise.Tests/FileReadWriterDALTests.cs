@@ -155,6 +155,27 @@ public class FileReadWriterDALTests : IDisposable
     }
 
     [Fact]
+    public void Vector1WritersRefuseAnUnreadableRecordAndWriteTheFirstOne()
+    {
+        string file = Path.Combine(tmp, "1301.txt");
+        File.WriteAllText(file, "not a vector record");
+        var v = new VectorInfo1 { no_entries = 1, repeat = new[] { new Vector1Entry { card_type = 5, sp_type = 1, name_entry = 2 } } };
+        var ex = Assert.Throws<ApplicationException>(() => new Vector1().WriteToVector1(v, 1, file));
+        Assert.NotEqual("", ex.Message);
+
+        // Without a working directory the reflection writer keeps the file in the current folder.
+        string first = Path.GetFullPath("1301.txt");
+        Assert.False(File.Exists(first));
+        try
+        {
+            Assert.True(new Vector1().WriteToVector2(v, 1));
+            Assert.True(new Vector1().WriteToVector1(v, 1, Path.Combine(tmp, "copy.txt")));
+            Assert.EndsWith(File.ReadAllText(Path.Combine(tmp, "copy.txt")), File.ReadAllText(first));
+        }
+        finally { File.Delete(first); }
+    }
+
+    [Fact]
     public void DataFileIsCreatedWhenMissingAndRebuiltWhenUnreadable()
     {
         var bll = new BLL.Data();

@@ -60,10 +60,10 @@ namespace StructSerializer
             catch (Exception ex) { return ex.Message; }
         }
 
-        /// <summary>Reads the field at an absolute position; returns "" or the error text.</summary>
-        public static string SetObjectDataByPosition(char[] data, Type type, object obj, StructElementAttribute a, ref FieldInfo fi, int position)
+        /// <summary>Reads the field at an absolute position (dates by dtPref); returns "" or the error text.</summary>
+        public static string SetObjectDataByPosition(char[] data, Type type, object obj, StructElementAttribute a, ref FieldInfo fi, int position, string dtPref = "N")
         {
-            try { Set(data, type, obj, a, fi, position, "N"); return ""; }
+            try { Set(data, type, obj, a, fi, position, dtPref); return ""; }
             catch (Exception ex) { return ex.Message; }
         }
 

@@ -652,10 +652,7 @@ namespace EmvPinpad
 
                     writeToLog("[getSwipe]\tInformaion - End getSwipe command");
 
-                    if (dal.txnObj != null)
-                    {
-                        dal.txnObj.Dispose();
-                    }
+                    dal.txnObj.Dispose();
                 }
 
 
